@@ -1,0 +1,7 @@
+namespace BRINEMEX.Infrastructure.Enums
+{
+    /// <summary>
+    /// Button or way a dialog was dismissed.
+    /// </summary>
+    public enum DialogResponse : byte { OK, CANCEL, CLOSE }
+}

@@ -1,0 +1,7 @@
+namespace BRINEMEX.Infrastructure.Enums
+{
+    /// <summary>
+    /// Electronic filing channel.
+    /// </summary>
+    public enum FilingMode : byte { NetFile, Efile }
+}

@@ -1,0 +1,13 @@
+namespace BRINEMEX.Infrastructure.Enums
+{
+    /// <summary>
+    /// Jurisdiction a form belongs to; starts at 1.
+    /// </summary>
+    public enum TaxFormJurisdiction : byte
+    {
+        Federal = 1,
+        Quebec = 2,
+        Alberta = 3,
+        Other = 4
+    }
+}
