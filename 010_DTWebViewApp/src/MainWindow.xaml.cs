@@ -40,7 +40,7 @@ namespace DTWebViewApp
             // Cleared so the window shows no title until the page supplies one.
             Title = "";
             webView.Source = ConfigValues.InitialUri;
-            webView.CoreWebView2.Settings.IsPasswordAutofillEnabled = true;
+            webView.CoreWebView2.Settings.IsPasswordAutosaveEnabled = true;
             webView.CoreWebView2.DocumentTitleChanged += CoreWebView2_DocumentTitleChanged;
         }
 

@@ -12,6 +12,7 @@ namespace BRINEMEX.Infrastructure.Enums
         Field = 5,
         Result = 6,
         None = 7,
-        Partial = 8
+        Partial = 8,
+        Value = 9
     }
 }

@@ -8,6 +8,7 @@ namespace BRINEMEX.Infrastructure.Enums
         T1 = 1,
         T2,
         T3,
-        T5013
+        T5013,
+        Personal = T1
     }
 }

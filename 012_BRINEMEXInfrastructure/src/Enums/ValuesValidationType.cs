@@ -56,5 +56,7 @@ namespace BRINEMEX.Infrastructure.Enums
         Descriptor = 23,
         StoreNegative = 24,
         Except = 25,
+        MinLimit = 26,
+        MaxLimit = 27,
     }
 }

@@ -5,18 +5,6 @@ using BRINEMEX.Infrastructure.Enums;
 namespace BRINEMEX.Infrastructure.Interfaces {
 
     /// <summary>
-    /// A filing service, identified by name and filing type.
-    /// </summary>
-    public interface ITaxService {
-        string GetName { get; }
-
-        /// <summary>
-        /// This hides object.GetType() on the interface type, so it returns the FilingType.
-        /// </summary>
-        FilingType GetType { get; }
-    }
-
-    /// <summary>
     /// Currently Canada and US Only
     /// </summary>
     public interface IFilingSummary {
