@@ -14,6 +14,10 @@ namespace BRINEMEX.Infrastructure.Enums
         /// <summary>
         /// Zero is no language, so a default LanguageEnum holds no language.
         /// </summary>
-        fr = 2
+        fr = 2,
+
+        English = en,
+        French = fr,
+        Français = fr
     }
 }
