@@ -111,7 +111,7 @@ namespace FennoLix.Contexts
         public void S01_Enabled(Const.TYPE c) { MenuItems[1].Enabled = (c != Const.TYPE.TOTAL); }
         /// <summary>
         /// The first seven items are re-enabled on every call, so a restriction from the previous
-        /// row does not persist. A closing row disables item 4 and an OPGN row disables item 6.
+        /// row does not persist. A closing row disables item 4 and an OPEN row disables item 6.
         /// </summary>
         public void S02_Enabled(Const.TYPE c, bool isClosing)
         {
@@ -123,7 +123,7 @@ namespace FennoLix.Contexts
             MenuItems[5].Enabled = true;
             MenuItems[6].Enabled = true;
             if (isClosing) { MenuItems[4].Enabled = false; }
-            if (c == Const.TYPE.OPGN) { MenuItems[6].Enabled = false; }
+            if (c == Const.TYPE.OPEN) { MenuItems[6].Enabled = false; }
             if (c == Const.TYPE.BUY) { MenuItems[0].Enabled = true; }
         }
 

@@ -407,6 +407,9 @@ namespace FennoLix.Forms
         /// <param name="e"></param>
         private void Resising(object sender, EventArgs e)
         {
+            // Under Mono the designer's auto-scaling resizes the form inside InitializeComponent,
+            // before the tables exist.
+            if (s04 == null) { return; }
             s01.fct.Resizing();
             foreach (var item in table_2)
                 item.fct.Resizing();

@@ -1,13 +1,7 @@
 using FennoLix.Clients;
 using FennoLix.Forms;
-using FennoLix.Tableaux.T5.Report;
-using FennoLix.Tableaux.T5013;
-using FennoLix.Tableaux.T5013.Report;
-using FennoLix.Tableaux.T4106.Report;
 using FennoLix.Tableaux.T2;
 using System.Windows.Forms;
-using FennoLix.Tableaux.T4106;
-using FennoLix.Tableaux.T5;
 
 namespace FennoLix.Gestion
 {

@@ -58,7 +58,7 @@ namespace FennoLix.Utiles
                 return IntFromString(cell.Value.ToString()); 
             return 0;
         }
-        public static int IntFromString(string val)
+        public static int IntFromString(this string val)
         {
             if (val != null)
             {

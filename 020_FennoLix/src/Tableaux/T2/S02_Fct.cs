@@ -450,6 +450,8 @@ namespace FennoLix.Tableaux.T2
             }
 
             data.Rows[rowindex].Cells["type"] = combo;
+            // Mono's setter inserts the new cell before the old one instead of replacing it.
+            if (data.Rows[rowindex].Cells.Count > data.ColumnCount) { data.Rows[rowindex].Cells.RemoveAt(data.Columns["type"].Index + 1); }
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ namespace FennoLix.Tableaux.T4
     #region REFERENCES
 
     using Clients;
-    using Compatibility;
     using Contexts;
     using Forms;
     using System;
@@ -12,7 +11,6 @@ namespace FennoLix.Tableaux.T4
     using System.Data;
     using System.Drawing;
     using System.Windows.Forms;
-    using Tools;
     using Utiles;
     using Warnings;
 

@@ -230,6 +230,8 @@ namespace FennoLix.Tableaux.T4
                 cell.Items.Add(lbl);
             }
             data.Rows[rowindex].Cells[colname] = cell;
+            // Mono's setter inserts the new cell before the old one instead of replacing it.
+            if (data.Rows[rowindex].Cells.Count > data.ColumnCount) { data.Rows[rowindex].Cells.RemoveAt(data.Columns[colname].Index + 1); }
         }
 
         /// <summary>
