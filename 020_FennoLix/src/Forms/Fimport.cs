@@ -1,4 +1,5 @@
 using FennoLix.Clients;
+using FennoLix.Gestion;
 using FennoLix.Utiles;
 using FennoLix.Tableaux;
 using FennoLix.Tableaux.T2;
@@ -20,7 +21,10 @@ namespace FennoLix.Forms
         public CheckBox chk04;
         public CheckBox chk2;
         public bool hasTable;
-        private readonly string rapport = string.Empty;
+        /// <summary>
+        /// The export report: written and opened once the checked tables are sent.
+        /// </summary>
+        private readonly Rapports rapport = new Rapports();
         private System.ComponentModel.IContainer components;
         private Panel pFoot;
         public Button btnClose;
@@ -364,6 +368,7 @@ namespace FennoLix.Forms
                         // is.
                         if (importedT1 || importedT2 || importedT3 || importedT4)
                         {
+                            rapport.GenerateRapport(f);
                             Informations.I01_Export_Successfull(f.pref.program_langue, string.Empty);
                             return;
                         }
@@ -405,7 +410,7 @@ namespace FennoLix.Forms
                 // would give index -1 and throw.
                 sql += r.Add_S01(f.s01.data.Rows[f.s01.data.Rows.Count - 1]);
                 sql += r.Bottom();
-                f.import.Imports(f.requete.dtmax, client.id, f.filename, sql, rapport);
+                f.import.Imports(f.requete.dtmax, client.id, f.filename, sql, rapport.rapport);
                 return true;
             }
             return false;
@@ -443,7 +448,7 @@ namespace FennoLix.Forms
                 sql += r.Bottom();
                 if (imp)
                 {
-                    f.import.Imports(f.requete.dtmax, client.id, f.filename, sql, rapport);
+                    f.import.Imports(f.requete.dtmax, client.id, f.filename, sql, rapport.rapport);
                     imported = true;
                 }
             }
@@ -461,7 +466,7 @@ namespace FennoLix.Forms
                 string sql = r.Top(client.id, f.filename, f.type, f.taxyear, f.module);
                 sql += r.Add_S03(f.s03.data.Rows[dataRow]);
                 sql += r.Bottom();
-                f.import.Imports(f.requete.dtmax, client.id, f.filename, sql, rapport);
+                f.import.Imports(f.requete.dtmax, client.id, f.filename, sql, rapport.rapport);
                 return true;
             }
             return false;
@@ -500,7 +505,7 @@ namespace FennoLix.Forms
                         {
                             sql += sqlt4;
                             sql += r.Bottom();
-                            f.import.Imports(f.requete.dtmax, membre.id, f.filename, sql, rapport);
+                            f.import.Imports(f.requete.dtmax, membre.id, f.filename, sql, rapport.rapport);
                         }
                     }
                     // Reports success once the split path is taken, even if every member came back
@@ -512,7 +517,7 @@ namespace FennoLix.Forms
                 string sqlEnd = r.Top(client.id, f.filename, f.type, f.taxyear, f.module);
                 sqlEnd += r.Add_S04(f.s04.data, med, false, relation, juri, client.first);
                 sqlEnd += r.Bottom();
-                f.import.Imports(f.requete.dtmax, client.id, f.filename, sqlEnd, rapport);
+                f.import.Imports(f.requete.dtmax, client.id, f.filename, sqlEnd, rapport.rapport);
                 return true;
             }
             return false;
