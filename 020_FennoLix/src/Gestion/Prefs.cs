@@ -44,10 +44,9 @@ namespace FennoLix.Gestion
             open.txtSDKpwd.Text = sdkpswd;
             open.cboTaxYear.SelectedItem = taxyear.ToString();
 
-            if (open.cboTaxYear != null)
+            if (open.cboTaxYear.SelectedItem == null)
             {
-                // Runs right after the saved year is selected, so the first year in the list
-                // always replaces it.
+                // A saved year that the list does not offer gives the first year in the list.
                 open.cboTaxYear.SelectedIndex = 0;
             }
 
