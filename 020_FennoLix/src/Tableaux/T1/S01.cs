@@ -125,8 +125,7 @@ namespace FennoLix.Tableaux.T1
             data.ClearSelection();
             // Only the total row (or nothing) is left: nothing to select.
             if (data.Rows.Count < 2 || current_row < 0 || current_row >= data.Rows.Count) { return; }
-            data.CurrentCell = data.Rows[current_row].Cells[1];
-            data.CurrentCell.Selected = true;
+            data.Rows[current_row].Cells[1].Selected = true;
             data.Focus();
         } // End of Set_Focus
 
