@@ -80,6 +80,11 @@ namespace BRINEMEX.Infrastructure
         /// </summary>
         public int DDMEvaluationTimeout;
         public int CalcTimeout;
+        /// <summary>
+        /// Slip limits; the healers use their names (nameof) as conversion-context keys.
+        /// </summary>
+        public int MaxT5008;
+        public int MaxReleve18;
 
         public int PortNumber;
         public string Scheme;

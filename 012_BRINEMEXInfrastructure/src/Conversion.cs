@@ -23,7 +23,7 @@ namespace BRINEMEX.Infrastructure
 		/// <summary>
 		/// Converts an object to a string as accurately as possible.
 		/// </summary>
-		public static string ConvertToString(object obj)
+		public static string ConvertToString(this object obj)
 		{
 			if (obj == null) return null;
 			if (obj is String) return obj as String;
@@ -158,7 +158,7 @@ namespace BRINEMEX.Infrastructure
 		/// <param name="type">ValType to convert to.</param>
 		/// <param name="obj">Object containing value to convert.</param>
 		/// <returns>Converted value of specified type.</returns>
-		public static object ConvertTo(ValType type, object obj)
+		public static object ConvertTo(this ValType type, object obj)
 		{
 			// Each ValType maps to one converter; Boolean uses the lenient converter, so a value
 			// of unknown kind becomes false instead of throwing.
@@ -203,7 +203,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Basic value to interpret.</param>
 		/// <returns>Boolean value, or false depending on the interpretation.</returns>
-		public static bool ConvertToBooleanSafe(object obj)
+		public static bool ConvertToBooleanSafe(this object obj)
 		{
             // Null, and any type not handled below, reads as false.
             if (obj == null)
@@ -255,7 +255,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Basic value to interpret.</param>
 		/// <returns>Boolean value.</returns>
-		public static bool ConvertToBoolean(object obj)
+		public static bool ConvertToBoolean(this object obj)
 		{
 			if (obj is bool) return (bool)obj;
 			// Unlike the lenient version, only a number equal to 1 is true, so 2 gives false here;
@@ -285,7 +285,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Basic value to interpret.</param>
 		/// <returns>Boolean value.</returns>
-		public static bool? ConvertToBooleanNull(object obj)
+		public static bool? ConvertToBooleanNull(this object obj)
 		{
 			if (obj == null) return null;
 			// An asterisk marks masked input, which is treated as having no value.
@@ -300,7 +300,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Value to convert.</param>
 		/// <returns>Nullable Byte value.</returns>
-		public static byte? ConvertToByte(object obj)
+		public static byte? ConvertToByte(this object obj)
 		{
 			if (obj == null) return null;
 			if (obj is Byte) return (byte)obj;
@@ -323,7 +323,7 @@ namespace BRINEMEX.Infrastructure
         /// </summary>
         /// <param name="obj">Value to convert.</param>
         /// <returns>Nullable SByte value.</returns>
-        public static sbyte? ConvertToSByte(object obj)
+        public static sbyte? ConvertToSByte(this object obj)
         {
             if (obj == null) return null;
             if (obj is sbyte) return (sbyte)obj;
@@ -343,7 +343,7 @@ namespace BRINEMEX.Infrastructure
         /// </summary>
         /// <param name="obj">Value to convert.</param>
         /// <returns>Nullable Char value.</returns>
-        public static char? ConvertToChar(object obj)
+        public static char? ConvertToChar(this object obj)
         {
             if (obj == null) return null;
             if (obj is Char) return (char)obj;
@@ -363,7 +363,7 @@ namespace BRINEMEX.Infrastructure
         /// </summary>
         /// <param name="obj">Value to convert.</param>
         /// <returns>Converted DateTime value.</returns>
-        public static DateTime ConvertToDate(object obj)
+        public static DateTime ConvertToDate(this object obj)
         {
             // Convert from database (or other DateTime serialization).
             DateTime val = DateTime.MinValue;
@@ -399,7 +399,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Value to convert.</param>
 		/// <returns>Nullable DateTime value.</returns>
-		public static DateTime? ConvertToDateNull(object obj)
+		public static DateTime? ConvertToDateNull(this object obj)
 		{
 			if (obj == null) return null;
 			// A boxed DateTime? is a boxed DateTime or null, so this check and the next one match
@@ -428,7 +428,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Value to convert.</param>
 		/// <returns>Nullable Int32 value.</returns>
-		public static int? ConvertToInteger(object obj)
+		public static int? ConvertToInteger(this object obj)
 		{
 			if (obj == null) return null;
 			if (obj is int) return (int?)obj;
@@ -449,7 +449,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Value to convert.</param>
 		/// <returns>Nullable unsigned Int32 value.</returns>
-		public static UInt32? ConvertToUInteger(object obj)
+		public static UInt32? ConvertToUInteger(this object obj)
 		{
 			if (obj == null) return null;
 			if (obj is UInt32) return (UInt32?)obj;
@@ -472,7 +472,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Value to convert.</param>
 		/// <returns>Nullable Int64 value.</returns>
-		public static long? ConvertToLong(object obj)
+		public static long? ConvertToLong(this object obj)
 		{
 			if (obj == null) return null;
 			if (obj is long) return (long?)obj;
@@ -491,7 +491,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Value to convert.</param>
 		/// <returns>Nullable unsigned Int64 value.</returns>
-		public static UInt64? ConvertToULong(object obj)
+		public static UInt64? ConvertToULong(this object obj)
 		{
 			if (obj == null) return null;
 			if (obj is UInt64) return (UInt64?)obj;
@@ -512,7 +512,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Value to convert.</param>
 		/// <returns>Nullable Int16 value.</returns>
-		public static short? ConvertToShort(object obj)
+		public static short? ConvertToShort(this object obj)
 		{
 			if (obj == null) return null;
 			if (obj is short) return (Int16)obj;
@@ -531,7 +531,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Value to convert.</param>
 		/// <returns>Nullable unsigned Int16 value.</returns>
-		public static UInt16? ConvertToUShort(object obj)
+		public static UInt16? ConvertToUShort(this object obj)
 		{
 			if (obj == null) return null;
 			if (obj is UInt16) return (UInt16)obj;
@@ -567,7 +567,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Value to convert.</param>
 		/// <returns>Nullable Double value.</returns>
-		public static double? ConvertToFloat(object obj)
+		public static double? ConvertToFloat(this object obj)
 		{
 			if (obj == null) return null;
 			if (obj is double) return (double?)obj;
@@ -587,7 +587,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Value to convert.</param>
 		/// <returns>Nullable Decimal value.</returns>
-		public static decimal? ConvertToDecimal(object obj)
+		public static decimal? ConvertToDecimal(this object obj)
 		{
 			if (obj == null) return null;
 			if (obj is decimal) return (decimal?)obj;

@@ -82,6 +82,11 @@ namespace BRINEMEX.Infrastructure
             this.instance = i;
         }
 
+        /// <summary>
+        /// Marks the identifier as repeatable: instance 0, the first occurrence.
+        /// </summary>
+        public void AddInstance() => AddInstance(0);
+
         public void Reference(Identifier source)
         {
             this.reference = source;

@@ -85,7 +85,7 @@ namespace BRINEMEX.Infrastructure.Enums
         /// Формат-метод, который переводит ValType в строковое представление.
         /// </summary>
         /// <param name="type">Тип</param>
-        public static string String(ValType type)
+        public static string String(this ValType type)
         {
             switch (type)
             {
@@ -116,7 +116,7 @@ namespace BRINEMEX.Infrastructure.Enums
         /// Формат-метод, который переводит ValType в символьное представление.
         /// </summary>
         /// <param name="type">Тип</param>
-        public static char Char(ValType type)
+        public static char Char(this ValType type)
         {
             switch (type)
             {
@@ -145,7 +145,7 @@ namespace BRINEMEX.Infrastructure.Enums
         /// Формат-метод, который переводит строковое представление Type в ValType.
         /// </summary>
         /// <param name="input">Строковое представление</param>
-        public static ValType ValueEnum(string input)
+        public static ValType ValueEnum(this string input)
         {
             //try to convert string easy
             switch (input)
@@ -185,7 +185,7 @@ namespace BRINEMEX.Infrastructure.Enums
         /// Формат-метод, который переводит символьное представление Type в ValType.
         /// </summary>
         /// <param name="input">Символьное представление</param>
-        public static ValType ValueEnum(char input)
+        public static ValType ValueEnum(this char input)
         {
             //try to convert char easy
             switch (input)
@@ -218,7 +218,7 @@ namespace BRINEMEX.Infrastructure.Enums
         /// <summary>
         /// Same mapping as ValueEnum(char), but an unknown letter returns null instead of throwing.
         /// </summary>
-        public static ValType? ValueEnumSafe(char input)
+        public static ValType? ValueEnumSafe(this char input)
         {
             //try to convert char easy
             switch (input)
@@ -252,7 +252,7 @@ namespace BRINEMEX.Infrastructure.Enums
         /// Формат-метод, который переводит InputType в ValType.
         /// </summary>
         /// <param name="input">InputType</param>
-        public static ValType ValueEnum(InputType input)
+        public static ValType ValueEnum(this InputType input)
         {
             // Depends on InputType numbers being grouped in bands of ten, for example 25 gives
             // Integer and 0 gives NA. Any value of 60 or more gives String. Convert.ToByte throws
@@ -268,13 +268,13 @@ namespace BRINEMEX.Infrastructure.Enums
             return ValType.String;
         }
 
-        public static string String(InputType type)
+        public static string String(this InputType type)
         {
             var strRepresentation = type.ToString();
             return strRepresentation;
         }
 
-        public static InputType InputEnum(char input)
+        public static InputType InputEnum(this char input)
         {
             switch (input)
             {
@@ -315,7 +315,7 @@ namespace BRINEMEX.Infrastructure.Enums
         /// Maps legacy keyword data types to input types. MarchingYear, Unknown and any unlisted
         /// value throw NotImplementedException.
         /// </summary>
-        public static InputType InputLegacy(KeywordDataType input)
+        public static InputType InputLegacy(this KeywordDataType input)
         {
             switch (input)
             {
@@ -366,7 +366,7 @@ namespace BRINEMEX.Infrastructure.Enums
             }
         }
 
-        public static InputType InputEnum(string input)
+        public static InputType InputEnum(this string input)
         {
             // A one-character string is read as a letter code, and anything longer as an enum
             // name. Enum.TryParse also accepts numeric strings such as "3", even if no member has
@@ -380,7 +380,7 @@ namespace BRINEMEX.Infrastructure.Enums
         /// Формат-метод, который переводит TocType в строковое представление.
         /// </summary>
         /// <param name="type">Тип</param>
-        public static string String(TocType type)
+        public static string String(this TocType type)
         {
             return type.ToString();
         }
@@ -389,7 +389,7 @@ namespace BRINEMEX.Infrastructure.Enums
         /// Формат-метод, который переводит строку в значение типа TocType.
         /// </summary>
         /// <param name="input">Строковое представление</param>
-        public static TocType TocEnum(string input)
+        public static TocType TocEnum(this string input)
         {
             // Matching is case-sensitive, and numeric strings are accepted just as Enum.TryParse
             // accepts them.

@@ -8,6 +8,6 @@ namespace BRINEMEX.Infrastructure.Interfaces.Providers
     /// </summary>
     public interface IConversionContext : IEnumerable<KeyValuePair<string, object>>
     {
-        object this[string key] { get; set; }
+        dynamic this[string key] { get; set; }
     }
 }

@@ -11,6 +11,6 @@ namespace BRINEMEX.Infrastructure.Interfaces.Providers
         /// Rules read and write through this indexer to pass state between each other and to the
         /// caller.
         /// </summary>
-        object this[string key] { get; set; }
+        dynamic this[string key] { get; set; }
     }
 }
