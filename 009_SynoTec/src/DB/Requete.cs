@@ -25,7 +25,7 @@ namespace SynoTec.DB
             {
                 // Creates the SDK object by class id; on failure dtmax stays null and later calls
                 // throw NullReferenceException, caught in Open.
-                this.dtmax = (DtMaxCom)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("6D9D7D49-1B83-4978-AD1D-068478679CD4")));
+                this.dtmax = new DtMaxCom();
             }
             catch (Exception) { }
         }

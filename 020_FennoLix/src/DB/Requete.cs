@@ -23,7 +23,7 @@ namespace FennoLix.DB
             f1 = form1;
             try
             {
-                dtmax = (DtMaxCom)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("6D9D7D49-1B83-4978-AD1D-068478679CD4")));
+                dtmax = new DtMaxCom();
             }
             catch (Exception)
             {
