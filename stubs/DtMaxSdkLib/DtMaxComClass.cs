@@ -121,7 +121,8 @@ namespace DtMaxSdkLib
                 foreach (Match m in kw.Matches(keywords.Groups[1].Value))
                 {
                     string id = m.Groups[1].Value.Trim();
-                    if (!Regex.IsMatch(id, @"^\d+(\.\.[A-Z]\w*)*$"))
+                    // -- A keyword, its option (..E<option>) and its alternate (..J<n>): 12512..E113..J1
+                    if (!Regex.IsMatch(id, @"^\d+(\.\.E\w+)?(\.\.J\d+)?$"))
                     {
                         problems.Add("Keyword '" + id + "' not taken: unknown keyword id.");
                         continue;
