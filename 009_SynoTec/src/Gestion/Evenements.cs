@@ -76,10 +76,9 @@ namespace SynoTec.Gestion
         /// <param name="e"></param>
         private void DTMAX_Module(object sender, EventArgs e)
         {
-            // SelectedIndex is zero-based while pref.module is one-based, so this compares unlike
-            // values and resets even when the module is unchanged; the switch below stores
-            // SelectedIndex + 1.
-            if (this.f1.pref.module != this.f1.cboModule.SelectedIndex)
+            // SelectedIndex is zero-based while pref.module is one-based, so the index is compared
+            // as SelectedIndex + 1, which the switch below stores.
+            if (this.f1.pref.module != this.f1.cboModule.SelectedIndex + 1)
             {
                 this.Reset_Connexion();
             }

@@ -184,19 +184,19 @@ namespace SynoTec.Gestion
             if (f1.txtFed1Path.Text != string.Empty)
             {
                 // Keeps the folder and drops the file name, e.g. "C:\\Slips\\a.xml" gives
-                // "C:\\Slips"; a text with no backslash makes LastIndexOf return -1 and Remove
-                // throw.
-                this.fed1_directory[this.groupe] = f1.txtFed1Path.Text.Remove(f1.txtFed1Path.Text.LastIndexOf("\\"));
+                // "C:\\Slips"; the separator is the system's, so a Mono path "/slips/a.xml" gives
+                // "/slips".
+                this.fed1_directory[this.groupe] = f1.txtFed1Path.Text.Remove(f1.txtFed1Path.Text.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
             }
 
             if (f1.txtQue1Path.Text != string.Empty)
             {
-                this.que1_directory[this.groupe] = f1.txtQue1Path.Text.Remove(f1.txtQue1Path.Text.LastIndexOf("\\"));
+                this.que1_directory[this.groupe] = f1.txtQue1Path.Text.Remove(f1.txtQue1Path.Text.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
             }
 
             if (f1.txtQue2Path.Text != string.Empty)
             {
-                this.que2_directory[this.groupe] = f1.txtQue2Path.Text.Remove(f1.txtQue2Path.Text.LastIndexOf("\\"));
+                this.que2_directory[this.groupe] = f1.txtQue2Path.Text.Remove(f1.txtQue2Path.Text.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
             }
 
             // The group is updated after the directories, so paths are saved under the group that

@@ -184,6 +184,13 @@ namespace SynoTec.Request
             for (int i = 0; i < lel.Count; i++)
             {
                 Element s = lel[i];
+                // An alternate already holds its option ("12512..E113..J1"), as in the T3 and T5
+                // builders, so it is written as it is.
+                if (s.id.Contains("..J1"))
+                {
+                    s1 = s1 + kw_start + s.id + kw_middl + s.value + kw_endin;
+                    continue;
+                }
                 switch (s.id)
                 {
                     // 12469 and 14317 were already written by Province_Empl and Exemptions.
