@@ -1,0 +1,199 @@
+namespace Program.Tests.SynoTec
+{
+    using global::SynoTec.Forms;
+    using global::SynoTec.Warnings;
+    using System;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using Xunit;
+
+    /// <summary>
+    /// One test a job (S1-S9) through SynoTec's MainForm with the DtMaxSdkLib stand-in beneath.
+    /// </summary>
+    [Collection("SynoTec")]
+    public class SynoTecJobTests
+    {
+        [Fact]
+        public void SecondStartWarnsThatTheProgramRuns()
+        {
+            using (var s = new Session())
+            {
+                // -- What Program.Main does when the mutex is already held
+                Avertissement.Alreadyrunning(new MainForm("F"));
+                Assert.Contains("Le programme est déjà ouvert", s.Shown.Last());
+            }
+        }
+
+        [Fact]
+        public void LoginOpensTheHostAndRefusesAYearItDoesNotHold()
+        {
+            using (var s = new Session())
+            {
+                s.Login("2026");
+                Assert.False(s.Form.requete.isActive);
+                Assert.Contains("no T1 files for 2026", s.Shown.Last());
+
+                s.Login("2025");
+                Assert.True(s.Form.requete.isActive);
+                Assert.Equal("Connected", s.Form.btnLogin.Text);
+
+                // -- Another product closes the session (T1 to T2)
+                s.Form.cboModule.SelectedIndex = 1;
+                Assert.False(s.Form.requete.isActive);
+            }
+        }
+
+        [Fact]
+        public void CataloguesOfEveryYearLoadAndAMissingOneIsReported()
+        {
+            using (var s = new Session())
+            {
+                Assert.Equal(18, s.Form.Allslips.Count);
+                Assert.All(s.Form.Allslips, g => Assert.NotEmpty(g.lkeywords));
+                Assert.Empty(s.Shown);
+            }
+            string partial = Path.Combine(Path.GetTempPath(), "synotec-xml-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(partial, "2025"));
+            try
+            {
+                using (var s = new Session(catalogues: partial))
+                    Assert.Contains("not able to find the conversion files", s.Shown.Single());
+            }
+            finally
+            {
+                Directory.Delete(partial, true);
+            }
+        }
+
+        [Fact]
+        public void SlipFilesOfTheGroupAndYearAreTakenOthersRefused()
+        {
+            using (var s = new Session())
+            {
+                s.Form.cboTaxYear.SelectedItem = "2025";
+                s.Form.cboGroupe.SelectedIndex = 1;
+                Assert.False(s.Form.Set_Fed_File(Session.Slip("RL1_2025.xml")));
+                Assert.Contains("information from a RL-1 slip", s.Shown.Last());
+                Assert.False(s.Form.Set_Que_File(Session.Slip("RL3_2025.xml"), s.Form.txtQue1Path));
+                Assert.Contains("information from a RL-3 slip", s.Shown.Last());
+
+                s.Form.cboTaxYear.SelectedItem = "2024";
+                Assert.False(s.Form.Set_Fed_File(Session.Slip("T4_2025.xml")));
+                Assert.Contains("wrong tax year (2025)", s.Shown.Last());
+
+                s.Form.cboTaxYear.SelectedItem = "2025";
+                Assert.True(s.Form.Set_Fed_File(Session.Slip("T4_2025.xml")));
+                Assert.Equal("Xml file (Federal) - T4 - 2025 - O - ACME Construction Inc.", s.Form.lblFedPath.Text);
+            }
+        }
+
+        [Fact]
+        public void ListMergesEachFederalGroupWithItsQuebecSlips()
+        {
+            using (var s = new Session())
+            {
+                s.Form.cboTaxYear.SelectedItem = "2025";
+                s.List(1, Session.Slip("T4_2025.xml"), Session.Slip("RL1_2025.xml"));
+                Assert.Equal(new[] { "Tremblay", "Gagnon", "Côté", "Roy" }, s.Rows(3));
+                Assert.Contains(s.Form.creations.lFusionnee[0].list_info, e => e.id == "15079..J1" && e.value == "52500.00");
+
+                s.List(2, Session.Slip("T5_2025.xml"), Session.Slip("RL3_2025.xml"));
+                Assert.Equal(new[] { "Marie", "Jean" }, s.Rows(2));
+                Assert.Contains(s.Form.creations.lFusionnee[1].list_info, e => e.id == "12476..J1" && e.value == "85.00");
+
+                s.List(3, Session.Slip("T3_2025.xml"), Session.Slip("RL16_2025.xml"));
+                Assert.Equal(new[] { "193456787" }, s.Rows(1));
+                Assert.Contains(s.Form.creations.lFusionnee[0].list_info, e => e.id == "12477..J1" && e.value == "320.00");
+            }
+        }
+
+        [Fact]
+        public void SearchFindsBySinOrLastNameStart()
+        {
+            using (var s = new Session())
+            {
+                s.Form.cboTaxYear.SelectedItem = "2025";
+                s.List(1, Session.Slip("T4_2025.xml"), Session.Slip("RL1_2025.xml"));
+                s.Form.Search("193-456-787");
+                Assert.Equal(1, s.Form.data.CurrentRow.Index);
+                s.Form.Search("ro");
+                Assert.Equal(3, s.Form.data.CurrentRow.Index);
+                s.Form.Search("Smith");
+                Assert.Contains("Cannot find 'Smith'", s.Shown.Last());
+            }
+        }
+
+        [Fact]
+        public void SelectedClientIsMatchedInTheHost()
+        {
+            using (var s = new Session())
+            {
+                s.Login();
+                s.List(1, Session.Slip("T4_2025.xml"), Session.Slip("RL1_2025.xml"));
+                Assert.Equal("1001", s.Form.cboClientId.Text);
+                Assert.Equal("Marie", s.Form.lFirstnameValue.Text);
+
+                s.Form.Search("Côté");
+                Assert.True(s.Form.lisMoreThanOne.Visible);
+                Assert.Equal(new object[] { "1005", "1006" }, s.Form.cboClientId.Items.Cast<object>());
+
+                s.Form.Search("Roy");
+                Assert.True(s.Form.lisNewClient.Visible);
+                s.Form.chkOverride.Checked = true;
+                s.Form.cboClientId.Text = "9999";
+                s.Form.Export_Client();
+                Assert.Contains("The number '9999' does not exist", s.Shown.Last());
+            }
+        }
+
+        [Fact]
+        public void ExportWritesTheSlipsIntoTheClientsFamilyFile()
+        {
+            using (var s = new Session())
+            {
+                s.Login();
+                s.List(1, Session.Slip("T4_2025.xml"), Session.Slip("RL1_2025.xml"));
+                s.Form.Export_Client();
+
+                Assert.Contains("exported successfully", s.Shown.Last());
+                string family = s.Family("1001");
+                Assert.Contains("<KW id=\"15079\" insert=\"true\">52000.00 ACME Construction Inc.</KW>", family);
+                Assert.Contains("<KW id=\"12512..E113..J1\">550.00</KW>", family);
+            }
+        }
+
+        [Fact]
+        public void ResetLanguageAndQuitKeepTheConfigurationForTheNextStart()
+        {
+            string config = Path.Combine(Path.GetTempPath(), "synotec-config-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                using (var s = new Session(config: config))
+                {
+                    s.Login();
+                    s.List(1, Session.Slip("T4_2025.xml"), Session.Slip("RL1_2025.xml"));
+                    s.Form.btnReset.PerformClick();
+                    Assert.Equal(0, s.Form.data.Rows.Count);
+                    Assert.Equal(string.Empty, s.Form.txtFed1Path.Text);
+
+                    typeof(System.Windows.Forms.Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(s.Form.lblLangue, new object[] { EventArgs.Empty });
+                    Assert.Equal("Quitter", s.Form.btnQuit.Text);
+                    s.Form.btnQuit.PerformClick();
+                    Assert.True(s.Form.IsDisposed);
+                }
+                using (var s = new Session(string.Empty, config))
+                {
+                    Assert.Equal("Quitter", s.Form.btnQuit.Text);
+                    Assert.Equal("2025", s.Form.cboTaxYear.SelectedItem);
+                    Assert.Equal("ADM", s.Form.txtUser.Text);
+                    Assert.Equal(1, s.Form.cboGroupe.SelectedIndex);
+                }
+            }
+            finally
+            {
+                Directory.Delete(config, true);
+            }
+        }
+    }
+}
