@@ -953,6 +953,7 @@ namespace BralaRia.Forms
             // tree changes.
             Set_Langue();
             treeSection.EndUpdate();
+            treeSection.AfterCheck += Tree_Section_After_Check;
             treeSection.NodeMouseClick += new TreeNodeMouseClickEventHandler(Tree_Selection_Mouse_Click);
         }
         //Opening a file that open by this program ==> Show only section that we are working with
@@ -975,12 +976,14 @@ namespace BralaRia.Forms
             }
             Set_Langue();
             treeSection.EndUpdate();
+            treeSection.AfterCheck += Tree_Section_After_Check;
             treeSection.NodeMouseClick += new TreeNodeMouseClickEventHandler(Tree_Selection_Mouse_Click);
         }
 
         private void Create_Tree_Section_Default()
         {
             int c = 0; int enfant = 0;
+            treeSection.CheckBoxes = false;
             Font f = new Font(treeSection.Font.Name, treeSection.Font.Size, FontStyle.Bold);
             Color co = Color.DarkRed;
             for (int i = 0; i < modele.lsection.Count; i++)
@@ -1007,6 +1010,8 @@ namespace BralaRia.Forms
         private void Create_Tree_Section_Mode()
         {
             int c = 0;
+            // Each section of a tagged template is ticked into the letter or not.
+            treeSection.CheckBoxes = true;
             for (int i = 0; i < modele.lsection.Count; i++)
             {
                 Section s = modele.lsection[i];
