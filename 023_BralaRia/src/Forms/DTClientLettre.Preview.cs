@@ -17,9 +17,9 @@ namespace BralaRia.Forms
         {
             if (rtb1.Text == string.Empty)
                 return false;
-            // The samples follow the letter's language, as Populate_Sample does.
-            string language = Path.GetExtension(doc.Filename).ToUpper().Contains("F") ? Language.FR.ToString() : Language.EN.ToString();
-            string sample = Path.Combine(CtlVariables.FilesAndPath.Samples, language, cBoxSample.Text + ".txt");
+            // The sample's name tells its folder (English first), whichever list the combo holds.
+            Language language = lSamplesEN.Contains(cBoxSample.Text) ? Language.EN : Language.FR;
+            string sample = Path.Combine(CtlVariables.FilesAndPath.Samples, language.ToString(), cBoxSample.Text + ".txt");
             var pages = Preview.Render(rtb1.Text, Preview.Read_Sample(Utility.Open_File(sample)));
 
             string folder = Path.Combine(Path.GetTempPath(), "BralaRia");

@@ -609,9 +609,11 @@ namespace BralaRia.Forms
         /// <summary> Close the form </summary>
         private void Form_Closing(object sender, FormClosingEventArgs e)
         {
-            // Closing the window saves the preferences just as Quit does.
+            // Closing the window saves the preferences just as Quit does. Exit's own closing
+            // does not call Exit again (Mono's Exit has no guard against that and recurses).
             Save_Config();
-            Application.Exit();
+            if (e.CloseReason != CloseReason.ApplicationExitCall)
+                Application.Exit();
         }
         #endregion
 

@@ -10,17 +10,11 @@ namespace BralaRia.Utiles
     {
         static bool English => Global.PROG_LANGUE == "e";
 
-        /// <summary>
-        /// With no folder for the personalized letters yet, the default one: Documents\FENLAVIA
-        /// Max\Letters, made if missing.
-        /// </summary>
+        /// <summary> Asks for the folder of the personalized letters; the given one when cancelled </summary>
         public static string Set_Directory_Default_Path(string path)
         {
-            if (!string.IsNullOrEmpty(path))
-                return path;
-            path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "FENLAVIA Max", "Letters");
-            Directory.CreateDirectory(path);
-            return path;
+            string p = Modify_Working_Path(path);
+            return p == string.Empty ? path : p;
         }
 
         /// <summary> Asks for the folder of the personalized letters; empty when cancelled </summary>
