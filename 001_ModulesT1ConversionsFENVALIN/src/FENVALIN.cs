@@ -40,7 +40,7 @@ namespace Modules.T1.Conversions.FENVALIN
             // the default FENVALINExceptionMessage importer. An empty RootName is used instead of null
             // so the switch never receives null.
             var importer = PartialImporterSwitch<string>.Create(
-                name: name, value: p => (p as FENVALINFileProvider)?.RootName ?? String.Empty)
+                name: name, selector: p => (p as FENVALINFileProvider)?.RootName ?? String.Empty)
                 .RegisterDefaultImporter(FENVALINExceptionMessage.CreatePrototype(name))
                 .RegisterAll(() => FENVALINSpec.SupportedRootNames, root => PartialImporterSwitch<short>.Create(name, p => p.TaxYear)
                     .RegisterAll(() => FENVALINSpec.GetSupportedYearsByRoot(root), (yyyy) => ChooseImporter(name, yyyy, root)));
@@ -539,14 +539,14 @@ namespace Modules.T1.Conversions.FENVALIN
 
             // The language argument is always English here, whatever language the import context
             // carries.
-            int result = FlatWrapper.Web2DT_Xlat_Safe(language: CultureUtility.GetSingleCharLanguage(LanguageEnum.English),
-                                                      year: context.TaxYear,
-                                                      applicantID: applicantId,
-                                                      inData: wigBytes,
-                                                      inLen: (uint)wigBytes.Length,
-                                                      buff: data,
-                                                      buffLen: numberOfBytes,
-                                                      bytesRead: ref bytesRead);
+            int result = FlatWrapper.Web2DT_Xlat_Safe(chLang: CultureUtility.GetSingleCharLanguage(LanguageEnum.English),
+                                                      nYearYYYY: context.TaxYear,
+                                                      memberId: applicantId,
+                                                      buff: wigBytes,
+                                                      buffLen: (uint)wigBytes.Length,
+                                                      buffOut: data,
+                                                      maxCount: numberOfBytes,
+                                                      cbLen: ref bytesRead);
 
             // Only a positive result counts as success. The fixed-size buffer is then trimmed to
             // bytesRead, so callers never see the unused tail. A zero or negative result discards

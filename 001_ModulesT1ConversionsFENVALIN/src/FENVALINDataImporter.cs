@@ -11,7 +11,6 @@ using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
 using BRINEMEX.Infrastructure.Keywords;
 using BRINEMEX.IO;
-using BRINEMEX.IO.Interfaces.Keywords;
 using BRINEMEX.Keywords.Binary;
 using Modules.T1.Conversions.FENVALIN.Extensions;
 using BRINEMEX.IO.Tools;

@@ -10,7 +10,6 @@ using BRINEMEX.IO;
 using BRINEMEX.IO.Conversions;
 using BRINEMEX.Portable;
 using BRINEMEX.Portable.Data;
-using IOPortable = BRINEMEX.Portable.IO;
 
 namespace Modules.T1.Conversions.FENVALIN
 {

@@ -12,7 +12,6 @@ using BRINEMEX.IO.Conversions;
 using BRINEMEX.IO.Tools;
 using BRINEMEX.Keywords.Binary;
 using BRINEMEX.Utilities.Tools;
-using BRINEMEX.Infrastructure.Utilities;
 
 namespace Modules.T1.Conversions.FENVALIN
 {
@@ -89,7 +88,7 @@ namespace Modules.T1.Conversions.FENVALIN
 
 			IFileProviderEx result = null;
 			MemoryStream memstream = null;
-			if (TryLoadFileIntoMemory(filePath, ref memstream))
+			if (TryLoadFileIntoMemory(filePath, out memstream))
 			{
 				result = LoadFromStream(userID, memstream, spwd);
 

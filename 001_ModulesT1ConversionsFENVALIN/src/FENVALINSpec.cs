@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Collections;
-using BRINEMEX.Infrastructure.Utilities;
 
 namespace Modules.T1.Conversions.FENVALIN
 {

@@ -5,11 +5,8 @@ using System.Xml;
 using System.Xml.Linq;
 using BRINEMEX.Infrastructure.Extensions;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
-using BRINEMEX.Infrastructure.Properties;
-using BRINEMEX.Infrastructure.Utilities;
 using BRINEMEX.IO.Conversions;
 using BRINEMEX.IO.Tools;
-using BRINEMEX.Utilities.Extensions;
 
 namespace Modules.T1.Conversions.FENVALIN
 {
@@ -118,7 +115,7 @@ namespace Modules.T1.Conversions.FENVALIN
 			else if (_Readers.Count > 1)
 			{
 				XmlReader reader = null;
-				if (_Readers.TryPop(ref reader))
+				if (_Readers.TryPop(out reader))
 				{
 					reader.Dispose();
 				}
@@ -134,7 +131,7 @@ namespace Modules.T1.Conversions.FENVALIN
 		{
 			XmlReader reader = null;
 			// Closes nested readers before the outer one.
-			while (_Readers.TryPop(ref reader))
+			while (_Readers.TryPop(out reader))
 			{
 				reader.Close();
 				reader.Dispose();

@@ -97,7 +97,7 @@ namespace Modules.T2.Conversions.AFR
                 {
                     // The stream is rewound before parsing so a caller's earlier reads do not
                     // leave the XML reader mid-stream.
-                    using (sourceStream.Rewind())
+                    using (StreamBookmark.Rewind(sourceStream))
                     {
                         var data = XDocument.Load(sourceStream);
                         // The root element is found by local name, so its namespace URI is read
@@ -105,7 +105,7 @@ namespace Modules.T2.Conversions.AFR
                         var ns = data
                             .XPathEvaluate($"namespace-uri(descendant-or-self::*[local-name()='{AFRSpec.RootElement}'])")
                             .ConvertToString();
-                        DebugHelper.Assert(!string.IsNullOrEmpty(ns));
+                        Debug.Assert(!string.IsNullOrEmpty(ns));
 
                         // An unknown namespace yields null, and then no provider is created.
                         var year = AFRSpec.GetYear(ns);
@@ -117,7 +117,7 @@ namespace Modules.T2.Conversions.AFR
                             if (yearEnd != null)
                             {
                                 var yE = yearEnd.Value.Year;
-                                DebugHelper.Assert(yE == year.Value, "Year spec conflict");
+                                Debug.Assert(yE == year.Value, "Year spec conflict");
                             }
 
                             // Falls back to UTF-8 when the XML declaration names no encoding.

@@ -112,7 +112,7 @@ namespace Modules.T2.Conversions.AFR
 
         private static void UpdateContext(MappingContext context, IConversionContext conversionContext)
         {
-            var importContext = conversionContext.ConvertToImportContext();
+            var importContext = ConversionContext.ConvertToImportContext(conversionContext);
             UpdateContext(context, importContext);
         }
 
@@ -151,7 +151,7 @@ namespace Modules.T2.Conversions.AFR
         {
             if (CanConvertTo(typeof(IEnumerable<IStructureData>), context))
             {
-                var ctx = context.ConvertToImportContext();
+                var ctx = ConversionContext.ConvertToImportContext(context);
                 destination = Import(source, ctx);
             }
 

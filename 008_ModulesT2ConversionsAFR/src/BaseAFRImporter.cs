@@ -100,10 +100,11 @@ namespace Modules.T2.Conversions.AFR
         private IPartialImporter SelectImporter(string name, short year)
         {
             IPartialImporter importer = null;
-            // Years before 2020 use the transform-based importer; 2020 and later use the mapping
-            // package.
+            // 2020 and later use the mapping package. Years before 2020 had the transform-based
+            // importer (AFRImporter), left out of the build: its keyword numbers (BRINEMEX_TX) and
+            // its embedded transforms are in no file, so those years get no importer.
             if (year < 2020)
-                importer = AFRImporter.Create(name, year, Configure.GetTransform);
+                importer = null;
             else 
                 importer = new AFRMapImporter(name, Configure.GetLibraryProvider);
 

@@ -1,4 +1,4 @@
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Modules.T2.Conversions.AFR.Helpers;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Xml.Linq;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
-using BRINEMEX.Infrastructure.Interfaces.TaxCoa;
 using BRINEMEX.IO;
 using BRINEMEX.IO.Conversions;
 using BRINEMEX.IO.Conversions.BRINEMEX;

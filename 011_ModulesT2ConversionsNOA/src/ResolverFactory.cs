@@ -2,7 +2,7 @@ namespace Modules.T2.Conversions.NOA
 {
 	using System;
 	using BRINEMEX.Infrastructure.Interfaces.Providers;
-	using Microsoft.Practices.ServiceLocation;
+	using CommonServiceLocator;
 	using Modules.T2.Conversions.NOA.Tools;
 	using BRINEMEX.Infrastructure.Interfaces.Library;
 	using BRINEMEX.IO.Conversions;

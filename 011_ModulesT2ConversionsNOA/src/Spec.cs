@@ -1,10 +1,9 @@
 namespace Modules.T2.Conversions.NOA
 {
 	using System;
-	using Microsoft.Practices.ServiceLocation;
+	using CommonServiceLocator;
 	using BRINEMEX.Infrastructure.Interfaces.Library;
 	using BRINEMEX.Infrastructure.Interfaces.Providers;
-	using BRINEMEX.IO.Namespaces;
 	using System.Xml;
     using System.Xml.Linq;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Modules.T1.Conversions.AFR.Converters;
+using Modules.T1.Conversions.FENVALIN.Converters;
 using Modules.T1.Conversions.AFR.Tools;
 
 using BRINEMEX.Infrastructure;
@@ -11,7 +11,6 @@ using BRINEMEX.Infrastructure.Interfaces.Providers;
 using BRINEMEX.IO.Conversions;
 using BRINEMEX.IO.Tools;
 using BRINEMEX.Keywords.Binary;
-using BRINEMEX.IO.Converters;
 using BRINEMEX.IO.Conversions.Converters;
 using BRINEMEX.IO;
 
@@ -100,7 +99,7 @@ namespace Modules.T1.Conversions.AFR
 					{
 						// Only this branch does real importing. The typed provider overloads route
 						// back here, so changing it affects every provider-based output.
-						var impContext = context.ConvertToImportContext();
+						var impContext = ConversionContext.ConvertToImportContext(context);
 
 						// Yields an empty sequence, not null, when no importer is available.
 						destination = ImportFactory.GetImporter()?.Import(providerEx, impContext) ?? Enumerable.Empty<IStructureData>();

@@ -89,7 +89,7 @@ namespace Modules.T1.Conversions.AFR
 					// from the start.
 					using (StreamBookmark.Rewind(sourceStream))
 					{
-						var doc = sourceStream.LoadDocument();
+						var doc = LoadDocument(sourceStream);
 						// The tax year comes from the namespace URI of the
 						// IndividualTaxpayerIdentifier element, wherever that element sits in the
 						// document.

@@ -7,6 +7,7 @@ namespace Modules.T1.Conversions.AFR
     using BRINEMEX.Infrastructure.Interfaces.Providers;
     using BRINEMEX.IO;
     using BRINEMEX.IO.Conversions;
+    using PInvoke = Modules.T1.Conversions.FENVALIN.PInvoke;
 
     public class AFRImportFactory : BasePartialImportFactory
     {

@@ -11,7 +11,6 @@ namespace Modules.T1.Conversions.AFR
     using BRINEMEX.Infrastructure.Interfaces;
     using BRINEMEX.Infrastructure.Interfaces.Providers;
     using BRINEMEX.Infrastructure.Keywords;
-    using BRINEMEX.Infrastructure.Xml;
     using BRINEMEX.IO;
     using BRINEMEX.IO.Conversions;
     using BRINEMEX.IO.Tools;

@@ -4,9 +4,8 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
 
-using Modules.T1.Conversions.AFR.Data_Structures;
-using Modules.T1.Conversions.AFR.Extensions;
-using Modules.T1.Conversions.AFR.MappingExtensions;
+using Modules.T1.Conversions.FENVALIN.Extensions;
+using Modules.T1.Conversions.FENVALIN.MappingExtensions;
 
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
@@ -19,8 +18,9 @@ using BRINEMEX.IO.Extensions;
 using BRINEMEX.IO.Mapping;
 using BRINEMEX.IO.Tools;
 using BRINEMEX.Keywords.Binary;
-using BRINEMEX.Utilities.Extensions;
 using BRINEMEX.Utilities.Tools;
+
+using static BRINEMEX.IO.MappingCore;
 
 namespace Modules.T1.Conversions.AFR
 {
@@ -169,7 +169,7 @@ namespace Modules.T1.Conversions.AFR
 		{
 			if (this.CanConvertTo(typeof(IEnumerable<IStructureData>), context))
 			{
-				var impSource = context.ConvertToImportContext();
+				var impSource = ConversionContext.ConvertToImportContext(context);
 				destination = this.Import(source, impSource);
 			}
 

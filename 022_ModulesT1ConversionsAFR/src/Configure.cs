@@ -9,9 +9,7 @@ namespace Modules.T1.Conversions.AFR
     using BRINEMEX.Infrastructure.Interfaces.Misc;
     using BRINEMEX.Infrastructure.Interfaces.Providers;
     using BRINEMEX.Infrastructure.Keywords;
-    using BRINEMEX.Infrastructure.Xml;
     using BRINEMEX.IO;
-    using BRINEMEX.IO.Binary;
     using BRINEMEX.IO.Conversions;
     using BRINEMEX.Portable.Data;
 

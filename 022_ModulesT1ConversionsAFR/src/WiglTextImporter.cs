@@ -11,6 +11,7 @@ namespace Modules.T1.Conversions.AFR
     using BRINEMEX.IO.Conversions;
     using BRINEMEX.Keywords.Binary;
     using BRINEMEX.Utilities;
+    using PInvoke = Modules.T1.Conversions.FENVALIN.PInvoke;
 
     /// <summary>
     /// Importer for converting an AFR data (text format) file to an IncomeTaxDataItem (base class).

@@ -10,7 +10,7 @@ namespace Modules.T1.Conversions.FENVALIN.MappingExtensions
     /// <summary>
     /// One CSV column: the text results of its content are joined with no separator.
     /// </summary>
-    public class CSVColElem : ContainerElem
+    public class CSVColElem : ContainerElem, IMappingTransformation
     {
         public static readonly XName ElementName = CSVElem.nscsv + "col";
 

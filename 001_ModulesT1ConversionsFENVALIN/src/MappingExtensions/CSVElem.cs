@@ -10,7 +10,7 @@ namespace Modules.T1.Conversions.FENVALIN.MappingExtensions
     /// <summary>
     /// Root csv construction element.
     /// </summary>
-    public class CSVElem : ContainerElem
+    public class CSVElem : ContainerElem, IMappingTransformation
     {
         #region Fields
 

@@ -12,7 +12,7 @@ namespace Modules.T1.Conversions.FENVALIN.MappingExtensions
     /// One CSV row: text results are joined with commas. Values are not quoted or escaped, so a
     /// comma inside a value adds a column.
     /// </summary>
-    public class CSVRowElem : ContainerElem
+    public class CSVRowElem : ContainerElem, IMappingTransformation
     {
         #region Fields
 

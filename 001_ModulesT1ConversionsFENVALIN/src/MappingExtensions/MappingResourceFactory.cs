@@ -31,7 +31,7 @@ namespace Modules.T1.Conversions.FENVALIN.MappingExtensions
         /// keyed by name in the resources namespace. None and null are both treated as Unknown. A
         /// missing file gives an empty sequence.
         /// </summary>
-        public static IEnumerable<KeyValuePair<XName, Object>> GetResourceStrings(IMappingCompiler compiler, LanguageEnum? lang)
+        public static IEnumerable<KeyValuePair<XName, Object>> GetResourceStrings(this IMappingCompiler compiler, LanguageEnum? lang)
         {
             IDictionary<XName, Object> result = null;
             if (compiler == null) throw new ArgumentNullException(nameof(compiler));

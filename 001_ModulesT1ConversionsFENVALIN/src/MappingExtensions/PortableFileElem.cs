@@ -14,7 +14,7 @@ namespace Modules.T1.Conversions.FENVALIN.MappingExtensions
     /// Produces a serialized PortableFile whose text is the joined text results, named by the
     /// file-name attribute template.
     /// </summary>
-    public class PortableFileElem : ContainerElem
+    public class PortableFileElem : ContainerElem, IMappingTransformation
     {
         #region Fields
 

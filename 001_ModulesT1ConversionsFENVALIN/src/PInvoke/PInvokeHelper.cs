@@ -40,11 +40,12 @@ namespace Modules.T1.Conversions.FENVALIN.PInvoke
 			{
 				String updateDllName = PInvokeHelper.ExpandDllPath(dllName);
 				IntPtr pDll = IntPtr.Zero;
-				// This takes the same machine-wide semaphore as the translation calls, so a probe
-				// cannot overlap a running translation.
-				Semaphore calcSem = PInvokeHelper.OpenGlobalSemaphore(dllName);
+				Semaphore calcSem = null;
 				try
 				{
+					// This takes the same machine-wide semaphore as the translation calls, so a probe
+					// cannot overlap a running translation. Where it can't be had, the probe fails.
+					calcSem = PInvokeHelper.OpenGlobalSemaphore(dllName);
 					calcSem.WaitOne(PInvokeHelper.SemaphoreTimeout);
 					pDll = PInvokeHelper.NativeMethods.LoadLibrary(updateDllName);
 					// The last error is read immediately after the load, before any other call can
@@ -69,7 +70,7 @@ namespace Modules.T1.Conversions.FENVALIN.PInvoke
 					{
 						PInvokeHelper.NativeMethods.FreeLibrary(pDll);
 					}
-					calcSem.Release();
+					calcSem?.Release();
 				}
 			}
 			return result;

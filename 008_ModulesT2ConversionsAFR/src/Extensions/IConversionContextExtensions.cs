@@ -2,7 +2,6 @@ using System;
 using BRINEMEX.Factory;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
-using BRINEMEX.Infrastructure.Exceptions;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
 
 namespace Modules.T2.Conversions.AFR.Extensions

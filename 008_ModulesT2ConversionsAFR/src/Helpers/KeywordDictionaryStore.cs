@@ -5,7 +5,6 @@ using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Configuration;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Keywords;
-using BRINEMEX.Infrastructure.Exceptions;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
 using BRINEMEX.Keywords.Dictionary;

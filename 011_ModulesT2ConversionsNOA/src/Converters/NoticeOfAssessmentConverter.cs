@@ -3,13 +3,9 @@ namespace Modules.T2.Conversions.NOA.Converters
 	using System;
 	using System.Xml.Linq;
 	using BRINEMEX.Infrastructure.Interfaces.Providers;
-	using BRINEMEX.Infrastructure.Managers;
 	using BRINEMEX.IO.Conversions;
-	using BRINEMEX.IO.Providers.Factories;
 	using BRINEMEX.IO.Tools;
 	using BRINEMEX.Utilities;
-	using BRINEMEX.Utilities.Resources;
-	using BRINEMEX.XPath;
 
 	/// <summary>
 	/// Turns a parsed notice document into its HTML form through the import context.

@@ -5,8 +5,8 @@ using System.Reflection;
 
 using BRINEMEX.Factory;
 using BRINEMEX.Infrastructure;
-using BRINEMEX.Infrastructure.Attributes;
 using BRINEMEX.Infrastructure.Enums;
+using BRINEMEX.Infrastructure.Extensions;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
 using BRINEMEX.Infrastructure.Keywords;
@@ -14,7 +14,6 @@ using BRINEMEX.IO;
 using BRINEMEX.IO.Extensions;
 using BRINEMEX.Keywords;
 using BRINEMEX.Keywords.Binary;
-using BRINEMEX.Keywords.Extensions;
 using BRINEMEX.Portable;
 using BRINEMEX.Portable.Data;
 
