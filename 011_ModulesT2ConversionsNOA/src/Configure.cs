@@ -27,10 +27,10 @@ namespace Modules.T2.Conversions.NOA
 		}
 
 		/// <summary>
-		/// For year 2019 this yields "CorporationTax-2019-NOA.DT", assuming the enum formats as its
-		/// name.
+		/// For year 2019 this yields "CorporationTax-2019-NOA.DT": the member's name, as T2 is
+		/// another name of the same value.
 		/// </summary>
 		internal static string GetPackageName(short year)
-			=> string.Format("{0}-{1}-NOA.DT", TaxTypeEnum.CorporationTax, year);
+			=> string.Format("{0}-{1}-NOA.DT", nameof(TaxTypeEnum.CorporationTax), year);
 	}
 }
