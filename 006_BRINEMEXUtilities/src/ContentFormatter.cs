@@ -40,7 +40,7 @@ namespace BRINEMEX.Utilities
         /// Replaces each {token} with its application, config or tax-year value. Tokens that are
         /// not recognised are copied back unchanged, and text with no brace is returned as is.
         /// </summary>
-        public static string SubstituteValuesStatic(string input)
+        public static string SubstituteValuesStatic(this string input)
         {
             if (string.IsNullOrEmpty(input)) return string.Empty;
 
@@ -280,7 +280,7 @@ namespace BRINEMEX.Utilities
         /// Line breaks are removed first so tag text spans lines freely; the result lists [tag,
         /// attributes, value] triples in document order.
         /// </summary>
-        public static IEnumerable<string[]> Elements(string str)
+        public static IEnumerable<string[]> Elements(this string str)
         {
             str = str.Replace("\r", "").Replace("\n", "");
 
@@ -293,7 +293,7 @@ namespace BRINEMEX.Utilities
         /// Parses name="value" pairs that follow the first space, where the quote character is
         /// whichever one directly follows '='. For " a='1' b=\"2\"" it yields [a,1] and [b,2].
         /// </summary>
-        public static IEnumerable<string[]> Attributes(string source)
+        public static IEnumerable<string[]> Attributes(this string source)
         {
             List<string[]> array = new List<string[]>();
             if (source != null && source.Contains('='))

@@ -74,7 +74,7 @@ namespace BRINEMEX.Utilities
         /// Template items are skipped. A non-template item that is not an IStructureLive makes the
         /// cast throw.
         /// </summary>
-        public static bool AnyData(IEnumerable<IStructureItem> input, IEnumerable<IdentifierNode> identNodes)
+        public static bool AnyData(this IEnumerable<IStructureItem> input, IEnumerable<IdentifierNode> identNodes)
         {
             foreach (IStructureItem kw in input.Where(q => q.Template == false))
             {
@@ -82,7 +82,7 @@ namespace BRINEMEX.Utilities
             }
             return false;
         }
-        public static bool AnyData(IStructureItem kw, IEnumerable<IdentifierNode> identNodes)
+        public static bool AnyData(this IStructureItem kw, IEnumerable<IdentifierNode> identNodes)
         {
             // First throws if no identifier node matches the item's ID, so each item must have a
             // node.
@@ -107,7 +107,7 @@ namespace BRINEMEX.Utilities
         /// relevance fails the given context. Static items and items without a link are skipped
         /// entirely.
         /// </summary>
-        public static void PurgeStructure(IEnumerable<IStructureItem> items, IRelevanceContext context = null)
+        public static void PurgeStructure(this IEnumerable<IStructureItem> items, IRelevanceContext context = null)
         {
             foreach (IStructureLive kw in items.Where(q => q.Static == false))
             {
@@ -158,7 +158,7 @@ namespace BRINEMEX.Utilities
         /// An item counts as having a value when any visible value is non-null and differs from its
         /// default. With include, descendants are checked too.
         /// </summary>
-        public static bool HasValue(IStructureItem item, bool include = true)
+        public static bool HasValue(this IStructureItem item, bool include = true)
         {
             if (item == null) { return false; }
             foreach (IValueItem val in item.Values.Where(q => q.Input != InputType.Hidden))
@@ -179,7 +179,7 @@ namespace BRINEMEX.Utilities
         /// Unlike HasValue, any non-empty value counts, even one equal to its default; templates
         /// and irrelevant items report false, and so do all of their descendants.
         /// </summary>
-        public static bool HasAnyData(IStructureItem item)
+        public static bool HasAnyData(this IStructureItem item)
         {
             if (item == null || item.Template || !item.IsRelevant) { return false; }
             foreach (IValueItem val in item.Values.Where(q => q.Input != InputType.Hidden))
@@ -191,7 +191,7 @@ namespace BRINEMEX.Utilities
             return false;
         }
 
-        public static bool HasAnyData(IValueItem item)
+        public static bool HasAnyData(this IValueItem item)
         {
             if (item != null && item.Object != null)
             {
@@ -270,7 +270,7 @@ namespace BRINEMEX.Utilities
         /// Template items are skipped together with their whole subtree. Every value must be an
         /// IValueLive, or the cast throws.
         /// </summary>
-        public static void ClearValues(IStructureItem item)
+        public static void ClearValues(this IStructureItem item)
         {
             if (item.Template) { return; }
             foreach (IValueItem i in item.Values)
@@ -331,7 +331,7 @@ namespace BRINEMEX.Utilities
                 }
             }
         }
-        public static string FindValue(IStructureData source, byte? id, ValType type)
+        public static string FindValue(this IStructureData source, byte? id, ValType type)
         {
             if (source == null) { return null; }
             IValueData val = source.GetValues.FirstOrDefault(q => q.ID == id);
@@ -342,7 +342,7 @@ namespace BRINEMEX.Utilities
             return null;
         }
 
-        public static bool IsValueTypeCompatible(IValueItem item, KeywordDataType? dataType, String value)
+        public static bool IsValueTypeCompatible(this IValueItem item, KeywordDataType? dataType, String value)
         {
             bool result = false;
             if (item != null && dataType.HasValue)
@@ -417,6 +417,21 @@ namespace BRINEMEX.Utilities
             throw new Exception("Unrecognized int: " + alt.ToString());
         }
 
+        /// <summary>
+        /// An alternate-jurisdiction value ID maps to the TaxJurisdiction of the same number; a
+        /// null or undefined value gives false.
+        /// </summary>
+        public static bool TryAltIntToEnum(byte? alt, out TaxJurisdiction result)
+        {
+            result = default(TaxJurisdiction);
+            if (!alt.HasValue || !Enum.IsDefined(typeof(TaxJurisdiction), alt.Value))
+            {
+                return false;
+            }
+            result = (TaxJurisdiction)alt.Value;
+            return true;
+        }
+
         public static bool IsAltJ(byte? alt)
         {
             // Values of 100 or less never count, even when they are defined jurisdictions.
@@ -459,7 +474,7 @@ namespace BRINEMEX.Utilities
         /// A missing jurisdiction matches only University. Services not listed in
         /// GetTaxJurisdiction throw.
         /// </summary>
-        public static bool MatchesJurisdiction(TaxJurisdiction? jurisdiction, FilingService filingService)
+        public static bool MatchesJurisdiction(this TaxJurisdiction? jurisdiction, FilingService filingService)
         {
             if (jurisdiction.HasValue)
             {
@@ -468,7 +483,7 @@ namespace BRINEMEX.Utilities
             else { return filingService == FilingService.University; }
         }
 
-        public static TaxJurisdiction? GetTaxJurisdiction(FilingService filingService)
+        public static TaxJurisdiction? GetTaxJurisdiction(this FilingService filingService)
         {
             switch (filingService)
             {

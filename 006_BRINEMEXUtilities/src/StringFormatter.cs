@@ -43,7 +43,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="input">The input.</param>
         /// <returns></returns>
-        public static string FormatDigits(string input)
+        public static string FormatDigits(this string input)
         {            
             // Keeps digits only, e.g. "(555) 123-4567" gives "5551234567". A null input throws
             // from Regex.Replace.

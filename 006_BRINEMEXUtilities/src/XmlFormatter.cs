@@ -21,7 +21,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Boolean BooleanValue(XAttribute x)
+        public static Boolean BooleanValue(this XAttribute x)
         {
             // A missing attribute and an unparsable value both read as false. Boolean.TryParse
             // accepts only "true" or "false" in any case, so "1" or "yes" read as false.
@@ -45,7 +45,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Boolean BooleanValue(XElement x)
+        public static Boolean BooleanValue(this XElement x)
         {
             if (x == null)
             {
@@ -67,7 +67,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Boolean BooleanTrueValue(XAttribute x)
+        public static Boolean BooleanTrueValue(this XAttribute x)
         {
             // The opposite default of BooleanValue: a missing attribute or an unparsable value
             // reads as true, and only an explicit "false" gives false.
@@ -91,7 +91,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Boolean? BooleanNullValue(XAttribute x)
+        public static Boolean? BooleanNullValue(this XAttribute x)
         {
             // Tri-state: null means the attribute is missing or not a valid boolean, so callers
             // can tell this from an explicit false.
@@ -115,7 +115,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static String StringValue(XAttribute x)
+        public static String StringValue(this XAttribute x)
         {
             // Returns null only for a missing attribute. A present but empty attribute gives an
             // empty string.
@@ -126,7 +126,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Byte? ByteValue(XAttribute x)
+        public static Byte? ByteValue(this XAttribute x)
         {
             if (x == null)
             {
@@ -148,7 +148,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Byte? ByteSafe(XAttribute x)
+        public static Byte? ByteSafe(this XAttribute x)
         {
             // Unlike ByteValue, this never returns null. A missing, non-numeric or out-of-range
             // value such as "300" yields 0, because TryParse leaves result at 0 when it fails.
@@ -167,7 +167,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static UInt16? UShortValue(XAttribute x)
+        public static UInt16? UShortValue(this XAttribute x)
         {
             if (x == null)
             {
@@ -191,7 +191,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Int16? ShortValue(XAttribute x)
+        public static Int16? ShortValue(this XAttribute x)
         {
             if (x == null)
             {
@@ -213,7 +213,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static UInt32? UIntValue(XAttribute x)
+        public static UInt32? UIntValue(this XAttribute x)
         {
             if (x == null)
             {
@@ -235,7 +235,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>       
-        public static Int32? IntValue(XAttribute x)
+        public static Int32? IntValue(this XAttribute x)
         {
             if (x == null)
             {
@@ -257,7 +257,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Double? DoubleValue(XAttribute x)
+        public static Double? DoubleValue(this XAttribute x)
         {
             if (x == null)
             {
@@ -280,7 +280,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static DateTime? DateValue(XAttribute x)
+        public static DateTime? DateValue(this XAttribute x)
         {
             if (x == null)
             {
@@ -303,7 +303,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static DateTime? DateValue(XElement x)
+        public static DateTime? DateValue(this XElement x)
         {
             if (x == null)
             {
@@ -324,7 +324,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Guid? GuidValue(XAttribute x)
+        public static Guid? GuidValue(this XAttribute x)
         {
             if (x == null)
             {
@@ -346,7 +346,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static String ElementValue(XElement x)
+        public static String ElementValue(this XElement x)
         {
             return x == null ? null : x.Value;
         }
@@ -355,7 +355,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static IEnumerable<XElement> ElementChildren(XElement x)
+        public static IEnumerable<XElement> ElementChildren(this XElement x)
         {
             // Returns null rather than an empty sequence for a missing element, so callers must
             // check before enumerating.
@@ -367,7 +367,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Identifier IdentifierValue(XAttribute x)
+        public static Identifier IdentifierValue(this XAttribute x)
         {
             // A call with only one argument binds to this overload, because C# prefers the
             // overload that needs no optional parameter.
@@ -384,7 +384,7 @@ namespace BRINEMEX.Utilities
         /// <param name="x">The x.</param>
         /// <param name="repeats">if set to <c>true</c> [repeats].</param>
         /// <returns></returns>
-        public static Identifier IdentifierValue(XAttribute x, bool repeats = false)
+        public static Identifier IdentifierValue(this XAttribute x, bool repeats = false)
         {
             if (x == null || string.IsNullOrEmpty(x.Value))
             {
@@ -407,7 +407,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static IdentifierPath PathValue(XAttribute x)
+        public static IdentifierPath PathValue(this XAttribute x)
         {
             if (x == null || string.IsNullOrEmpty(x.Value))
             {
@@ -448,7 +448,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="xml">The XML.</param>
         /// <returns></returns>
-        public static byte[] WriteStream(XElement xml)
+        public static byte[] WriteStream(this XElement xml)
         {
             using (MemoryStream memory = new MemoryStream())
             {

@@ -17,7 +17,7 @@ namespace BRINEMEX.Portable
 		/// Copies the filing header and applicants, then fills each plan's Data from the live data
 		/// of the matching source plan; events stay null as CopyPlan leaves them.
 		/// </summary>
-		public static xFiling ExportFilingData(IFiling s) {
+		public static xFiling ExportFilingData(this IFiling s) {
 			var copy = DomainPort.CopyFiling(s);
 			foreach(var app in copy.Applicants) {
 				foreach(var plan in app.Plans) {
@@ -35,7 +35,7 @@ namespace BRINEMEX.Portable
 		/// With recurse false the applicant list is empty rather than null, so callers can iterate
 		/// it without a check.
 		/// </summary>
-		public static xFiling CopyFiling(IFiling s, bool recurse = true) {
+		public static xFiling CopyFiling(this IFiling s, bool recurse = true) {
 			return new xFiling { 
 				FilingID = s.FilingID, 
 				TaxType = s.TaxType, 
@@ -48,7 +48,7 @@ namespace BRINEMEX.Portable
 				Applicants = recurse ? DomainPort.CopyApplicants(s.Applicants) : new List<xApplicant>()
 			};
 		}
-		public static xFiling CopyFilingData(IFilingData filingData) {
+		public static xFiling CopyFilingData(this IFilingData filingData) {
 			return new xFiling {
 				FilingID = filingData.FilingID,
 				TaxType = filingData.TaxType,
@@ -64,14 +64,14 @@ namespace BRINEMEX.Portable
 		/// <summary>
 		/// A null source throws here, unlike the *Datas variants, which treat null as empty.
 		/// </summary>
-		public static List<xApplicant> CopyApplicants(IEnumerable<IApplicant> source) { 
+		public static List<xApplicant> CopyApplicants(this IEnumerable<IApplicant> source) { 
 			var ret = new List<xApplicant>();
 			foreach(var s in source) { 
 				ret.Add(DomainPort.CopyApplicant(s));
 			}
 			return ret;
 		}
-		public static xApplicant CopyApplicant(IApplicant s, bool recurse = true) {
+		public static xApplicant CopyApplicant(this IApplicant s, bool recurse = true) {
 			return new xApplicant {
 				GlobalID = s.GlobalID,
 				ApplicantID = s.ApplicantID,
@@ -84,11 +84,11 @@ namespace BRINEMEX.Portable
 				Plans = recurse ? DomainPort.CopyPlans(s.Plans) : new List<xPlan>()
 			};
 		}
-		public static List<xApplicant> CopyApplicantDatas(IEnumerable<IApplicantData> source) { 
+		public static List<xApplicant> CopyApplicantDatas(this IEnumerable<IApplicantData> source) { 
 			// A null source gives an empty list, not null.
 			return (source ?? Enumerable.Empty<IApplicantData>()).Select(x => DomainPort.CopyApplicantData(x)).ToList();
 		}
-		public static xApplicant CopyApplicantData(IApplicantData source) {
+		public static xApplicant CopyApplicantData(this IApplicantData source) {
 			return new xApplicant {
 				GlobalID = source.GlobalID,
 				ApplicantID = source.ApplicantID,
@@ -101,7 +101,7 @@ namespace BRINEMEX.Portable
 				Plans = new List<xPlan>(DomainPort.CopyPlanDatas(source.GetPlans)),
 			};
 		}
-		public static List<xPlan> CopyPlans(IEnumerable<IPlan> source) {
+		public static List<xPlan> CopyPlans(this IEnumerable<IPlan> source) {
 			var ret = new List<xPlan>();
 			foreach (var s in source) { 
 				ret.Add(DomainPort.CopyPlan(s));
@@ -112,7 +112,7 @@ namespace BRINEMEX.Portable
 		/// Data and Events are left null here; ExportFilingData fills Data afterwards, and Events
 		/// stay null.
 		/// </summary>
-		public static xPlan CopyPlan(IPlan s) { 
+		public static xPlan CopyPlan(this IPlan s) { 
 			return new xPlan {
 				ApplicantID = s.ApplicantID,
 				PlanID = s.PlanID,
@@ -122,14 +122,14 @@ namespace BRINEMEX.Portable
 				Events = null
 			};
 		}
-		public static List<xPlan> CopyPlanDatas(IEnumerable<IPlanData> source) { 
+		public static List<xPlan> CopyPlanDatas(this IEnumerable<IPlanData> source) { 
 			return (source ?? Enumerable.Empty<IPlanData>()).Select(x => DomainPort.CopyPlanData(x)).ToList();
 		}
 		/// <summary>
 		/// Null data or event sequences become empty lists, so the copy never carries null
 		/// collections.
 		/// </summary>
-		public static xPlan CopyPlanData(IPlanData source) { 
+		public static xPlan CopyPlanData(this IPlanData source) { 
 			return new xPlan {
 				ApplicantID = source.ApplicantID,
 				PlanID = source.PlanID,
@@ -139,10 +139,10 @@ namespace BRINEMEX.Portable
 				Events = DomainPort.CopyEventDatas(source.GetEvents ?? Enumerable.Empty<IEventData>())
 			};
 		}
-		public static List<xEvent> CopyEventDatas(IEnumerable<IEventData> source) { 
+		public static List<xEvent> CopyEventDatas(this IEnumerable<IEventData> source) { 
 			return (source ?? Enumerable.Empty<IEventData>()).Select(x => DomainPort.CopyEventData(x)).ToList();
 		}
-		public static xEvent CopyEventData(IEventData source) { 
+		public static xEvent CopyEventData(this IEventData source) { 
 			// A null event maps to null, so a list from CopyEventDatas may hold null entries.
 			if(source == null) { return null; }
 			return new xEvent {
@@ -157,7 +157,7 @@ namespace BRINEMEX.Portable
 				Type = source.Type,
 			};
 		}
-		public static xSnapshot CopySnapshotData(ISnapshotData source) { 
+		public static xSnapshot CopySnapshotData(this ISnapshotData source) { 
 			if(source == null) { return null; }
 			return new xSnapshot {
 				SnapshotID = source.SnapshotID,
@@ -169,7 +169,7 @@ namespace BRINEMEX.Portable
 		/// This IPlanData overload leaves Events unset and passes GetData straight through without
 		/// the null guard that CopyPlanData applies.
 		/// </summary>
-		public static xPlan CopyPlan(IPlanData s) {
+		public static xPlan CopyPlan(this IPlanData s) {
 			return new xPlan {
 				ApplicantID = s.ApplicantID,
 				PlanID = s.PlanID,
@@ -198,7 +198,7 @@ namespace BRINEMEX.Portable
 		/// Created and modified times are set to now instead of being copied, and plans start
 		/// empty.
 		/// </summary>
-		public static xApplicant SetupApplicant(IApplicantData applicantData) { 
+		public static xApplicant SetupApplicant(this IApplicantData applicantData) { 
 			var now = DateTime.UtcNow;
 			return new xApplicant {
 				ApplicantID = applicantData.ApplicantID,
@@ -215,7 +215,7 @@ namespace BRINEMEX.Portable
 		/// <summary>
 		/// Data starts as an empty list, not null; DateModified is set to now.
 		/// </summary>
-		public static xPlan SetupPlan(IPlanData planData) { 
+		public static xPlan SetupPlan(this IPlanData planData) { 
 			var now = DateTime.UtcNow;
 			return new xPlan {
 				ApplicantID = planData.ApplicantID,

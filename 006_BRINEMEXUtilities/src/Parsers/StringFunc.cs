@@ -34,7 +34,7 @@ public static class StringFunc
 	/// </summary>
 	/// <param name="input">The secure string.</param>
 	/// <returns>The plain string value represented by the "input".</returns>
-	public static string FromSecure(SecureString input)
+	public static string FromSecure(this SecureString input)
 	{
 		string value;
 

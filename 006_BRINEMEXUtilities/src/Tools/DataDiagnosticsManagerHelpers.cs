@@ -14,19 +14,19 @@ namespace BRINEMEX.Utilities.Tools
 	/// </summary>
 	public static class DataDiagnosticsManagerHelpers
 	{
-		public static bool IsDiagnosticBlockingCalc(DiagnosticType diagnosticType)
+		public static bool IsDiagnosticBlockingCalc(this DiagnosticType diagnosticType)
 		{
 			// The masked comparison tests that the single flag is set among any others the class
 			// combines.
 			return DiagnosticClassType.BlockingCalc == (GetDiagnosticClass(diagnosticType) & DiagnosticClassType.BlockingCalc);
 		}
 
-		public static bool IsDiagnosticBlockingFiling(DiagnosticType diagnosticType)
+		public static bool IsDiagnosticBlockingFiling(this DiagnosticType diagnosticType)
 		{
 			return DiagnosticClassType.BlockingFiling == (GetDiagnosticClass(diagnosticType) & DiagnosticClassType.BlockingFiling);
 		}
 
-		public static bool IsDiagnosticBlockingElectronicFiling(DiagnosticType diagnosticType)
+		public static bool IsDiagnosticBlockingElectronicFiling(this DiagnosticType diagnosticType)
 		{
 			return DiagnosticClassType.BlockingElectronicFiling == (GetDiagnosticClass(diagnosticType) & DiagnosticClassType.BlockingElectronicFiling);
 		}
@@ -41,12 +41,12 @@ namespace BRINEMEX.Utilities.Tools
 			return DiagnosticClassType.FatalError == (diagnosticClass & DiagnosticClassType.FatalError);
 		}
 
-		public static bool IsError(DiagnosticType diagnosticType)
+		public static bool IsError(this DiagnosticType diagnosticType)
 		{
 			return IsError(GetDiagnosticClass(diagnosticType));
 		}
 
-		public static bool IsError(DiagnosticClassType diagnosticClass)
+		public static bool IsError(this DiagnosticClassType diagnosticClass)
 		{
 			// This is an ordering test, not a flag test. It relies on the numeric values of
 			// DiagnosticClassType: any class greater than Warning, including a combination of
@@ -58,7 +58,7 @@ namespace BRINEMEX.Utilities.Tools
 		/// Decided by a fixed list of types, not by class flags. MissingRequiredGIFICode is in both
 		/// this list and the GIFI list.
 		/// </summary>
-		public static bool IsMissingError(DiagnosticType diagnosticType)
+		public static bool IsMissingError(this DiagnosticType diagnosticType)
 		{
 			if (diagnosticType == DiagnosticType.MissingElementReferenced ||
 										 diagnosticType == DiagnosticType.MissingElementReferenceAmounts ||
@@ -96,7 +96,7 @@ namespace BRINEMEX.Utilities.Tools
 		/// Any type not listed here throws NotImplementedException. A new DiagnosticType must be
 		/// added here, or every Is* check on it will throw.
 		/// </summary>
-		public static DiagnosticClassType GetDiagnosticClass(DiagnosticType diagnosticType)
+		public static DiagnosticClassType GetDiagnosticClass(this DiagnosticType diagnosticType)
 		{
 			switch (diagnosticType)
 			{

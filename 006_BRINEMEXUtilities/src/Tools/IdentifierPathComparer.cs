@@ -31,6 +31,14 @@ namespace BRINEMEX.Utilities.Tools
                 return true;
             }
 
+            if (y != null && instanceMatchingStrategy == InstanceMatchingStrategyEnum.ContainsLastIdenticalPath)
+            {
+                var xs = x.GetPath.ToList();
+                var ys = y.GetPath.ToList();
+                int n = Math.Min(xs.Count, ys.Count);
+                return x.Start == y.Start && xs.Skip(xs.Count - n).SequenceEqual(ys.Skip(ys.Count - n), new IdentifierComparer(instanceMatchingStrategy));
+            }
+
             // One comparer is built per call, so every step of the path uses the same instance
             // matching strategy.
             return (y!=null && x.Start == y.Start && x.GetPath.SequenceEqual(y.GetPath, new IdentifierComparer(instanceMatchingStrategy)));

@@ -18,6 +18,7 @@ namespace BRINEMEX.Utilities.Tools
                     equal = true;
                     break;
                 case InstanceMatchingStrategyEnum.ExactMatch:
+                case InstanceMatchingStrategyEnum.ContainsLastIdenticalPath:
                     equal = x == y;
                     break;
                 case InstanceMatchingStrategyEnum.MatchOrTemplate:

@@ -16,5 +16,10 @@ public enum InstanceMatchingStrategyEnum
 	/// <summary>
 	/// Indicates that instances will be searched for as exact value matches.
 	/// </summary>
-	ExactMatch = 2
+	ExactMatch = 2,
+	/// <summary>
+	/// Indicates that paths match when the shorter one is the end of the longer one, instances
+	/// matching exactly.
+	/// </summary>
+	ContainsLastIdenticalPath = 3
 }

@@ -23,6 +23,24 @@ namespace BRINEMEX.Utilities.Tools
             return new RelevanceContext(app, jurs);
         }
 
+        /// <summary>
+        /// A relevance holding the one value as an include of its own kind: ApplicantType,
+        /// TaxJurisdiction or StructureType. A null value gives an empty (Null) relevance.
+        /// </summary>
+        public static IRelevance AddEnum(Enum value)
+        {
+            var includes = new List<IRelevancePart>();
+            if (value is ApplicantType)
+                includes.Add(new RelevancePart(RelevanceType.APP, value));
+            else if (value is TaxJurisdiction)
+                includes.Add(new RelevancePart(RelevanceType.JUR, value));
+            else if (value is StructureType)
+                includes.Add(new RelevancePart(RelevanceType.STR, value));
+            else if (value != null)
+                throw new NotImplementedException();
+            return new RLC(includes);
+        }
+
         #endregion
 
         #region Validate
@@ -424,7 +442,7 @@ namespace BRINEMEX.Utilities.Tools
             return new RLC(_includes, _excludes);
         }
 
-        public static IRelevance NotStructures(IRelevance source, IEnumerable<StructureType> types)
+        public static IRelevance NotStructures(this IRelevance source, IEnumerable<StructureType> types)
         {
             List<IRelevancePart> _includes = source.Includes.ToList();
             List<IRelevancePart> _excludes = source.Excludes.ToList();

@@ -113,7 +113,7 @@ namespace BRINEMEX.Utilities.Tools
         }
 
 
-        public static byte[] GetBytes(IResourceInstance resource, Encoding encoding = null)
+        public static byte[] GetBytes(this IResourceInstance resource, Encoding encoding = null)
         {
             byte[] result = null;
 

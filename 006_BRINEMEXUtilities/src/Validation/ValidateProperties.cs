@@ -131,7 +131,7 @@ namespace BRINEMEX.Utilities.Validation
 		/// Casts the boxed value to the type's nullable form. A value of another runtime type
 		/// throws InvalidCastException. Unknown types return null with status 0.
 		/// </summary>
-		public static bool? Validate(ValType type, object value, IEnumerable<IValidationProperty> properties, out string descriptor, out byte status, bool blur = false)
+		public static bool? Validate(this ValType type, object value, IEnumerable<IValidationProperty> properties, out string descriptor, out byte status, bool blur = false)
 		{
 			switch (type)
 			{

@@ -10,7 +10,6 @@ namespace BRINEMEX.Portable.Calc {
 	using BRINEMEX.Infrastructure.Interfaces.Modules;
 	using BRINEMEX.Portable.Common;
 	using BRINEMEX.Portable.Domain;
-	using BRINEMEX.Portable.Exceptions;
 
 	/// <summary>
 	/// A node in a tree of form fields; Children nests further fields, and a leaf has Children null

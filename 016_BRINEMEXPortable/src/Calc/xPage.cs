@@ -9,7 +9,6 @@ namespace BRINEMEX.Portable.Calc {
 	using BRINEMEX.Infrastructure.Interfaces.Modules;
 	using BRINEMEX.Portable.Common;
 	using BRINEMEX.Portable.Domain;
-	using BRINEMEX.Portable.Exceptions;
 
 	/// <summary>
 	/// A form page holding its top-level fields; Fields and FormTypes start as empty lists, unlike

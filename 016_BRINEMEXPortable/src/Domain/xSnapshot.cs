@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using BRINEMEX.Infrastructure.Interfaces;
-using BRINEMEX.Infrastructure.Interfaces.Domain;
 
 namespace BRINEMEX.Portable.Domain
 {

@@ -34,5 +34,8 @@ namespace BRINEMEX.Portable.Online {
 
         [DataMember]
         public String ID { get; set; }
+
+        [DataMember]
+        public String ShortID { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 
 namespace BRINEMEX.Utilities.Tools.StringMatching;
@@ -21,6 +22,22 @@ public static class StringMatchingHelpers
 		if( (options & StringMatchingOptions.IgnorePunctuation) == StringMatchingOptions.IgnorePunctuation )
 		{
 			normalized_text = StringMatchingHelpers.IgnorePunctuation(normalized_text);
+		}
+		if( (options & StringMatchingOptions.RemoveSpecialCharacters) == StringMatchingOptions.RemoveSpecialCharacters )
+		{
+			normalized_text = new string(normalized_text.Where(c => char.IsLetterOrDigit(c) || char.IsWhiteSpace(c)).ToArray());
+		}
+		if( (options & StringMatchingOptions.IgnoreWhiteSpace) == StringMatchingOptions.IgnoreWhiteSpace )
+		{
+			normalized_text = new string(normalized_text.Where(c => !char.IsWhiteSpace(c)).ToArray());
+		}
+		if( (options & StringMatchingOptions.TrimAndReduceWhiteSpace) == StringMatchingOptions.TrimAndReduceWhiteSpace )
+		{
+			normalized_text = string.Join(" ", normalized_text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
+		}
+		if( (options & StringMatchingOptions.FuzzyMatch) == StringMatchingOptions.FuzzyMatch )
+		{
+			options |= StringMatchingOptions.IgnoreDiacritics | StringMatchingOptions.IgnoreCase;
 		}
 		if( (options & StringMatchingOptions.IgnoreDiacritics) == StringMatchingOptions.IgnoreDiacritics )
 		{
