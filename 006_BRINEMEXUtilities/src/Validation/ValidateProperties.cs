@@ -166,7 +166,7 @@ namespace BRINEMEX.Utilities.Validation
 			status = 0x00;
 
 			// base checks
-			if (ConvertToBooleanSafe(GetProperty(ValueValidationType.Mandatory, properties)))
+			if (Conversion.ConvertToBooleanSafe(GetProperty(ValueValidationType.Mandatory, properties)))
 			{
 				if (value == null)
 				{
@@ -178,7 +178,7 @@ namespace BRINEMEX.Utilities.Validation
 				}
 			}
 
-			bool? minVal = ConvertToBooleanSafe(GetProperty(ValueValidationType.MinValue, properties));
+			bool? minVal = Conversion.ConvertToBooleanSafe(GetProperty(ValueValidationType.MinValue, properties));
 			if ((minVal == true) && (value != true))
 			{
 				descriptor = GetDescriptor(ValType.Boolean, ValueValidationType.MinValue, properties);
@@ -194,7 +194,7 @@ namespace BRINEMEX.Utilities.Validation
 			status = 0x00;
 
 			// base checks
-			if (ConvertToBooleanSafe(GetProperty(ValueValidationType.Mandatory, properties)))
+			if (Conversion.ConvertToBooleanSafe(GetProperty(ValueValidationType.Mandatory, properties)))
 			{
 				if (value == null)
 				{
@@ -211,7 +211,7 @@ namespace BRINEMEX.Utilities.Validation
 					return true;
 			}
 
-			DateTime? minVal = ConvertToDateNull(GetProperty(ValueValidationType.MinValue, properties));
+			DateTime? minVal = Conversion.ConvertToDateNull(GetProperty(ValueValidationType.MinValue, properties));
 			// Checks run in a fixed order: min, then max, then disallowed values. The first
 			// failure decides the descriptor.
 			if (minVal != null && (DateTime)value < minVal)
@@ -221,7 +221,7 @@ namespace BRINEMEX.Utilities.Validation
 				return false;
 			}
 
-			DateTime? maxVal = ConvertToDateNull(GetProperty(ValueValidationType.MaxValue, properties));
+			DateTime? maxVal = Conversion.ConvertToDateNull(GetProperty(ValueValidationType.MaxValue, properties));
 			if (maxVal != null && (DateTime)value > maxVal)
 			{
 				descriptor = GetDescriptor(ValType.Date, ValueValidationType.MaxValue, properties);
@@ -235,7 +235,7 @@ namespace BRINEMEX.Utilities.Validation
 			{
 				if (prop.Type == ValueValidationType.DisallowedValue)
 				{
-					DateTime? dis = ConvertToDateNull(prop.Value);
+					DateTime? dis = Conversion.ConvertToDateNull(prop.Value);
 					if (dis != null && value.Equals(dis))
 					{
 						descriptor = prop.DescriptorID ?? SystemDescriptors.GetDefaultDescriptor(ValType.Date, prop.Type);
@@ -254,7 +254,7 @@ namespace BRINEMEX.Utilities.Validation
 			status = 0x00;
 
 			// base checks
-			if (ConvertToBooleanSafe(GetProperty(ValueValidationType.Mandatory, properties)))
+			if (Conversion.ConvertToBooleanSafe(GetProperty(ValueValidationType.Mandatory, properties)))
 			{
 				if (value == null)
 				{
@@ -270,7 +270,7 @@ namespace BRINEMEX.Utilities.Validation
 				if (value == null)
 					return true;
 			}
-			decimal? minVal = ConvertToDecimal(GetProperty(ValueValidationType.MinValue, properties));
+			decimal? minVal = Conversion.ConvertToDecimal(GetProperty(ValueValidationType.MinValue, properties));
 			// With MinValue 10 and MaxValue 100, a value of 5 fails on min and a value of 150
 			// fails on max. Both report status 3 and the descriptor of the rule that failed.
 			if (minVal != null && (decimal)value < minVal)
@@ -280,7 +280,7 @@ namespace BRINEMEX.Utilities.Validation
 				return false;
 			}
 
-			decimal? maxVal = ConvertToDecimal(GetProperty(ValueValidationType.MaxValue, properties));
+			decimal? maxVal = Conversion.ConvertToDecimal(GetProperty(ValueValidationType.MaxValue, properties));
 			if (maxVal != null && (decimal)value > maxVal)
 			{
 				descriptor = GetDescriptor(ValType.Decimal, ValueValidationType.MaxValue, properties);
@@ -292,7 +292,7 @@ namespace BRINEMEX.Utilities.Validation
 			{
 				if (prop.Type == ValueValidationType.DisallowedValue)
 				{
-					decimal? dis = ConvertToDecimal(prop.Value);
+					decimal? dis = Conversion.ConvertToDecimal(prop.Value);
 					// Nullable Equals compares the underlying decimal, so 1.0 and 1.00 count as
 					// equal.
 					if (dis != null && value.Equals(dis))
@@ -313,7 +313,7 @@ namespace BRINEMEX.Utilities.Validation
 			status = 0x00;
 
 			// base checks
-			if (ConvertToBooleanSafe(GetProperty(ValueValidationType.Mandatory, properties)))
+			if (Conversion.ConvertToBooleanSafe(GetProperty(ValueValidationType.Mandatory, properties)))
 			{
 				if (value == null)
 				{
@@ -328,7 +328,7 @@ namespace BRINEMEX.Utilities.Validation
 					return true;
 			}
 
-			double? minVal = ConvertToFloat(GetProperty(ValueValidationType.MinValue, properties));
+			double? minVal = Conversion.ConvertToFloat(GetProperty(ValueValidationType.MinValue, properties));
 			if (minVal != null && (double)value < minVal)
 			{
 				descriptor = GetDescriptor(ValType.Float, ValueValidationType.MinValue, properties);
@@ -336,7 +336,7 @@ namespace BRINEMEX.Utilities.Validation
 				return false;
 			}
 
-			double? maxVal = ConvertToFloat(GetProperty(ValueValidationType.MaxValue, properties));
+			double? maxVal = Conversion.ConvertToFloat(GetProperty(ValueValidationType.MaxValue, properties));
 			if (maxVal != null && (double)value > maxVal)
 			{
 				descriptor = GetDescriptor(ValType.Float, ValueValidationType.MaxValue, properties);
@@ -348,7 +348,7 @@ namespace BRINEMEX.Utilities.Validation
 			{
 				if (prop.Type == ValueValidationType.DisallowedValue)
 				{
-					double? dis = ConvertToFloat(prop.Value);
+					double? dis = Conversion.ConvertToFloat(prop.Value);
 					// The match is exact floating-point equality, so a value that differs only by
 					// rounding is not caught.
 					if (dis != null && value.Equals(dis))
@@ -368,7 +368,7 @@ namespace BRINEMEX.Utilities.Validation
 			status = 0x00;
 
 			// base checks
-			if (ConvertToBooleanSafe(GetProperty(ValueValidationType.Mandatory, properties)))
+			if (Conversion.ConvertToBooleanSafe(GetProperty(ValueValidationType.Mandatory, properties)))
 			{
 				if (value == null)
 				{
@@ -383,7 +383,7 @@ namespace BRINEMEX.Utilities.Validation
 					return true;
 			}
 
-			int? minVal = ConvertToInteger(GetProperty(ValueValidationType.MinValue, properties));
+			int? minVal = Conversion.ConvertToInteger(GetProperty(ValueValidationType.MinValue, properties));
 			// An unconvertible MinValue or MaxValue yields null and the bound is skipped rather
 			// than failing.
 			if (minVal != null && (int)value < minVal)
@@ -393,7 +393,7 @@ namespace BRINEMEX.Utilities.Validation
 				return false;
 			}
 
-			int? maxVal = ConvertToInteger(GetProperty(ValueValidationType.MaxValue, properties));
+			int? maxVal = Conversion.ConvertToInteger(GetProperty(ValueValidationType.MaxValue, properties));
 			if (maxVal != null && (int)value > maxVal)
 			{
 				descriptor = GetDescriptor(ValType.Integer, ValueValidationType.MaxValue, properties);
@@ -405,7 +405,7 @@ namespace BRINEMEX.Utilities.Validation
 			{
 				if (prop.Type == ValueValidationType.DisallowedValue)
 				{
-					int? dis = ConvertToInteger(prop.Value);
+					int? dis = Conversion.ConvertToInteger(prop.Value);
 					if (dis != null && value.Equals(dis))
 					{
 						descriptor = prop.DescriptorID ?? SystemDescriptors.GetDefaultDescriptor(ValType.Integer, prop.Type);
@@ -426,7 +426,7 @@ namespace BRINEMEX.Utilities.Validation
 			status = 0x00;
 
 			// base checks
-			if (ConvertToBooleanSafe(GetProperty(ValueValidationType.Mandatory, properties)))
+			if (Conversion.ConvertToBooleanSafe(GetProperty(ValueValidationType.Mandatory, properties)))
 			{
 				if (value == null)
 				{
@@ -452,7 +452,7 @@ namespace BRINEMEX.Utilities.Validation
 			status = 0x00;
 
 			// base checks
-			if (ConvertToBooleanSafe(GetProperty(ValueValidationType.Mandatory, properties)))
+			if (Conversion.ConvertToBooleanSafe(GetProperty(ValueValidationType.Mandatory, properties)))
 			{
 				if (string.IsNullOrEmpty(value))
 				{
@@ -467,7 +467,7 @@ namespace BRINEMEX.Utilities.Validation
 					return true;
 			}
 
-			int? minChar = ConvertToInteger(GetProperty(ValueValidationType.MinValue, properties));
+			int? minChar = Conversion.ConvertToInteger(GetProperty(ValueValidationType.MinValue, properties));
 			// With MinValue 3, "ab" fails with status 3. The length bounds apply even while the
 			// user is still typing, which is when blur is false.
 			if (minChar != null && value.Length < minChar)
@@ -477,7 +477,7 @@ namespace BRINEMEX.Utilities.Validation
 				return false;
 			}
 			
-			int? maxChar = ConvertToInteger(GetProperty(ValueValidationType.MaxValue, properties));
+			int? maxChar = Conversion.ConvertToInteger(GetProperty(ValueValidationType.MaxValue, properties));
 			if (maxChar != null && value.Length > maxChar)
 			{
 				descriptor = GetDescriptor(ValType.String, ValueValidationType.MaxValue, properties);
@@ -494,7 +494,7 @@ namespace BRINEMEX.Utilities.Validation
 			{
 				if (prop.Type == ValueValidationType.DisallowedValue)
 				{
-					string dis = ConvertToString(prop.Value);
+					string dis = Conversion.ConvertToString(prop.Value);
 					// Comparison is case-sensitive. "abc" does not match a disallowed "ABC".
 					if (dis != null && value.Equals(dis, StringComparison.InvariantCulture))
 					{
@@ -505,7 +505,7 @@ namespace BRINEMEX.Utilities.Validation
 				}
 			}
 
-			string regex = ConvertToString(GetProperty(ValueValidationType.AlphaNumericPattern, properties));
+			string regex = Conversion.ConvertToString(GetProperty(ValueValidationType.AlphaNumericPattern, properties));
 			// Regex.IsMatch is not anchored unless the pattern itself is anchored, so a match
 			// anywhere in the value passes. An invalid pattern throws ArgumentException.
 			if (regex != null && !Regex.IsMatch(value, regex))
@@ -517,7 +517,7 @@ namespace BRINEMEX.Utilities.Validation
 
 			// The configured number is passed to Helpers.ModCheck as the checksum variant. A value
 			// that fails it gets status 4.
-			int? mod = ConvertToInteger(GetProperty(ValueValidationType.TINCheck, properties));
+			int? mod = Conversion.ConvertToInteger(GetProperty(ValueValidationType.TINCheck, properties));
 			if (mod != null && !Helpers.ModCheck(mod.Value, value))
 			{
 				descriptor = GetDescriptor(ValType.String, ValueValidationType.TINCheck, properties);
