@@ -193,9 +193,7 @@ namespace BRINEMEX.Portable
                                 string s = "";
                                 // This reads until a zero byte and has no length limit. A missing
                                 // terminator runs off the end of the array and throws. Each byte
-                                // maps straight to the char with the same code, not through code
-                                // page 1252, so bytes 0x80–0x9F come back as C1 control chars and
-                                // do not match the writer's 1252 encoding.
+                                // is read as code page 1252, as the writer encodes it.
                                 while (true)
                                 {
                                     Byte sb = printQueue[index++];
@@ -203,8 +201,7 @@ namespace BRINEMEX.Portable
                                     {
                                         break;
                                     }
-                                    char c = Convert.ToChar(sb);
-                                    s = s + c.ToString();
+                                    s = s + LegacyEncoding.GetString(new[] { sb });
                                 }
                                 AddField(applicantData, fieldId, ValType.String, CalcValueCode.Numeric, s, isTableField);
                                 continue;
