@@ -5,10 +5,14 @@ namespace BRINEMEX.Infrastructure.DDM
     /// </summary>
     public enum DDMReportType
     {
+        // Other spellings alias a member's value. Some stand before their member, so that
+        // Enum.ToString() under Mono still prints the member's own name.
         /// <summary>
         /// Immediate is 0, so it is the default.
         /// </summary>
-        Immediate,
-        Full
+        Message = Immediate,
+        Immediate = 0,
+        Full,
+        Normalized = Full,
     }
 }

@@ -4,15 +4,22 @@ namespace BRINEMEX.Infrastructure.DDM
 {
     public enum DDMExpressionReturnType
     {
-        Number,
+        // Other spellings alias a member's value. Some stand before their member, so that
+        // Enum.ToString() under Mono still prints the member's own name.
+        GeneralNumber = Number,
+        Number = 0,
+        Numeric = Number,
         String,
         Boolean,
         /// <summary>
         /// Explicit numbers leave 4 unused. Any new member must not take 3, 5 or 6.
         /// </summary>
         Collection = 3, //extended
+        NodeSet = Collection,
         Any = 5, //when all possible types are merged back
-        Error = 6
+        Error = 6,
+        // Names the other parts use that this list lacked (new values).
+        Unknown = 7,
     }
 
     /// <summary>

@@ -13,7 +13,7 @@ namespace BRINEMEX.Infrastructure.Domain
         private readonly DateTime date;
         private readonly byte[] strm;
 
-        public SnapshotData(Guid id, DateTime date, byte[] strm)
+        public SnapshotData(Guid id, DateTime date, byte[] strm = null)
         {
             this.id = id;
             this.date = date;

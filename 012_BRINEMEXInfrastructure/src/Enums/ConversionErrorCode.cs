@@ -7,6 +7,8 @@ namespace BRINEMEX.Infrastructure.Enums
     /// </summary>
     public enum ConversionErrorCode : short
     {
+        // Other spellings alias a member's value. Some stand before their member, so that
+        // Enum.ToString() under Mono still prints the member's own name.
         /// <summary>
         /// Success
         /// </summary>
@@ -30,12 +32,24 @@ namespace BRINEMEX.Infrastructure.Enums
         /// <summary>
         /// File Is Not Valid [CannotReadFile]
         /// </summary>
+        FileNotLoaded = CannotReadFile,
         CannotReadFile = -3,
 
         /// <summary>
         /// File Is Not Valid [ErrNotSupported]
         /// </summary>
+        ErrorInvalidSourceType = ErrNotSupported,
         ErrNotSupported = -4,
+        FileTypeNotSupported = ErrNotSupported,
+        NotSupported = ErrNotSupported,
+        Operation_is_not_supported = ErrNotSupported,
+        TypeNotSupported = ErrNotSupported,
+        UnknownFileType = ErrNotSupported,
+        UnsupportedConversion = ErrNotSupported,
+        UnsupportedFile = ErrNotSupported,
+        UnsupportedFileFormat = ErrNotSupported,
+        UnsupportedFormat = ErrNotSupported,
+        UnsupportedImport = ErrNotSupported,
 
         /// <summary>
         /// File Is Not Valid [ErrFileSignatureMismatch]
@@ -45,7 +59,9 @@ namespace BRINEMEX.Infrastructure.Enums
         /// <summary>
         /// File Is Not Valid [ErrTaxYearMismatch]
         /// </summary>
+        TaxYearMismatched = ErrTaxYearMismatch,
         ErrTaxYearMismatch = -6,
+        UnsupportedTaxYear = ErrTaxYearMismatch,
 
         /// <summary>
         /// File Is Not Valid [ErrInvalidCallingSequence] (Code Problem – file not open. [api_convert_file_to_NewTax_File])
@@ -60,6 +76,7 @@ namespace BRINEMEX.Infrastructure.Enums
         /// <summary>
         /// File Is Not Valid [ErrInternalResource]
         /// </summary>
+        Resource_was_not_found = ErrInternalResource,
         ErrInternalResource = -9,
 
         /// <summary>
@@ -81,6 +98,7 @@ namespace BRINEMEX.Infrastructure.Enums
         /// File Is Not Valid [ErrPasswordRequired]
         /// </summary>
         ErrPasswordRequired = -13,
+        EncryptedDataFound = ErrPasswordRequired,
 
         /// <summary>
         /// File Is Not Valid [ErrPasswordInvalid]
@@ -100,6 +118,29 @@ namespace BRINEMEX.Infrastructure.Enums
         /// <summary>
         /// File Is Not Valid [ErrCOM]
         /// </summary>
-        ErrCOM = -17
+        ErrCOM = -17,
+        // Names the other parts use that this list lacked (new values).
+        API_UFXWIN_Library_not_found = -18,
+        Cant_convert_file = -19,
+        ConversionError = -20,
+        ConversionWarning = -21,
+        ErrorConvert = -22,
+        ExecutableFile = -23,
+        GeneralException = -24,
+        IncorrectValueType = -25,
+        InvalidFileFormat = -26,
+        InvalidImportInput = -27,
+        MappingNotSupported = -28,
+        NoDataProduced = -29,
+        Obfuscated = -30,
+        ParserInternalError = -31,
+        ParsingError = -32,
+        PartialImporterNotSupported = -33,
+        PluginInvalidPath = -34,
+        ProviderIsNotSupported = -35,
+        ProviderNotSupported = ProviderIsNotSupported,
+        TransformationError = -36,
+        Unexpected = -37,
+        WrongData = -38,
     }
 }

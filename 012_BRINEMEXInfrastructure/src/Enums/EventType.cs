@@ -8,6 +8,8 @@ namespace BRINEMEX.Infrastructure.Enums
     /// </summary>
     public enum EventType : byte
     {
+        // Other spellings alias a member's value. Some stand before their member, so that
+        // Enum.ToString() under Mono still prints the member's own name.
         /// <summary>
         /// Default for an event with no type.
         /// </summary>
@@ -41,6 +43,7 @@ namespace BRINEMEX.Infrastructure.Enums
         /// <summary>
         /// Data Healer
         /// </summary>
+        Heal = DataHeal,
         DataHeal = 55,
 
         /// <summary>
@@ -64,6 +67,25 @@ namespace BRINEMEX.Infrastructure.Enums
         /// <summary>
         /// An application exception
         /// </summary>
-        Exception = 202
+        Exception = 202,
+        // Names the other parts use that this list lacked (new values).
+        Archive = 203,
+        CalcBestScenario = 204,
+        CalcDiagnostics = 205,
+        CalcPreview = 206,
+        CalcReview = 207,
+        CalcRunTime = 208,
+        CalculationFinished = 209,
+        EvalPlan = 210,
+        OverrideLiveValue = 211,
+        OverrideLiveXRef = 212,
+        PlanCalc = 213,
+        PostBulkWorksheetData = 214,
+        PostUploadEventForYear = 215,
+        ProcessCompute = 216,
+        ReceiptFiled = 217,
+        Update_Period_Commit_Only = 218,
+        Update_Period_Post_Federal = 219,
+        filerResult = 220,
 	}
 }

@@ -13,5 +13,8 @@ namespace BRINEMEX.Infrastructure.Enums
         Equality = 5,
         Object = 6,
         Value = 7,
+        // Names the other parts use that this list lacked (new values).
+        Collection = 8,
+        Reference = 9,
     }
 }

@@ -32,5 +32,8 @@ namespace BRINEMEX.Infrastructure.Enums
         Char = 107,
         Object = 108,
         Array = 200,
+        // Names the other parts use that this list lacked (new values).
+        Table = 201,
+        Table10 = 202,
     }
 }

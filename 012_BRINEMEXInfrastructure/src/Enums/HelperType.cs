@@ -12,6 +12,11 @@ namespace BRINEMEX.Infrastructure.Enums
         Structure,
         Value,
         Layout,
-        Notify
+        Notify,
+        // Names the other parts use that this list lacked (new values).
+        Base = 8,
+        Field = 9,
+        Header = 10,
+        Variable = 11,
     }
 }

@@ -113,5 +113,17 @@ namespace BRINEMEX.Infrastructure.Enums
         BackgroundOrange = 101,
         TaxReturnGroupContent = 102,
         PoliteArea = 103,
+        // Names the other parts use that this list lacked (new values).
+        Detail = 104,
+        EnumRequired = 105,
+        FixedXs3 = 106,
+        Icon = 107,
+        LongWide = 108,
+        Module = 109,
+        Navigate = 110,
+        Paragraph = 111,
+        Row = 112,
+        Section = 113,
+        Wide = 114,
     }
 }

@@ -6,8 +6,11 @@ namespace BRINEMEX.Infrastructure.Enums
     public enum MetaEnum: byte
     {
         Name,
+        MetaName = Name,
         Description,
         Help,
         System,
+        // Names the other parts use that this list lacked (new values).
+        HelpHref = 4,
     }
 }

@@ -10,6 +10,8 @@ namespace BRINEMEX.Infrastructure.Enums
         Review = 5,
         Error = 8,
         Critical = 9,
-        System = 100
+        System = 100,
+        // Names the other parts use that this list lacked (new values).
+        Informational = 101,
     }
 }

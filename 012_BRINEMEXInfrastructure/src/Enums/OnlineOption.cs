@@ -7,6 +7,7 @@ namespace BRINEMEX.Infrastructure.Enums
     {
         Fail = 0,
         Succeed = 1,
-        Manual = 10
+        Manual = 10,
+        ManualMode = Manual,
     }
 }

@@ -11,6 +11,11 @@ namespace BRINEMEX.Infrastructure.Enums
         Vip,
         Pro,
         Volunteers,
-        Super
+        Super,
+        // Names the other parts use that this list lacked (new values).
+        Both = 7,
+        Free = 8,
+        NetFile = 9,
+        PrintFile = 10,
     }
 }

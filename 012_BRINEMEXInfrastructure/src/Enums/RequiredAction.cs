@@ -7,5 +7,7 @@ namespace BRINEMEX.Infrastructure.Enums
     {
         ShowEfileDialog = 0,
         PromptForSave,
+        // Names the other parts use that this list lacked (new values).
+        ShowRedirect = 2,
     }
 }

@@ -4,7 +4,12 @@ namespace BRINEMEX.Infrastructure.Enums
     {
         @string = 1,
         xml,
+        Xml = xml,
         json,
         base64,
+        // Names the other parts use that this list lacked (new values).
+        Beacon = 5,
+        File = 6,
+        XmlWord = 7,
     }
 }

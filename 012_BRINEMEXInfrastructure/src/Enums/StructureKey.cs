@@ -12,5 +12,20 @@ namespace BRINEMEX.Infrastructure.Enums
         AutofillQC = 1000601, //DataStructureEnum.Autofill
         OnBalance = 1000602, //DataStructureEnum.Autofill
         CarryForward = 1000605,
+        // Names the other parts use that this list lacked (new values).
+        HealthBudgetAssessment = 1000606,
+        SchoolBoard = 1000607,
+        TaxResult = 1000608,
+        TaxReturn = 1000609,
+        UCAAmou = 1000610,
+        UCAUsed_G73 = 1000611,
+        UpdateSocialBenefits = 1000612,
+        UpdateSocialBenefits2 = 1000613,
+        UpdateTransmit = 1000614,
+        groupCurrentSetItems = 1000615,
+        groupCurrentSetItemsValErrors = 1000616,
+        groupLastCalcIn = 1000617,
+        groupSetItemsLevel = 1000618,
+        groupSetItemsValErrors = 1000619,
     }
 }

@@ -6,6 +6,10 @@ namespace BRINEMEX.Infrastructure.Enums
     public enum StructureType : byte
     {
         Data = 0,
-        Pseudo
+        Pseudo,
+        // Names the other parts use that this list lacked (new values).
+        Initial = 2,
+        Litany = 3,
+        Relevancy = 4,
     }
 }

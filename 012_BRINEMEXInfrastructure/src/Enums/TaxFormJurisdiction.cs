@@ -8,6 +8,10 @@ namespace BRINEMEX.Infrastructure.Enums
         Federal = 1,
         Quebec = 2,
         Alberta = 3,
-        Other = 4
+        Other = 4,
+        // Names the other parts use that this list lacked (new values).
+        FederalAndState = 5,
+        MultiState = 6,
+        NA = 7,
     }
 }

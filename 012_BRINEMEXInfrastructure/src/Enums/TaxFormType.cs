@@ -16,5 +16,7 @@ namespace BRINEMEX.Infrastructure.Enums
         RSIAlberta          = 8,    //only added for Alberta's 2018 decision to print as pdf
         NotSupported        = 9,    //e.g. CRA's 3520BPI
         RSI_GIFI            = 10,   //GIFI worksheet used in some future Phase II IND's rules #Future
+        // Names the other parts use that this list lacked (new values).
+        Access = 11,
     }
 }

@@ -43,7 +43,7 @@ namespace BRINEMEX.Infrastructure.Interfaces {
         /// The triggered flag tells the setter whether the change came from a subscription firing
         /// rather than a direct set.
         /// </summary>
-        bool SetProperty(ExpressionProperty prop, object setter, bool triggered);
+        bool SetProperty(ExpressionProperty prop, object setter, bool triggered = false);
 
         IEnumerable<IStructureItem> FindKeywords(System.Func<IStructureItem, bool> func);
 

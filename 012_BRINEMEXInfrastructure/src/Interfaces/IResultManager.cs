@@ -8,6 +8,6 @@ namespace BRINEMEX.Infrastructure.Interfaces
         /// Binds one calculation result and its diagnostics into a helper; the helper's DDM
         /// property exposes the diagnostics passed here.
         /// </summary>
-        IResultHelper Create(ICalcData calc, IDDMData ddm);
+        IResultHelper Create(ICalcData calc, IDDMData ddm = null);
     }
 }

@@ -28,6 +28,11 @@ namespace BRINEMEX.Infrastructure.Keywords
         /// <summary>
         /// Marks a casual yearly record - assumed to be different each year
         /// </summary>
-        Yearly = 3
+        Yearly = 3,
+        // Names the other parts use that this list lacked (new values).
+        CalcCarryForward = 100,
+        CarryForward = 101,
+        MasterFile = 102,
+        PermCarryForward = 103,
     }
 }

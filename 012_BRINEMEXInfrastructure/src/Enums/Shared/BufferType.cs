@@ -13,5 +13,10 @@ namespace BRINEMEX.Infrastructure.Enums.Shared
         EFileCRA,
         EFileMRQ,
         EFileALB,
+        // Names the other parts use that this list lacked (new values).
+        AB = 8,
+        BarCodeFederal = 9,
+        CRA = 10,
+        Confirmation = 11,
     }
 }

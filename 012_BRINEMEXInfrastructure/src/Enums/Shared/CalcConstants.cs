@@ -54,26 +54,52 @@ namespace BRINEMEX.Infrastructure.Enums.Shared
     // Sourced from : ksrc/AmpPkg/KX20/ksrc/CalcExchange.h
     public enum CalcValueCode : byte
     {
+        // Other spellings alias a member's value. Some stand before their member, so that
+        // Enum.ToString() under Mono still prints the member's own name.
+        // [NonSerialized] keeps those out of the DataContract XML of the return data, which
+        // writes the first member declared for a value.
         /// <summary>
         /// Value codes of the calculation engine exchange; numbers must match the engine.
         /// </summary>
+        [System.NonSerialized] Unknown = NA,
         NA = 0,
+        [System.NonSerialized] Dollar = Dollars,
         Dollars = 1,
         Cents = 2,
         String = 3,
+        RegularText = String,
+        [System.NonSerialized] Bool = Tick,
         Tick = 4,
         Token = 5,
         Integer = 6,
+        [System.NonSerialized] Dollar64 = Dollars64,
+        [System.NonSerialized] MoneyAmounts = Dollars64,
         Dollars64 = 7,
         Cents64 = 8,
         EnumToken = 9,
+        SPLIT_STRINT_TOKENS = EnumToken,
+        [System.NonSerialized] SPLIT_NISA_ENUM_TOKENS = EnumTokenNisa,
         EnumTokenNisa = 10,
+        [System.NonSerialized] NewLine = PageNewline,
         PageNewline = 11,
         PageFormFeed = 12,
+        FormFeed = PageFormFeed,
         EfileOnly = 13,
+        Efileonly = EfileOnly,
         TableField = 14,
+        Table = TableField,
+        [System.NonSerialized] Para = Paragraph,
         Paragraph = 15,         //String Value Paragraphs, might use a 31 char keyword.
         Integer32 = 16,         //NTCP 34 bit enum
+        // Names the other parts use that this list lacked (new values).
+        C_Value = 17,
+        C_Value_Nisa = 18,
+        Continuing = 19,
+        DoNothingIfNull = 20,
+        IntegerPercent = 21,
+        Numeric = 22,
+        Numeric_Percent = 23,
+        Table_Start = 24,
     }
 
     /// <summary>
