@@ -1,0 +1,40 @@
+using System;
+using BRINEMEX.Infrastructure;
+using BRINEMEX.Infrastructure.Enums;
+using Xunit;
+
+namespace Program.Tests.Infrastructure
+{
+    public class ConversionTests
+    {
+        [Fact]
+        public void ConvertsByValueTypeUnderEveryName()
+        {
+            Assert.Equal(12.5m, ValType.Currency.ConvertTo("12.5"));
+            Assert.Equal(12.5m, ValType.Decimal.ConvertTo("12.5"));
+            Assert.Equal(42, "42".ConvertToInteger());
+            Assert.Null("***".ConvertToInteger());
+            Assert.True("TRUE".ConvertToBooleanSafe());
+        }
+
+        [Fact]
+        public void UnknownTypeOrTextIsRefused()
+        {
+            Assert.Throws<FormatException>(() => ValType.NA.ConvertTo(1));
+            Assert.Throws<Exception>(() => "abc".ConvertToInteger());
+        }
+
+        [Fact]
+        public void FormatsValueAndInputTypes()
+        {
+            Assert.Equal(ValType.Date, "DATE".ValueEnum());
+            Assert.Equal(InputType.TextSin, 'S'.InputEnum());
+            Assert.Equal(InputType.TextSin, KeywordDataType.Sin.InputLegacy());
+            // Input types are read in bands of ten.
+            Assert.Equal(ValType.Currency, InputType.TaxAmount.ValueEnum());
+            Assert.Equal(ValType.Enum, InputType.flexSelect.ValueEnum());
+            Assert.Throws<FormatException>(() => "Bogus".ValueEnum());
+            Assert.Throws<NotImplementedException>(() => KeywordDataType.MarchingYear.InputLegacy());
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System.IO;
+using System.Runtime.Serialization;
+using System.Text;
+using BRINEMEX.Infrastructure;
+using BRINEMEX.Infrastructure.Enums;
+using Xunit;
+
+namespace Program.Tests.Infrastructure
+{
+    /// <summary>
+    /// Names that files, cultures and descriptor ids are built from. Several names share a value, so
+    /// the name printed depends on the order of declaration.
+    /// </summary>
+    public class EnumNameTests
+    {
+        [DataContract]
+        public class Holder
+        {
+            [DataMember] public ValType Type;
+            [DataMember] public TaxJurisdiction Jurisdiction;
+        }
+
+        [Fact]
+        public void PrintsTheOriginalNames()
+        {
+            Assert.Equal("en fr none", $"{LanguageEnum.English} {LanguageEnum.FRA} {LanguageEnum.None}");
+            Assert.Equal("T1 T2", $"{TaxTypeEnum.Personal} {TaxTypeEnum.CorporationTax}");
+            Assert.Equal("QC ROC NL", $"{TaxJurisdiction.Quebec} {TaxJurisdiction.RestOfCanada} {TaxJurisdiction.NF}");
+            foreach (var type in new[] { ValType.Boolean, ValType.Date, ValType.Currency, ValType.Float,
+                                         ValType.Integer, ValType.Enum, ValType.String })
+                Assert.Equal(type, type.ToString().ValueEnum());
+        }
+
+        [Fact]
+        public void DataContractWritesTheOriginalNames()
+        {
+            var stream = new MemoryStream();
+            new DataContractSerializer(typeof(Holder)).WriteObject(stream,
+                new Holder { Type = ValType.Bool, Jurisdiction = TaxJurisdiction.MRQ });
+            var xml = Encoding.UTF8.GetString(stream.ToArray());
+
+            Assert.Contains(">Boolean<", xml);
+            Assert.Contains(">QC<", xml);
+        }
+    }
+}
