@@ -609,9 +609,11 @@ namespace BralaRia.Forms
         /// <summary> Close the form </summary>
         private void Form_Closing(object sender, FormClosingEventArgs e)
         {
-            // Closing the window saves the preferences just as Quit does.
+            // Closing the window saves the preferences just as Quit does. Exit's own closing
+            // does not call Exit again (Mono's Exit has no guard against that and recurses).
             Save_Config();
-            Application.Exit();
+            if (e.CloseReason != CloseReason.ApplicationExitCall)
+                Application.Exit();
         }
         #endregion
 
@@ -953,6 +955,7 @@ namespace BralaRia.Forms
             // tree changes.
             Set_Langue();
             treeSection.EndUpdate();
+            treeSection.AfterCheck += Tree_Section_After_Check;
             treeSection.NodeMouseClick += new TreeNodeMouseClickEventHandler(Tree_Selection_Mouse_Click);
         }
         //Opening a file that open by this program ==> Show only section that we are working with
@@ -975,12 +978,14 @@ namespace BralaRia.Forms
             }
             Set_Langue();
             treeSection.EndUpdate();
+            treeSection.AfterCheck += Tree_Section_After_Check;
             treeSection.NodeMouseClick += new TreeNodeMouseClickEventHandler(Tree_Selection_Mouse_Click);
         }
 
         private void Create_Tree_Section_Default()
         {
             int c = 0; int enfant = 0;
+            treeSection.CheckBoxes = false;
             Font f = new Font(treeSection.Font.Name, treeSection.Font.Size, FontStyle.Bold);
             Color co = Color.DarkRed;
             for (int i = 0; i < modele.lsection.Count; i++)
@@ -1007,6 +1012,8 @@ namespace BralaRia.Forms
         private void Create_Tree_Section_Mode()
         {
             int c = 0;
+            // Each section of a tagged template is ticked into the letter or not.
+            treeSection.CheckBoxes = true;
             for (int i = 0; i < modele.lsection.Count; i++)
             {
                 Section s = modele.lsection[i];
