@@ -1,0 +1,24 @@
+using System;
+using BRINEMEX.Utilities.Tools;
+using Xunit;
+
+namespace Program.Tests.Utilities
+{
+    public class EncryptionTests
+    {
+        [Fact]
+        public void EncryptedTextDecryptsWithItsPhrase()
+        {
+            var secret = Encryption.EncryptString("<DataSource user='x'/>", "BANKFEED-2024");
+
+            Assert.NotEqual("<DataSource user='x'/>", secret);
+            Assert.Equal("<DataSource user='x'/>", Encryption.DecryptString(secret, "BANKFEED-2024"));
+        }
+
+        [Fact]
+        public void PhraseShorterThanEightCharactersIsRefused()
+        {
+            Assert.Throws<FormatException>(() => Encryption.EncryptString("text", "short"));
+        }
+    }
+}
