@@ -33,7 +33,7 @@ namespace Modules.T1.Conversions.AFR
 		public dynamic Get(string key)
 		{
 			// Reading a missing key stores a null under that key as a side effect.
-			return Items.GetOrAdd(key, null);
+			return Items.GetOrAdd(key, (object)null);
 		}
 
 		public dynamic this[string key] { get => Get(key); set => AddOrUpdate(key, value); }

@@ -60,7 +60,7 @@ namespace Modules.T2.Conversions.NOA.Tools
 			{
 				// Known names resolve to relative URIs; everything else falls through to the base
 				// resolver.
-				if (this.PackageResource.Name == relativeUri || this._Resources.ContainsKey(relativeUri))
+				if (string.Equals(this.PackageResource.Name, relativeUri, StringComparison.OrdinalIgnoreCase) || this._Resources.ContainsKey(relativeUri))
 				{
 					resultUri = new Uri(relativeUri, UriKind.Relative);
 				}
@@ -74,7 +74,7 @@ namespace Modules.T2.Conversions.NOA.Tools
 			var result = default(object);
 			// Returns null for unknown names. Text is returned as a string only when a string is
 			// asked for; otherwise it comes back as a UTF-8 stream.
-			if (absoluteUri.OriginalString == this.PackageResource.Name)
+			if (string.Equals(absoluteUri.OriginalString, this.PackageResource.Name, StringComparison.OrdinalIgnoreCase))
 			{
 				result = this.PackageResource;
 			}
@@ -94,7 +94,7 @@ namespace Modules.T2.Conversions.NOA.Tools
 
 		public override bool SupportsType(Uri absoluteUri, Type type)
 		{
-			if (type == typeof(IResourceInstance) && absoluteUri.OriginalString == this.PackageResource.Name)
+			if (type == typeof(IResourceInstance) && string.Equals(absoluteUri.OriginalString, this.PackageResource.Name, StringComparison.OrdinalIgnoreCase))
 			{
 				return true;
 			}
