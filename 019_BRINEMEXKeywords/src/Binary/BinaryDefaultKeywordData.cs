@@ -8,7 +8,7 @@ using BRINEMEX.Infrastructure.Keywords;
 namespace BRINEMEX.Keywords.Binary
 {
 	[DebuggerDisplay("{_DebuggerDisplay,nq}")]
-	internal class BinaryDefaultKeywordData : IKeywordData
+	internal class BinaryDefaultKeywordData : IKeywordData, IInstantiableTaxDataItem
 	{
 		protected BinaryDefaultKeywordData(IKeywordDefinition definition, Func<int> instanceGenerator)
 			: this(definition, null, instanceGenerator)

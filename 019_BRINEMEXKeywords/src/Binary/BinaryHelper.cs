@@ -43,7 +43,7 @@ namespace BRINEMEX.Keywords.Binary
         /// Headers are 9998 for groups and 9988 for sub-groups; sentinels are one above. Other
         /// types throw.
         /// </summary>
-        public static int TypeToBinaryHeader(char type)
+        public static int TypeToBinaryHeader(this char type)
         {
             switch (type)
             {
@@ -56,7 +56,7 @@ namespace BRINEMEX.Keywords.Binary
             }
         }
 
-        public static int TypeToBinarySentinel(char type)
+        public static int TypeToBinarySentinel(this char type)
         {
             switch (type)
             {
@@ -114,7 +114,7 @@ namespace BRINEMEX.Keywords.Binary
         /// Splits at the first separator only; remainder is null when no separator exists, and a
         /// null input yields null for both.
         /// </summary>
-        internal static string DivideString(char sep, string initialString, ref string remainder)
+        internal static string DivideString(char sep, string initialString, out string remainder)
         {
             string result = null;
             if (initialString != null)
@@ -130,7 +130,7 @@ namespace BRINEMEX.Keywords.Binary
             return result;
         }
 
-        internal static string DivideString(string sep, string initialString, ref string remainder)
+        internal static string DivideString(string sep, string initialString, out string remainder)
         {
             string result = null;
             if (initialString != null)
@@ -151,7 +151,7 @@ namespace BRINEMEX.Keywords.Binary
         /// Padded and enumerated numeric types default to empty, plain numeric types to "0", and
         /// all other types to null.
         /// </summary>
-        internal static string TypeToDefaultValue(KeywordDataType? type)
+        internal static string TypeToDefaultValue(this KeywordDataType? type)
         {
             string result = null;
 

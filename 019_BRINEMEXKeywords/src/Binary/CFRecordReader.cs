@@ -110,10 +110,10 @@ namespace BRINEMEX.Keywords.Binary
 							// is split from field2 on SEP_OTHER.
 							if (keyword.TypeField2.HasValue)
 							{
-								field = BinaryHelper.DivideString(' ', field, ref field2);
-								if (keyword.OtherTextEnum.HasValue) { field2 = BinaryHelper.DivideString(BinaryHelper.SEP_OTHER, field2, ref otherText); }
+								field = BinaryHelper.DivideString(' ', field, out field2);
+								if (keyword.OtherTextEnum.HasValue) { field2 = BinaryHelper.DivideString(BinaryHelper.SEP_OTHER, field2, out otherText); }
 							}
-							else if (keyword.OtherTextEnum.HasValue) { field = BinaryHelper.DivideString(BinaryHelper.SEP_OTHER, field, ref otherText); }
+							else if (keyword.OtherTextEnum.HasValue) { field = BinaryHelper.DivideString(BinaryHelper.SEP_OTHER, field, out otherText); }
 							// IDs missing from the dictionary and 9998 records leave the tracked
 							// branch unchanged.
 							if (keyword.IsSubGroupBranch) { _PreviousSubGroupBranch = keyword; }
@@ -121,8 +121,8 @@ namespace BRINEMEX.Keywords.Binary
 						}
 						else if (id == 9990)
 						{
-							field = BinaryHelper.DivideString(' ', field, ref field2);
-							field2 = BinaryHelper.DivideString(BinaryHelper.SEP_OTHER, field2, ref otherText);
+							field = BinaryHelper.DivideString(' ', field, out field2);
+							field2 = BinaryHelper.DivideString(BinaryHelper.SEP_OTHER, field2, out otherText);
 						}
 
 						// Only one note is taken. Field is checked first, so for "12^" field

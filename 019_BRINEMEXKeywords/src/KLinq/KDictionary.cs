@@ -140,7 +140,7 @@ namespace BRINEMEX.Keywords.KLinq
                 TaxTypeEnum taxmode;
                 TaxYear taxYear = default(TaxYear);
                 // Returns null instead of throwing when the mode or year does not parse.
-                if (taxModeText != null && taxYearText != null && Enum.TryParse<TaxTypeEnum>(taxModeText, true, out taxmode) && TaxYear.TryParse(taxYearText, ref taxYear))
+                if (taxModeText != null && taxYearText != null && Enum.TryParse<TaxTypeEnum>(taxModeText, true, out taxmode) && TaxYear.TryParse(taxYearText, out taxYear))
                 {
                     var language = Char.ToLowerInvariant(languageSuffix[0]) == 'f'
                       ? BRINEMEX.Infrastructure.Enums.LanguageEnum.French
@@ -450,7 +450,7 @@ namespace BRINEMEX.Keywords.KLinq
 
             try
             {
-                sysFile.MoveToSection((Int32)Internals.SysFileSectionID.SYS_KWORD_SECT);
+                sysFile.MoveToSection(CSysFileSections.KW_SECTION);
                 var kwSectionHeader = sysFile.ReadStructure<Internals.CSysFile.KwSectHeader>();
                 this.InitYearMask(kwSectionHeader);
 
@@ -534,7 +534,7 @@ namespace BRINEMEX.Keywords.KLinq
                 // explicitly.
                 using (var s = new Internals.CSysFile(sysFile))
                 {
-                    s.MoveToSection((Int32)Internals.SysFileSectionID.SYS_ENUM_SECT);
+                    s.MoveToSection(CSysFileSections.ENM_SET_SECTION);
 
                     var nSecCount = s.ReadUShort();
                     var nTextCount = s.ReadUShort();
@@ -546,7 +546,7 @@ namespace BRINEMEX.Keywords.KLinq
                         enumSets.Add(eSet);
                     }
 
-                    s.MoveToSection((Int32)Internals.SysFileSectionID.SYS_ITEM_SECT);
+                    s.MoveToSection(CSysFileSections.ENM_ITEM_SECTION);
 
                     for (var j = 0; j < nTextCount; j++)
                     {
@@ -584,7 +584,7 @@ namespace BRINEMEX.Keywords.KLinq
                     {
                         // Text entries are stored on 16-byte boundaries within the text section.
                         // StringLen includes a terminator, so one byte less is read.
-                        secSup.Position = sysFile.Header.SectionOffset[(Int32)BRINEMEX.Keywords.KLinq.Internals.SysFileSectionID.SYS_TEXT_SECT] + x.TextIdx * 16;
+                        secSup.Position = sysFile.Header.SectionOffset[CSysFileSections.ENM_TEXT_SECTION] + x.TextIdx * 16;
                         var bytes = secSup.ReadBytes(x.StringLen - 1);
                         return Binary.BinaryHelper.LegacyVREncoding.GetString(bytes);
                     };
@@ -617,7 +617,7 @@ namespace BRINEMEX.Keywords.KLinq
 
                 this._ReadSections(sysFile);
 
-                sysFile.MoveToSection((Int32)Internals.SysFileSectionID.SYS_KWORD_MAN);
+                sysFile.MoveToSection(CSysFileSections.KW_1LINE_HELPIDX_SECT);
                 // The table holds one 4-byte summary offset for each record, record 0 included.
                 // That is why entry i sits at byte i * 4, for example byte 12 for record 3.
                 var offsetData = sysFile.ReadBytes(this.m_kws.Length * 4);
@@ -626,7 +626,7 @@ namespace BRINEMEX.Keywords.KLinq
                     var offset = BitConverter.ToInt32(offsetData, i * 4);
                     // MoveToSection's return value is used as the section's base offset, and the
                     // per-keyword offset is added to it.
-                    sysFile.Position = sysFile.MoveToSection((Int32)Internals.SysFileSectionID.SYS_SUMMARY_MAN) + offset;
+                    sysFile.Position = sysFile.MoveToSection(CSysFileSections.KW_1LINE_HELP_SECT) + offset;
 
                     // The shift set up by the keyword loop means record i maps to _AllKeywords[i -
                     // 1]. The cast only works while every entry in _AllKeywords is a KKeyword.
@@ -636,14 +636,14 @@ namespace BRINEMEX.Keywords.KLinq
                     // Manual index entries are fixed-size records indexed by keyword record
                     // number, starting with record 0.
                     var idxPosition = i * System.Runtime.InteropServices.Marshal.SizeOf<Internals.ManualIdx_raw>();
-                    sysFile.Position = sysFile.MoveToSection((Int32)Internals.SysFileSectionID.SYS_MAN_INDEX) + idxPosition;
+                    sysFile.Position = sysFile.MoveToSection(CSysFileSections.KW_MANUAL_INDEX_SECTION) + idxPosition;
                     var manualIndex = sysFile.ReadStructure<Internals.ManualIdx_raw>();
 
                     // A TextLength of 0 means the keyword has no manual text, and Manual is left
                     // unset.
                     if (manualIndex.TextLength > 0)
                     {
-                        sysFile.Position = sysFile.MoveToSection((Int32)Internals.SysFileSectionID.SYS_MANUAL_MAN) + manualIndex.FileOffset;
+                        sysFile.Position = sysFile.MoveToSection(CSysFileSections.KW_MANUAL_TEXT_SECTION) + manualIndex.FileOffset;
                         keyword.Manual = sysFile.ReadFixedString(manualIndex.TextLength);
                     }
                 }
@@ -708,7 +708,7 @@ namespace BRINEMEX.Keywords.KLinq
             {
                 try
                 {
-                    sysFile.MoveToSection((Int32)Internals.SysFileSectionID.SYS_SECTION_SECT);
+                    sysFile.MoveToSection(CSysFileSections.MAN_SECTIONIDX_SECTION);
 
                     var numSections = sysFile.ReadShort();
                     var numKeywords = sysFile.ReadShort();
@@ -737,7 +737,7 @@ namespace BRINEMEX.Keywords.KLinq
 
                         if (data[i].Key < nextKeyword)
                         {
-                            sysFile.Position = sysFile.Header.SectionOffset[(Int32)Internals.SysFileSectionID.SYS_SECTNAM_SECT] + data[i].FileOffset;
+                            sysFile.Position = sysFile.Header.SectionOffset[CSysFileSections.MAN_SECTIONDATA_SECTION] + data[i].FileOffset;
 
                             var sectionIDText = sysFile.ReadString();
                             var sectionNameText = sysFile.ReadString();

@@ -189,8 +189,8 @@ namespace BRINEMEX.Keywords.SDK
             if (item != null)
                 switch (item.Type)
                 {
-                    case TaxDataTypeEnum.Group:
-                    case TaxDataTypeEnum.Keyword:
+                    case TaxItemType.Group:
+                    case TaxItemType.Keyword:
                         _Children.Add(item);
                         break;
                 }

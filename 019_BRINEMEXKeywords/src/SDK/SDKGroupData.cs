@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Keywords;
 
@@ -32,7 +33,7 @@ namespace BRINEMEX.Keywords.SDK
 
         private IKeywordData _GroupHeader;
 
-        public override char Type { get { return TaxDataTypeEnum.Group; } }
+        public override char Type { get { return TaxItemType.Group; } }
 
         #region SDKBaseReader Abstract Members Implementation
         protected override void SetProperty(string name,
@@ -55,8 +56,8 @@ namespace BRINEMEX.Keywords.SDK
             if (item != null)
                 switch (item.Type)
                 {
-                    case TaxDataTypeEnum.Keyword:
-                    case TaxDataTypeEnum.SubGroup:
+                    case TaxItemType.Keyword:
+                    case TaxItemType.SubGroup:
                         _Children.Add(item);
                         break;
                 }

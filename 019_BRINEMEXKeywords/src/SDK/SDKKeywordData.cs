@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
+using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Keywords;
 
@@ -36,7 +37,7 @@ namespace BRINEMEX.Keywords.SDK
 
         public string OtherText { get; private set; }
 
-        public override char Type { get { return TaxDataTypeEnum.Keyword; } }
+        public override char Type { get { return TaxItemType.Keyword; } }
 
         #region SDKBaseReader Abstract Member Implementations
 
@@ -75,7 +76,7 @@ namespace BRINEMEX.Keywords.SDK
         protected override void Add(ITaxDataItem item)
         {
             if ((item != null) &&
-                (item.Type == TaxDataTypeEnum.AlternateForm))
+                (item.Type == TaxItemType.AltJ))
                 _Children.Add(item);
         }
 

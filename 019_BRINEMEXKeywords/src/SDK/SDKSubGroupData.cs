@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Keywords;
 
@@ -32,7 +33,7 @@ namespace BRINEMEX.Keywords.SDK
 
         #region SDKBaseReader Abstract Members Implementation
 
-        public override char Type { get { return TaxDataTypeEnum.SubGroup; } }
+        public override char Type { get { return TaxItemType.SubGroup; } }
 
         protected override void SetProperty(string name,
                                             string value)
@@ -50,7 +51,7 @@ namespace BRINEMEX.Keywords.SDK
         protected override void Add(ITaxDataItem item)
         {
             if ((item != null) &&
-                (item.Type == TaxDataTypeEnum.Keyword))
+                (item.Type == TaxItemType.Keyword))
                 _Children.Add(item);
         }
 

@@ -11,6 +11,15 @@ namespace BRINEMEX.Keywords.Trie
 		Keyword,
 		KeywordEnum,
 		Instance,
-		Jurisdiction
+		Jurisdiction,
+		/// <summary>
+		/// An applicant reference ("cc", M1, A2): the applicant level, so its default key is "M0".
+		/// </summary>
+		Reference = Applicant,
+		/// <summary>
+		/// Numeric ("E3") and alphabetic ("EANY") enumeration terms are both typed KeywordEnum.
+		/// </summary>
+		EnumNumeric = KeywordEnum,
+		EnumAlpha = KeywordEnum
 	}
 }
