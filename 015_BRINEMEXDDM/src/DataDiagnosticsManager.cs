@@ -11,6 +11,7 @@ using BRINEMEX.DDM.Report;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.DDM;
 using BRINEMEX.Infrastructure.Interfaces;
+using Enums = BRINEMEX.Infrastructure.Enums;
 
 namespace BRINEMEX.DDM
 {

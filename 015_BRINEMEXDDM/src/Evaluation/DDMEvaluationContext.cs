@@ -189,13 +189,13 @@ namespace BRINEMEX.DDM.Evaluation
             switch (FromValType(type))
             {
                 case DDMExpressionReturnType.Boolean:
-                    val = ConvertToBooleanNull(value);
+                    val = Conversion.ConvertToBooleanNull(value);
                     break;
                 case DDMExpressionReturnType.Number:
-                    val = ConvertToDecimal(value);
+                    val = Conversion.ConvertToDecimal(value);
                     break;
                 case DDMExpressionReturnType.String:
-                    val = ConvertToString(value);
+                    val = Conversion.ConvertToString(value);
                     break;
                 default:
                     val = value;

@@ -234,9 +234,12 @@ namespace BRINEMEX.DDM.IO {
                     case "when":
                         Writer.WriteStartElement(element.Type);
                         WriteRelevance(element as ICheckRelevance);
-                        // A "when" is written with its value only; a body-form "when" loses its
-                        // children on output.
-                        Writer.WriteAttributeString("value", (element as When).Expression);
+                        // A value-form "when" is written with its value; a body-form "when" (in a
+                        // choose) with its children.
+                        if ((element as When).Expression != null) {
+                            Writer.WriteAttributeString("value", (element as When).Expression);
+                        }
+                        WriteElements(element as IDDMCompoundElement);
                         Writer.WriteEndElement();
                         break;
 
@@ -252,6 +255,8 @@ namespace BRINEMEX.DDM.IO {
                     case "then":
                     case "else":
                     case "ruleset":
+                    case "choose":
+                    case "otherwise":
                         Writer.WriteStartElement(element.Type);
                         WriteRelevance(element as ICheckRelevance);
                         WriteElements(element as IDDMCompoundElement);

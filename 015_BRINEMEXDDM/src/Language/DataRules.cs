@@ -50,12 +50,13 @@ namespace BRINEMEX.DDM.Language
 		public string Type => DDMName.dataRules;
 
 		/// <summary>
-		/// Gets a value indicating whether this instance is compiled.
+		/// Gets a value indicating whether this instance is compiled. Rules without elements (the
+		/// default rules) have nothing to compile.
 		/// </summary>
 		/// <value>
 		///   <c>true</c> if this instance is compiled; otherwise, <c>false</c>.
 		/// </value>
-		public bool IsCompiled => this._IsCompiled.HasValue && this._IsCompiled.Value;
+		public bool IsCompiled => this._IsCompiled ?? this._Elements.Count == 0;
 
 		/// <summary>
 		/// Compiles the specified context.
@@ -171,10 +172,22 @@ namespace BRINEMEX.DDM.Language
 		/// <param name="value">The value.</param>
 		protected void SetProperty(string name, string value)
 		{
-			// Blank values are ignored; no property is stored here, so TaxMode and Year come only
-			// from Compile.
+			// Blank or unparsable values are ignored; Compile later takes TaxMode and Year from
+			// its context.
 			if (string.IsNullOrWhiteSpace(value))
 				return;
+
+			switch (name)
+			{
+				case DDMName.taxMode:
+					if (Enum.TryParse(value, true, out TaxTypeEnum taxMode))
+						this.TaxMode = taxMode;
+					break;
+				case DDMName.taxYear:
+					if (TaxYear.TryParse(value, out TaxYear year))
+						this.Year = year;
+					break;
+			}
 		}
 
 		/// <summary>

@@ -84,6 +84,9 @@ namespace BRINEMEX.DDM.Language
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		readonly IList<IDDMElement> _Elements = new List<IDDMElement>();
+
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
+		readonly IList<IDDMVariable> _ExternalVariables = new List<IDDMVariable>();
 		public IDDMElementBuilder<Otherwise> SetProperties(IEnumerable<KeyValuePair<string, string>> properties)
 		{
 			return this;

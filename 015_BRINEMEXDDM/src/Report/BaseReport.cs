@@ -14,7 +14,7 @@ namespace BRINEMEX.DDM.Report
     /// Base for the report builders; the report is itself a structure item, so it also implements
     /// the structure interface with fixed, empty or throwing members.
     /// </summary>
-    abstract class BaseReport : IDDMReport
+    abstract class BaseReport : IDDMReport, IDDMReportBuilder
     {
         public abstract IEnumerable<IDisplayableDiagnostic> Diagnostics { get; }
         public abstract IEnumerable<IStructureItem> Children { get; }
@@ -202,8 +202,8 @@ namespace BRINEMEX.DDM.Report
                 using (var enumerator = Diagnostics.GetEnumerator())
                     while ((canCalc || canFile) && enumerator.MoveNext())
                     {
-                        canCalc &= !IsDiagnosticBlockingCalc(enumerator.Current.Type);
-                        canFile &= !IsDiagnosticBlockingElectronicFiling(enumerator.Current.Type);
+                        canCalc &= !BRINEMEX.Utilities.Tools.DataDiagnosticsManagerHelpers.IsDiagnosticBlockingCalc(enumerator.Current.Type);
+                        canFile &= !BRINEMEX.Utilities.Tools.DataDiagnosticsManagerHelpers.IsDiagnosticBlockingElectronicFiling(enumerator.Current.Type);
                     }
             }
             CanCalc = canCalc;

@@ -23,7 +23,7 @@ namespace BRINEMEX.DDM.Report
                 AddValue(value);
                 // Only the first message value sets the title; later message values are kept as
                 // values but do not replace it.
-                if (Title == null && value.Input == InputSetsEnum.IsMessage)
+                if (Title == null && value.Input == MessageValueItem.MessageInput)
                     Title = value.ObjectString;
             }
             Type = GetDiagnosticType(item);

@@ -4,7 +4,6 @@ using System.Linq;
 using BRINEMEX.Infrastructure.DDM;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
-using BRINEMEX.Utilities.Extensions;
 
 namespace BRINEMEX.DDM.Evaluation.Diagnostics
 {

@@ -341,7 +341,7 @@ namespace BRINEMEX.DDM.Evaluation.Functions
         {
             // Results are rounded to 4 decimals, with midpoints away from zero. For example,
             // 2.00005 becomes 2.0001 and -2.00005 becomes -2.0001.
-            return Math.Round(d, 4, MidpointRounding.AwayFromZero);
+            return System.Math.Round(d, 4, MidpointRounding.AwayFromZero);
         }
 
         protected static double? _RoundIfValue(double? nullable)

@@ -30,13 +30,13 @@ namespace BRINEMEX.DDM.Evaluation.Functions.Debug
                 // Node sets are traced as their node values joined by commas.
                 if (arg0.Count > 0)
                 {
-                    result = String.Join(ARG_SEP, arg0.OfType<XPathNavigator>().Select(x => { return x.Value; }));
+                    result = System.String.Join(ARG_SEP, arg0.OfType<XPathNavigator>().Select(x => { return x.Value; }));
                 }
             }
             else if (args != null)
             {
                 // Other values go through ToString, with null shown as the placeholder.
-                result = String.Join(ARG_SEP, args.Select(x => { return (x == null) ? NULL : x.ToString(); }));
+                result = System.String.Join(ARG_SEP, args.Select(x => { return (x == null) ? NULL : x.ToString(); }));
             }
 
             DataDiagnosticsManager.Trace.WriteInformation(result);

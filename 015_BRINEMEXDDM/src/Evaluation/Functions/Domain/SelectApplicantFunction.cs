@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Xsl;
 using System.Xml.XPath;
-using BRINEMEX.DDM.Objects;
-using BRINEMEX.Utilities.Linq;
 using BRINEMEX.Infrastructure.DDM;
 
 namespace BRINEMEX.DDM.Evaluation.Functions.Domain

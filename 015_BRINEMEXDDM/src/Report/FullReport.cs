@@ -1,0 +1,20 @@
+using BRINEMEX.Infrastructure.DDM;
+
+namespace BRINEMEX.DDM.Report
+{
+    /// <summary>
+    /// Message report: one section whose children are an element per applicant (with its name from
+    /// the applicant selector) holding that applicant's messages, bad news first.
+    /// </summary>
+    internal class FullReport : ReportSection
+    {
+        internal FullReport(IDDMReportContext ddmContext)
+            : base("Messages", "Message", ddmContext)
+        {
+            if (ddmContext != null)
+                SetLanguage(ddmContext.Language);
+            SetApplicantSelector(null);
+            SetDescriptorSelector(null);
+        }
+    }
+}
