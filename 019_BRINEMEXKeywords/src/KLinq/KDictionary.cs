@@ -864,9 +864,9 @@ namespace BRINEMEX.Keywords.KLinq
             internal String ToDictionaryFileName()
             {
                 // Only the last two digits of the year are used, zero-padded, for example 2007
-                // becomes "07". The language is its first letter, which matches the E/F suffix the
-                // regex accepts.
-                return String.Format(_SysFileFormat, (Int32)this.TaxMode, (Int16)this.Year % 100, this.Language.ToString()[0]);
+                // becomes "07". The language is its first letter, upper case (the enum's name may
+                // be "en" or "English"), which matches the E/F suffix the regex accepts.
+                return String.Format(_SysFileFormat, (Int32)this.TaxMode, (Int16)this.Year % 100, Char.ToUpperInvariant(this.Language.ToString()[0]));
             }
 
             public TaxTypeEnum TaxMode { get; private set; }
