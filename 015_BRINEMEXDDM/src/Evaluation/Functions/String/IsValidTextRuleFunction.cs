@@ -81,7 +81,7 @@ namespace BRINEMEX.DDM.Evaluation.Functions.String
                 return -1;
             // The prefix rule is checked only after the check digit passes: the first two digits
             // must be equal and must be 1, 2 or 3.
-            if ((line[0] != line[1]) || !line.StartsWithAny('1', '2', '3'))
+            if ((line[0] != line[1]) || !line.StartsWithAny(new[] { '1', '2', '3' }))
                 return -3;
             return 0;
         }

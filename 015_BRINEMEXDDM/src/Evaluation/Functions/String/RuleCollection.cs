@@ -84,7 +84,7 @@ namespace BRINEMEX.DDM.Evaluation.Functions.String
                 // Null input is not guarded here. Only leading spaces are trimmed and all dashes
                 // are removed before the length check.
                 line = line.TrimStart(' ');
-                line = line.RemoveAll('-');
+                line = line.RemoveAll(new[] { '-' });
                 if (line.Length != 9 && line.Length != 10)
                 {
                     return ValidRuleErrorCode.WrongLength;
