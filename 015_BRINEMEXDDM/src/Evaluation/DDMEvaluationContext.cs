@@ -211,8 +211,7 @@ namespace BRINEMEX.DDM.Evaluation
             {
                 case ValType.BOOL: return DDMExpressionReturnType.Boolean;
                 case ValType.INT:
-                case ValType.DEC:
-                case ValType.MONEY:
+                case ValType.Currency:
                 case ValType.LONG:
                     return DDMExpressionReturnType.Number;
                 case ValType.STR:
