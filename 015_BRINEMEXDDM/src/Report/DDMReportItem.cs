@@ -14,7 +14,11 @@ namespace BRINEMEX.DDM.Report
     [DebuggerDisplay("[{DescriptorID,nq}] {ApplicantID,nq} {Title}")]
     class DDMReportItem : BaseReportItem
     {
-        protected DDMReportItem(IDisplayableDiagnostic diagnostic, string itemId, short instance) : base(IDT.FromSingle(Enums.IdentifierType.PART, Enums.PartType.none, Enums.PartKey.none, itemId, instance: instance))
+        /// <summary>
+        /// The item carries its template's identifier (TemplateReportItem) with its own instance,
+        /// so the report can file it under that template.
+        /// </summary>
+        protected DDMReportItem(IDisplayableDiagnostic diagnostic, string itemId, short instance) : base(IDT.FromSingle(Enums.IdentifierType.Report, Enums.PartType.Section, Enums.PartKey.Title, itemId, instance: instance))
         {
             if (diagnostic == null) throw new ArgumentNullException();
             ApplicantID = diagnostic.ApplicantID;
