@@ -25,8 +25,9 @@ namespace BRINEMEX.DDM.Report
 			: base(IDT.FromSingle(IdentifierType.Report, PartType.Section, PartKey.Title, itemId, 0))
 		{
 			// The template sits at instance 0 of the item id; the clones it creates are numbered
-			// from 1 upward.
+			// from 1 upward. It displays no diagnostic, so its type is None (0 is Error).
 			this.Template = true;
+			this.Type = DiagnosticType.None;
 			this.ItemId = itemId;
 		}
 
