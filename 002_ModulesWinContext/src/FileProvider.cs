@@ -364,6 +364,7 @@ namespace Modules.WinContext
                      if (!(ex is BadPasswordException)) {
                         throw ex;
                      }
+                     status = BrinemexErrorCodes.IncorrectPassword;
                      // Fallback for filings from 2016 on that were written with the pre-2016
                      // options. It is tried only when no user password is set, and success reports
                      // FilingHasOldPassword so the caller can upgrade the file.
@@ -386,7 +387,7 @@ namespace Modules.WinContext
             }
 
             // FilingXML stays null when "brinemex.bin" is missing or could not be read, and the result
-            // then reports FilingIsEmpty.
+            // then reports FilingIsEmpty, or IncorrectPassword when the password did not open it.
             if (FilingXML != null) {
                this.FilingID = Guid.Parse(FilingXML.Element("Filing").Attribute("id").Value);
 
@@ -400,7 +401,7 @@ namespace Modules.WinContext
 
                this.TaxType = (TaxTypeEnum)Enum.Parse(typeof(TaxTypeEnum), FilingXML.Element("Filing").Attribute("type").Value);
             }
-            else
+            else if (status != BrinemexErrorCodes.IncorrectPassword)
                status = BrinemexErrorCodes.FilingIsEmpty;
          }
          catch (Exception) { }

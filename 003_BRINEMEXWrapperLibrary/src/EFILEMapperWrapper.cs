@@ -4,7 +4,8 @@ using BRINEMEXWrapperLibrary.Configuration;
 using BRINEMEXWrapperLibrary.Infrastructure;
 using BRINEMEXWrapperLibrary.Models;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
+using IPrintQueueParagraphData = Modules.TX.Map.EFILE.Infrastructure.IPrintQueueParagraphData;
 
 namespace BRINEMEXWrapperLibrary
 {

@@ -11,7 +11,7 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Xsl;
 
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 using BRINEMEX;
 using BRINEMEX.Infrastructure;

@@ -16,8 +16,8 @@ namespace BRINEMEXWrapperLibrary
     {
         public static xReturnData GetReturnData(byte[] printQueue, TaxTypeEnum taxType)
         {
-            // keepNulls keeps empty entries, so positions in the converted data stay intact.
-            var returnData = PrintQueuePort.ConvertToCalcData(printQueue, taxType, keepNulls: true);
+            // The pages are read as well as the header globals.
+            var returnData = PrintQueuePort.ConvertToCalcData(printQueue, taxType, hasTaxReturn: true);
             return returnData;
         }
 

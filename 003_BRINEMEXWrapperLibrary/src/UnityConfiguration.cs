@@ -1,8 +1,8 @@
 using System;
 using System.Diagnostics;
 using DataProvider;
-using Microsoft.Practices.ServiceLocation;
-using Microsoft.Practices.Unity;
+using CommonServiceLocator;
+using Unity;
 using BRINEMEX.Factory.Source.Internal;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Configuration;

@@ -169,9 +169,10 @@ namespace Modules.WinContext.Secure
             return HashKeys.HashPassword(strCIN, sIce, HashAlgorithm.Create("SHA256"));
         }
         #endregion
-        public static BrinemexErrorCodes Reference(string k, ref string s, ref int n, short t, ref bool f, ref bool p, ref bool e)
+        public static BrinemexErrorCodes Reference(string k, out string s, out int n, short t, out bool f, out bool p, out bool e)
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            s = ""; n = 0; f = false; p = false; e = false;
 
             // The key must be exactly 16 characters; anything else returns ParameterError without
             // the native call.

@@ -2,9 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using BRINEMEX.Infrastructure;
-using BRINEMEX.Infrastructure.FactoryImp;
 using BRINEMEX.Infrastructure.Keywords;
-using BRINEMEX.IO.Providers;
 using BRINEMEX.Utilities.Tools;
 using BRINEMEXWrapperLibrary.PInvoke;
 

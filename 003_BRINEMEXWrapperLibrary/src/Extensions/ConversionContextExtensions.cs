@@ -53,7 +53,7 @@ namespace BRINEMEXWrapperLibrary.Extensions
         }
         public static TaxTypeEnum GetTaxType(this ConversionContext context)
         {
-            return context["TaxType"];
+            return (TaxTypeEnum)context["TaxType"];
         }
         /// <summary>
         /// The mode byte is cast directly to TaxTypeEnum, so it must hold a valid enum value. The

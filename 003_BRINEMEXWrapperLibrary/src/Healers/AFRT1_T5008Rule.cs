@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
 using BRINEMEX.IO;
@@ -44,7 +44,7 @@ namespace BRINEMEXWrapperLibrary.Healers {
 
 			// The stream is rewound before loading because earlier readers may have left its
 			// position at the end.
-			using (source.UnderlyingStream.Rewind()) {
+			using (StreamBookmark.Rewind(source.UnderlyingStream)) {
 				var doc = XDocument.Load(source.UnderlyingStream);
 
 				// The buffer size is mandatory; a missing value aborts the rule instead of
@@ -82,7 +82,7 @@ namespace BRINEMEXWrapperLibrary.Healers {
 							IDataConverter<IFileProviderEx, PortableFile> t5008Con = con.GetConverter<IFileProviderEx, PortableFile>(conversionContextClone);
 
 							if (t5008Con != null) {
-								PortableFile t5008 = t5008Con.Convert(source: source, conversionContext: conversionContextClone);
+								PortableFile t5008 = t5008Con.Convert(source: source, destination: null, context: conversionContextClone);
 
 								if (t5008 != null) {
 									// Populate destination filename inputs

@@ -79,7 +79,7 @@ namespace BRINEMEXWrapperLibrary.Healers {
 						// limit itself.
 						convContext[nameof(ConfigValues.MaxReleve18)] = 0;
 
-						PortableFile rl18 = convFactory.ConvertDirectly<IFileProviderEx, PortableFile>(source: source, conversionContext: convContext);
+						PortableFile rl18 = convFactory.ConvertDirectly<IFileProviderEx, PortableFile>(source: source, destination: null, context: convContext);
 						if (rl18 != null) {
 							// Populate destination filename inputs
 							XElement donInd = doc.Descendants().FirstOrDefault(x => x.Name.LocalName == "DonneesIndividuelles");

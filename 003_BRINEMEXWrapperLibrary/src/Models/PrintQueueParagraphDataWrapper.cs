@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using Modules.TX.Map.EFILE.Infrastructure;
 using BRINEMEXWrapperLibrary.Infrastructure;
+using IPrintQueueParagraphData = Modules.TX.Map.EFILE.Infrastructure.IPrintQueueParagraphData;
 
 namespace BRINEMEXWrapperLibrary.Models
 {
