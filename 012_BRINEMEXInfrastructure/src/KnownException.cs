@@ -14,10 +14,10 @@ namespace BRINEMEX.Infrastructure
 
         /// <summary>
         /// Message precedence: explicit message, then "Client.&lt;Name&gt;" resource, then
-        /// "Exceptions.&lt;Name&gt;" resource. If no provider is set, all lookups give null and the
+        /// "ServerErrors.&lt;Name&gt;", then "ErrorStrings.&lt;Name&gt;" resource. If no provider is set, all lookups give null and the
         /// base Exception supplies its default message.
         /// </summary>
-        public KnownException(ExceptionCode exc, String message = null) : base(message ?? Resolver.Get("Client." + exc.Name) ?? Resolver.Get("Exceptions." + exc.Name))
+        public KnownException(ExceptionCode exc, String message = null) : base(message ?? Resolver.Get("Client." + exc.Name) ?? Resolver.Get("ServerErrors." + exc.Name) ?? Resolver.Get("ErrorStrings." + exc.Name))
         {
             code = exc.Code;
             name = exc.Name;
@@ -28,7 +28,7 @@ namespace BRINEMEX.Infrastructure
         /// Same message fallback chain as the ExceptionCode overload, for codes not declared in
         /// ExceptionCodes.
         /// </summary>
-        public KnownException(Int32 code, String name, Byte severity, String message = null) : base(message ?? Resolver.Get("Client." + name) ?? Resolver.Get("Exceptions." + name))
+        public KnownException(Int32 code, String name, Byte severity, String message = null) : base(message ?? Resolver.Get("Client." + name) ?? Resolver.Get("ServerErrors." + name) ?? Resolver.Get("ErrorStrings." + name))
         {
             this.code = code;
             this.name = name;
