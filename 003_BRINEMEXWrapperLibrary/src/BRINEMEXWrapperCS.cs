@@ -67,6 +67,9 @@ namespace BRINEMEXWrapperLibrary
                             // provider; the file stays loaded until CloseFile is called with the
                             // filing ID.
                             xFilingData = DomainPort.CopyFilingData(filingData);
+                            // CloseFile finds the loaded file by its provider's ID, so that is the
+                            // filing ID handed back (the data source answers with the file's own).
+                            xFilingData.FilingID = fileProvider.ID;
                         }
                     }
                 }
@@ -101,6 +104,9 @@ namespace BRINEMEXWrapperLibrary
         public static IEnumerable<IBinaryRecord> ParseKeywordsExact(string sourceName, string text,
             IConversionContext context)
         {
+            // Like every entry point, this needs the start-up done.
+            Initializer.ThrowIfIncomplete();
+
             var records = new List<IBinaryRecord>();
 
             // Each call parses under a fresh GUID so that concurrent calls cannot collide on
@@ -135,6 +141,9 @@ namespace BRINEMEXWrapperLibrary
 
         public static string GetRawValue(string sourceName, string input, IConversionContext context)
         {
+            // Like every entry point, this needs the start-up done.
+            Initializer.ThrowIfIncomplete();
+
             string result = null;
 
             IFileProviderEx provider = ConversionCore.ParseExact(sourceName, Guid.NewGuid(), input, null);
@@ -159,6 +168,9 @@ namespace BRINEMEXWrapperLibrary
 
         public static bool PrepareBuffer(string sourceName, ref string text, int maxSize, IConversionContext context)
         {
+            // Like every entry point, this needs the start-up done.
+            Initializer.ThrowIfIncomplete();
+
             bool result = true;
 
             IDataHealerContext healContext = DataHealerFactory.SetupContext(context);
