@@ -25,9 +25,10 @@ namespace BRINEMEX.DDM.Report
 			: base(IDT.FromSingle(IdentifierType.Report, PartType.Section, PartKey.Title, itemId, 0))
 		{
 			// The template sits at instance 0 of the item id; the clones it creates are numbered
-			// from 1 upward. It displays no diagnostic, so its type is None (0 is Error).
+			// from 1 upward. It displays no diagnostic and must not block the report's statuses, so
+			// its type is Information (the default, 0, is Error).
 			this.Template = true;
-			this.Type = DiagnosticType.None;
+			this.Type = DiagnosticType.Information;
 			this.ItemId = itemId;
 		}
 
