@@ -189,13 +189,13 @@ namespace BRINEMEX.DDM.Evaluation
             switch (FromValType(type))
             {
                 case DDMExpressionReturnType.Boolean:
-                    val = ConvertToBooleanNull(value);
+                    val = Conversion.ConvertToBooleanNull(value);
                     break;
                 case DDMExpressionReturnType.Number:
-                    val = ConvertToDecimal(value);
+                    val = Conversion.ConvertToDecimal(value);
                     break;
                 case DDMExpressionReturnType.String:
-                    val = ConvertToString(value);
+                    val = Conversion.ConvertToString(value);
                     break;
                 default:
                     val = value;
@@ -211,8 +211,7 @@ namespace BRINEMEX.DDM.Evaluation
             {
                 case ValType.BOOL: return DDMExpressionReturnType.Boolean;
                 case ValType.INT:
-                case ValType.DEC:
-                case ValType.MONEY:
+                case ValType.Currency:
                 case ValType.LONG:
                     return DDMExpressionReturnType.Number;
                 case ValType.STR:
