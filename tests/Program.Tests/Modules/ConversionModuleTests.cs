@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BRINEMEX.Infrastructure;
+using BRINEMEX.Infrastructure.Enums;
+using BRINEMEX.Infrastructure.Interfaces;
+using BRINEMEX.Infrastructure.Interfaces.Providers;
+using BRINEMEX.IO;
+using BRINEMEX.IO.Conversions;
+using BRINEMEX.Portable;
+using BRINEMEX.Portable.Calc;
+using BRINEMEX.Infrastructure.Enums.Shared;
+using Modules.TX.Map.EFILE.Models;
+using Xunit;
+
+namespace Program.Tests.ConversionModules
+{
+    /// <summary>
+    /// L2, L4, L5 from the host's side: text parsed by source name (ConversionCore.ParseExact, as
+    /// 003's ParseKeywordsExact does), then converted by the module's named converter factory.
+    /// </summary>
+    public class ConversionModuleTests : IDisposable
+    {
+        public ConversionModuleTests() => ModuleHost.Ensure();
+
+        public void Dispose() => ModuleHost.DeletePackages();
+
+        private const string Amount = "<Amount>100.25</Amount>";
+
+        private static IFileProviderEx Parse(string source, string text)
+            => ConversionCore.ParseExact(source, Guid.NewGuid(), text);
+
+        private static List<IStructureData> Import(string source, IFileProviderEx provider, TaxTypeEnum type, short year)
+        {
+            var context = ModuleHost.Context(type, year);
+            return ModuleHost.Factory(source).GetConverter<IFileProviderEx, IEnumerable<IStructureData>>(context)
+                .Convert(provider, null, context).ToList();
+        }
+
+        private static string KeywordValue(IEnumerable<IStructureData> data, int keyword)
+            => data.Single(d => IDT.CompareIdentPart(d.GetID, PartKey.Keyword, keyword)).GetValues.Single().Value;
+
+        [Fact]
+        public void FenvalinReplyIsReadByTheYearOfItsNamespace()
+        {
+            ModuleHost.WriteImportPackage("T1-2023-FENVALIN.DT", "TDFT1CT-XF", "ObtenirDonneesFiscalesCitoyenGPResponse", Gp(2023));
+            // The reply's root may sit in a SOAP envelope, after stray text.
+            var provider = Parse("[TDFT1]", $"\uFEFF <?xml version='1.0'?><s:Envelope xmlns:s='http://schemas.xmlsoap.org/soap/envelope/'><s:Body>{GpReply(2023)}</s:Body></s:Envelope>");
+
+            Assert.Equal(2023, provider.TaxYear);
+            Assert.Equal("100.25", KeywordValue(Import("[TDFT1]", provider, TaxTypeEnum.T1, 2023), 12075));
+            // 2019 is below the minimum year set by the host and needs the native translator.
+            var old = Parse("[TDFT1]", GpReply(2019));
+            Assert.Throws<ConversionException>(() => Import("[TDFT1]", old, TaxTypeEnum.T1, 2019));
+            // A year outside the namespace table, or another source's file, is not loaded.
+            Assert.Throws<ConversionException>(() => Parse("[TDFT1]", GpReply(2016)));
+            Assert.Throws<ConversionException>(() => Parse("[TDFT1]", AfrT1(2023)));
+        }
+
+        [Fact]
+        public void FenvalinErrorReplyBecomesItsCodeAndMessage()
+        {
+            var data = Import("[TDFT1]", Parse("[TDFT1]", "Service indisponible|503"), TaxTypeEnum.T1, 2023);
+
+            Assert.Equal(2, data.Count);
+            Assert.Equal(Conversion.ConvertToString(true), data[0].GetValues.Single().Value);
+            Assert.Equal(new[] { "503", "Service indisponible" }, data[1].GetValues.Select(v => v.Value));
+            // Text without its code is no reply.
+            Assert.Throws<ConversionException>(() => Parse("[TDFT1]", "Service indisponible"));
+        }
+
+        [Fact]
+        public void AfrT1IsReadByTheYearOfItsNamespace()
+        {
+            ModuleHost.WriteImportPackage("T1-2023-AFR.DT", "AFRT1-XF", "IndividualIncomeTaxDataItem", "http://www.cra-arc.gc.ca/xmlns/tdd/2-8-0");
+            var provider = Parse("[AFRT1]", AfrT1(2023));
+
+            Assert.Equal(2023, provider.TaxYear);
+            Assert.Equal("100.25", KeywordValue(Import("[AFRT1]", provider, TaxTypeEnum.T1, 2023), 12075));
+            // 2019 (namespace 2-4-0) is below the host's minimum year.
+            Assert.Throws<NotImplementedException>(() => Import("[AFRT1]", Parse("[AFRT1]", AfrT1(2019)), TaxTypeEnum.T1, 2019));
+        }
+
+        [Fact]
+        public void AfrT2IsImportedAndSearchedByJsonPath()
+        {
+            ModuleHost.WriteImportPackage("T2-2023-AFR.DT", "AFRT2-XF", "CorporationTaxDataItem", AfrT2Namespace);
+            var provider = Parse("[AFRT2]", $"<CorporationTaxDataItem xmlns='{AfrT2Namespace}'>{Amount}</CorporationTaxDataItem>");
+            var importer = ConversionCore.GetPartialImporterExact("[AFRT2]");
+            var context = ModuleHost.Context(TaxTypeEnum.T2, 2023);
+
+            Assert.Equal(2023, provider.TaxYear);
+            Assert.Equal("100.25", KeywordValue(importer.Import(provider, ConversionContext.ConvertToImportContext(context)), 12075));
+            // GetRawValue: a JSON path into the intermediate XF form.
+            context["JSONPATH"] = "Amount";
+            Assert.Equal("100.25", ModuleHost.Factory("[AFRT2]").GetConverter<IFileProviderEx, string>(context).Convert(provider, null, context));
+            // Before 2020 there is no importer; after 2024 the year is refused.
+            var old = ConversionContext.ConvertToImportContext(ModuleHost.Context(TaxTypeEnum.T2, 2019));
+            Assert.Equal(ConversionErrorCode.ProviderIsNotSupported, Assert.Throws<ConversionException>(() => importer.Import(provider, old)).ErrorCode);
+            var late = ConversionContext.ConvertToImportContext(ModuleHost.Context(TaxTypeEnum.T2, 2025));
+            Assert.Equal(ConversionErrorCode.WrongData, Assert.Throws<ConversionException>(() => importer.Import(provider, late)).ErrorCode);
+        }
+
+        [Fact]
+        public void NoticeOfAssessmentUsesThe2022Package()
+        {
+            ModuleHost.WriteImportPackage("CorporationTax-2022-NOA.DT", "NOAT2-XF", "Correspondence", BusinessNumberNamespace);
+            var provider = Parse("[NOAT2]", $"<Correspondence xmlns='{BusinessNumberNamespace}'>{Amount}</Correspondence>");
+
+            Assert.Equal(2022, provider.TaxYear);
+            Assert.Equal("100.25", KeywordValue(Import("[NOAT2]", provider, TaxTypeEnum.T2, 2023), 12075));
+            // A notice in another namespace is not loaded.
+            Assert.Throws<ConversionException>(() => Parse("[NOAT2]", $"<Correspondence xmlns='{AfrT2Namespace}'/>"));
+        }
+
+        [Fact]
+        public void PrintQueueIsMappedToEfileXmlAndJson()
+        {
+            ModuleHost.WritePackage("T3-2023-EF.DT", new Dictionary<string, string>
+            {
+                ["XRD-XF"] = $"<c:xReturnData xmlns:c='http://schemas.datacontract.org/2004/07/BRINEMEX.Portable.Calc' xmlns:m='{ModuleHost.Map}' m:name='XRD-XF' m:template-for='XF'>"
+                    + "<c:Pages><c:xPage><c:Fields><c:xField><c:Value m:value-for='Amount'/></c:xField></c:Fields></c:xPage></c:Pages></c:xReturnData>",
+                ["XF-T3"] = $"<T3Return xmlns:m='{ModuleHost.Map}' m:name='XF-T3'><TotalIncome><m:value-of>Amount</m:value-of></TotalIncome></T3Return>",
+            });
+            var data = new xReturnData();
+            var page = new xPage { ID = "T3A", Instance = 1 };
+            page.Fields.Add(new xField { ID = 101, Code = CalcValueCode.Dollars, Value = 1234 });
+            data.Pages.Add(page);
+            var queue = PrintQueueData.Create(PrintQueuePort.ConvertToPrintQueue(data, TaxTypeEnum.T3));
+            var context = ModuleHost.Context(TaxTypeEnum.T3, 2023);
+            var factory = ModuleHost.Factory("[EFILET3]");
+
+            var xml = factory.GetConverter<PrintQueueData, EfileXmlData>(context).Convert(queue, null, context);
+            var json = factory.GetConverter<PrintQueueData, EfileJsonData>(context).Convert(queue, null, context);
+
+            Assert.Equal("1234", xml.Data.Root.Element("TotalIncome").Value);
+            Assert.Equal("1234", (string)json.Data["TotalIncome"]);
+            // An XF document is taken as it is; another document is refused.
+            var simplify = factory.GetConverter<string, SimplePrintQueueData>(context);
+            Assert.Equal("5", simplify.Convert("<XF><Amount>5</Amount></XF>", null, context).Data.Root.Element("Amount").Value);
+            Assert.Throws<NotImplementedException>(() => simplify.Convert("<T3Return/>", null, context));
+        }
+
+        private const string AfrT2Namespace = "http://www.cra-arc.gc.ca/xmlns/tdd/2-1-0";
+        private const string BusinessNumberNamespace = "http://www.cra-arc.gc.ca/xmlns/bn/1-0-0";
+
+        private static string Gp(int year) => $"http://wscitoyens.revenuquebec.ca/{year}/ObtenirDonnFiscalesCitGP";
+
+        private static string GpReply(int year)
+            => $"<ObtenirDonneesFiscalesCitoyenGPResponse xmlns='{Gp(year)}'>{Amount}</ObtenirDonneesFiscalesCitoyenGPResponse>";
+
+        private static string AfrT1(int year)
+            => $"<IndividualIncomeTaxDataItem xmlns='http://www.cra-arc.gc.ca/xmlns/tdd/2-{year - 2015}-0'><IndividualTaxpayerIdentifier/>{Amount}</IndividualIncomeTaxDataItem>";
+    }
+}
