@@ -6,8 +6,6 @@ using System.Threading;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
-using BRINEMEX.Infrastructure.Interfaces.Database;
-using BRINEMEX.Infrastructure.Interfaces.Domain;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
 using BRINEMEX.Portable.Domain;
 using BRINEMEX.Utilities;
@@ -93,7 +91,7 @@ namespace DataProvider
       {
          if (!fileHandlers.ContainsKey(filing))
          {
-            ExceptionReporter.ReportException(ExceptionSeverity.Critical, new Exception("FileProvider not loaded: " + filing), true);
+            ExceptionReporter.ReportException(1, new Exception("FileProvider not loaded: " + filing), true);
             return null;
          }
 

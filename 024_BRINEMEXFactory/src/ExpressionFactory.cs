@@ -28,7 +28,7 @@ namespace BRINEMEX.Factory
 
         public static IExpression CreateExpression(string id, string source, bool subscribe = true)
         {
-            if (source.IsNullOrEmpty())
+            if (String.IsNullOrEmpty(source))
                 return null;
             var p = CreateBlockExpression(source);
             return new ExpressionRoot(id, p, subscribe);

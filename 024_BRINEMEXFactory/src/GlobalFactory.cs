@@ -12,7 +12,7 @@ namespace BRINEMEX.Factory
         /// Builds a live global from a template item; a null value falls back to the item's own
         /// Val, while an empty string is kept as given.
         /// </summary>
-        public static IGlobalLive Create(IGlobalItem source, string value)
+        public static IGlobalLive Create(IGlobalItem source, string value = null)
         {
             return new GlobalLive(
                 source.Key, 

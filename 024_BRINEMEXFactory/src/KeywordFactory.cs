@@ -877,7 +877,7 @@ namespace BRINEMEX.Factory
                     var jurisdiction = default(TaxJurisdiction);
                     // Only value IDs that map to a jurisdiction receive these extra values. Every
                     // such value gets one copy per record.
-                    if (!DataUtility.TryAltIntToEnum(value.ID, ref jurisdiction)) { continue; }
+                    if (!DataUtility.TryAltIntToEnum(value.ID, out jurisdiction)) { continue; }
 
                     foreach (var data in allData)
                     {

@@ -562,7 +562,7 @@ namespace BRINEMEX.Factory
 
                // The key is the folder's contents hash. If that hash is not in indexTocBuilder,
                // the indexer throws.
-               if (toc != null) { indexTocBuilder[IDT.PrintVal(toc.ID, PartKey.XiglHash)].SetIdentifiers(new IdentNode[] { new IdentNode(setID, null) }); }
+               if (toc != null) { indexTocBuilder[IDT.PrintVal(toc.ID, PartKey.XiglHash)].SetIdentifiers(new List<IdentifierNode> { new IdentNode(setID, null) }); }
 
                //Good to go, now we're going to change the structure point.
                structure = item;

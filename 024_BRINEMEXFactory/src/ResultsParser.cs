@@ -98,7 +98,7 @@ namespace BRINEMEX.Factory
                     throw new ResultFormatException("Value element must specify an id.");
                 }
 
-                var vd = StructureFactory.AnyValueParam(EnumFormatter.ValueEnum(type), attfieldval.Value, type, dc, enabled, val);
+                var vd = StructureFactory.AnyValueParam(EnumFormatter.ValueEnum(type), attfieldval.Value, type, dc, enabled, val, null);
 
                 value.Add(vd);
             }

@@ -62,7 +62,7 @@ namespace BRINEMEX.Factory.Builders
             Completed = true;
         }
 
-        public void SetValidation(ValueValidationType type, object value, string desc, string param = null)
+        public void SetValidation(ValueValidationType type, object value, string desc = null, string param = null)
         {
             // Only entries with null relevance are replaced, so a rule of the same type scoped to
             // a relevance survives and the new one is added beside it.

@@ -128,7 +128,7 @@ namespace BRINEMEX.Factory.Builders
         /// beyond the first occurrence.  If not NULL, then the
         /// instance identifier will increment by one for each
         /// further occurrence.</param>
-        public void OpenSection(Identifier id, int? occurs = null)
+        public void OpenSection(Identifier id = null, int? occurs = null)
         {
             BuildSection section = new BuildSection();
             // A repeating section with no instance yet starts at instance 0; an identifier that
@@ -283,7 +283,7 @@ namespace BRINEMEX.Factory.Builders
         /// </summary>
         /// <param name="id">Fieldset identifier (no hints).</param>
         /// <param name="occurs">Max Fieldset occurrences.</param>
-        public void OpenFieldset(Identifier id, short? occurs, ushort? enumValue = null)
+        public void OpenFieldset(Identifier id = null, short? occurs = null, ushort? enumValue = null)
         {
             BuildFieldset fieldset = new BuildFieldset();
             // Same instance rule as OpenSection: a repeating fieldset without an instance gets
@@ -364,7 +364,7 @@ namespace BRINEMEX.Factory.Builders
         /// </summary>
         /// <param name="link">Link to help content.</param>
         /// <param name="style">Help subheading style.</param>
-        public void AddHelp(string link, string style)
+        public void AddHelp(string link, string style = null)
         {
             if (this.Fieldset == null) { throw new Exception("Cannot add help to null fieldset!"); }
             if (string.IsNullOrEmpty(link)) { return; }

@@ -100,7 +100,7 @@ namespace BRINEMEX.Factory.Builders
         /// Opens a child of the current node, merging into an existing child whose identifier
         /// matches by parts, and makes it the new current node.
         /// </summary>
-        public void OpenStructure(Identifier id, short? occurs, IRelevance relevance, IEnumerable<IValueLive> values, IEnumerable<IExpression> expressions, IEnumerable<IValidationProperty> rules = null)
+        public void OpenStructure(Identifier id, short? occurs, IRelevance relevance = null, IEnumerable<IValueLive> values = null, IEnumerable<IExpression> expressions = null, IEnumerable<IValidationProperty> rules = null)
         {
             var parent = this.Pointer;
             var child = parent.Children.FirstOrDefault(q =>

@@ -5,7 +5,6 @@ using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Utilities.Tools;
-using BRINEMEX.Utilities.XmlTools.Forms;
 using BRINEMEX.Factory.Objects;
 
 namespace BRINEMEX.Factory.Builders

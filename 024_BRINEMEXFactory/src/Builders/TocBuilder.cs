@@ -103,7 +103,7 @@ namespace BRINEMEX.Factory.Builders
             }
         }
 
-        public void OpenNode(Identifier id, TocType type, string page, short? occurs, IEnumerable<IExpression> expressions = null)
+        public void OpenNode(Identifier id, TocType type, string page = null, short? occurs = null, IEnumerable<IExpression> expressions = null)
         {
             CreateNode(this.Pointer, id, type, page, occurs, expressions);
         }

@@ -125,7 +125,10 @@ namespace BRINEMEX.Factory.Helpers
             return new TocItem(
                 id,
                 type,
-                ++index);
+                ++index,
+                null,
+                null,
+                null);
         }
 
         /// <summary>
@@ -369,7 +372,7 @@ namespace BRINEMEX.Factory.Helpers
                 case InputType.AA:
                 case InputType.BB:
                 case InputType.CC:
-                    builder.AddItem(source.Input, source.ObjectString);
+                    builder.AddItem(source.Input, source.ObjectString, null);
                     break;
                 default:
                     builder.AddInput(source.ID, source.ID);

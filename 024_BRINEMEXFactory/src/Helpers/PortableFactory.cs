@@ -8,7 +8,6 @@ namespace BRINEMEX.Factory.Helpers
 	using BRINEMEX.Infrastructure.Enums;
 	using BRINEMEX.Infrastructure.Interfaces;
 	using BRINEMEX.Infrastructure.Keywords;
-	using BRINEMEX.Utilities.Serialization;
 
 	/// <summary>
 	/// Turns stored portable records into live items, values and validations, preserving source

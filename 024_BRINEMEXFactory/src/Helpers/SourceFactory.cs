@@ -11,14 +11,11 @@ using BRINEMEX.Factory.Source.Internal;
 using BRINEMEX.Infrastructure;
 
 using BRINEMEX.Utilities;
-using BRINEMEX.Utilities.Model;
-using BRINEMEX.Utilities.XML;
 using BRINEMEX.Utilities.Tools;
 
 using BRINEMEX.Infrastructure.Keywords;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.DDM;
-using BRINEMEX.Infrastructure.Qualities;
 using BRINEMEX.Infrastructure.Interfaces;
 
 #pragma warning disable 1591

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
-using BRINEMEX.Infrastructure.Exceptions;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Utilities;
 using Verifier = BRINEMEX.Utilities.ExceptionReporter;

@@ -14,7 +14,7 @@ namespace BRINEMEX.Factory.Objects
         private readonly string text;
         private readonly IEnumerable<IOption> contents;
 
-        public EnumOption(uint? value, string text, IEnumerable<IOption> contents)
+        public EnumOption(uint? value, string text, IEnumerable<IOption> contents = null)
         {
             this.value = value;
             this.text = text;

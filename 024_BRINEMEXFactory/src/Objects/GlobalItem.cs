@@ -45,7 +45,7 @@ namespace BRINEMEX.Factory.Objects
         private readonly IExpression expression;
         private string val;
 
-        public GlobalLive(string key, string value, bool shared, ValType type, IExpression expression)
+        public GlobalLive(string key, string value = null, bool shared = false, ValType type = ValType.String, IExpression expression = null)
         {
             this.key = key;
             val = value;

@@ -12,7 +12,7 @@ namespace BRINEMEX.Factory.Objects
         private readonly string page;
         private readonly IRelevance relevance;
 
-        public PageLink(string page, IRelevance rel)
+        public PageLink(string page, IRelevance rel = null)
         {
             this.page = page;
             this.relevance = rel ?? EmptyRLC.Instance;

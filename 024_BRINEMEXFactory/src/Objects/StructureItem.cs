@@ -23,8 +23,8 @@ namespace BRINEMEX.Factory.Objects
         private readonly IValidationProperty[] rules;
 
         internal StructureItem(Identifier _id, short? _maxOccurs, IRelevance _relevance, 
-            IEnumerable<IStructureItem> _children, IEnumerable<IValueItem> _values,
-            IEnumerable<IExpression> _expressions, IEnumerable<IValidationProperty> _rules)
+            IEnumerable<IStructureItem> _children, IEnumerable<IValueItem> _values = null,
+            IEnumerable<IExpression> _expressions = null, IEnumerable<IValidationProperty> _rules = null)
         {
             this.id = _id;
             this.maxOccurs = _maxOccurs;

@@ -18,8 +18,8 @@ namespace BRINEMEX.Factory.Objects {
         /// lookups and filters never meet null.
         /// </summary>
         public StructureLive(
-            Identifier _id,
-            short? _maxOccurs,
+            Identifier _id = null,
+            short? _maxOccurs = null,
             IRelevance _relevance = null,
             IEnumerable<IValueLive> _values = null,
             IEnumerable<IExpression> _expressions = null,

@@ -13,7 +13,7 @@ namespace BRINEMEX.Factory.Objects {
     class TocLive : ITocLive {
         #region Constructors
 
-        public TocLive(Identifier id, TocType type, short index, short? maxOccurs, string page, IEnumerable<IExpression> expressions = null) {
+        public TocLive(Identifier id = null, TocType type = default(TocType), short index = 0, short? maxOccurs = null, string page = null, IEnumerable<IExpression> expressions = null) {
             this.id = id;            this.type = type;
             this.Template = false;            this.Index = index;            this.MaxOccurs = maxOccurs;            this.Page = page;
             this.Label = null;            this.Tooltip = null;            this.Value = null;            this.IsRelevant = true;            this.IsVisible = true;            this.IsEnabled = true;

@@ -117,7 +117,7 @@ namespace BRINEMEX.Factory.Source
                 }
 
                 // Fields carry target paths rather than child nodes.
-                n = new IdentNode(IDT.FromSingle(IdentifierType.FormID, PartType.ID, PartKey.Field, int.Parse(id)), targets: children);
+                n = new IdentNode(IDT.FromSingle(IdentifierType.FormID, PartType.ID, PartKey.Field, int.Parse(id)), null, targets: children);
 
                 // assume no sub-level
             }

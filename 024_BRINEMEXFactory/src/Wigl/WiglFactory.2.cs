@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using System.Reflection;
 
 using BRINEMEX.Infrastructure;
-using BRINEMEX.Infrastructure.Exceptions;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Library;

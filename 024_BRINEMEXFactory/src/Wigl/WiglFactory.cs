@@ -7,18 +7,13 @@ using System.Xml.Linq;
 using System.Data;
 
 using BRINEMEX.Infrastructure;
-using BRINEMEX.Infrastructure.Exceptions;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Library;
 
-using BRINEMEX.Infrastructure.Context;
 
-using BRINEMEX.Infrastructure.DataMaps.Enums;
 using BRINEMEX.Utilities.Tools;
 
-using BRINEMEX.Keywords.LibraryData;
-using BRINEMEX.Keywords.Processing;
 
 using BRINEMEX.Factory.Objects;
 using BRINEMEX.Factory.Builders;
@@ -303,7 +298,7 @@ namespace BRINEMEX.Factory.Wigl
             {
                 // The English pass creates the page builders. The French pass below reuses them,
                 // so both languages share one Data structure and only add their own layout.
-                foreach (var page1 in english.GetAllPages())
+                foreach (var page1 in english.GetAllPages(false))
                 {
                     wiglpagename = page1.Key;
 
@@ -356,7 +351,7 @@ namespace BRINEMEX.Factory.Wigl
                                                                 LanguageEnum.Default,
                    	                                            ub1Name+".dtf"))))
             {
-                foreach (var page2 in french.GetAllPages())
+                foreach (var page2 in french.GetAllPages(false))
                 {
                     wiglpagename = page2.Key;
 

@@ -300,7 +300,7 @@ namespace BRINEMEX.Factory.Xigl
 
                 // Repeatable items (with maxOccurs) get an identifier carrying instance 0; other
                 // items get none.
-                TocLive item = new TocLive(ID: IDT.FromSingle(IdentifierType.ReferenceDictionary, PartType.Fact, PartKey.ID, id, maxOccurs.HasValue ? (short?)0 : default(short?)), type: type, occurs: 0, maxOccurs: maxOccurs, label: null, tooltip: null);
+                TocLive item = new TocLive(id: IDT.FromSingle(IdentifierType.ReferenceDictionary, PartType.Fact, PartKey.ID, id, maxOccurs.HasValue ? (short?)0 : default(short?)), type: type, index: 0, maxOccurs: maxOccurs);
 
                 // Only the first maxOccurs seen for an id is kept; AppendSourceFolder later looks
                 // it up by file name.

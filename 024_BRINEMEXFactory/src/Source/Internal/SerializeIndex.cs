@@ -636,6 +636,13 @@ namespace BRINEMEX.Factory.Source.Internal
                 XmlFormatter.DoubleValue(xml.Attribute(attWidth)),
                 XmlFormatter.DoubleValue(xml.Attribute(attHeight)));
         }
+
+        private static IEnumerable<LayoutStyle> DeserializeClasses(XAttribute xml)
+        {
+            // The counterpart of AddClasses: no attribute reads as no style list.
+            if (xml == null || String.IsNullOrEmpty(xml.Value)) return null;
+            return xml.Value.Split(chrClass).Select(c => (LayoutStyle)Enum.Parse(typeof(LayoutStyle), c)).ToList();
+        }
         #endregion
 
         #region "Items"

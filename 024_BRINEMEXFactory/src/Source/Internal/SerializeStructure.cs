@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using BRINEMEX.Infrastructure;
-using BRINEMEX.Infrastructure.Descriptors;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Factory.Objects;
@@ -212,7 +211,7 @@ namespace BRINEMEX.Factory.Source.Internal
             // Occurs
             short? maxOccurs = XmlFormatter.ShortValue(x.Attribute(attOccurs));
             // Relevance
-            IRelevanceRule rel = XmlFormatter.RelevanceValue(x.Attribute(attRelIncludes), x.Attribute(attRelExcludes));
+            IRelevance rel = XmlFormatter.RelevanceValue(x.Attribute(attRelIncludes), x.Attribute(attRelExcludes));
 
             IEnumerable<IStructureItem> children = DeserializeStructures(x.Elements(xmlStructure));
             IEnumerable<IValueItem> values = DeserializeValues(x.Elements(xmlValue));
@@ -267,13 +266,13 @@ namespace BRINEMEX.Factory.Source.Internal
                 // InvalidCastException. A ValType not listed here is dropped with no error.
                 switch (type)
                 {
-                    case ValType.Boolean: values.Add(new ValueBoolean(id, input, enb, vis, value: (bool?)value, rules: rules)); break;
-                    case ValType.Date: values.Add(new ValueDate(id, input, enb, vis, value: (DateTime?)value, rules: rules)); break;
-                    case ValType.Decimal: values.Add(new ValueDecimal(id, input, enb, vis, value: (decimal?)value, rules: rules)); break;
-                    case ValType.Float: values.Add(new ValueFloat(id, input, enb, vis, value: (double?)value, rules: rules)); break;
-                    case ValType.Integer: values.Add(new ValueInteger(id, input, enb, vis, value: (int?)value, rules: rules)); break;
-                    case ValType.Enumeration: values.Add(new ValueEnum(id, input, enb, vis, value: (ushort?)value, rules: rules)); break;
-                    case ValType.Keyword: values.Add(new ValueString(id, input, enb, vis, value: (string)value, rules: rules)); break;
+                    case ValType.Boolean: values.Add(new ValueBoolean(id, input, enb, vis, value: (bool?)value, validation: rules)); break;
+                    case ValType.Date: values.Add(new ValueDate(id, input, enb, vis, value: (DateTime?)value, validation: rules)); break;
+                    case ValType.Decimal: values.Add(new ValueDecimal(id, input, enb, vis, value: (decimal?)value, validation: rules)); break;
+                    case ValType.Float: values.Add(new ValueFloat(id, input, enb, vis, value: (double?)value, validation: rules)); break;
+                    case ValType.Integer: values.Add(new ValueInteger(id, input, enb, vis, value: (int?)value, validation: rules)); break;
+                    case ValType.Enumeration: values.Add(new ValueEnum(id, input, enb, vis, value: (ushort?)value, validation: rules)); break;
+                    case ValType.Keyword: values.Add(new ValueString(id, input, enb, vis, value: (string)value, validation: rules)); break;
                 }
             }
             return values;

@@ -135,7 +135,7 @@ namespace BRINEMEX.Factory.Source.Vrgl
 
                 var globals = new List<IGlobalItem>();
                 var toc = new TocLive();
-                var structure = new StructureLive(setStructure: CreateStructure(keys));
+                var structure = new StructureLive(_children: CreateStructure(keys));
 
                 // Every StructureKey value gets a root node. Keys the keyword structure already
                 // provides are skipped, so none is added twice.
@@ -150,14 +150,14 @@ namespace BRINEMEX.Factory.Source.Vrgl
 
                         structure.AddChild(new StructureItem(
                             IDT.FromSingle(IdentifierType.Structure, PartType.Field, PartKey.Structure, (int)key),
-                            relevance: relevance,
-                            children: Enumerable.Empty<IStructureItem>()));
+                            null, relevance,
+                            Enumerable.Empty<IStructureItem>()));
                     }
                 }
 
                 structure.AddChild(new StructureItem(
                             IDT.FromSingle(IdentifierType.Structure, PartType.Type, PartKey.Source, "form"),
-                            children: Enumerable.Empty<IStructureItem>()));
+                            null, null, Enumerable.Empty<IStructureItem>()));
 
                 CreateTocAndPages(keys, structure.Children, new TocBuilder(this.indexTocBuilder, toc), this.pageIndex, context);
 
@@ -373,14 +373,14 @@ namespace BRINEMEX.Factory.Source.Vrgl
             build.Add(new GlobalLive("name"));
             build.Add(new GlobalLive("identifier"));
             build.Add(new GlobalLive("date"));
-            build.Add(new GlobalLive("app", dynamic: true, type: ValType.Integer));
-            build.Add(new GlobalLive("lic", dynamic: true, type: ValType.Integer));
-            build.Add(new GlobalLive("lang", dynamic: true, type: ValType.Integer));
-            build.Add(new GlobalLive("ver", dynamic: true, type: ValType.Integer));
-            build.Add(new GlobalLive("nf_ok", "true", dynamic: true, type: ValType.Bool));
-            build.Add(new GlobalLive("debug", "true", dynamic: true, type: ValType.Bool));
-            build.Add(new GlobalLive("online", "true", dynamic: true, type: ValType.Bool));
-            build.Add(new GlobalLive("systime", dynamic: true, type: ValType.Date));
+            build.Add(new GlobalLive("app", shared: true, type: ValType.Integer));
+            build.Add(new GlobalLive("lic", shared: true, type: ValType.Integer));
+            build.Add(new GlobalLive("lang", shared: true, type: ValType.Integer));
+            build.Add(new GlobalLive("ver", shared: true, type: ValType.Integer));
+            build.Add(new GlobalLive("nf_ok", "true", shared: true, type: ValType.Bool));
+            build.Add(new GlobalLive("debug", "true", shared: true, type: ValType.Bool));
+            build.Add(new GlobalLive("online", "true", shared: true, type: ValType.Bool));
+            build.Add(new GlobalLive("systime", shared: true, type: ValType.Date));
             build.Add(new GlobalLive("carried", "false", true, ValType.Bool));
 
             return build;
@@ -913,7 +913,7 @@ namespace BRINEMEX.Factory.Source.Vrgl
 
                 // The item is opened and closed at once, so it is a leaf that holds only values,
                 // expressions and rules.
-                structureBuilder.OpenStructure(kwID, maxOccurs, kwRelevance, namedBehaviours: StructureFactory.CopyValuesLive(validInput), expressions: expressions, rules: allRules);
+                structureBuilder.OpenStructure(kwID, maxOccurs, kwRelevance, values: StructureFactory.CopyValuesLive(validInput), expressions: expressions, rules: allRules);
                 structureBuilder.CloseStructure();
             }
         }
