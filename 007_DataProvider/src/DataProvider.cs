@@ -168,7 +168,8 @@ namespace DataProvider
       {
          var file = GetProvider(request.FilingID);
 
-         if ((file.FilingID == Guid.Empty) && (file.FilingXML == null))
+         // An unknown filing ID has no provider and reads as no filing.
+         if (file == null || ((file.FilingID == Guid.Empty) && (file.FilingXML == null)))
             return null;
 
          xFiling filingData = new xFiling();

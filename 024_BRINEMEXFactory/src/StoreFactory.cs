@@ -80,10 +80,10 @@ namespace BRINEMEX.Factory
                         // callers always get an object and the pair is still cached and never
                         // retried.
                         store = ContentData.OpenContentData(type, year) ?? new LibraryStoreNull(type, year);
-                        // The "as" cast yields null when the store is a LibraryStoreNull, so DDM
-                        // content is loaded with a null store in that case; a null build path
-                        // means no build output folder.
-                        DDMFactory.LoadDDMContent(store as LibraryStore, null);
+                        // DDM content is loaded only into a real store; the LibraryStoreNull
+                        // fallback is cached as it is. A null build path means no build output
+                        // folder.
+                        if (store is LibraryStore) DDMFactory.LoadDDMContent((LibraryStore)store, null);
                         Library.Add(store);
                         // Added to lookup only after Library.Add, so a lock-less reader that sees
                         // the hash can already find the store in Library.
