@@ -43,8 +43,10 @@ namespace BRINEMEX.Factory
         /// </summary>
         internal static IGlobalKeywordDictionary LoadAll(ITaxContext taxContext)
         {
+            // Distinct: a language with several names is loaded once.
             var list = Enum.GetValues(typeof(LanguageEnum))
                 .OfType<LanguageEnum>()
+                .Distinct()
                 .Where(x => x != LanguageEnum.Undefined)
                 .Select(x => TaxContext.Create(taxContext.TaxMode, taxContext.Year, x))
                 .AsParallel()

@@ -43,7 +43,7 @@ namespace BRINEMEX.Factory
                 (
                     Fast.Where
                     (
-                        Fast.OfType<LanguageEnum>(Enum.GetValues(typeof(LanguageEnum))), 
+                        Fast.Distinct(Fast.OfType<LanguageEnum>(Enum.GetValues(typeof(LanguageEnum)))), 
                         language => language != LanguageEnum.Unknown
                     ),
                     

@@ -101,7 +101,7 @@ namespace BRINEMEX.Factory
                     // Articles are built for the configured tax type and year, not for the type
                     // and year passed to this method.
                     ArticleFactory articlesfactory = new ArticleFactory(ConfigValues.Instance.TaxType, ConfigValues.Instance.TaxYear);
-                    foreach (LanguageEnum item in Enum.GetValues(typeof(LanguageEnum)))
+                    foreach (LanguageEnum item in Enum.GetValues(typeof(LanguageEnum)).Cast<LanguageEnum>().Distinct())
                     {
                         string key = null;
                         // The zero member of LanguageEnum is skipped, so only real languages
@@ -238,6 +238,10 @@ namespace BRINEMEX.Factory
                         Analysis.DoStructuralAnalysis(store);
                         ReportAnalysis(store);
                     }
+
+                    // The built store is cached like a loaded one, so it is built once.
+                    Library.Add(store);
+                    lookup.Add(hash, year);
                 }
             }
             // store stays null here only if an exception escaped above; in that case nothing was
