@@ -60,14 +60,14 @@ namespace BRINEMEX.Factory
             {
                 foreach (int i in new int[] { 102, 107, 1015, 1016, 1019, 1020, 1026, 1028, 1029, 1055, 11007, 11017, 11018, 11019, 11024, 11025, 11029, 11030, 11031, 11037, 11038, 12302, 12343, 12478, 12557, 12571, 12572, 12573, 12833, 12893, 13270, 13293, 13421, 13422, 13553, 13602, 13603, 13605, 13606, 13611, 13616, 13617, 13618, 13620, 13628, 13635, 13664, 13667, 13701, 13705, 13740, 13775, 13809, 13835, 13954, 13959, 14022, 14023, 14025, 14051, 14053, 14066, 14067, 14068, 14080, 14103, 14104, 14107, 14115 })
                 {
-                    tmpSensitive.Add(IDT.FromSingle(IdentifierType.Keyword, PartType.Text, PartKey.Keyword, i));
+                    tmpSensitive.Add(IDT.FromSingle(IdentifierType.Keyword, PartType.Integer, PartKey.Keyword, i));
                 }
             }
             else if (type == TaxTypeEnum.Corporation)
             {
                 foreach (int i in new int[] { 102, 103, 20020, 20030, 20040, 20050, 20060, 20070, 20175, 20180, 20185, 20186, 20240, 20250, 20390, 20400, 20401, 20410, 20540, 20541, 20590, 20600, 20601, 20602, 20620, 20625, 20627, 21465, 21700, 21701, 21702, 21703, 21704, 22170, 22310, 22311, 22695, 22880, 22890, 22893, 22895, 22902, 22905, 24020, 25300, 26098, 26790, 27016, 27030, 27661, 27996, 28180, 28216, 28320, 28321, 28333, 28338 })
                 {
-                    tmpSensitive.Add(IDT.FromSingle(IdentifierType.Keyword, PartType.Text, PartKey.Keyword, i));
+                    tmpSensitive.Add(IDT.FromSingle(IdentifierType.Keyword, PartType.Integer, PartKey.Keyword, i));
                 }
             }
             // Copied to an array so the exposed list cannot change after construction.

@@ -81,10 +81,8 @@ namespace BRINEMEX.Factory.Source
                             value = Conversion.ConvertTo(type, content);
                             break;
 
-                        case ValueValidationType.Minimum:
-                        case ValueValidationType.Maximum:
-                        case ValueValidationType.LengthMaximum:
-                        case ValueValidationType.LengthMinimum: // Ints, Strings count only
+                        case ValueValidationType.Min: // Minimum, LengthMinimum
+                        case ValueValidationType.Max: // Maximum, LengthMaximum; Ints, Strings count only
                             // For strings, bounds and lengths are counts, so they convert as
                             // integers; other types convert to their own type after resource
                             // processing.
