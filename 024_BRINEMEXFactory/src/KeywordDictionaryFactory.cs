@@ -32,8 +32,8 @@ namespace BRINEMEX.Factory
             sb.AppendFormat("dt{0}", (int)context.TaxMode);
             sb.AppendFormat("w1_{0}", context.Year % 100);
             // Undefined language falls back to 'E'; otherwise the first letter of the enum name is
-            // used.
-            sb.AppendFormat(".dt{0}", context.Language == LanguageEnum.Undefined ? 'E' : context.Language.ToString()[0]);
+            // used, upper case (the name may be "en" or "English").
+            sb.AppendFormat(".dt{0}", context.Language == LanguageEnum.Undefined ? 'E' : Char.ToUpperInvariant(context.Language.ToString()[0]));
             return sb.ToString();
         }
 
