@@ -6,7 +6,6 @@ using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Enums.Shared;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Modules;
-using BRINEMEX.Infrastructure.Models.Shared.Modules;
 using BRINEMEX.Portable;
 
 namespace MelvaBex.CATax.TaxReturn
@@ -282,10 +281,10 @@ namespace MelvaBex.CATax.TaxReturn
 
             // Missing context values fall back to an empty resource path and to "/" for the image
             // template.
-            var resourcePath = request.GetContext("respath") ?? "";
-            var svgImgPath = request.GetContext("imgTemplate") ?? @"/";
-            var letterFileName_E = request.GetContext("letterFileName_E") ?? "";
-            var letterFileName_F = request.GetContext("letterFileName_F") ?? "";
+            var resourcePath = request.GetContext("respath") as string ?? "";
+            var svgImgPath = request.GetContext("imgTemplate") as string ?? @"/";
+            var letterFileName_E = request.GetContext("letterFileName_E") as string ?? "";
+            var letterFileName_F = request.GetContext("letterFileName_F") as string ?? "";
 
             // Every native entry point takes the write lock, so only one call into the library
             // runs at a time. The read side of this lock is never used here.
@@ -403,7 +402,7 @@ namespace MelvaBex.CATax.TaxReturn
                 Array.Sort(filterArray);
             }
 
-            var resourcePath = request.GetContext("respath") ?? "";
+            var resourcePath = request.GetContext("respath") as string ?? "";
 
             ThreadLock.EnterWriteLock();
             try
@@ -549,7 +548,7 @@ namespace MelvaBex.CATax.TaxReturn
             var formFilterMapArray = formFilterMap?.ToArray();
             var formFilterMapSize = (formFilterMap != null) ? formFilterMap.Count() : 0;
 
-            var resourcePath = request.GetContext("respath") ?? "";
+            var resourcePath = request.GetContext("respath") as string ?? "";
 
             ThreadLock.EnterWriteLock();
             try
@@ -670,7 +669,7 @@ namespace MelvaBex.CATax.TaxReturn
                 }
             }
 
-            var resourcePath = request.GetContext("respath") ?? "";
+            var resourcePath = request.GetContext("respath") as string ?? "";
 
             ThreadLock.EnterWriteLock();
             try
@@ -761,8 +760,8 @@ namespace MelvaBex.CATax.TaxReturn
             string svgImgPath = "";
             if (EmbeddedImage)
             {
-                resourcePath = request.GetContext("respath") ?? "";
-                svgImgPath = request.GetContext("imgTemplate") ?? @"/";
+                resourcePath = request.GetContext("respath") as string ?? "";
+                svgImgPath = request.GetContext("imgTemplate") as string ?? @"/";
             }
 
             ThreadLock.EnterWriteLock();
@@ -840,7 +839,7 @@ namespace MelvaBex.CATax.TaxReturn
             string resourcePath = "";
             if (DemoWatermark)
             {
-                resourcePath = request.GetContext("respath") ?? "";
+                resourcePath = request.GetContext("respath") as string ?? "";
             }
 
             ThreadLock.EnterWriteLock();

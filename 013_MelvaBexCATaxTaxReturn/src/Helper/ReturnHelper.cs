@@ -171,9 +171,9 @@ namespace MelvaBex.CATax.TaxReturn.Helper
                 case "F":
                     return TaxFormJurisdiction.Federal;
                 case "Q":
-                    return TaxFormJurisdiction.FederalAndState;
+                    return TaxFormJurisdiction.Quebec;
                 case "A":
-                    return TaxFormJurisdiction.MultiState;
+                    return TaxFormJurisdiction.Alberta;
                 default:
                     return TaxFormJurisdiction.NA;
             }

@@ -17,7 +17,7 @@ namespace MelvaBex.CATax.Library.Client.Extensions
         {
             var isSuccess = false;
             if (provider != null && resourcePath != null)
-                isSuccess = provider.AddResource($"{resourcePath.TaxType}", resourcePath.TaxYear, instance, $"{resourcePath.Version}");
+                isSuccess = provider.AddResource($"{resourcePath.TaxType}", resourcePath.TaxYear, instance, true, $"{resourcePath.Version}");
             return isSuccess;
         }
         public static IResourceInstance GetResource(this ILibraryProvider provider, ResourcePathBuilder resourcePath)
@@ -33,15 +33,17 @@ namespace MelvaBex.CATax.Library.Client.Extensions
         {
             // A null provider or path yields an empty sequence, never null.
             if (provider != null && resourcePath != null)
-                return provider.GetResources($"{resourcePath.TaxType}", resourcePath.TaxYear, $"{resourcePath.Version}");
+                return provider.GetResources($"{resourcePath.TaxType}", resourcePath.TaxYear, null, $"{resourcePath.Version}");
 
             return Enumerable.Empty<IResourceInstance>();
         }
 
+#if LIBRARY_PROVIDER_VERSIONS // ILibraryProvider.GetVersion/GetVersions of an older provider interface; nothing calls these two
         /// <summary>
         /// These call the provider directly, so a null provider throws here.
         /// </summary>
         public static string GetVersion(this ILibraryProvider provider, TaxTypeEnum type, short year, bool stableonly = true) => provider.GetVersion($"{type}", year, stableonly);
         public static IEnumerable<string> GetAllVersions(this ILibraryProvider provider, TaxTypeEnum type, short year, bool stableonly = true) => provider.GetVersions($"{type}", year, stableonly);
+#endif
     }
 }

@@ -1,6 +1,6 @@
 using MelvaBex.CATax.Library.Client.Core.Extensions;
 using MelvaBex.CATax.Library.Client.Extensions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -100,7 +100,7 @@ namespace MelvaBex.CATax.Library.Client.Virtualization
                 else
                 {
                     var dir = _RootDirectory;
-                    var path = fileName.Split(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar });
+                    var path = fileName.Split(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
                     // All segments but the last become subdirectories, created as needed. For
                     // "a/b/c.xml" that means folders a and b and file c.xml.
                     for (int i = 0; i < path.Length - 1; i++) dir = dir.GetOrAddSubDirectory(path[i]);

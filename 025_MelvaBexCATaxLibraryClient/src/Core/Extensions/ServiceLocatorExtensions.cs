@@ -1,4 +1,4 @@
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace MelvaBex.CATax.Library.Client.Core.Extensions
 {
