@@ -3,6 +3,7 @@ using System.ComponentModel.Composition;
 
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Interfaces;
+using BRINEMEX.Infrastructure.Interfaces.Calc;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
 
 using System.Threading.Tasks;
@@ -18,7 +19,7 @@ namespace ServiceProvider.LOCAL
     [Export(typeof(ICalcProvider))]
     public class CalcProvider : ICalcProvider
     {
-        public ICalcData RunCalc(IDataRequest request, IEnumerable<IGlobalValue> globals, IEnumerable<IApplicant> applicants)
+        public ICalcData RunCalc(IDataRequest request, IEnumerable<IGlobalValue> globals, IEnumerable<IPlanData> plans)
         {
             ICalcData data = null;
 
@@ -26,7 +27,7 @@ namespace ServiceProvider.LOCAL
             {
                 Task t = Task.Factory.StartNew(() => 
                 {
-                    data = CalcWrapperLibrary.CalcWrapper.RunCalc(request.TaxType, request.TaxYear, globals, applicants);
+                    data = CalcWrapperLibrary.CalcWrapper.RunCalc(request.TaxType, request.TaxYear, globals, plans);
                 }, cts.Token);
 
                 // The token only stops a task that has not started yet; once the calculation is

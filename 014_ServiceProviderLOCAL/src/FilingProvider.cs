@@ -8,6 +8,9 @@ using BRINEMEX.Infrastructure.Interfaces.Providers;
 using BRINEMEX.Infrastructure.Results;
 
 using BRINEMEX.Utilities;
+using BRINEMEX.Infrastructure.Interfaces.Modules;
+using BRINEMEX.Portable;
+using BRINEMEX.Portable.Online;
 
 using System.Collections;
 using FilingWrapperLibrary;
@@ -16,9 +19,9 @@ using System.Threading.Tasks;
 
 namespace ServiceProvider.LOCAL
 {
-    [Export(typeof(IFilingProvider))]
+    [Export(typeof(IOnlineProvider))]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    public class FilingProvider : IFilingProvider
+    public class FilingProvider : IOnlineProvider
     {
         /// <summary>
         /// Keys are FilingID + "-" + sin. Every access is under a lock because the provider is
@@ -26,12 +29,13 @@ namespace ServiceProvider.LOCAL
         /// </summary>
         private readonly Dictionary<string, CancellationTokenSource> craPending = new Dictionary<string, CancellationTokenSource>();
 
-        public FilingResult ElectronicSubmission(IDataRequest request, FilingType type, ITaxService service, IEnumerable<IGlobalValue> globals, IEnumerable<IGlobalValue> settings, IEnumerable<FilingOption> options, byte[] buffer)
+        /// <summary>
+        /// The settings are the submission's globals (with the user's e-file settings for EFile);
+        /// the e-file buffers travel in the return data.
+        /// </summary>
+        public IFilingResult ElectronicSubmission(IDataRequest request, FilingType type, ITaxService service, IReturnData data, IEnumerable<IGlobalValue> settings, IEnumerable<OnlineOption> options)
         {
-            FilingResult result = null;
-            // EFile settings are built only for EFile submissions; for every other type the value
-            // stays null.
-            EfileSettings efileSettings = type == FilingType.EFile ? FilingHelper.CreateEfileSettings(settings) : null;
+            IFilingResult result = null;
 
             //Currently only T1 is implemented
             switch (request.TaxType)
@@ -39,15 +43,15 @@ namespace ServiceProvider.LOCAL
                 case TaxTypeEnum.T1:
 
                     // The T1 input is built once and reused by whichever filing type follows.
-                    FilingInputT1 filingInputT1 = BRINEMEX.Utilities.FilingHelper.CreatT1FilingInput(request, service.Jurisdiction, globals);
+                    var filingInputT1 = new xFilingInput { Globals = settings.CopyGlobalValues(), ReturnData = data.CopyResultData() };
 
                     switch (type)
                     {
                         case FilingType.NetFile:
-                            result = FilingWrapperLibrary.ElectronicFiling.SubmitT1NetFile(request.TaxYear, service.Jurisdiction, service.Name, filingInputT1, options, buffer);
+                            result = FilingWrapperLibrary.ElectronicFiling.SubmitT1NetFile(request.TaxYear, service.Jurisdiction, service.Name, filingInputT1, options);
                             break;
                         case FilingType.EFile:
-                            result = FilingWrapperLibrary.ElectronicFiling.SubmitT1EFile(request.TaxYear, service.Jurisdiction, service.Name, filingInputT1, efileSettings, options, buffer);
+                            result = FilingWrapperLibrary.ElectronicFiling.SubmitT1EFile(request.TaxYear, service.Jurisdiction, service.Name, filingInputT1, options);
                             break;
                         case FilingType.CRATransmitRq:
                             result = FilingWrapperLibrary.ElectronicFiling.RQRequestFENVALIN(request.TaxYear, service.Jurisdiction, service.Name, filingInputT1, options);
@@ -153,5 +157,13 @@ namespace ServiceProvider.LOCAL
 
             return FilingWrapperLibrary.CraTddWrapper.GetCraTddResponse(token, sin, isPro);
         }
+
+        /// <summary>
+        /// The local provider has no online services of its own; nothing in the library calls
+        /// these two.
+        /// </summary>
+        public string GetResponseFrom(TaxTypeEnum type, short year, LanguageEnum lang, string url, bool efiletestmode) => throw new System.NotSupportedException();
+
+        public IServiceResponse GetServiceResponse(TaxTypeEnum type, short year, LanguageEnum lang, string serviceName, IEnumerable<IGlobalValue> settings) => throw new System.NotSupportedException();
     }
 }

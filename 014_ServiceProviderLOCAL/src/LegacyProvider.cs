@@ -13,7 +13,8 @@ namespace ServiceProvider.LOCAL
 {
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export(typeof(ILegacyProvider))]
-    public class LegacyProvider : ILegacyProvider
+    [Export(typeof(IConversionProvider))]
+    public class LegacyProvider : ILegacyProvider, IConversionProvider
     {
         // I don't believe the legacy flat file is thread-safe... hence the lock
         // even though some functions may SameInstance, I'm not comfortable making
@@ -184,6 +185,14 @@ namespace ServiceProvider.LOCAL
 
             return structuresFromTdd;
         }
+
+        /// <summary>
+        /// The legacy provider imports no partial data: both give the empty result that means
+        /// nothing was imported (its CRA and MRQ conversions are the calls above).
+        /// </summary>
+        public IEnumerable<IStructureData> ImportPartialDataFromText(IDataRequest request, string sourceName, string text) => Enumerable.Empty<IStructureData>();
+
+        public IEnumerable<IStructureData> ImportPartialData(IDataRequest request, string sourceName, string content, IEnumerable<IGlobalValue> parameters) => Enumerable.Empty<IStructureData>();
 
         public IEnumerable<IStructureData> ExtractMessagesFromMrqFENVALIN(IDataRequest request, string mrqXml)
         {

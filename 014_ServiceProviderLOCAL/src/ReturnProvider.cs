@@ -6,6 +6,9 @@ using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
 using BRINEMEX.Infrastructure.Results;
+using BRINEMEX.Infrastructure.Enums.Shared;
+using BRINEMEX.Infrastructure.Interfaces.Modules;
+using MelvaBex.CATax.TaxReturn;
 
 using System.Threading.Tasks;
 using System.Threading;
@@ -22,15 +25,27 @@ namespace ServiceProvider.LOCAL
         /// </summary>
         private const int timeout = 60000; // time in milliseconds for timeout
 
-        public TaxReturn GetTaxReturn(IDataRequest request, byte[] printQueue, byte[] barCode, IEnumerable<int> pageIndexesFilter, IEnumerable<PdfOptions> pdfOptions)
+        /// <summary>
+        /// The three renderings are 013's PdfWrapper, each under the same timeout.
+        /// </summary>
+        public ITaxReturn RenderReturn(IDataRequest request, IReturnData data, IEnumerable<ReturnOptions> options)
+            => Render(() => PdfWrapper.GetTaxReturn(request, data, options));
+
+        public byte[] RenderPDF(IDataRequest request, IReturnData data, IEnumerable<ReturnOptions> options, IEnumerable<int> filter)
+            => Render(() => PdfWrapper.GetPDF(request, data, options, filter));
+
+        public string ExpandBuffer(IDataRequest request, IReturnData data, BufferType efileBuffer, IEnumerable<ReturnOptions> options)
+            => Render(() => PdfWrapper.ExpandBuffer(request, data, efileBuffer, options));
+
+        private static T Render<T>(System.Func<T> render)
         {
-            TaxReturn taxReturnOutput = null;
+            T taxReturnOutput = default(T);
 
             using (var cts = new CancellationTokenSource())
             {
                 Task t = Task.Factory.StartNew(() =>
                 {
-                    taxReturnOutput = PdfWrapperLibrary.PdfWrapper.GetTaxReturn(printQueue, barCode, pageIndexesFilter, pdfOptions, request.TaxType, request.TaxYear, request.Language, null);
+                    taxReturnOutput = render();
                 }, cts.Token);
 
                 // On timeout, cancelling does not stop PDF generation that is already running; it
