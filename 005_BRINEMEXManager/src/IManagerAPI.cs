@@ -4,11 +4,9 @@ using System.Reflection;
 using PCL = BRINEMEX.Portable.Data;
 using DAL = BRINEMEX.Portable.Domain;
 using BRINEMEX.Infrastructure;
-using BRINEMEX.Infrastructure.Data;
 using BRINEMEX.Infrastructure.DDM;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
-using BRINEMEX.Infrastructure.Interfaces.Data;
 using BRINEMEX.Infrastructure.Interfaces.Modules;
 
 namespace BRINEMEX.Manager

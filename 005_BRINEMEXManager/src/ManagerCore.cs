@@ -17,7 +17,6 @@ namespace BRINEMEX.Manager
 	using BRINEMEX.Factory.Library;
 	using BRINEMEX.Factory.Objects;
 	using BRINEMEX.Infrastructure;
-	using BRINEMEX.Infrastructure.Calc;
 	using BRINEMEX.Infrastructure.DDM;
 	using BRINEMEX.Infrastructure.Enums;
 	using BRINEMEX.Infrastructure.Enums.Shared;
@@ -33,7 +32,6 @@ namespace BRINEMEX.Manager
 	using BRINEMEX.Portable.Calc;
 	using BRINEMEX.Portable.Common;
 	using BRINEMEX.Portable.Data;
-	using BRINEMEX.Portable.Help;
 	using BRINEMEX.Portable.Result;
 	using BRINEMEX.Utilities;
 
@@ -220,7 +218,7 @@ namespace BRINEMEX.Manager
 		/// <returns></returns>
 		internal static IFiling ExportFiling(IDataRequest request)
 		{
-			return GetManager(request).GetFiling(request, updated: true);
+			return GetManager(request).GetFiling(request, complete: true);
 		}
 		/// <summary>
 		/// Unloads the filing.
@@ -755,7 +753,7 @@ namespace BRINEMEX.Manager
 			ISessionManager manager = GetManager(request);
 			// Fetching the updated filing first makes pending changes part of the filing before it
 			// is trimmed.
-			manager.GetFiling(request, updated: true);
+			manager.GetFiling(request, complete: true);
 			manager.ClearCachedData(request);
 			return manager.PurgeData(request);
 		}
@@ -1603,7 +1601,7 @@ namespace BRINEMEX.Manager
 			var data = cache ? manager.GetCachedData(request, type, true) : null;
 			if (data == null)
 			{
-				IFiling filing = manager.GetFiling(request, updated: true);
+				IFiling filing = manager.GetFiling(request, complete: true);
 				// Data is purged before the lock is taken so the calculation sees the trimmed
 				// filing.
 				manager.PurgeData(request);
@@ -1794,7 +1792,7 @@ namespace BRINEMEX.Manager
 			string timestamp = null;
 			if (ddmData.CanCalc)
 			{
-				var filing = manager.GetFiling(request, updated: true);
+				var filing = manager.GetFiling(request, complete: true);
 				var calcData = GetCalcData(request, EventType.CalcReview, true);
 				var applicant = manager.GetApplicant(request);
 				var version = applicant?.Plans?.First(x => x.PlanID == 1)?.LiveData?.GetGlobal("ver")?.Val ?? String.Empty;
@@ -1828,7 +1826,7 @@ namespace BRINEMEX.Manager
 			{
 				var calcData = GetCalcData(request, EventType.CalcReview, true);
 				var results = manager.Results.Create(calcData, ddmData);
-				var filing = manager.GetFiling(request, updated: true);
+				var filing = manager.GetFiling(request, complete: true);
 				var mode = manager.GetSession(request).Capabilities.GetEfileMode;
 				var services = ManagerTools.GetStore(request.TaxType, request.TaxYear).ServiceObjects.Where(q => q.Active).ToList();
 				response.AddRange(manager.Views.GenerateOnline(request, results, filing, services, mode));
@@ -1939,7 +1937,7 @@ namespace BRINEMEX.Manager
 				var manager = GetManager(request);
 				IDDMData response = null;
 				if (evalMode == DDMEvaluationMode.None) { return response; }
-				var filing = manager.GetFiling(request, updated: true);
+				var filing = manager.GetFiling(request, complete: true);
 				if (filing == null) { return response; }
 				var cachedDiagnostics = manager.GetCachedDiagnostics(request);
 				if (cachedDiagnostics != null && cachedDiagnostics.EvaluationMode == evalMode)
@@ -1981,7 +1979,7 @@ namespace BRINEMEX.Manager
 				var manager = GetManager(request);
 				IDDMData response = null;
 				if (evalMode == DDMEvaluationMode.None) { return response; }
-				var filing = manager.GetFiling(request, updated: true);
+				var filing = manager.GetFiling(request, complete: true);
 				if (filing == null) { return response; }
 				var cachedDiagnostics = manager.GetCachedDiagnostics(request);
 				// A cached result of this mode or a higher one is accepted, relying on the mode
@@ -2046,7 +2044,7 @@ namespace BRINEMEX.Manager
 			{
 				var stopwatch = DataDiagnosticsManager.Trace.StartedEvaluation(request, evalMode);
 				var manager = GetManager(request);
-				var filing = manager.GetFiling(request, updated: true);
+				var filing = manager.GetFiling(request, complete: true);
 				var dataForAll = _GetApplicants(filing);
 
 				var dataList = new List<IDDMData>();
@@ -2185,7 +2183,7 @@ namespace BRINEMEX.Manager
 				{
 					if (reportType == DDMReportType.Message)
 					{
-						var applicants = _GetApplicants(manager.GetFiling(request, updated: true));
+						var applicants = _GetApplicants(manager.GetFiling(request, complete: true));
 						reportBuilder.SetApplicantSelector(x => applicants.FirstOrDefault(y => y.ApplicantID == x)?.Name ?? "?");
 						// Message reports include message identifiers in output mode or when a
 						// DSCTM diagnostic is present after applicant filing.

@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using BRINEMEX.Factory;
 using BRINEMEX.Infrastructure;
-using BRINEMEX.Infrastructure.Data;
 using BRINEMEX.Infrastructure.DDM;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
