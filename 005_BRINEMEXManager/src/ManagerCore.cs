@@ -1810,10 +1810,10 @@ namespace BRINEMEX.Manager
 			if (timestamp != null)
 			{
 				response.Add(StructureFactory.CreateCustom(IDT.FromString("CalcTimestamp"),
-					StructureFactory.CreateValue(1, InputType.Text, timestamp)));
+					new[] { StructureFactory.CreateValue(1, InputType.Text, timestamp) }));
 			}
 			response.Add(StructureFactory.CreateCustom(IDT.FromString("Complete"),
-				StructureFactory.CreateValue(1, InputType.Flag, true)));
+				new[] { StructureFactory.CreateValue(1, InputType.Flag, true) }));
 			return response;
 		}
 
@@ -1834,7 +1834,7 @@ namespace BRINEMEX.Manager
 			else
 			{
 				response.Add(StructureFactory.CreateCustom(IDT.FromString("NoCalc"),
-					StructureFactory.CreateValue(1, InputType.Flag, true)));
+					new[] { StructureFactory.CreateValue(1, InputType.Flag, true) }));
 			}
 			return response;
 		}
@@ -2210,13 +2210,13 @@ namespace BRINEMEX.Manager
                             if (processed.Add(d.DescriptorId)) 
                             {
 								yield return StructureFactory.CreateCustom(IDT.FromString(d.DescriptorId),
-				StructureFactory.CreateValue(1, InputType.Flag, true));
+				new[] { StructureFactory.CreateValue(1, InputType.Flag, true) });
 							}
                         }
 					}
 				}
 				yield return StructureFactory.CreateCustom(IDT.FromString("TTFOUND"),
-				StructureFactory.CreateValue(1, InputType.Flag, processed.Any()));
+				new[] { StructureFactory.CreateValue(1, InputType.Flag, processed.Any()) });
 			}
 
 			internal static IDiagnosticAnalyzer
