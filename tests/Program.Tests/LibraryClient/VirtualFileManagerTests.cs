@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Text;
+using MelvaBex.CATax.Library.Client.Virtualization;
+using Xunit;
+
+namespace Program.Tests.LibraryClient
+{
+    /// <summary>
+    /// 025: the stdio-like handle API of the virtual files over a file on disk.
+    /// </summary>
+    public class VirtualFileManagerTests
+    {
+        static readonly int ReadOnly = (int)(stdio.OFlags.O_RDONLY | stdio.OFlags.O_BINARY);
+        static readonly int DenyNone = (int)stdio.ShFlags.SH_DENYNO;
+
+        static string LocalFile(string text)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "vfm-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var path = Path.Combine(folder, Guid.NewGuid().ToString("N") + ".dat");
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        static string Read(int handle, uint? count = null) => Encoding.ASCII.GetString(VirtualFileManager.Instance.ReadFromFile(handle, count));
+
+        [Fact]
+        public void AFileOnDiskIsOpenedReadSoughtAndClosedByItsHandle()
+        {
+            var files = VirtualFileManager.Instance;
+            var path = LocalFile("0123456789ABCDEF");
+
+            var handle = files.Open(path, ReadOnly, DenyNone);
+            Assert.Equal("0123", Read(handle, 4));
+            Assert.Equal("456", Read(handle, 3));
+            Assert.Equal(12, files.SeekFile(handle, -4, SeekOrigin.End));
+            Assert.Equal("CDEF", Read(handle));
+            Assert.Equal("", Read(handle));
+            Assert.Equal(2, files.SeekFile(handle, 2, SeekOrigin.Begin));
+            Assert.Equal("234", Read(handle, 3));
+
+            // A second open of the same file has its own handle and position.
+            var other = files.Open(path, ReadOnly, DenyNone);
+            Assert.NotEqual(handle, other);
+            Assert.Equal("01", Read(other, 2));
+
+            Assert.True(files.CloseFile(handle));
+            Assert.Null(files.ReadFromFile(handle));
+            Assert.Equal(0, files.SeekFile(handle, 1, SeekOrigin.Begin));
+            Assert.Equal("23", Read(other, 2));
+            Assert.True(files.CloseFile(other));
+        }
+
+        [Fact]
+        public void WritesSharingDeniedAndMissingFilesAreRefused()
+        {
+            var files = VirtualFileManager.Instance;
+            var path = LocalFile("text");
+
+            Assert.Throws<InvalidOperationException>(() => files.Open(path, (int)stdio.OFlags.O_RDWR, DenyNone));
+            Assert.Throws<InvalidOperationException>(() => files.Open(path, ReadOnly, (int)stdio.ShFlags.SH_DENYRW));
+            Assert.Throws<FileNotFoundException>(() => files.Open(path + ".missing", ReadOnly, DenyNone));
+        }
+    }
+}
