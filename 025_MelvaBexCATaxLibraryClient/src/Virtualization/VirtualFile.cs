@@ -73,12 +73,14 @@ namespace MelvaBex.CATax.Library.Client.Virtualization
             _Lock.EnterReadLock();
             try
             {
-                // Clamps to the room left in dstBuf after offset. A negative result becomes a
-                // zero-length view.
-                var adjustedCount = Math.Min(dstBuf.Length - offset, count);
+                // Clamps to the room left in dstBuf after offset and to the bytes left before
+                // Length. Nothing left reads nothing: a zero-length view would be the rest of the
+                // mapping.
+                var adjustedCount = Math.Min(Math.Min(dstBuf.Length - offset, count), Length - Position);
+                if (adjustedCount <= 0) return 0;
                 using (var stream = _UnderlyingFile.CreateViewStream(Position, Math.Max(adjustedCount, 0), MemoryMappedFileAccess.Read))
                 {
-                    writeCount = stream.Read(dstBuf, offset, count);
+                    writeCount = stream.Read(dstBuf, offset, (int)adjustedCount);
                     Position += writeCount;
                 }
             }

@@ -50,6 +50,10 @@ namespace Program.Tests.LibraryClient
             Assert.Equal(0, files.SeekFile(handle, 1, SeekOrigin.Begin));
             Assert.Equal("23", Read(other, 2));
             Assert.True(files.CloseFile(other));
+
+            // The stream over a virtual file reads up to its length, and closing it closes the file.
+            using (var stream = files.OpenFile(path).OpenStream())
+                Assert.Equal("0123456789ABCDEF", new StreamReader(stream).ReadToEnd());
         }
 
         [Fact]
