@@ -3,8 +3,7 @@
  * three-character ID and instance) becomes a blank page showing its ID, as screen markup (SVG, or
  * XAML), as a PDF page, or on paper (Print renders nothing). ExpandBuffer hands the buffer back as
  * it is. Buffers handed out are malloc'ed; the caller frees them (Marshal.FreeHGlobal).
- * Build: gcc -shared -fPIC -o libNextGenPDF.so NextGenPDF.c (Mono finds it beside the program or
- * on LD_LIBRARY_PATH). */
+ * NextGenPDF.csproj builds it with gcc into NextGenPDF.dll beside BRINEMEX.dll. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
