@@ -14,8 +14,26 @@ namespace Program.Tests.Factory
     /// are process-wide, so these tests run one at a time.
     /// </summary>
     [Collection("Library store")]
-    public class StoreFactoryTests
+    public class StoreFactoryTests : IDisposable
     {
+        private readonly string rootPath = ConfigValues.Instance.RootPath, schemaRootPath = ConfigValues.Instance.SchemaRootPath;
+        private readonly bool isCompiler = ConfigValues.Instance.IsCompiler;
+        private readonly LibrarySourceEnum librarySource = ConfigValues.Instance.LibrarySource;
+        private readonly TaxTypeEnum taxType = ConfigValues.Instance.TaxType;
+        private readonly short taxYear = ConfigValues.Instance.TaxYear;
+
+        /// <summary>The configuration is put back: compiler mode changes how other parts behave.</summary>
+        public void Dispose()
+        {
+            var config = ConfigValues.Instance;
+            config.RootPath = rootPath;
+            config.SchemaRootPath = schemaRootPath;
+            config.IsCompiler = isCompiler;
+            config.LibrarySource = librarySource;
+            config.TaxType = taxType;
+            config.TaxYear = taxYear;
+        }
+
         internal static string Configure(bool compiler)
         {
             var here = Path.GetDirectoryName(new Uri(typeof(StoreFactoryTests).Assembly.CodeBase).LocalPath);
