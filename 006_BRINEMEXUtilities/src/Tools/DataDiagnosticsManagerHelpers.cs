@@ -107,6 +107,7 @@ namespace BRINEMEX.Utilities.Tools
 				case DiagnosticType.RequiredValueMissing:
 				case DiagnosticType.MissingElementReferenced:
 					return DiagnosticClassType.BlockingCalc | DiagnosticClassType.BlockingFiling | DiagnosticClassType.BlockingElectronicFiling;
+				case DiagnosticType.Error:
 				case DiagnosticType.ElementViolatesStructureRule:
 				case DiagnosticType.MissingElementReferenceAmounts:
 				case DiagnosticType.MissingRequiredGIFIAmount:
@@ -123,6 +124,8 @@ namespace BRINEMEX.Utilities.Tools
 					return DiagnosticClassType.Calculation;
 				case DiagnosticType.Optimization:
 					return DiagnosticClassType.Optimization;
+				case DiagnosticType.None:
+				case DiagnosticType.Note:
 				case DiagnosticType.Information:
 					return DiagnosticClassType.Information;
 				default:
