@@ -206,5 +206,6 @@ namespace BRINEMEX.Infrastructure.Enums
         SkipsToRow = 61,
         Uncheck = 62,
         Value = 63,
+        Format = 64,
     }
 }
