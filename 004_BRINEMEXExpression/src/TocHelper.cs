@@ -38,7 +38,7 @@ namespace BRINEMEX.Expression
         /// <param name="parent">The parent.</param>
         /// <param name="input">The input.</param>
         /// <param name="layout"></param>
-        public TocHelper(ITocHelper parent, ITocLive input, IViewHelper layout)
+        public TocHelper(ITocHelper parent, ITocLive input, IViewHelper layout = null)
             : base(parent, layout)
         {
             this.item = input;

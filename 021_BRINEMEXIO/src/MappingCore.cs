@@ -135,7 +135,7 @@ namespace BRINEMEX.IO
             return GetMappingPackageFile(CacheProvider, LibraryProvider, type, year, version, resourceName);
         }
 
-        public static MappingPackageFile GetMappingPackageFile(ILibraryProvider libraryProvider, TaxTypeEnum type, short year, string version, string resourceName)
+        public static MappingPackageFile GetMappingPackageFile(this ILibraryProvider libraryProvider, TaxTypeEnum type, short year, string version, string resourceName)
         {
             return GetMappingPackageFile(CacheProvider, libraryProvider, type, year, version, resourceName);
         }

@@ -7,12 +7,10 @@ using BRINEMEX.Factory.Helpers;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Enums.Shared;
-using BRINEMEX.Infrastructure.Exceptions;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Calc;
 using BRINEMEX.Infrastructure.Interfaces.Modules;
 using BRINEMEX.IO.Domain;
-using BRINEMEX.IO.Domain.Data;
 using BRINEMEX.Keywords;
 using BRINEMEX.Portable;
 using BRINEMEX.Utilities.Parsers;
@@ -108,7 +106,7 @@ namespace BRINEMEX.IO
                 // Called even when storage returned nothing, so filing may be null here. A result
                 // of false vetoes the open: the filing is cleaned up, dropped from the session and
                 // the message is raised to the caller.
-                var result = this.events.OnOpenFiling(request, this, filing, ref message);
+                var result = this.events.OnOpenFiling(request, this, filing, out message);
                 if (result.HasValue && result == false)
                 {
                     ((ICleanable)filing).Cleanup();
@@ -595,7 +593,7 @@ namespace BRINEMEX.IO
                 string message = null;
                 // Unlike GetFiling, a veto here leaves the plan and its lazy session in memory
                 // before throwing.
-                var result = this.events.OnOpenPlan(request, this, plan, ref message);
+                var result = this.events.OnOpenPlan(request, this, plan, out message);
                 if (result.HasValue && result == false)
                 {
                     throw new FilingClosedException(message);

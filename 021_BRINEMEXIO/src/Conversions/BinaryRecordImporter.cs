@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
@@ -134,21 +135,21 @@ namespace BRINEMEX.IO.Conversions {
 
                     // Each child is dispatched by its Type code; the as-cast gives null to the
                     // healer if the item's runtime type does not match the code.
-                    switch ((KeywordTypeEnum)item.Type) {
+                    switch (item.Type) {
                         
-                        case KeywordTypeEnum.AlternateName:
+                        case TaxItemType.AltJ:
                             healedTaxData.AddRange(this.HealAltJData(item as IAltJData, context));
                             break;
                         
-                        case KeywordTypeEnum.Group:
+                        case TaxItemType.Group:
                             healedTaxData.AddRange(this.HealGroupData(item as IGroupData, context));
                             break;
 
-                        case KeywordTypeEnum.Keyword:
+                        case TaxItemType.Keyword:
                             healedTaxData.AddRange(this.HealKeywordData(item as IKeywordData, context));
                             break;
 
-                        case KeywordTypeEnum.SubGroup:
+                        case TaxItemType.SubGroup:
                             healedTaxData.AddRange(this.HealSubGroupData(item as ISubGroupData, context));
                             break;
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 
 using BRINEMEX.Factory;
+using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
@@ -80,18 +81,18 @@ namespace BRINEMEX.IO.Conversions
                 {
                     switch (item.Type)
                     {
-                        case TaxDataItemType.Alternate:
+                        case TaxItemType.AltJ:
                             // Each heal hook may return zero, one or many items, letting overrides
                             // remove or split entries.
                             builder.AddRange(HealAltJData(item as IAltJData, context));
                             break;
-                        case TaxDataItemType.Group:
+                        case TaxItemType.Group:
                             builder.AddRange(HealGroupData(item as IGroupData, context));
                             break;
-                        case TaxDataItemType.Keyword:
+                        case TaxItemType.Keyword:
                             builder.AddRange(HealKeywordData(item as IKeywordData, context));
                             break;
-                        case TaxDataItemType.SubGroup:
+                        case TaxItemType.SubGroup:
                             builder.AddRange(HealSubGroupData(item as ISubGroupData, context));
                             break;
                         default:

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Factory;
 using BRINEMEX.Infrastructure.Interfaces;
@@ -42,16 +43,16 @@ namespace BRINEMEX.IO.Conversions
                 {
                     switch (item.Type)
                     {
-                        case TaxDataItemType.Alternate:
+                        case TaxItemType.AltJ:
                             builder.AddRange(HealAltJData(item as IAltJData, context));
                             break;
-                        case TaxDataItemType.Group:
+                        case TaxItemType.Group:
                             builder.AddRange(HealGroupData(item as IGroupData, context));
                             break;
-                        case TaxDataItemType.Keyword:
+                        case TaxItemType.Keyword:
                             builder.AddRange(HealKeywordData(item as IKeywordData, context));
                             break;
-                        case TaxDataItemType.SubGroup:
+                        case TaxItemType.SubGroup:
                             builder.AddRange(HealSubGroupData(item as ISubGroupData, context));
                             break;
                         default:

@@ -3,7 +3,6 @@ namespace BRINEMEX.IO.DataIntegration {
     using System.Collections.Generic;
     using System.Linq;
     using BRINEMEX.Utilities.Tools;
-    using BRINEMEX.Utilities.Tools.NameNormalization;
     using BRINEMEX.Utilities.Tools.StringMatching;
 
     /// <summary>

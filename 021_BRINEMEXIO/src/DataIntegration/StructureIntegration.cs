@@ -8,12 +8,10 @@ using BRINEMEX.Factory;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
-using BRINEMEX.Infrastructure.Interfaces.Collections;
 using BRINEMEX.Portable;
 using BRINEMEX.Portable.Common;
 using BRINEMEX.Portable.Data;
 using BRINEMEX.Utilities;
-using BRINEMEX.Utilities.Collections;
 using BRINEMEX.Utilities.Tools;
 using BRINEMEX.Utilities.Tools.StringMatching;
 

@@ -443,6 +443,7 @@ namespace BRINEMEX.IO.Domain
             //Use tocrefs for idents to know which occur... idents in forms are not enough
             var idents = info.Identifiers.Where(q => q.GetRelevance.CheckApplicant(applicantType));
             var isSingle = idents.Count() == 1;
+            ITocLive newToc;
             switch (template.MaxOccurs)
             {
                 // A null MaxOccurs marks a fixed page, which cannot be added.
@@ -455,7 +456,7 @@ namespace BRINEMEX.IO.Domain
                         return null;
                     }
 
-                    var newToc = parent.DuplicateChild(template, template.ID);
+                    newToc = parent.DuplicateChild(template, template.ID);
                     newToc.Page = pageLink.Page;
 
                     //get new forms that overlap into the forms of other pages
@@ -530,9 +531,9 @@ namespace BRINEMEX.IO.Domain
             RootEvaluator.BindItem(root, parent, newToc, true);
             // Sub-pages are built from the children of the first structure linked to the new page,
             // then bound and evaluated against that page's link.
-            if (newToc.Template.Children.Any())
+            if (template.Children.Any())
             {
-                foreach (var child in CreateToc(newToc.Template.Children, newToc.Link.Structures.First().Children, newToc))
+                foreach (var child in CreateToc(template.Children, newToc.Link.Structures.First().Children, newToc))
                 {
                     newToc.AddChild(child);
                 }
@@ -596,7 +597,7 @@ namespace BRINEMEX.IO.Domain
             if (partialPlan) return globals;
             foreach (var item in reference)
             {
-                globals.Add(GlobalFactory.Create(item));
+                globals.Add(GlobalFactory.Create(item, null));
             }
             if (injected != null)
             {

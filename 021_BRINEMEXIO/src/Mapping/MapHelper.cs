@@ -18,7 +18,7 @@ namespace BRINEMEX.IO.Mapping {
 		/// Keeps only ordinary data attributes: namespace declarations, mapping-name attributes and
 		/// xml: attributes never take part in matching.
 		/// </summary>
-		public static bool AttributeFilter(XAttribute attribute) {
+		public static bool AttributeFilter(this XAttribute attribute) {
 			return (null != attribute) &&
 				!attribute.IsNamespaceDeclaration &&
 				!MappingName.IsName(attribute.Name) &&
@@ -29,7 +29,7 @@ namespace BRINEMEX.IO.Mapping {
 		/// Only attributes present on both sides are compared, so an attribute missing from either
 		/// side never prevents a match; with no shared attributes any same-named element matches.
 		/// </summary>
-		public static bool IsMatchInternal(XElement source, XElement template) {
+		public static bool IsMatchInternal(this XElement source, XElement template) {
 			if (source.Name == template.Name) {
 				// Compare a1(name of an attribute from template) 
 				// with a2 (name of an attribute from source), for equality
@@ -52,7 +52,7 @@ namespace BRINEMEX.IO.Mapping {
 			return false;
 		}
 
-		public static XAttribute GetNamedAttribute(XObject source, XName attributeName) {
+		public static XAttribute GetNamedAttribute(this XObject source, XName attributeName) {
 			if (source is XAttribute attribute) {
 				if (attribute.Name != attributeName) {
 					throw new MappingException(source, $"Expecting attribute with the name '{attributeName}'");
@@ -66,7 +66,7 @@ namespace BRINEMEX.IO.Mapping {
 		/// Returns null when the name is null, the attribute is absent or named differently, or the
 		/// source is neither an attribute nor an element.
 		/// </summary>
-		public static XAttribute GetOptNamedAttribute(XObject source, XName attributeName) {
+		public static XAttribute GetOptNamedAttribute(this XObject source, XName attributeName) {
 			XAttribute optAttr = null;
 			if (null != attributeName) {
 				switch (source) {
@@ -82,7 +82,7 @@ namespace BRINEMEX.IO.Mapping {
 			return optAttr;
 		}
 
-		public static XElement GetNamedElement(XObject source, XName elementName) {
+		public static XElement GetNamedElement(this XObject source, XName elementName) {
 			if (source is XElement element) {
 				if (element.Name != elementName) {
 					throw new MappingException(source, $"Expecting element with the name '{elementName}'");
@@ -92,7 +92,7 @@ namespace BRINEMEX.IO.Mapping {
 			throw new MappingException(source, $"Expecting element '{elementName}'");
 		}
 
-		public static string GetMandatoryAttribute(XElement source, XName attributeName) {
+		public static string GetMandatoryAttribute(this XElement source, XName attributeName) {
 			string value = source.Attribute(attributeName)?.Value;
 
 			// Whitespace-only counts as missing. An unprefixed attribute of the same local name
@@ -107,7 +107,7 @@ namespace BRINEMEX.IO.Mapping {
 			return value;
 		}
 
-		public static string GetMandatoryOrEmptyAttribute(XElement source, XName attributeName) {
+		public static string GetMandatoryOrEmptyAttribute(this XElement source, XName attributeName) {
 			string value = source.Attribute(attributeName)?.Value;
 
 			// Unlike GetMandatoryAttribute, an empty or whitespace value is accepted here; only
@@ -122,7 +122,7 @@ namespace BRINEMEX.IO.Mapping {
 			return value;
 		}
 
-		public static string GetOptAttribute(XElement source, XName attributeName) {
+		public static string GetOptAttribute(this XElement source, XName attributeName) {
 			XAttribute attribute = source?.Attribute(attributeName);
 			return attribute?.Value;
 		}
@@ -131,7 +131,7 @@ namespace BRINEMEX.IO.Mapping {
 		/// Text that does not parse as an integer yields null rather than an error, so callers
 		/// cannot tell it from absence.
 		/// </summary>
-		public static int? GetOptAttributeInt(XElement source, XName attributeName) {
+		public static int? GetOptAttributeInt(this XElement source, XName attributeName) {
 			int? optResult = null;
 
 			string csharp = GetOptAttribute(source, attributeName);
@@ -147,7 +147,7 @@ namespace BRINEMEX.IO.Mapping {
 		/// Enum.TryParse is case-sensitive here and also accepts numeric text, e.g. "3" parses even
 		/// if no member has that value.
 		/// </summary>
-		public static TEnum? GetOptAttributeEnum<TEnum>(XElement source, XName attributeName)
+		public static TEnum? GetOptAttributeEnum<TEnum>(this XElement source, XName attributeName)
 			where TEnum : struct {
 			TEnum? optResult = null;
 
@@ -188,7 +188,7 @@ namespace BRINEMEX.IO.Mapping {
 		/// The rewrites run before compiling, so a compile error message shows the rewritten
 		/// expression, e.g. "True" appears as "true()".
 		/// </summary>
-		public static XPathExpression XPathCompile(XObject source, string expression, MappingContext context, XPathResultType expectedResultType = XPathResultType.Any) {
+		public static XPathExpression XPathCompile(this XObject source, string expression, MappingContext context, XPathResultType expectedResultType = XPathResultType.Any) {
 			try {
 				expression = _FixExpressionForBoolConstant(expression);
 				expression = _FixExpressionForLoneVariable(expression, context);
@@ -204,7 +204,7 @@ namespace BRINEMEX.IO.Mapping {
 		/// otherwise is the text compiled, and a compile failure is read as Navigator. Empty input
 		/// gives Any.
 		/// </summary>
-		public static XPathResultType DetectXPathType(XObject source, string expression, MappingContext context) {
+		public static XPathResultType DetectXPathType(this XObject source, string expression, MappingContext context) {
 			XPathResultType? result = null;
 
 			if (!string.IsNullOrEmpty(expression)) {
@@ -299,7 +299,7 @@ namespace BRINEMEX.IO.Mapping {
 		/// Collects annotations from the element itself, then from each of its attributes; child
 		/// elements are not visited. A null element gives an empty list.
 		/// </summary>
-		public static IEnumerable<IMapping> EnumerateMappings(XElement source) {
+		public static IEnumerable<IMapping> EnumerateMappings(this XElement source) {
 			var result = new List<IMapping>();
 
 			if (null != source) {
@@ -309,21 +309,21 @@ namespace BRINEMEX.IO.Mapping {
 			return result;
 		}
 
-		public static IEnumerable<IMapping> EnumerateMappings(XAttribute source) =>
+		public static IEnumerable<IMapping> EnumerateMappings(this XAttribute source) =>
 			source?.Annotations<IMapping>() ?? Enumerable.Empty<IMapping>();
 
 		/// <summary>
 		/// Only elements are supported; any other node kind throws, and a null source throws
 		/// NullReferenceException.
 		/// </summary>
-		public static IEnumerable<IMapping> EnumerateMappings(XNode source) {
+		public static IEnumerable<IMapping> EnumerateMappings(this XNode source) {
 			if (source is XElement element) {
 				return EnumerateMappings(element);
 			}
 			throw new NotImplementedException($"{source.NodeType}");
 		}
 
-		public static IEnumerable<TOut> EnumerateMappings<TOut>(XElement source)
+		public static IEnumerable<TOut> EnumerateMappings<TOut>(this XElement source)
 			where TOut : class, IMapping {
 			var result = new List<TOut>();
 
@@ -334,11 +334,11 @@ namespace BRINEMEX.IO.Mapping {
 			return result;
 		}
 
-		public static IEnumerable<TOut> EnumerateMappings<TOut>(XAttribute source)
+		public static IEnumerable<TOut> EnumerateMappings<TOut>(this XAttribute source)
 			where TOut : class, IMapping =>
 			source?.Annotations<TOut>() ?? Enumerable.Empty<TOut>();
 
-		public static TOut GetMapping<TOut>(XElement source)
+		public static TOut GetMapping<TOut>(this XElement source)
 			where TOut : class, IMapping {
 			TOut result = null;
 
@@ -348,7 +348,7 @@ namespace BRINEMEX.IO.Mapping {
 			return result;
 		}
 
-		public static IXmlNamespaceResolver BuildNamespaceResolver(XObject source) =>
+		public static IXmlNamespaceResolver BuildNamespaceResolver(this XObject source) =>
 			new NamespaceResolverBuilder()
 				.AddAncestorsAndSelf(source)
 				.Build();
@@ -362,7 +362,7 @@ namespace BRINEMEX.IO.Mapping {
 				context.PopScope();
 			});
 
-		public static string PrintHint(IEnumerable<XElement> source) {
+		public static string PrintHint(this IEnumerable<XElement> source) {
 			var sb = new StringBuilder();
 
 			foreach (var element in source) {
@@ -375,10 +375,10 @@ namespace BRINEMEX.IO.Mapping {
 		/// Produces a one-line opening tag such as &lt;map name='a' kind='b'&gt; for error
 		/// messages.
 		/// </summary>
-		public static string PrintHint(XElement source) => source.HasAttributes ? $"<{source.Name} {PrintHint(source.Attributes())}>" : $"<{source.Name}>";
+		public static string PrintHint(this XElement source) => source.HasAttributes ? $"<{source.Name} {PrintHint(source.Attributes())}>" : $"<{source.Name}>";
 
-		public static string PrintHint(IEnumerable<XAttribute> source) => string.Join(" ", source.Select(a => PrintHint(a)).ToArray());
+		public static string PrintHint(this IEnumerable<XAttribute> source) => string.Join(" ", source.Select(a => PrintHint(a)).ToArray());
 
-		public static string PrintHint(XAttribute source) => $"{source.Name}='{source.Value}'";
+		public static string PrintHint(this XAttribute source) => $"{source.Name}='{source.Value}'";
 	}
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using System.Xml.Linq;
-using static BRINEMEX.Utilities.Tools.ConversionCore;
+using static BRINEMEX.IO.ConversionCore;
 
 namespace BRINEMEX.IO.Tools
 {
