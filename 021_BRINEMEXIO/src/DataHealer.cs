@@ -48,7 +48,7 @@ namespace BRINEMEX.IO
             if (record?.ID == conversionNoteType)
             {
                 spec = GetCustomAttributes<GroupHealSpecAttribute>(caller).
-                    FirstOrDefault(x => VerifyGroupSpec(x, ConvertToInteger(record?.Field1), context));
+                    FirstOrDefault(x => VerifyGroupSpec(x, Conversion.ConvertToInteger(record?.Field1), context));
             }
             else
             {
@@ -118,7 +118,7 @@ namespace BRINEMEX.IO
 
             if (sData != null)
             {
-                var groupID = ConvertToInteger(IDT.GetVal(sData.GetID, PartKey.SecondaryID));
+                var groupID = Conversion.ConvertToInteger(IDT.GetVal(sData.GetID, PartKey.SecondaryID));
                 if (groupID != null)
                 {
                     spec = GetCustomAttributes<GroupHealSpecAttribute>(caller).
@@ -126,7 +126,7 @@ namespace BRINEMEX.IO
                 }
                 else
                 {
-                    var keywordID = ConvertToInteger(IDT.GetVal(sData.GetID, PartKey.PrimaryID));
+                    var keywordID = Conversion.ConvertToInteger(IDT.GetVal(sData.GetID, PartKey.PrimaryID));
                     spec = GetCustomAttributes<KeywordHealSpecAttribute>(caller).
                         FirstOrDefault(x => VerifyKeywordSpec(x, keywordID, context));
                 }

@@ -139,7 +139,7 @@ namespace BRINEMEX.IO.DataAlignment {
           && rhs != null
           && !lhs.Template
           && !rhs.IsRemoved
-          && CompareParts(lhs.ID, rhs.ID) ) {
+          && IDT.CompareParts(lhs.ID, rhs.ID) ) {
             var result = new CompositeMatchScore();
             retVal = result;
             result += true;
@@ -312,7 +312,7 @@ namespace BRINEMEX.IO.DataAlignment {
       /// <summary>
       /// A missing or non-numeric key level counts as 0, meaning the value is not a key.
       /// </summary>
-      private static Int32 _GetKeyLevel(IValueItem item) => ConvertToInteger(item?.GetValidationProperty(ValueValidationType.KeyLevel)?.Value) ?? 0;
+      private static Int32 _GetKeyLevel(IValueItem item) => Conversion.ConvertToInteger(item?.GetValidationProperty(ValueValidationType.KeyLevel)?.Value) ?? 0;
 
       private const StringMatchingOptions _FuzzyStringMatchingOptions = StringMatchingOptions.TrimAndReduceWhiteSpace | StringMatchingOptions.RemoveSpecialCharacters | StringMatchingOptions.FuzzyMatch;
       private static IEqualityComparer<String> _FuzzyStringComparer = new LevenshteinDistanceEqualityComparer(_FuzzyStringMatchingOptions);

@@ -486,7 +486,7 @@ namespace BRINEMEX.IO.DataIntegration
 
 				csvRow = new xData
 				{
-					ID = CopyIdentifier(lhs.ID),
+					ID = Portable.CommonPort.CopyIdentifier(lhs.ID),
 					IsRemoved = lhsIsLive?.IsRemoved ?? rhs.GetIsRemoved,
 					Page = lhsIsLive?.Page ?? rhs?.GetPage,
 					Values = BlendImpl(lhs.Values, rhs.GetValues, integrationContext).ToList(),
@@ -659,14 +659,14 @@ namespace BRINEMEX.IO.DataIntegration
 				if (blend == null) blend = new List<xNote>();
 
 				// Notes are concatenated, live first then imported, with no deduplication.
-				blend.AddRange(CopyNotes(lhs, integrationContext.RelevanceContext));
+				blend.AddRange(Portable.DataPort.CopyNotes(lhs, integrationContext.RelevanceContext));
 			}
 
 			if (rhs != null && rhs.Any())
 			{
 				if (blend == null) blend = new List<xNote>();
 
-				blend.AddRange(CopyNotes(rhs, integrationContext.RelevanceContext));
+				blend.AddRange(Portable.DataPort.CopyNotes(rhs, integrationContext.RelevanceContext));
 			}
 
 			return blend ?? Enumerable.Empty<xNote>();
@@ -727,17 +727,17 @@ namespace BRINEMEX.IO.DataIntegration
 		{
 			// Values that already have the export type are reused, not copied, so the result can
 			// share instances with the imported input.
-			return (v as xVal) ?? CopyVal(v);
+			return (v as xVal) ?? Portable.DataPort.CopyVal(v);
 		}
 
 		private static xData CastOrCopy(IStructureData s)
 		{
-			return (s as xData) ?? CopyData(s);
+			return (s as xData) ?? Portable.DataPort.CopyData(s);
 		}
 
 		private static xVal Keep(IValueItem v)
 		{
-			return ExportValue(v);
+			return Portable.DataPort.ExportValue(v);
 		}
 
 		private static IEnumerable<xData> CastOrCopy(IEnumerable<IStructureData> s)
