@@ -1,0 +1,55 @@
+using System.Xml.Linq;
+using BRINEMEX.IO;
+using BRINEMEX.IO.Mapping;
+using Xunit;
+
+namespace Program.Tests.IO
+{
+    /// <summary>
+    /// The mapping language as the conversion modules use it: mappings compiled by the default
+    /// compiler (checked against the embedded schemas), then run by a MappingProgram.
+    /// </summary>
+    public class MappingTests
+    {
+        const string Map = "xmlns:map='http://conversions.example/v1/mapping'";
+
+        // Data-driven: each Client of the input becomes a Person.
+        static readonly XElement Down = XElement.Parse(
+            $"<Clients {Map} map:name='down' map:template-for='People'>" +
+            "<Client map:template-for='Person'><First map:value-for='GivenName'/><Last map:value-for='FamilyName'/></Client>" +
+            "</Clients>");
+
+        // Template-driven: the template with the values read from the input.
+        static readonly XElement Up = XElement.Parse(
+            $"<Clients {Map} map:name='up'><Client>" +
+            "<First><map:value-of>Person/GivenName</map:value-of></First><Last><map:value-of>Person/FamilyName</map:value-of></Last>" +
+            "</Client></Clients>");
+
+        static readonly XElement Data = XElement.Parse("<Clients><Client><First>Ann</First><Last>Lee</Last></Client></Clients>");
+
+        [Fact]
+        public void MappingRunsDownAndBackUp()
+        {
+            var compiler = MappingCore.NewDefaultMappingCompiler();
+            compiler.Compile(Down);
+            compiler.Compile(Up);
+
+            var down = MappingProgram.StartFrom(compiler).AddDownStep("down").Transform(Data);
+            Assert.Equal("<People><Person><GivenName>Ann</GivenName><FamilyName>Lee</FamilyName></Person></People>",
+                down.ToString(SaveOptions.DisableFormatting));
+
+            var back = MappingProgram.StartFrom(compiler).AddDownStep("down").AddUpStep("up").Transform(Data);
+            Assert.True(XNode.DeepEquals(Data, back), back.ToString());
+        }
+
+        [Fact]
+        public void MappingTheSchemaRefusesIsNotCompiled()
+        {
+            // Diagnostic.xsd: a diag needs its descriptor ID.
+            var bad = XElement.Parse($"<Clients {Map} xmlns:d='http://conversions.example/v1/mapping/diagnostics' map:name='bad'><d:diag/></Clients>");
+
+            var e = Assert.Throws<MappingException>(() => MappingCore.NewDefaultMappingCompiler().Compile(bad));
+            Assert.Contains("ID", e.Message);
+        }
+    }
+}
