@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.Linq;
+using BRINEMEX.Infrastructure;
+using BRINEMEX.Infrastructure.Enums;
+using BRINEMEX.Infrastructure.Interfaces;
+using BRINEMEX.IO.Domain;
+using BRINEMEX.Portable;
+using BRINEMEX.Portable.Data;
+using Program.Tests.Factory;
+using Xunit;
+
+namespace Program.Tests.IO
+{
+    /// <summary>
+    /// The live model of one plan as SessionManager opens it, on the sample library's store
+    /// (Factory/SampleLibrary, built in compiler mode).
+    /// </summary>
+    [Collection("Library store")]
+    public class LiveSessionTests
+    {
+        static LiveSession Open()
+        {
+            StoreFactoryTests.Configure(compiler: true);
+            var name = new xData
+            {
+                ID = IDT.Parse("#K*101").CopyIdentifier(),
+                Values = new List<xVal> { new xVal { ID = 1, Type = ValType.String, Value = "Ann" } },
+                Children = new List<xData>(),
+            };
+            return new LiveSession(TaxTypeEnum.T1, 2024, 1, 1, new IStructureData[] { name }, null);
+        }
+
+        [Fact]
+        public void PlanOpensWithItsGlobalsDataAndPages()
+        {
+            var live = Open();
+
+            Assert.Equal("2", live.GetGlobals().Single(g => g.Key == "mode").Val);
+            Assert.Equal("Ann", live.GetData().Single(s => IDT.Print(s.ID) == "#K*101").Values.Single().Object);
+            Assert.Equal("About you", Assert.Single(live.GetToc(LanguageEnum.en)).Label);
+            Assert.Equal("À propos de vous", Assert.Single(live.GetToc(LanguageEnum.fr)).Label);
+        }
+
+        [Fact]
+        public void FixedPageIsNotRemoved()
+        {
+            var live = Open();
+            var page = live.GetToc(LanguageEnum.en).Single();
+
+            Assert.False(live.RemovePage(page.Link.GetTocPath()));
+            Assert.Single(live.GetToc(LanguageEnum.en));
+        }
+    }
+}
