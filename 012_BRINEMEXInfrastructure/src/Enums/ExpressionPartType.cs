@@ -8,13 +8,14 @@ namespace BRINEMEX.Infrastructure.Enums
         Block = 0,
         Method = 1,
         Function = 2,
+        // Other spellings the other parts use; each stands before or after its member so that
+        // Enum.ToString() under Mono prints the member's own name.
+        Collection = Container,
         Container = 3,
         Predicate = 4,
         Equality = 5,
         Object = 6,
+        Reference = Object,
         Value = 7,
-        // Names the other parts use that this list lacked (new values).
-        Collection = 8,
-        Reference = 9,
     }
 }

@@ -8,7 +8,10 @@ namespace BRINEMEX.Infrastructure.Enums
         // Other spellings alias a member's value. Some stand before their member, so that
         // Enum.ToString() under Mono still prints the member's own name.
         Id = ID,
+        Undefined = ID,
+        Value = ID,
         ID = 0,
+        none = ID,
         Field1 = 1,
         K = Keyword,
         KW = Keyword,
@@ -74,8 +77,6 @@ namespace BRINEMEX.Infrastructure.Enums
         System = 39,
         Table = 40,
         Title = 41,
-        Undefined = 42,
-        Value = 43,
         X = 44,
         Xigl = 45,
         XiglHash = 46,
@@ -83,7 +84,6 @@ namespace BRINEMEX.Infrastructure.Enums
         Z = 48,
         Zero = 49,
         groupItem = 50,
-        none = 51,
         typeItem = 52,
     }
 }

@@ -32,7 +32,7 @@ namespace Program.Tests.Expression
             return root;
         }
 
-        [Fact(Skip = "Runs once 012 ExpressionPartType names Reference = Object and Collection = Container (024 parses object parts as Reference)")]
+        [Fact]
         public void SumAndConditionFollowAChange()
         {
             var root = Plan("SET(#K*3.1, SUM(#K*1.1, #K*2.1))", "IF(#K*3.1 > 50){SET(#K*4.1, 'high')}ELSE{SET(#K*4.1, 'low')}",
@@ -49,7 +49,7 @@ namespace Program.Tests.Expression
             Assert.True(((IStructureHelper)root).IsDirty);
         }
 
-        [Fact(Skip = "Runs once 012 ExpressionPartType names Reference = Object and Collection = Container (024 parses object parts as Reference)")]
+        [Fact]
         public void SumOfEmptyItemsIsEmptyNotZero()
         {
             var root = Plan("SET(#K*3.1, SUM(#K*1.1, #K*2.1))");

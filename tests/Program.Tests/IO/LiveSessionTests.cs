@@ -35,7 +35,7 @@ namespace Program.Tests.IO
             return new LiveSession(TaxTypeEnum.T1, 2024, 1, 1, new IStructureData[] { name }, null);
         }
 
-        [Fact(Skip = "Runs once 012 PartKey names Undefined, Value and none = ID (TOC ids are built with Undefined, read with ID and none)")]
+        [Fact]
         public void PlanOpensWithItsGlobalsDataAndPages()
         {
             var live = Open();
@@ -46,7 +46,7 @@ namespace Program.Tests.IO
             Assert.Equal("À propos de vous", Assert.Single(live.GetToc(LanguageEnum.fr)).Label);
         }
 
-        [Fact(Skip = "Runs once 012 PartKey names Undefined, Value and none = ID (TOC ids are built with Undefined, read with ID and none)")]
+        [Fact]
         public void FixedPageIsNotRemoved()
         {
             var live = Open();
