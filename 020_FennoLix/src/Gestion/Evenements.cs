@@ -312,14 +312,15 @@ namespace FennoLix.Gestion
 
         /// <summary>
         /// When Menu_Quit goes ahead it ends the process with Environment.Exit, so e.Cancel is
-        /// reached only after a Cancel or a failed save. A thrown exception lets the window close.
+        /// reached only after a Cancel or a failed save, and keeps the window open. A thrown
+        /// exception lets the window close.
         /// </summary>
         private void Form_Closing(object sender, FormClosingEventArgs e)
         {
             try
             {
                 Menu_Quit(sender, e);                     
-                if (canContinue)
+                if (!canContinue)
                 {
                     e.Cancel = true;
                 }

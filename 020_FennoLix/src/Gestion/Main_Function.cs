@@ -336,7 +336,7 @@ namespace FennoLix.Gestion
                         string jpath = dt.TableName;
                         S02 tmp = new S02(f, jpath);
                         if (isNotReport) { tmp.Populate_From_File(dt); }
-                        else { tmp.Populate_From_Report(ds.Tables[0]); }
+                        else { tmp.Populate_From_Report(dt); }
                         f.table_2.Add(tmp);
                         f.comb_T02.Items.Add(tmp.lblShare.Text);
                     }

@@ -40,7 +40,7 @@ namespace FennoLix.Utiles
                 } 
                 finally { fs.Close(); }
                 if (filename != string.Empty) 
-                    pref.workingpath = filename.Remove(filename.LastIndexOf('\\'));
+                    pref.workingpath = filename.Remove(filename.LastIndexOf(Path.DirectorySeparatorChar));
                 return client;
             }
             return null;
@@ -74,7 +74,7 @@ namespace FennoLix.Utiles
                 } 
                 finally { fs.Close(); }
                 if (filename != string.Empty) 
-                    pref.workingpath = filename.Remove(filename.LastIndexOf('\\'));
+                    pref.workingpath = filename.Remove(filename.LastIndexOf(Path.DirectorySeparatorChar));
                 return client;
            }
            return null;

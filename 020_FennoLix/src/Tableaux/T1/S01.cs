@@ -191,7 +191,7 @@ namespace FennoLix.Tableaux.T1
             Location = new Point(0, 10);
             Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             Font = new Font("Segoe UI", 9F, FontStyle.Bold, GraphicsUnit.Point, 0);
-            Size = new Size(f1.Split.Panel2.Width - 10, f1.Split.Panel2.Height - 10);
+            Size = new Size(f1.Split.Panel2.Size.Width - 10, f1.Split.Panel2.Size.Height - 10);
             TabIndex = 100;
             Visible = false;
         } // End of Initialize page
@@ -372,6 +372,7 @@ namespace FennoLix.Tableaux.T1
             // 
             // btnAdd
             // 
+            this.btnAdd.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
             this.btnAdd.Font = new System.Drawing.Font("Segoe UI", 8F);
             this.btnAdd.Location = new System.Drawing.Point(3, 150);
             this.btnAdd.Name = "btnAdd";
@@ -382,6 +383,7 @@ namespace FennoLix.Tableaux.T1
             // 
             // btnDelete
             // 
+            this.btnDelete.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
             this.btnDelete.Font = new System.Drawing.Font("Segoe UI", 8F);
             this.btnDelete.Location = new System.Drawing.Point(3, 192);
             this.btnDelete.Name = "btnDelete";
@@ -392,6 +394,7 @@ namespace FennoLix.Tableaux.T1
             // 
             // btnRecalc
             // 
+            this.btnRecalc.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
             this.btnRecalc.Font = new System.Drawing.Font("Segoe UI", 8F);
             this.btnRecalc.Location = new System.Drawing.Point(3, 234);
             this.btnRecalc.Name = "btnRecalc";

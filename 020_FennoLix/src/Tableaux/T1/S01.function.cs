@@ -48,7 +48,7 @@ namespace FennoLix.Tableaux.T1
         public void Resizing()
         {
             //Repositionnement du tableau au milieu de l'écran quelque soit la résolution d'écran utilisée
-            int x1 = f.Split.Panel2.Width / 2;
+            int x1 = f.Split.Panel2.Size.Width / 2;
             int x2 = s.tabletitle.Width / 2;
             int y = s.tabletitle.Location.Y;
             // This centers the title horizontally. For example, a panel 1000 wide and a title 400

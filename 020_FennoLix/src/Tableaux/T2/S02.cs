@@ -413,7 +413,7 @@ namespace FennoLix.Tableaux.T2
             Location = new Point(0, 10);
             Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top | AnchorStyles.Bottom;
             Font = new Font("Segoe UI", 9, FontStyle.Bold);
-            Size = new Size(f.Split.Panel2.Width - 10, f.Split.Panel2.Height - 10);
+            Size = new Size(f.Split.Panel2.Size.Width - 10, f.Split.Panel2.Size.Height - 10);
             TabIndex = 200;
             Visible = false;
         }

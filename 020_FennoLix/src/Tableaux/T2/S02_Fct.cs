@@ -43,7 +43,7 @@ namespace FennoLix.Tableaux.T2
         /// </summary>
         public void Resizing()
         {
-            int f_half = f.Split.Panel2.Width / 2;
+            int f_half = f.Split.Panel2.Size.Width / 2;
             int s_half = s.tabletitle.Width / 2;
             int y_title = s.tabletitle.Location.Y;
 

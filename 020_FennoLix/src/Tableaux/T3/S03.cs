@@ -266,7 +266,7 @@ namespace FennoLix.Tableaux.T3
             Location = new Point(0, 10);
             Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             Font = new Font("Segoe UI", 9F, FontStyle.Bold, GraphicsUnit.Point, 0);
-            Size = new Size(f1.Split.Panel2.Width - 10, f1.Split.Panel2.Height - 10);
+            Size = new Size(f1.Split.Panel2.Size.Width - 10, f1.Split.Panel2.Size.Height - 10);
             TabIndex = 200;
             Visible = false;
 

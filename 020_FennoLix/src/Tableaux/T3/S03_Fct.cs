@@ -123,7 +123,7 @@ namespace FennoLix.Tableaux.T3
   }
   public void Resizing()
   {
-   int x = f.Split.Panel2.Width / 2;
+   int x = f.Split.Panel2.Size.Width / 2;
    int y = s.tabletitle.Width / 2;
    int l = s.tabletitle.Location.Y;
    s.tabletitle.Location = new Point(x - y, l);

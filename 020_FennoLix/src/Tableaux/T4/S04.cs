@@ -491,7 +491,7 @@ namespace FennoLix.Tableaux.T4
             this.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right));
             this.Font = new Font("Segoe UI", 9f, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
             // The control fills the host panel, leaving a 10 pixel margin.
-            this.Size = new Size(f.Split.Panel2.Width - 10, f.Split.Panel2.Height - 10);
+            this.Size = new Size(f.Split.Panel2.Size.Width - 10, f.Split.Panel2.Size.Height - 10);
             this.TabIndex = 200;
             this.Visible = false;
 
