@@ -38,13 +38,12 @@ namespace Program.Tests.FennoLix
             Assert.Equal(1010, v.proceed, 2);
         }
 
-        [Fact(Skip = "S03.SetFocus: Mono throws on CurrentCell (open)")]
+        [Fact]
         public void BondInterestFollowsTheYearLengthAndCapsTheDaysHeld()
         {
             MainForm f = Ui.Start();
             f.menu_T03.PerformClick();
-            Application.DoEvents();
-            for (int i = 0; i < 3; i++) { Ui.Call(f.s03, "Button_Bill", null, System.EventArgs.Empty); }
+            for (int i = 0; i < 3; i++) { Ui.Click(f.s03, "btnAddBill"); }
             DataGridViewRowCollection rows = f.s03.data.Rows;
             void Set(int r, string date, string days) { rows[r].Cells["date"].Value = date; rows[r].Cells["acb"].Value = "1000"; rows[r].Cells["effectivedate"].Value = "10"; rows[r].Cells["dayshold"].Value = days; }
             Set(0, "01-01-2025", "73");   // 365-day year: 1000 * 10% * 73 / 365
@@ -59,20 +58,27 @@ namespace Program.Tests.FennoLix
             Assert.Equal("140.00", rows[3].Cells["interest"].Value);
         }
 
-        [Fact(Skip = "expected sums not checked yet (open)")]
-        public void BestTwelveMonthsIsTheLargestWindowOrTheChosenEnd()
+        [Fact]
+        public void BestTwelveMonthsEndInTheTaxYearAndSplitTheRestIntoExpiredAndCarriedForward()
         {
             MainForm f = Ui.Start();
-            DataGridViewRowCollection rows = f.s04.data.Rows;
-            void Set(int r, string date, string amount) { rows[r].Cells["date"].Value = date; rows[r].Cells["fed_amount"].Value = amount; }
-            Set(0, "10-01-2024", "100");
-            Set(1, "20-03-2025", "500");
-            Set(2, "05-12-2025", "300");
-            Set(3, "15-02-2026", "50");
-            f.s04.calc.Calcul(string.Empty);
-            Assert.Equal("850.00", f.s04.lblAmountProposeFed.Text); // 20-03-2025 .. 15-02-2026
-            f.s04.calc.Calcul("20-03-2025");
-            Assert.Equal("600.00", f.s04.lblAmountProposeFed.Text); // 10-01-2024 is out of reach
+            f.fopen.cboTaxYear.SelectedItem = "2025";
+            f.menu_T04.PerformClick();
+            string[][] receipts = { new[] { "10-01-2024", "100" }, new[] { "20-03-2025", "500" }, new[] { "05-12-2025", "300" }, new[] { "15-02-2026", "50" } };
+            for (int r = 0; r < receipts.Length; r++) { Ui.Type(f.s04.data, r, "date", receipts[r][0], "fed_amount", receipts[r][1]); }
+
+            // The largest window ending in 2025, the earliest of equal ones; 2026 is out of reach.
+            f.s04.btnCalcAll.PerformClick();
+            Assert.Equal("05/12/2025", f.s04.cboDate.SelectedItem);
+            Assert.Equal("800.00", f.s04.lblAmountProposeFed.Text);
+            Assert.Equal("100.00", f.s04.lblAmountPerduFed.Text);
+            Assert.Equal("50.00", f.s04.lblAmountReportFed.Text);
+
+            // Another end chosen: what falls before its window expires, what falls after is carried.
+            f.s04.cboDate.SelectedItem = "20/03/2025";
+            Assert.Equal("500.00", f.s04.lblAmountProposeFed.Text);
+            Assert.Equal("100.00", f.s04.lblAmountPerduFed.Text);
+            Assert.Equal("350.00", f.s04.lblAmountReportFed.Text);
         }
     }
 }

@@ -1,11 +1,11 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using FennoLix.Forms;
-using FennoLix.Gestion;
 using FennoLix.Utiles;
 using Xunit;
 
@@ -15,23 +15,6 @@ namespace Program.Tests.FennoLix
     [Collection("FennoLix")]
     public class JobTests
     {
-        private static void Search(MainForm f, string text) { f.fsearch.txtResearch.Text = text; f.fsearch.btnFind.PerformClick(); }
-
-        private static MainForm LoggedInWithClient(string data)
-        {
-            MainForm f = Ui.Start();
-            Ui.Login(f, data);
-            Search(f, "1001");
-            f.fsearch.dataClient.CurrentCell = f.fsearch.dataClient.Rows[0].Cells[0];
-            Ui.Call(f.fsearch, "Data_Click", f.fsearch.dataClient, EventArgs.Empty);
-            return f;
-        }
-
-        private static void Fill(DataGridViewRow row, params object[] pairs)
-        {
-            for (int i = 0; i < pairs.Length; i += 2) { row.Cells[(string)pairs[i]].Value = pairs[i + 1]; }
-        }
-
         [Fact] // F1
         public void SecondStartWarnsInTheChosenLanguage()
         {
@@ -43,25 +26,24 @@ namespace Program.Tests.FennoLix
             }
         }
 
-        [Fact(Skip = "search rows empty after login under the test host (not yet found why)")] // F2, F3, with the empty-field and no-match mistakes
+        [Fact] // F2, F3, with the empty-field and no-match mistakes
         public void LogInThenSearchBySinIdAndNameAndLoad()
         {
             MainForm f = Ui.Start();
-            f.fopen.Show();
+            f.menu_fopen.PerformClick();
             Ui.Run(() => f.fopen.btnLogin.PerformClick(), DialogResult.OK);
             Assert.False(f.requete.connexion_active);
             Assert.Contains("Initialize", Ui.Messages.Last());
 
             Ui.Login(f, Ui.DataFolder());
             Assert.True(f.requete.connexion_active);
-
-            Search(f, "046-454-286");
+            Ui.Search(f, "046-454-286");
             Assert.Equal("1001", f.fsearch.dataClient.Rows[0].Cells[0].Value);
-            Search(f, "1002");
+            Ui.Search(f, "1002");
             Assert.Equal("Jean", f.fsearch.dataClient.Rows[0].Cells[2].Value);
-            Ui.Run(() => Search(f, "Zzz"), DialogResult.OK);
+            Ui.Run(() => Ui.Search(f, "Zzz"), DialogResult.OK);
             Assert.Contains("Zzz", Ui.Messages.Last());
-            Search(f, "trem");
+            Ui.Search(f, "trem");
             Assert.Equal(3, f.fsearch.dataClient.Rows.Count);
 
             f.fsearch.dataClient.CurrentCell = f.fsearch.dataClient.Rows[1].Cells[0];
@@ -71,13 +53,12 @@ namespace Program.Tests.FennoLix
             Assert.Equal(3, f.client.famille.Count);
         }
 
-        [Fact(Skip = "S01_Fct.Rem_Row index error under Mono (open)")] // F4
+        [Fact] // F4
         public void Table1SumsItsRowsAndEditsLines()
         {
             MainForm f = Ui.Start();
             f.menu_T01.PerformClick();
-            Fill(f.s01.data.Rows[0], "shares", "10", "proc_us", "1000", "proc_rate", "1.35", "sell_us", "800");
-            f.s01.btnRecalc.PerformClick();
+            Ui.Type(f.s01.data, 0, "shares", "10", "proc_us", "1000", "proc_rate", "1.35", "sell_us", "800");
             DataGridViewRow total = f.s01.data.Rows[f.s01.data.Rows.Count - 1];
             Assert.Equal("1,350.00", total.Cells["proc_ca"].Value);
             Assert.Equal("550.00", total.Cells["gain_ca"].Value);
@@ -89,7 +70,7 @@ namespace Program.Tests.FennoLix
             f.s01.data.CurrentCell = f.s01.data.Rows[0].Cells[1];
             f.s01.btnDelete.PerformClick();
             Assert.Equal(2, f.s01.data.Rows.Count);
-            Assert.Equal("1", f.s01.data.Rows[0].Cells[0].Value);
+            Assert.Null(total.Cells["proc_ca"].Value);
         }
 
         [Fact] // F5
@@ -107,63 +88,80 @@ namespace Program.Tests.FennoLix
             Assert.Equal("BCE", f.table_2.Single().lblShare.Text);
         }
 
-        [Fact(Skip = "S03.SetFocus: Mono throws on CurrentCell (open)")] // F6
+        [Fact] // F6
         public void Table3AddsBillsAndNotesAndWorksOutInterest()
         {
             MainForm f = Ui.Start();
             f.menu_T03.PerformClick();
-            Application.DoEvents();
-            Ui.Call(f.s03, "Button_Bill", null, EventArgs.Empty);
-            Ui.Call(f.s03, "Button_Note", null, EventArgs.Empty);
+            Ui.Click(f.s03, "btnAddBill");
+            Ui.Click(f.s03, "btnAddnote");
             Assert.Equal(3, f.s03.data.Rows.Count);
-            Fill(f.s03.data.Rows[0], "date", "15-06-2025", "facevalue", "1000", "acb", "1000", "proceed", "1050", "effectivedate", "5", "dayshold", "73");
+            Ui.Type(f.s03.data, 0, "date", "15-06-2025", "facevalue", "1000", "acb", "1000", "proceed", "1050", "effectivedate", "5", "dayshold", "73");
             f.s03.btnRecalc.PerformClick();
             Assert.Equal("10.00", f.s03.data.Rows[0].Cells["interest"].Value);
             Assert.Equal("40.00", f.s03.data.Rows[2].Cells["gains"].Value);
         }
 
-        [Fact(Skip = "needs the login/search path above (open)")] // F7
+        [Fact] // F7
         public void Table4FindsTheBestTwelveMonthsOfTheFamily()
         {
-            MainForm f = LoggedInWithClient(Ui.DataFolder());
+            MainForm f = Ui.WithClient(Ui.DataFolder());
             f.menu_T04.PerformClick();
-            Ui.Call(f.s04, "Button_Family", null, EventArgs.Empty);
-            Assert.True(f.s04.dependant.Count > 1);
-            Fill(f.s04.data.Rows[0], "date", "10-01-2024", "fed_amount", "100");
-            Fill(f.s04.data.Rows[1], "date", "20-03-2025", "fed_amount", "500");
-            Fill(f.s04.data.Rows[2], "date", "05-12-2025", "fed_amount", "300");
-            f.s04.calc.Calcul(string.Empty);
+            f.s04.btnImportFamille.PerformClick();
+            Assert.Equal(new[] { "Marie", "Jean", "Léa" }, f.s04.dependant);
+            Ui.Type(f.s04.data, 0, "date", "10-01-2024", "fed_amount", "100");
+            Ui.Type(f.s04.data, 1, "date", "20-03-2025", "fed_amount", "500");
+            Ui.Type(f.s04.data, 2, "date", "05-12-2025", "fed_amount", "300");
+            f.s04.btnCalcAll.PerformClick();
             Assert.True(f.s04.calc.isCalc);
             Assert.Equal("800.00", f.s04.lblAmountProposeFed.Text);
+            Assert.Equal("100.00", f.s04.lblAmountPerduFed.Text);
+            Assert.Equal("05/12/2025", f.s04.cboDate.SelectedItem);
         }
 
-        [Fact(Skip = "save prompt not raised through the test (open)")] // F8, F9
-        public void NewSaveAsOpenAndCarryforward()
+        [Fact] // F8
+        public void NewSaveAsAndOpenWithTheSavePrompts()
         {
             MainForm f = Ui.Start();
-            string dir = Path.Combine(Path.GetTempPath(), "fenno-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            Fill(f.s01.data.Rows[0], "description", "BCE", "proc_us", "500");
-            f.s01.btnRecalc.PerformClick();
+            string dir = Ui.TempFolder("files");
+            f.menu_T01.PerformClick();
+            Ui.Type(f.s01.data, 0, "description", "BCE", "proc_us", "500");
             Ui.Run(() => f.menu_New.PerformClick(), DialogResult.Cancel);
             Assert.Equal("BCE", f.s01.data.Rows[0].Cells["description"].Value);
-            string file = Path.Combine(dir, "client_" + f.pref.taxyear + ".dttk");
-            Ui.Run(() => f.menu_SaveAs.PerformClick(), file);
-            Assert.True(File.Exists(file));
-            Assert.False(f.fct.infochange);
+
+            Ui.Run(() => f.menu_SaveAs.PerformClick(), dir + "client_2019.dttk");
+            Assert.True(File.Exists(dir + "client_2019.dttk"));
+            Assert.False(f.menu_Save.Enabled);
             f.menu_New.PerformClick();
             Assert.Null(f.s01.data.Rows[0].Cells["description"].Value);
-            Ui.Run(() => f.menu_Open.PerformClick(), file);
-            Assert.Equal("BCE", f.s01.data.Rows[0].Cells["description"].Value);
 
-            // Carryforward: last year's Table 2 sheets come back, the file name does not.
-            Action<Form> name = d => { ((Facb)d).txtName.Text = "ABC"; d.DialogResult = DialogResult.OK; };
-            Ui.Run(() => f.menu_T02_Add.PerformClick(), name);
-            string last = Path.Combine(dir, "client_" + (f.pref.taxyear - 1) + ".dttk");
-            Ui.Run(() => f.menu_SaveAs.PerformClick(), last);
+            Ui.Run(() => f.menu_Open.PerformClick(), dir + "client_2019.dttk");
+            Assert.Equal("BCE", f.s01.data.Rows[0].Cells["description"].Value);
+            Ui.Type(f.s01.data, 0, "proc_us", "700");
+            Ui.Run(() => f.menu_Open.PerformClick(), DialogResult.Yes, dir + "client_2019.dttk");
+            Assert.Equal("700.00", f.s01.data.Rows[1].Cells["proc_ca"].Value);
+        }
+
+        [Fact] // F9
+        public void CarryforwardTakesEachLedgerFromLastYearsFile()
+        {
+            MainForm f = Ui.Start();
+            string dir = Ui.TempFolder("files");
+            f.fopen.cboTaxYear.SelectedItem = "2018";
+            foreach (var sheet in new[] { new[] { "ABC", "100", "10" }, new[] { "XYZ", "50", "8" } })
+            {
+                Ui.Run(() => f.menu_T02_Add.PerformClick(), (Action<Form>)(d => { ((Facb)d).txtName.Text = sheet[0]; d.DialogResult = DialogResult.OK; }));
+                Ui.Type(f.table_2[f.sheetindex].data, 0, "share", sheet[1], "cost", sheet[2]);
+            }
+            Ui.Run(() => f.menu_SaveAs.PerformClick(), dir + "client_2018.dttk");
+            f.fopen.cboTaxYear.SelectedItem = "2019";
             f.menu_New.PerformClick();
-            Ui.Run(() => f.menu_Report.PerformClick(), last);
-            Assert.Equal("ABC", f.table_2.Single().lblShare.Text);
+            Assert.Empty(f.table_2);
+
+            Ui.Run(() => f.menu_Report.PerformClick(), dir + "client_2018.dttk");
+            Assert.Equal(new[] { "ABC", "XYZ" }, f.table_2.Select(t => t.lblShare.Text));
+            Assert.Equal("50.0000", f.table_2[1].data.Rows[0].Cells["share"].Value);
+            Assert.Equal("01-01-2019", f.table_2[1].data.Rows[0].Cells["date"].Value);
             Assert.Equal(string.Empty, f.client.fullpath);
         }
 
@@ -171,37 +169,37 @@ namespace Program.Tests.FennoLix
         public void ExcelSaveAsIsReadBackByExcelImport()
         {
             MainForm f = Ui.Start();
-            Fill(f.s01.data.Rows[0], "date", "15/03", "description", "BCE", "shares", "10", "proc_us", "1000", "proc_rate", "1.35", "sell_us", "800");
-            f.s01.btnRecalc.PerformClick();
+            f.menu_T01.PerformClick();
+            Ui.Type(f.s01.data, 0, "date", "15/03", "description", "BCE", "shares", "10", "proc_us", "1000", "proc_rate", "1.35", "sell_us", "800");
             string docs = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-            Directory.CreateDirectory(docs);
             var before = Directory.GetFiles(docs, "Book*.xlsx");
             f.menu_Excel_Save_T01.PerformClick();
             string book = Directory.GetFiles(docs, "Book*.xlsx").Except(before).Single();
             f.menu_Excel_Patern_All.PerformClick();
+            Assert.Equal(2, Directory.GetFiles(docs, "Book*.xlsx").Except(before).Count());
 
             f.fct.Reset_All();
             Ui.Run(() => f.menu_Excel_Import.PerformClick(), book);
-            File.Delete(book);
             DataGridViewRow row = f.s01.data.Rows[0];
             Assert.Equal("BCE", row.Cells["description"].Value);
             Assert.Equal("15/03", row.Cells["date"].Value);
             Assert.Equal("1,350.00", row.Cells["proc_ca"].Value);
         }
 
-        [Fact(Skip = "needs the login/search path above (open)")] // F12
+        [Fact] // F12
         public void ExportSendsTheTablesToTheHostWithItsReport()
         {
             string data = Ui.DataFolder();
-            MainForm f = LoggedInWithClient(data);
-            Fill(f.s01.data.Rows[0], "description", "BCE", "shares", "10", "proc_us", "1000", "sell_us", "800");
-            f.s01.btnRecalc.PerformClick();
+            MainForm f = Ui.WithClient(data);
+            f.menu_T01.PerformClick();
+            Ui.Type(f.s01.data, 0, "description", "BCE", "shares", "10", "proc_us", "1000", "sell_us", "800");
             f.pref.workingpath = data;
             Ui.Run(() => f.menu_Export_Data.PerformClick(), DialogResult.No);
             f.fimport.chk01.Checked = true;
             Ui.Run(() => f.fimport.btnImport.PerformClick(), DialogResult.OK);
-            Assert.Contains("1001", Ui.Messages.Last() + f.client.id);
-            string family = File.ReadAllText(Directory.GetFiles(data + "T1/2025", "family-1001.xml").Single());
+            Assert.Contains("success", Ui.Messages.Last());
+
+            string family = File.ReadAllText(data + "T1/2025/family-1001.xml");
             Assert.Contains("13789", family);
             Assert.Contains("1000", family);
             string report = File.ReadAllText(Directory.GetFiles(data, "rapports_1001_*.txt").Single());
@@ -216,30 +214,52 @@ namespace Program.Tests.FennoLix
             Assert.Equal("F", f.pref.program_langue);
             Assert.Equal("Recalculer", f.s01.btnRecalc.Text);
             Assert.Equal("Voir le sommaire", f.s01.data.Rows[f.s01.data.Rows.Count - 1].Cells[2].Value);
+            Assert.Equal("Obtenir la meilleure date", f.s04.btnCalcAll.Text);
             bool shortcuts = f.pref.shortcuts;
             f.menu_shortcut.PerformClick();
             Assert.NotEqual(shortcuts, f.pref.shortcuts);
+            Assert.Equal(f.pref.shortcuts, f.menu_New.ShowShortcutKeys);
+            f.btnStart.PerformClick();
             f.txtMin.Text = "07";
-            Ui.Call(f, "Btn_End_Click", null, EventArgs.Empty);
+            f.btnEnd.PerformClick();
             Assert.Equal(7, f.client.date.Minute);
-            Ui.Call(f, "Btn_Reset_Click", null, EventArgs.Empty);
+            f.btnReset.PerformClick();
             Assert.Equal("00", f.txtMin.Text);
         }
 
-        [Fact(Skip = "crashes the test host (open)")] // F14
+        [Fact] // F14
         public void QuitAsksToSaveAndPreferencesComeBackAtTheNextStart()
         {
             MainForm f = Ui.Start();
-            Ui.Login(f, Ui.DataFolder());
-            Fill(f.s01.data.Rows[0], "proc_us", "5");
-            f.s01.btnRecalc.PerformClick();
+            f.menu_T01.PerformClick();
+            Ui.Type(f.s01.data, 0, "proc_us", "5");
             Ui.Run(() => f.menu_Quit.PerformClick(), DialogResult.Cancel);
+            Ui.Run(() => f.Close(), DialogResult.Cancel);
             Assert.True(f.Visible);
-            // What Quit does before it ends the process.
-            f.pref.Saving_Preferences(f.fopen);
-            Sauver.Preference_Save(f.pref);
-            MainForm next = Ui.Start();
-            Assert.Equal("2025", next.fopen.cboTaxYear.SelectedItem);
+            Assert.Contains("save", Ui.Messages.Last());
+
+            // Quit ends the process: a second process quits, this one starts again after it.
+            string script = Ui.TempFolder("quit") + "quit.cs";
+            File.WriteAllText(script, string.Join("\n",
+                "using System.Windows.Forms;",
+                "FennoLix.Utiles.Const.CONFIG_PATH = \"" + Const.CONFIG_PATH + "\";",
+                "FennoLix.Utiles.Const.CONFIG = \"" + Const.CONFIG + "\";",
+                "var f = new FennoLix.Forms.MainForm(\"E\"); f.Show();",
+                "f.fopen.cboTaxYear.SelectedItem = \"2024\"; f.fopen.txtUser.Text = \"marc\";",
+                "f.menu_T01.PerformClick(); f.s01.btnAdd.PerformClick();",
+                "var t = new Timer { Interval = 200 }; t.Tick += (s, e) => { foreach (Form d in new System.Collections.ArrayList(Application.OpenForms)) if (d.Modal) { System.Console.WriteLine(d.Text); d.DialogResult = DialogResult.No; } }; t.Start();",
+                "f.menu_Quit.PerformClick();"));
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            var start = new ProcessStartInfo("csharp", "-r:" + Path.Combine(bin, "FennoLix.exe") + " -r:System.Windows.Forms " + script) { UseShellExecute = false, RedirectStandardOutput = true };
+            start.EnvironmentVariables["MONO_PATH"] = bin;
+            var quit = Process.Start(start);
+            string said = quit.StandardOutput.ReadToEnd();
+            quit.WaitForExit();
+            Assert.Equal(0, quit.ExitCode);
+            Assert.Contains("Quit", said);
+
+            MainForm next = Ui.Start(keepPrefs: true);
+            Assert.Equal("2024", next.fopen.cboTaxYear.SelectedItem);
             Assert.Equal("marc", next.fopen.txtUser.Text);
         }
     }

@@ -5,10 +5,54 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using FennoLix.Forms;
+using FennoLix.Utiles;
 using Microsoft.Win32;
+using Xunit;
 
 namespace Program.Tests.FennoLix
 {
+    /// <summary>The FennoLix tests run one after another and share <see cref="HomeFiles"/>.</summary>
+    [CollectionDefinition("FennoLix")]
+    public class FennoLixCollection : ICollectionFixture<HomeFiles> { }
+
+    /// <summary>
+    /// Mono's file dialogs and the Excel stand-in write into $HOME (~/.recently-used,
+    /// ~/.mono/mwf_config, Book*.xlsx), and Mono reads $HOME once at start: what the tests add
+    /// there is put back as it was at the end. Preferences and data go to temporary folders.
+    /// </summary>
+    public sealed class HomeFiles : IDisposable
+    {
+        private static readonly string Home = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+        private static readonly Type Config = typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig");
+        private readonly Dictionary<string, byte[]> kept = new Dictionary<string, byte[]>();
+        private readonly string[] books = Books();
+
+        public HomeFiles()
+        {
+            foreach (string file in new[] { Path.Combine(Home, ".recently-used"), Path.Combine(Home, ".mono", "mwf_config") })
+                kept[file] = File.Exists(file) ? File.ReadAllBytes(file) : null;
+            // File dialogs open where the last one was left (Mono's mwf_config): in a folder of ours.
+            Config?.GetMethod("SetValue", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static)
+                .Invoke(null, new object[] { "FileDialog", "LastFolder", Ui.TempFolder("dialogs").TrimEnd('/') });
+        }
+
+        private static string[] Books() => Directory.Exists(Home) ? Directory.GetFiles(Home, "Book*.xlsx") : new string[0];
+
+        public void Dispose()
+        {
+            foreach (var file in kept)
+            {
+                if (file.Value != null) File.WriteAllBytes(file.Key, file.Value);
+                else if (File.Exists(file.Key)) File.Delete(file.Key);
+            }
+            foreach (string book in Books().Except(books)) File.Delete(book);
+            foreach (string dir in Ui.Temporary.Where(Directory.Exists)) Directory.Delete(dir, true);
+            // Mono writes the dialogs' settings back when the process ends: into a folder now gone.
+            Config?.GetNestedType("MWFConfigInstance", BindingFlags.NonPublic)?.GetField("full_file_name", BindingFlags.NonPublic | BindingFlags.Static)
+                ?.SetValue(null, Path.Combine(Ui.Temporary[0], "mwf_config"));
+        }
+    }
+
     /// <summary>
     /// Starts FennoLix's main window as Program does, over the two stand-ins (their install steps
     /// done, the SDK sample folder copied), and answers the dialogs it opens.
@@ -17,6 +61,7 @@ namespace Program.Tests.FennoLix
     {
         internal static readonly string Root = FindRoot();
         internal static readonly List<string> Messages = new List<string>();
+        internal static readonly List<string> Temporary = new List<string>();
 
         private static string FindRoot()
         {
@@ -25,32 +70,54 @@ namespace Program.Tests.FennoLix
             return d;
         }
 
+        internal static string TempFolder(string name)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "fenno-" + name + "-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Temporary.Add(dir);
+            return dir + "/";
+        }
+
+        /// <summary>A copy of the SDK stand-in's sample data folder.</summary>
         internal static string DataFolder()
         {
-            string dest = Path.Combine(Path.GetTempPath(), "fenno-data-" + Guid.NewGuid().ToString("N"));
-            foreach (string file in Directory.GetFiles(Path.Combine(Root, "stubs", "DtMaxSdkLib", "SampleData"), "*", SearchOption.AllDirectories))
+            string sample = Path.Combine(Root, "stubs", "DtMaxSdkLib", "SampleData");
+            string dest = TempFolder("data");
+            foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
             {
-                string target = dest + file.Substring(Path.Combine(Root, "stubs", "DtMaxSdkLib", "SampleData").Length);
+                string target = dest + file.Substring(sample.Length + 1);
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target);
             }
-            return dest + "/";
+            return dest;
         }
 
-        internal static MainForm Start(string lang = "E")
+        /// <summary>The main window as Program.Main builds it; saved preferences are dropped unless kept.</summary>
+        internal static MainForm Start(string lang = "E", bool keepPrefs = false)
         {
-            // The install steps of the README (SDK and Excel).
-            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Classes\DtMaxSdk.DtMaxCom").SetValue("", "DtMaxCom Class");
-            Registry.ClassesRoot.CreateSubKey("Excel.Application").SetValue("", "Microsoft Excel Application");
+            // The install steps of the README (SDK and Excel), where not done yet.
+            if (Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Classes\DtMaxSdk.DtMaxCom") == null)
+                Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Classes\DtMaxSdk.DtMaxCom").SetValue("", "DtMaxCom Class");
+            if (Registry.ClassesRoot.OpenSubKey("Excel.Application") == null)
+                Registry.ClassesRoot.CreateSubKey("Excel.Application").SetValue("", "Microsoft Excel Application");
+            if (!Const.CONFIG_PATH.Contains("fenno-config"))
+            {
+                Const.CONFIG_PATH = TempFolder("config");
+                Const.CONFIG = Const.CONFIG_PATH + "Config.xml";
+            }
+            if (!keepPrefs) File.Delete(Const.CONFIG);
             var f = new MainForm(lang);
             f.Show();
+            // The window enlarged as a user does, so the tables show their rows.
+            f.Size = new System.Drawing.Size(1280, 800);
             Application.DoEvents();
             return f;
         }
 
+        /// <summary>Database > Connexion, the fields filled in, Login.</summary>
         internal static void Login(MainForm f, string data)
         {
-            f.fopen.Show();
+            f.menu_fopen.PerformClick();
             f.fopen.cboTaxYear.SelectedItem = "2025";
             f.fopen.txtUser.Text = "marc";
             f.fopen.txtPwd.Text = "secret";
@@ -60,6 +127,40 @@ namespace Program.Tests.FennoLix
             f.fopen.btnLogin.PerformClick();
         }
 
+        /// <summary>Search > Search client, the text, Find.</summary>
+        internal static void Search(MainForm f, string text)
+        {
+            f.menu_Find_Client.PerformClick();
+            f.fsearch.txtResearch.Text = text;
+            f.fsearch.btnFind.PerformClick();
+        }
+
+        /// <summary>Logged in on a copy of the sample data, client 1001 found and double-clicked.</summary>
+        internal static MainForm WithClient(string data)
+        {
+            MainForm f = Start();
+            Login(f, data);
+            Search(f, "1001");
+            f.fsearch.dataClient.CurrentCell = f.fsearch.dataClient.Rows[0].Cells[0];
+            Call(f.fsearch, "Data_Click", f.fsearch.dataClient, EventArgs.Empty);
+            return f;
+        }
+
+        /// <summary>Types into cells as a user does: edit, value, end of edit (name, text, ...).</summary>
+        internal static void Type(DataGridView grid, int row, params string[] pairs)
+        {
+            Run(() =>
+            {
+                for (int i = 0; i < pairs.Length; i += 2)
+                {
+                    grid.CurrentCell = grid.Rows[row].Cells[pairs[i]];
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = pairs[i + 1];
+                    grid.EndEdit();
+                }
+            });
+        }
+
         /// <summary>
         /// Runs the action; each dialog it opens gets the next answer: a DialogResult for a
         /// message box (its text goes to Messages), a path for a file dialog, an action for a form.
@@ -67,33 +168,48 @@ namespace Program.Tests.FennoLix
         internal static void Run(Action action, params object[] answers)
         {
             var queue = new Queue<object>(answers);
+            string unexpected = null;
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
                 Form dlg = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal && x.Visible);
-                if (dlg == null || queue.Count == 0) { return; }
-                object answer = queue.Dequeue();
+                if (dlg == null) { return; }
+                string said = dlg.Text + ": " + dlg.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(dlg);
+                object answer = queue.Count > 0 ? queue.Dequeue() : null;
                 if (answer is Action<Form> act) { act(dlg); return; }
-                if (answer is string path)
+                var all = Controls(dlg).ToList();
+                if (answer is string path && all.OfType<ComboBox>().Any(c => c.DropDownStyle == ComboBoxStyle.DropDown))
                 {
                     // Mono's file dialog: the file name box, then Open or Save.
-                    var all = Controls(dlg).ToList();
                     all.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-                    all.OfType<Button>().First(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save").PerformClick();
+                    Button ok = all.OfType<Button>().First(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save");
+                    // Clicked after this tick: a message box it raises gets the next ticks.
+                    dlg.BeginInvoke(new Action(ok.PerformClick));
                     return;
                 }
-                FieldInfo text = dlg.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                Messages.Add(dlg.Text + ": " + text?.GetValue(dlg));
-                dlg.DialogResult = (DialogResult)answer;
+                if (answer is DialogResult result)
+                {
+                    Messages.Add(said);
+                    dlg.DialogResult = result;
+                    return;
+                }
+                // A dialog no fitting answer was given for: closed, and the test fails.
+                unexpected = said;
+                dlg.DialogResult = DialogResult.Cancel;
             };
             timer.Start();
             try { action(); }
             finally { timer.Stop(); timer.Dispose(); }
             // Answers still due are for dialogs that did not come.
             if (queue.Count > 0) { throw new InvalidOperationException(queue.Count + " dialog(s) did not open"); }
+            if (unexpected != null) { throw new InvalidOperationException("Unexpected dialog: " + unexpected); }
         }
 
         internal static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controls(x)));
+
+        /// <summary>Clicks a button the control keeps private.</summary>
+        internal static void Click(Control owner, string button) =>
+            ((Button)owner.GetType().GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner)).PerformClick();
 
         internal static object Call(object target, string method, params object[] args) =>
             target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).Invoke(target, args);
