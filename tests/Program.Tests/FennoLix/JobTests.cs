@@ -1,9 +1,7 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using FennoLix.Forms;
 using FennoLix.Utiles;
@@ -18,11 +16,12 @@ namespace Program.Tests.FennoLix
         [Fact] // F1
         public void SecondStartWarnsInTheChosenLanguage()
         {
-            using (new Mutex(true, "FennoLix", out bool first))
+            // This process holds the lock a running FennoLix holds; a second one starts.
+            using (var running = new FileStream(Path.Combine(Path.GetTempPath(), "FennoLix." + Environment.UserName + ".lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
             {
-                MethodInfo main = typeof(MainForm).Assembly.GetType("FennoLix.Forms.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
-                Ui.Run(() => main.Invoke(null, new object[] { new[] { "/F" } }), DialogResult.OK);
-                Assert.Contains("déjà ouvert", Ui.Messages.Last());
+                try { running.Lock(0, 1); } catch (IOException) { } // a FennoLix runs already
+                string said = Ui.Second("typeof(FennoLix.Forms.MainForm).Assembly.GetType(\"FennoLix.Forms.Program\").GetMethod(\"Main\", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new[] { \"/F\" } });", DialogResult.OK);
+                Assert.Contains("déjà ouvert", said);
             }
         }
 
@@ -239,24 +238,12 @@ namespace Program.Tests.FennoLix
             Assert.Contains("save", Ui.Messages.Last());
 
             // Quit ends the process: a second process quits, this one starts again after it.
-            string script = Ui.TempFolder("quit") + "quit.cs";
-            File.WriteAllText(script, string.Join("\n",
-                "using System.Windows.Forms;",
-                "FennoLix.Utiles.Const.CONFIG_PATH = \"" + Const.CONFIG_PATH + "\";",
-                "FennoLix.Utiles.Const.CONFIG = \"" + Const.CONFIG + "\";",
+            string said = Ui.Second(string.Join("\n",
                 "var f = new FennoLix.Forms.MainForm(\"E\"); f.Show();",
                 "f.fopen.cboTaxYear.SelectedItem = \"2024\"; f.fopen.txtUser.Text = \"marc\";",
                 "f.menu_T01.PerformClick(); f.s01.btnAdd.PerformClick();",
-                "var t = new Timer { Interval = 200 }; t.Tick += (s, e) => { foreach (Form d in new System.Collections.ArrayList(Application.OpenForms)) if (d.Modal) { System.Console.WriteLine(d.Text); d.DialogResult = DialogResult.No; } }; t.Start();",
-                "f.menu_Quit.PerformClick();"));
-            string bin = AppDomain.CurrentDomain.BaseDirectory;
-            var start = new ProcessStartInfo("csharp", "-r:" + Path.Combine(bin, "FennoLix.exe") + " -r:System.Windows.Forms " + script) { UseShellExecute = false, RedirectStandardOutput = true };
-            start.EnvironmentVariables["MONO_PATH"] = bin;
-            var quit = Process.Start(start);
-            string said = quit.StandardOutput.ReadToEnd();
-            quit.WaitForExit();
-            Assert.Equal(0, quit.ExitCode);
-            Assert.Contains("Quit", said);
+                "f.menu_Quit.PerformClick();"), DialogResult.No);
+            Assert.Contains("Quit: The current client file has been modified", said);
 
             MainForm next = Ui.Start(keepPrefs: true);
             Assert.Equal("2024", next.fopen.cboTaxYear.SelectedItem);

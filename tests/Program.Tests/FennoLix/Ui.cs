@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -203,6 +204,35 @@ namespace Program.Tests.FennoLix
             // Answers still due are for dialogs that did not come.
             if (queue.Count > 0) { throw new InvalidOperationException(queue.Count + " dialog(s) did not open"); }
             if (unexpected != null) { throw new InvalidOperationException("Unexpected dialog: " + unexpected); }
+        }
+
+        /// <summary>
+        /// Runs C# statements in a second process (Mono's csharp, FennoLix loaded, the same
+        /// preferences file) where every dialog gets the answer; returns what the dialogs said.
+        /// </summary>
+        internal static string Second(string statements, DialogResult answer)
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            string script = TempFolder("second") + "second.cs";
+            File.WriteAllText(script, string.Join("\n",
+                "using System.Reflection; using System.Windows.Forms;",
+                "FennoLix.Utiles.Const.CONFIG_PATH = \"" + Const.CONFIG_PATH + "\"; FennoLix.Utiles.Const.CONFIG = \"" + Const.CONFIG + "\";",
+                "var t = new Timer { Interval = 200 }; t.Tick += (s, e) => { foreach (Form d in new System.Collections.ArrayList(Application.OpenForms)) if (d.Modal) {",
+                "  System.Console.WriteLine(d.Text + \": \" + d.GetType().GetField(\"msgbox_text\", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(d));",
+                "  d.DialogResult = DialogResult." + answer + "; } }; t.Start();",
+                statements));
+            var start = new ProcessStartInfo("csharp", "-r:" + Path.Combine(bin, "FennoLix.exe") + " -r:System.Windows.Forms " + script)
+            { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = System.Text.Encoding.UTF8 };
+            start.EnvironmentVariables["MONO_PATH"] = bin;
+            using (Process second = Process.Start(start))
+            {
+                bool ended = second.WaitForExit(60000);
+                if (!ended) { second.Kill(); }
+                string said = second.StandardOutput.ReadToEnd();
+                Assert.True(ended, "the second process did not end: " + said);
+                Assert.Equal(0, second.ExitCode);
+                return said;
+            }
         }
 
         internal static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controls(x)));
