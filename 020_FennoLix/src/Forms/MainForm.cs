@@ -266,7 +266,7 @@ namespace FennoLix.Forms
         }
 
         /// <summary>
-        /// Hide menu strip if Excel is not found.
+        /// Hide menu strip if Excel is not found, show it when it is.
         /// </summary>
         private void Find_Excel()
         {
@@ -278,6 +278,13 @@ namespace FennoLix.Forms
                 this.mExcelPattern.Visible = false;
                 this.mExcelSaveAs.Visible = false;
                 this.mSepExcel.Visible = false;
+            }
+            else
+            {
+                // The designer hides them: with Excel installed they are offered.
+                this.menu_Excel_Import.Visible = true;
+                this.mExcelPattern.Visible = true;
+                this.mExcelSaveAs.Visible = true;
             }
         }
 
@@ -300,6 +307,9 @@ namespace FennoLix.Forms
             // Starts collapsed at 30 while isSplitCache is still false, so the first click on the
             // button opens the panel to 120.
             this.Split.SplitterDistance = 30;
+            // Mono lays out no hidden control, so a table not shown would keep its size when the
+            // panel changes: each follows the panel here, as its anchors make it do on .NET.
+            this.Split.Panel2.Resize += (s, e) => { foreach (UserControl table in Split.Panel2.Controls.OfType<UserControl>()) { table.Size = Split.Panel2.Size - new Size(10, 10); } };
             // Cell comments in Excel output are off at every start, whatever the saved preferences
             // hold.
             this.pref.excel_show_comment = false;

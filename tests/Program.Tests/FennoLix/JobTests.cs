@@ -168,6 +168,7 @@ namespace Program.Tests.FennoLix
         public void ExcelSaveAsIsReadBackByExcelImport()
         {
             MainForm f = Ui.Start();
+            Assert.True(f.mExcelSaveAs.Available && f.menu_Excel_Import.Available); // Excel is installed
             f.menu_T01.PerformClick();
             Ui.Type(f.s01.data, 0, "date", "15/03", "description", "BCE", "shares", "10", "proc_us", "1000", "proc_rate", "1.35", "sell_us", "800");
             string docs = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);

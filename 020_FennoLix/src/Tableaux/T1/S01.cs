@@ -145,7 +145,8 @@ namespace FennoLix.Tableaux.T1
 
         private void Evenements()  // Prepare the events for the table
         {
-            data.RowHeaderMouseClick += Context_Open;  // Context menu opening
+            // Context menu of a row header (Mono raises no RowHeaderMouseClick, so the grid's click is used)
+            data.MouseClick += (s, e) => { DataGridView.HitTestInfo hit = data.HitTest(e.X, e.Y); if (hit.Type == DataGridViewHitTestType.RowHeader) { Context_Open(s, new DataGridViewCellMouseEventArgs(-1, hit.RowIndex, e.X, e.Y, e)); } };
             data.EditingControlShowing += Cell_Keypress;  // Intercept key pressed for a cell
             data.CellEnter += Cell_Enter;
             data.KeyDown += Key_down;  // Copy, paste and delete

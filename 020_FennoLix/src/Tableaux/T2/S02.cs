@@ -348,7 +348,8 @@ namespace FennoLix.Tableaux.T2
         void Evenements()
         {
             // DATA
-            data.RowHeaderMouseClick += Context_Open;
+            // Context menu of a row header (Mono raises no RowHeaderMouseClick, so the grid's click is used)
+            data.MouseClick += (s, e) => { DataGridView.HitTestInfo hit = data.HitTest(e.X, e.Y); if (hit.Type == DataGridViewHitTestType.RowHeader) { Context_Open(s, new DataGridViewCellMouseEventArgs(-1, hit.RowIndex, e.X, e.Y, e)); } };
             data.EditingControlShowing += Cell_Keypress;
 
             foreach (MenuItem mi in menu.MenuItems)

@@ -190,7 +190,8 @@ namespace FennoLix.Tableaux.T3
 
         private void Evenements()  // Prepare the events for the table
         {
-            data.RowHeaderMouseClick += Context_Open;  // Context menu opening
+            // Context menu of a row header (Mono raises no RowHeaderMouseClick, so the grid's click is used)
+            data.MouseClick += (s, e) => { DataGridView.HitTestInfo hit = data.HitTest(e.X, e.Y); if (hit.Type == DataGridViewHitTestType.RowHeader) { Context_Open(s, new DataGridViewCellMouseEventArgs(-1, hit.RowIndex, e.X, e.Y, e)); } };
             data.EditingControlShowing += Cell_Keypress;  // Intercept key pressed for a cell
             data.CellEndEdit += Cell_End;  // Table_Changed actions
             data.KeyDown += Key_down;  // Copy, paste and delete

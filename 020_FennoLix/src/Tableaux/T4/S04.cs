@@ -427,7 +427,8 @@ namespace FennoLix.Tableaux.T4
             this.cboProvince.SelectedIndexChanged += new EventHandler(this.Province_Changed);
             this.cboDate.SelectedIndexChanged += new EventHandler(this.Date_Changed);
 
-            this.data.RowHeaderMouseClick += new DataGridViewCellMouseEventHandler(this.Context_Open);
+            // Context menu of a row header (Mono raises no RowHeaderMouseClick, so the grid's click is used)
+            this.data.MouseClick += (s, e) => { DataGridView.HitTestInfo hit = this.data.HitTest(e.X, e.Y); if (hit.Type == DataGridViewHitTestType.RowHeader) { this.Context_Open(s, new DataGridViewCellMouseEventArgs(-1, hit.RowIndex, e.X, e.Y, e)); } };
             this.data.EditingControlShowing += new DataGridViewEditingControlShowingEventHandler(this.Cell_Keypress);
             this.data.KeyDown += new KeyEventHandler(this.Key_Down);
 
