@@ -32,8 +32,8 @@ namespace BRINEMEX.Factory
             sb.AppendFormat("dt{0}", (int)context.TaxMode);
             sb.AppendFormat("w1_{0}", context.Year % 100);
             // Undefined language falls back to 'E'; otherwise the first letter of the enum name is
-            // used.
-            sb.AppendFormat(".dt{0}", context.Language == LanguageEnum.Undefined ? 'E' : context.Language.ToString()[0]);
+            // used, upper case (the name may be "en" or "English").
+            sb.AppendFormat(".dt{0}", context.Language == LanguageEnum.Undefined ? 'E' : Char.ToUpperInvariant(context.Language.ToString()[0]));
             return sb.ToString();
         }
 
@@ -43,8 +43,10 @@ namespace BRINEMEX.Factory
         /// </summary>
         internal static IGlobalKeywordDictionary LoadAll(ITaxContext taxContext)
         {
+            // Distinct: a language with several names is loaded once.
             var list = Enum.GetValues(typeof(LanguageEnum))
                 .OfType<LanguageEnum>()
+                .Distinct()
                 .Where(x => x != LanguageEnum.Undefined)
                 .Select(x => TaxContext.Create(taxContext.TaxMode, taxContext.Year, x))
                 .AsParallel()

@@ -80,10 +80,10 @@ namespace BRINEMEX.Factory
                         // callers always get an object and the pair is still cached and never
                         // retried.
                         store = ContentData.OpenContentData(type, year) ?? new LibraryStoreNull(type, year);
-                        // The "as" cast yields null when the store is a LibraryStoreNull, so DDM
-                        // content is loaded with a null store in that case; a null build path
-                        // means no build output folder.
-                        DDMFactory.LoadDDMContent(store as LibraryStore, null);
+                        // DDM content is loaded only into a real store; the LibraryStoreNull
+                        // fallback is cached as it is. A null build path means no build output
+                        // folder.
+                        if (store is LibraryStore) DDMFactory.LoadDDMContent((LibraryStore)store, null);
                         Library.Add(store);
                         // Added to lookup only after Library.Add, so a lock-less reader that sees
                         // the hash can already find the store in Library.
@@ -101,7 +101,7 @@ namespace BRINEMEX.Factory
                     // Articles are built for the configured tax type and year, not for the type
                     // and year passed to this method.
                     ArticleFactory articlesfactory = new ArticleFactory(ConfigValues.Instance.TaxType, ConfigValues.Instance.TaxYear);
-                    foreach (LanguageEnum item in Enum.GetValues(typeof(LanguageEnum)))
+                    foreach (LanguageEnum item in Enum.GetValues(typeof(LanguageEnum)).Cast<LanguageEnum>().Distinct())
                     {
                         string key = null;
                         // The zero member of LanguageEnum is skipped, so only real languages
@@ -238,6 +238,10 @@ namespace BRINEMEX.Factory
                         Analysis.DoStructuralAnalysis(store);
                         ReportAnalysis(store);
                     }
+
+                    // The built store is cached like a loaded one, so it is built once.
+                    Library.Add(store);
+                    lookup.Add(hash, year);
                 }
             }
             // store stays null here only if an exception escaped above; in that case nothing was
