@@ -59,7 +59,7 @@ namespace Program.Tests.FennoLix
         }
 
         [Fact]
-        public void BestTwelveMonthsEndInTheTaxYearAndSplitTheRestIntoExpiredAndCarriedForward()
+        public void AChosenPeriodEndSplitsTheRestIntoExpiredAndCarriedForward()
         {
             MainForm f = Ui.Start();
             f.fopen.cboTaxYear.SelectedItem = "2025";
@@ -67,18 +67,11 @@ namespace Program.Tests.FennoLix
             string[][] receipts = { new[] { "10-01-2024", "100" }, new[] { "20-03-2025", "500" }, new[] { "05-12-2025", "300" }, new[] { "15-02-2026", "50" } };
             for (int r = 0; r < receipts.Length; r++) { Ui.Type(f.s04.data, r, "date", receipts[r][0], "fed_amount", receipts[r][1]); }
 
-            // The largest window ending in 2025, the earliest of equal ones; 2026 is out of reach.
-            f.s04.btnCalcAll.PerformClick();
-            Assert.Equal("05/12/2025", f.s04.cboDate.SelectedItem);
-            Assert.Equal("800.00", f.s04.lblAmountProposeFed.Text);
-            Assert.Equal("100.00", f.s04.lblAmountPerduFed.Text);
-            Assert.Equal("50.00", f.s04.lblAmountReportFed.Text);
-
-            // Another end chosen: what falls before its window expires, what falls after is carried.
+            f.s04.btnCalcAll.PerformClick(); // the best end first (Table 4's job test), then another
             f.s04.cboDate.SelectedItem = "20/03/2025";
-            Assert.Equal("500.00", f.s04.lblAmountProposeFed.Text);
-            Assert.Equal("100.00", f.s04.lblAmountPerduFed.Text);
-            Assert.Equal("350.00", f.s04.lblAmountReportFed.Text);
+            Assert.Equal("500.00", f.s04.lblAmountProposeFed.Text);  // 21/03/2024 .. 20/03/2025
+            Assert.Equal("100.00", f.s04.lblAmountPerduFed.Text);    // before the window
+            Assert.Equal("350.00", f.s04.lblAmountReportFed.Text);   // after it
         }
     }
 }

@@ -111,11 +111,14 @@ namespace Program.Tests.FennoLix
             Ui.Type(f.s04.data, 0, "date", "10-01-2024", "fed_amount", "100");
             Ui.Type(f.s04.data, 1, "date", "20-03-2025", "fed_amount", "500");
             Ui.Type(f.s04.data, 2, "date", "05-12-2025", "fed_amount", "300");
+            Ui.Type(f.s04.data, 3, "date", "15-02-2026", "fed_amount", "50");
             f.s04.btnCalcAll.PerformClick();
+            // The largest window ending in 2025, the earliest of equal ones; 2026 is out of reach.
             Assert.True(f.s04.calc.isCalc);
+            Assert.Equal("05/12/2025", f.s04.cboDate.SelectedItem);
             Assert.Equal("800.00", f.s04.lblAmountProposeFed.Text);
             Assert.Equal("100.00", f.s04.lblAmountPerduFed.Text);
-            Assert.Equal("05/12/2025", f.s04.cboDate.SelectedItem);
+            Assert.Equal("50.00", f.s04.lblAmountReportFed.Text);
         }
 
         [Fact] // F8
