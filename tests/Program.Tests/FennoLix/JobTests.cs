@@ -179,14 +179,18 @@ namespace Program.Tests.FennoLix
             f.menu_Excel_Save_T01.PerformClick();
             string book = Directory.GetFiles(docs, "Book*.xlsx").Except(before).Single();
             f.menu_Excel_Patern_All.PerformClick();
-            Assert.Equal(2, Directory.GetFiles(docs, "Book*.xlsx").Except(before).Count());
-
-            f.fct.Reset_All();
-            Ui.Run(() => f.menu_Excel_Import.PerformClick(), book);
-            DataGridViewRow row = f.s01.data.Rows[0];
-            Assert.Equal("BCE", row.Cells["description"].Value);
-            Assert.Equal("15/03", row.Cells["date"].Value);
-            Assert.Equal("1,350.00", row.Cells["proc_ca"].Value);
+            string[] books = Directory.GetFiles(docs, "Book*.xlsx").Except(before).ToArray();
+            try
+            {
+                Assert.Equal(2, books.Length);
+                f.fct.Reset_All();
+                Ui.Run(() => f.menu_Excel_Import.PerformClick(), book);
+                DataGridViewRow row = f.s01.data.Rows[0];
+                Assert.Equal("BCE", row.Cells["description"].Value);
+                Assert.Equal("15/03", row.Cells["date"].Value);
+                Assert.Equal("1,350.00", row.Cells["proc_ca"].Value);
+            }
+            finally { foreach (string made in books) File.Delete(made); }
         }
 
         [Fact] // F12

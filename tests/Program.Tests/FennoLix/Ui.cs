@@ -17,16 +17,15 @@ namespace Program.Tests.FennoLix
     public class FennoLixCollection : ICollectionFixture<HomeFiles> { }
 
     /// <summary>
-    /// Mono's file dialogs and the Excel stand-in write into $HOME (~/.recently-used,
-    /// ~/.mono/mwf_config, Book*.xlsx), and Mono reads $HOME once at start: what the tests add
-    /// there is put back as it was at the end. Preferences and data go to temporary folders.
+    /// Mono's file dialogs write into $HOME (~/.recently-used, ~/.mono/mwf_config), and Mono reads
+    /// $HOME once at start: those files are put back as they were at the end. Preferences and data
+    /// go to temporary folders; the Excel test deletes the books it makes.
     /// </summary>
     public sealed class HomeFiles : IDisposable
     {
         private static readonly string Home = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
         private static readonly Type Config = typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig");
         private readonly Dictionary<string, byte[]> kept = new Dictionary<string, byte[]>();
-        private readonly string[] books = Books();
 
         public HomeFiles()
         {
@@ -37,8 +36,6 @@ namespace Program.Tests.FennoLix
                 .Invoke(null, new object[] { "FileDialog", "LastFolder", Ui.TempFolder("dialogs").TrimEnd('/') });
         }
 
-        private static string[] Books() => Directory.Exists(Home) ? Directory.GetFiles(Home, "Book*.xlsx") : new string[0];
-
         public void Dispose()
         {
             foreach (var file in kept)
@@ -46,7 +43,6 @@ namespace Program.Tests.FennoLix
                 if (file.Value != null) File.WriteAllBytes(file.Key, file.Value);
                 else if (File.Exists(file.Key)) File.Delete(file.Key);
             }
-            foreach (string book in Books().Except(books)) File.Delete(book);
             foreach (string dir in Ui.Temporary.Where(Directory.Exists)) Directory.Delete(dir, true);
             // Mono writes the dialogs' settings back when the process ends: into a folder now gone.
             Config?.GetNestedType("MWFConfigInstance", BindingFlags.NonPublic)?.GetField("full_file_name", BindingFlags.NonPublic | BindingFlags.Static)
