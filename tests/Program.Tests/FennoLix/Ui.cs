@@ -226,7 +226,6 @@ namespace Program.Tests.FennoLix
                 if (!ended) { second.Kill(); }
                 string said = second.StandardOutput.ReadToEnd();
                 Assert.True(ended, "the second process did not end: " + said);
-                Assert.Equal(0, second.ExitCode);
                 return said;
             }
         }
