@@ -145,7 +145,8 @@ namespace FennoLix.Tableaux.T1
 
         private void Evenements()  // Prepare the events for the table
         {
-            data.RowHeaderMouseClick += Context_Open;  // Context menu opening
+            // Context menu of a row header (Mono raises no RowHeaderMouseClick, so the grid's click is used)
+            data.MouseClick += (s, e) => { DataGridView.HitTestInfo hit = data.HitTest(e.X, e.Y); if (hit.Type == DataGridViewHitTestType.RowHeader) { Context_Open(s, new DataGridViewCellMouseEventArgs(-1, hit.RowIndex, e.X, e.Y, e)); } };
             data.EditingControlShowing += Cell_Keypress;  // Intercept key pressed for a cell
             data.CellEnter += Cell_Enter;
             data.KeyDown += Key_down;  // Copy, paste and delete
@@ -191,7 +192,7 @@ namespace FennoLix.Tableaux.T1
             Location = new Point(0, 10);
             Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             Font = new Font("Segoe UI", 9F, FontStyle.Bold, GraphicsUnit.Point, 0);
-            Size = new Size(f1.Split.Panel2.Width - 10, f1.Split.Panel2.Height - 10);
+            Size = new Size(f1.Split.Panel2.Size.Width - 10, f1.Split.Panel2.Size.Height - 10);
             TabIndex = 100;
             Visible = false;
         } // End of Initialize page
@@ -372,6 +373,7 @@ namespace FennoLix.Tableaux.T1
             // 
             // btnAdd
             // 
+            this.btnAdd.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
             this.btnAdd.Font = new System.Drawing.Font("Segoe UI", 8F);
             this.btnAdd.Location = new System.Drawing.Point(3, 150);
             this.btnAdd.Name = "btnAdd";
@@ -382,6 +384,7 @@ namespace FennoLix.Tableaux.T1
             // 
             // btnDelete
             // 
+            this.btnDelete.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
             this.btnDelete.Font = new System.Drawing.Font("Segoe UI", 8F);
             this.btnDelete.Location = new System.Drawing.Point(3, 192);
             this.btnDelete.Name = "btnDelete";
@@ -392,6 +395,7 @@ namespace FennoLix.Tableaux.T1
             // 
             // btnRecalc
             // 
+            this.btnRecalc.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
             this.btnRecalc.Font = new System.Drawing.Font("Segoe UI", 8F);
             this.btnRecalc.Location = new System.Drawing.Point(3, 234);
             this.btnRecalc.Name = "btnRecalc";

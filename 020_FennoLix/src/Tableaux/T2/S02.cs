@@ -348,7 +348,8 @@ namespace FennoLix.Tableaux.T2
         void Evenements()
         {
             // DATA
-            data.RowHeaderMouseClick += Context_Open;
+            // Context menu of a row header (Mono raises no RowHeaderMouseClick, so the grid's click is used)
+            data.MouseClick += (s, e) => { DataGridView.HitTestInfo hit = data.HitTest(e.X, e.Y); if (hit.Type == DataGridViewHitTestType.RowHeader) { Context_Open(s, new DataGridViewCellMouseEventArgs(-1, hit.RowIndex, e.X, e.Y, e)); } };
             data.EditingControlShowing += Cell_Keypress;
 
             foreach (MenuItem mi in menu.MenuItems)
@@ -413,7 +414,7 @@ namespace FennoLix.Tableaux.T2
             Location = new Point(0, 10);
             Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top | AnchorStyles.Bottom;
             Font = new Font("Segoe UI", 9, FontStyle.Bold);
-            Size = new Size(f.Split.Panel2.Width - 10, f.Split.Panel2.Height - 10);
+            Size = new Size(f.Split.Panel2.Size.Width - 10, f.Split.Panel2.Size.Height - 10);
             TabIndex = 200;
             Visible = false;
         }

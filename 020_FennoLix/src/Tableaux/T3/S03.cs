@@ -190,7 +190,8 @@ namespace FennoLix.Tableaux.T3
 
         private void Evenements()  // Prepare the events for the table
         {
-            data.RowHeaderMouseClick += Context_Open;  // Context menu opening
+            // Context menu of a row header (Mono raises no RowHeaderMouseClick, so the grid's click is used)
+            data.MouseClick += (s, e) => { DataGridView.HitTestInfo hit = data.HitTest(e.X, e.Y); if (hit.Type == DataGridViewHitTestType.RowHeader) { Context_Open(s, new DataGridViewCellMouseEventArgs(-1, hit.RowIndex, e.X, e.Y, e)); } };
             data.EditingControlShowing += Cell_Keypress;  // Intercept key pressed for a cell
             data.CellEndEdit += Cell_End;  // Table_Changed actions
             data.KeyDown += Key_down;  // Copy, paste and delete
@@ -266,7 +267,7 @@ namespace FennoLix.Tableaux.T3
             Location = new Point(0, 10);
             Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             Font = new Font("Segoe UI", 9F, FontStyle.Bold, GraphicsUnit.Point, 0);
-            Size = new Size(f1.Split.Panel2.Width - 10, f1.Split.Panel2.Height - 10);
+            Size = new Size(f1.Split.Panel2.Size.Width - 10, f1.Split.Panel2.Size.Height - 10);
             TabIndex = 200;
             Visible = false;
 

@@ -427,7 +427,8 @@ namespace FennoLix.Tableaux.T4
             this.cboProvince.SelectedIndexChanged += new EventHandler(this.Province_Changed);
             this.cboDate.SelectedIndexChanged += new EventHandler(this.Date_Changed);
 
-            this.data.RowHeaderMouseClick += new DataGridViewCellMouseEventHandler(this.Context_Open);
+            // Context menu of a row header (Mono raises no RowHeaderMouseClick, so the grid's click is used)
+            this.data.MouseClick += (s, e) => { DataGridView.HitTestInfo hit = this.data.HitTest(e.X, e.Y); if (hit.Type == DataGridViewHitTestType.RowHeader) { this.Context_Open(s, new DataGridViewCellMouseEventArgs(-1, hit.RowIndex, e.X, e.Y, e)); } };
             this.data.EditingControlShowing += new DataGridViewEditingControlShowingEventHandler(this.Cell_Keypress);
             this.data.KeyDown += new KeyEventHandler(this.Key_Down);
 
@@ -491,7 +492,7 @@ namespace FennoLix.Tableaux.T4
             this.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right));
             this.Font = new Font("Segoe UI", 9f, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
             // The control fills the host panel, leaving a 10 pixel margin.
-            this.Size = new Size(f.Split.Panel2.Width - 10, f.Split.Panel2.Height - 10);
+            this.Size = new Size(f.Split.Panel2.Size.Width - 10, f.Split.Panel2.Size.Height - 10);
             this.TabIndex = 200;
             this.Visible = false;
 
