@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
@@ -10,14 +12,17 @@ using BRINEMEX.IO.Conversions;
 using BRINEMEX.Portable;
 using BRINEMEX.Portable.Calc;
 using BRINEMEX.Infrastructure.Enums.Shared;
+using CommonServiceLocator;
 using Modules.TX.Map.EFILE.Models;
 using Xunit;
 
 namespace Program.Tests.ConversionModules
 {
     /// <summary>
-    /// L2, L4, L5 from the host's side: text parsed by source name (ConversionCore.ParseExact, as
-    /// 003's ParseKeywordsExact does), then converted by the module's named converter factory.
+    /// L2, L4, L5 from the host's side: text loaded by the file provider registered under the
+    /// source name (as ConversionCore.ParseExact does for 003's ParseKeywordsExact; the conversion
+    /// core itself keeps the first registrations of the process, which other tests make), then
+    /// converted by the module's named converter factory.
     /// </summary>
     public class ConversionModuleTests : IDisposable
     {
@@ -28,7 +33,7 @@ namespace Program.Tests.ConversionModules
         private const string Amount = "<Amount>100.25</Amount>";
 
         private static IFileProviderEx Parse(string source, string text)
-            => ConversionCore.ParseExact(source, Guid.NewGuid(), text);
+            => ServiceLocator.Current.GetInstance<IFileProviderEx>(source).LoadFromStream(Guid.NewGuid(), new MemoryStream(Encoding.UTF8.GetBytes(text)));
 
         private static List<IStructureData> Import(string source, IFileProviderEx provider, TaxTypeEnum type, short year)
         {
@@ -43,40 +48,40 @@ namespace Program.Tests.ConversionModules
         [Fact]
         public void FenvalinReplyIsReadByTheYearOfItsNamespace()
         {
-            ModuleHost.WriteImportPackage("T1-2023-FENVALIN.DT", "TDFT1CT-XF", "ObtenirDonneesFiscalesCitoyenGPResponse", Gp(2023));
+            ModuleHost.WriteImportPackage("T1-2022-FENVALIN.DT", "TDFT1CT-XF", "ObtenirDonneesFiscalesCitoyenGPResponse", Gp(2022));
             // The reply's root may sit in a SOAP envelope, after stray text.
-            var provider = Parse("[TDFT1]", $"\uFEFF <?xml version='1.0'?><s:Envelope xmlns:s='http://schemas.xmlsoap.org/soap/envelope/'><s:Body>{GpReply(2023)}</s:Body></s:Envelope>");
+            var provider = Parse("[TDFT1]", $"\uFEFF <?xml version='1.0'?><s:Envelope xmlns:s='http://schemas.xmlsoap.org/soap/envelope/'><s:Body>{GpReply(2022)}</s:Body></s:Envelope>");
 
-            Assert.Equal(2023, provider.TaxYear);
-            Assert.Equal("100.25", KeywordValue(Import("[TDFT1]", provider, TaxTypeEnum.T1, 2023), 12075));
+            Assert.Equal(2022, provider.TaxYear);
+            Assert.Equal("100.25", KeywordValue(Import("[TDFT1]", provider, TaxTypeEnum.T1, 2022), 12075));
             // 2019 is below the minimum year set by the host and needs the native translator.
             var old = Parse("[TDFT1]", GpReply(2019));
             Assert.Throws<ConversionException>(() => Import("[TDFT1]", old, TaxTypeEnum.T1, 2019));
             // A year outside the namespace table, or another source's file, is not loaded.
-            Assert.Throws<ConversionException>(() => Parse("[TDFT1]", GpReply(2016)));
-            Assert.Throws<ConversionException>(() => Parse("[TDFT1]", AfrT1(2023)));
+            Assert.Null(Parse("[TDFT1]", GpReply(2016)));
+            Assert.Null(Parse("[TDFT1]", AfrT1(2022)));
         }
 
         [Fact]
         public void FenvalinErrorReplyBecomesItsCodeAndMessage()
         {
-            var data = Import("[TDFT1]", Parse("[TDFT1]", "Service indisponible|503"), TaxTypeEnum.T1, 2023);
+            var data = Import("[TDFT1]", Parse("[TDFT1]", "Service indisponible|503"), TaxTypeEnum.T1, 2022);
 
             Assert.Equal(2, data.Count);
             Assert.Equal(Conversion.ConvertToString(true), data[0].GetValues.Single().Value);
             Assert.Equal(new[] { "503", "Service indisponible" }, data[1].GetValues.Select(v => v.Value));
             // Text without its code is no reply.
-            Assert.Throws<ConversionException>(() => Parse("[TDFT1]", "Service indisponible"));
+            Assert.Null(Parse("[TDFT1]", "Service indisponible"));
         }
 
         [Fact]
         public void AfrT1IsReadByTheYearOfItsNamespace()
         {
-            ModuleHost.WriteImportPackage("T1-2023-AFR.DT", "AFRT1-XF", "IndividualIncomeTaxDataItem", "http://www.cra-arc.gc.ca/xmlns/tdd/2-8-0");
-            var provider = Parse("[AFRT1]", AfrT1(2023));
+            ModuleHost.WriteImportPackage("T1-2022-AFR.DT", "AFRT1-XF", "IndividualIncomeTaxDataItem", "http://www.cra-arc.gc.ca/xmlns/tdd/2-7-0");
+            var provider = Parse("[AFRT1]", AfrT1(2022));
 
-            Assert.Equal(2023, provider.TaxYear);
-            Assert.Equal("100.25", KeywordValue(Import("[AFRT1]", provider, TaxTypeEnum.T1, 2023), 12075));
+            Assert.Equal(2022, provider.TaxYear);
+            Assert.Equal("100.25", KeywordValue(Import("[AFRT1]", provider, TaxTypeEnum.T1, 2022), 12075));
             // 2019 (namespace 2-4-0) is below the host's minimum year.
             Assert.Throws<NotImplementedException>(() => Import("[AFRT1]", Parse("[AFRT1]", AfrT1(2019)), TaxTypeEnum.T1, 2019));
         }
@@ -86,7 +91,7 @@ namespace Program.Tests.ConversionModules
         {
             ModuleHost.WriteImportPackage("T2-2023-AFR.DT", "AFRT2-XF", "CorporationTaxDataItem", AfrT2Namespace);
             var provider = Parse("[AFRT2]", $"<CorporationTaxDataItem xmlns='{AfrT2Namespace}'>{Amount}</CorporationTaxDataItem>");
-            var importer = ConversionCore.GetPartialImporterExact("[AFRT2]");
+            var importer = ServiceLocator.Current.GetInstance<IPartialImporter>("[AFRT2]");
             var context = ModuleHost.Context(TaxTypeEnum.T2, 2023);
 
             Assert.Equal(2023, provider.TaxYear);
@@ -110,7 +115,7 @@ namespace Program.Tests.ConversionModules
             Assert.Equal(2022, provider.TaxYear);
             Assert.Equal("100.25", KeywordValue(Import("[NOAT2]", provider, TaxTypeEnum.T2, 2023), 12075));
             // A notice in another namespace is not loaded.
-            Assert.Throws<ConversionException>(() => Parse("[NOAT2]", $"<Correspondence xmlns='{AfrT2Namespace}'/>"));
+            Assert.Null(Parse("[NOAT2]", $"<Correspondence xmlns='{AfrT2Namespace}'/>"));
         }
 
         [Fact]

@@ -1,7 +1,7 @@
 // Test helper: the host's part, as 003's Initializer and UnityConfiguration do it (or 003's own
 // start-up, once 003 is in the build). The five conversion modules register through their
-// Configure.Container; a file controller and the tax library (SimpleLibraryProvider on the
-// program's folder) are registered beside them, and both service locators point at the lot. The
+// Configure.Container; a file controller and the tax library (the program's folder) are
+// registered beside them, and both service locators point at the lot. The
 // tests make the mapping packages in their plainest form: a plain zip of Mappings/ (maps in the
 // mapping language, listed in _index.txt and _entry.txt) and Schemas/. The product's own packages
 // are protected with its hidden key: nothing decodes them.
@@ -12,8 +12,10 @@ using System.Linq;
 using System.Text;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
+using BRINEMEX.Infrastructure.Interfaces.Library;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
 using BRINEMEX.IO.Conversions;
+using BRINEMEX.Utilities.Tools;
 using CommonServiceLocator;
 
 namespace Program.Tests.ConversionModules
@@ -44,7 +46,7 @@ namespace Program.Tests.ConversionModules
             config.ContentString = "<CONTENT_STRING>";
 
             _Locator = new Locator();
-            _Locator.Add(typeof(ILibraryProvider), null, new BRINEMEX.Factory.Source.Internal.SimpleLibraryProvider(Library));
+            _Locator.Add(typeof(ILibraryProvider), null, new FolderLibrary());
             _Locator.Add(typeof(IFileControllerEx), null, new BaseExternalFileController());
             global::Modules.T1.Conversions.AFR.Configure.Parameter("MinSupportedYear", 2020);
             global::Modules.T1.Conversions.AFR.Configure.Container(_Locator.Add);
@@ -128,6 +130,29 @@ namespace Program.Tests.ConversionModules
 
             protected override IEnumerable<object> DoGetAllInstances(Type type)
                 => _Items.Where(i => i.Item1 == type).Select(i => i.Item3);
+        }
+
+        /// <summary>
+        /// The library's files by name, read as bytes. (003 registers SimpleLibraryProvider, which
+        /// reads them as text, ResourceType.Beacon: a binary package does not survive that.)
+        /// </summary>
+        private class FolderLibrary : ILibraryProvider
+        {
+            public IResourceInstance GetResource(string type, short year, string name, bool stableonly = true, string version = null)
+            {
+                var path = Path.Combine(Library, name);
+                return File.Exists(path) ? SerializeResource.DeserializeFile(path, ResourceType.File) : null;
+            }
+
+            public IResourceInstance GetResource(string type, short year, string name, string version) => GetResource(type, year, name, true, version);
+
+            public IEnumerable<IResourceInstance> GetResources(string type, short year, string name, string version = null, bool stable = true) => Enumerable.Empty<IResourceInstance>();
+
+            public bool AddResource(string taxtype, short year, IResourceInstance resource, bool stable, string version) => false;
+
+            public bool AddResources(string taxtype, short year, IEnumerable<IResourceInstance> resources, bool stable, string version) => false;
+
+            public bool UpdateLibrary(string taxtype, short year, string version, bool setStable, bool setActive) => false;
         }
     }
 }
