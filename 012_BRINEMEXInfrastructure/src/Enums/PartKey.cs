@@ -8,12 +8,14 @@ namespace BRINEMEX.Infrastructure.Enums
         // Other spellings alias a member's value. Some stand before their member, so that
         // Enum.ToString() under Mono still prints the member's own name.
         Id = ID,
+        Default = ID,
         Undefined = ID,
         Value = ID,
         ID = 0,
         none = ID,
         Field1 = 1,
         K = Keyword,
+        DataType = Keyword,
         KW = Keyword,
         Keyw = Keyword,
         KeywordID = Keyword,
@@ -42,8 +44,6 @@ namespace BRINEMEX.Infrastructure.Enums
         // Names the other parts use that this list lacked (new values).
         Alpha = 6,
         Class = 7,
-        DataType = 8,
-        Default = 9,
         Element = 10,
         Entity = 11,
         EnumName = 12,
