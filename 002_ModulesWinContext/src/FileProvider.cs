@@ -525,7 +525,7 @@ namespace Modules.WinContext
          PersistFiling();
          // The archive is checked before the permanent file is touched, so an unreadable archive
          // never replaces an existing save.
-         if (!this.CheckXml()) throw new Exception(Resolver.Get("ErrorStrings.CorruptedArchive"));
+         if (!this.CheckXml()) throw new Exception(Resolver.Get("ServerErrors.CorruptedArchive"));
 
          if (permStream != null) permStream.Dispose();
 
@@ -558,7 +558,7 @@ namespace Modules.WinContext
       public void SavePermanentFile(string destfName, string taxType, short taxYear)
       {
          PersistFiling();
-         if (!this.CheckXml()) throw new Exception(Resolver.Get("ErrorStrings.CorruptedArchive"));
+         if (!this.CheckXml()) throw new Exception(Resolver.Get("ServerErrors.CorruptedArchive"));
 
          if (permStream != null) permStream.Dispose();
 
@@ -585,7 +585,7 @@ namespace Modules.WinContext
       public void SavePermanentFile()
       {
          PersistFiling();
-         if (!this.CheckXml()) throw new Exception(Resolver.Get("ErrorStrings.CorruptedArchive"));
+         if (!this.CheckXml()) throw new Exception(Resolver.Get("ServerErrors.CorruptedArchive"));
 
          if (permStream != null) permStream.Dispose();
          // A missing permanent file is created; an existing one is updated in place. Either way

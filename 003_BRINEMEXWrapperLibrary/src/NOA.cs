@@ -542,7 +542,7 @@ namespace BRINEMEXWrapperLibrary
 			switch (taxContext.TaxMode)
 			{
 				case TaxTypeEnum.T1: returnRecords.AddRange(GetKeywords_T1Impl(taxContext, rawNoaXml, noaParams)); break;
-				case TaxTypeEnum.T2: returnRecords.AddRange(GetKeywords_T1Impl(taxContext, rawNoaXml, noaParams)); break;
+				case TaxTypeEnum.T2: returnRecords.AddRange(GetKeywords_T2Impl(taxContext, rawNoaXml, noaParams)); break;
 
 				default: throw new NotImplementedException(string.Format("{0}({1})", nameof(GetKeywords), taxContext.TaxMode));
 			}

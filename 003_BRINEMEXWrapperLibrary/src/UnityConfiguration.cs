@@ -42,6 +42,19 @@ namespace BRINEMEXWrapperLibrary
             // directory.
             unity.RegisterInstance<ILibraryProvider>(new SimpleLibraryProvider(exeDir));
 
+            // What 005's managers resolve: texts (017), the local calc/return/filing/legacy
+            // providers (014) and the desktop's security, settings and subscriptions (002).
+            unity.RegisterInstance<IResourceProvider>(new BRINEMEX.Resources.ResourceProvider());
+            unity.RegisterSingleton<ICalcProvider, ServiceProvider.LOCAL.CalcProvider>();
+            unity.RegisterSingleton<IReturnProvider, ServiceProvider.LOCAL.ReturnProvider>();
+            unity.RegisterSingleton<IOnlineProvider, ServiceProvider.LOCAL.FilingProvider>();
+            var legacy = new ServiceProvider.LOCAL.LegacyProvider();
+            unity.RegisterInstance<IConversionProvider>(legacy);
+            unity.RegisterInstance<ILegacyProvider>(legacy);
+            unity.RegisterSingleton<ISecurityProvider, SecurityProvider>();
+            unity.RegisterSingleton<ISettingsProvider, SettingsProvider>();
+            unity.RegisterSingleton<ISubscriptionProvider, SubscriptionProvider>();
+
             // All registrations must finish before the locator providers are published below, so
             // no resolve sees a partly built container.
             UnityConfiguration.Conversions.InitializeUnity(unity);

@@ -15,6 +15,7 @@ using BRINEMEX.Portable;
 using BRINEMEX.Portable.Data;
 using BRINEMEX.Utilities;
 using BRINEMEX.Utilities.Tools;
+using Unity;
 using Xunit;
 
 namespace Program.Tests.IO
@@ -24,7 +25,6 @@ namespace Program.Tests.IO
     /// registered through ConversionCore.RegisterFactory at start-up, then the host parses a text
     /// under the module's name and runs its partial importer.
     /// </summary>
-    [Collection("ServiceLocator")]
     public class PartialImportTests
     {
         const string Module = "[LINES]";
@@ -62,24 +62,14 @@ namespace Program.Tests.IO
             public override IPartialImporter GetImporter() => new LinesImporter();
         }
 
-        // What the host's container does with the module's registrations.
-        class Locator : IServiceLocator
+        // The host's start-up (003) runs once a process, as the tests load, and the module joins
+        // its container there: the conversion core keeps the registrations it first reads.
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Start()
         {
-            public readonly List<Tuple<Type, string, object>> Items = new List<Tuple<Type, string, object>>();
-            public object GetInstance(Type serviceType) => GetInstance(serviceType, null);
-            public object GetInstance(Type serviceType, string key) => Items.First(i => i.Item1 == serviceType && i.Item2 == key).Item3;
-            public T GetInstance<T>() => (T)GetInstance(typeof(T));
-            public T GetInstance<T>(string key) => (T)GetInstance(typeof(T), key);
-            public IEnumerable<object> GetAllInstances(Type serviceType) => Items.Where(i => i.Item1 == serviceType).Select(i => i.Item3);
-            public IEnumerable<T> GetAllInstances<T>() => GetAllInstances(typeof(T)).Cast<T>();
-        }
-
-        static PartialImportTests()
-        {
-            var locator = new Locator();
-            locator.Items.Add(Tuple.Create(typeof(IFileControllerEx), (string)null, (object)new BaseExternalFileController()));
-            ConversionCore.RegisterFactory<IPartialImporter>((t, n, o) => locator.Items.Add(Tuple.Create(t, n, o)), new LinesFactory());
-            ServiceLocator.SetLocatorProvider(locator);
+            BRINEMEXWrapperLibrary.Configuration.Initializer.ThrowIfIncomplete();
+            var unity = CommonServiceLocator.ServiceLocator.Current.GetInstance<Unity.IUnityContainer>();
+            ConversionCore.RegisterFactory<IPartialImporter>((t, n, o) => unity.RegisterInstance(t, n, o), new LinesFactory());
         }
 
         [Fact]
@@ -102,4 +92,10 @@ namespace Program.Tests.IO
             Assert.Equal(ConversionErrorCode.FileNotLoaded, e.ErrorCode);
         }
     }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    // The compiler's module initializer, which .NET Framework 4.8 does not declare.
+    internal sealed class ModuleInitializerAttribute : Attribute { }
 }
