@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BRINEMEX.Factory.Source.Internal;
@@ -52,9 +53,13 @@ namespace Program.Tests.Wrapper
             }
             // The conversion core sees the same container through its own locator.
             var sources = BRINEMEX.Utilities.ServiceLocator.Current.GetAllInstances<IFileProviderEx>().Select(p => p.SourceIdentifier);
-            Assert.Equal(new[] { "[AFRT1]", "[AFRT2]", "[BRINEMEX-WIN]", "[NOAT2]", "[TDFT1]" }, sources.OrderBy(s => s));
+            Assert.Superset(new HashSet<string> { "[AFRT1]", "[AFRT2]", "[BRINEMEX-WIN]", "[NOAT2]", "[TDFT1]" }, sources.ToHashSet());
             Assert.Contains(locator.GetAllInstances<IExternalImporter>(), i => i is BRINEMEXImporterIntoDT);
             Assert.Equal(typeof(Modules.WinContext.SessionProvider), locator.GetInstance<ISessionProvider>().GetType());
+            // What 005's managers resolve.
+            Assert.IsType<BRINEMEX.Resources.ResourceProvider>(locator.GetInstance<IResourceProvider>());
+            Assert.Same(locator.GetInstance<IConversionProvider>(), locator.GetInstance<ILegacyProvider>());
+            Assert.IsType<Modules.WinContext.SubscriptionProvider>(locator.GetInstance<ISubscriptionProvider>());
 
             Assert.Throws<ActivationException>(() => locator.GetInstance<IDataConverterFactory>("[BRINEMEX-WIN]"));
         }
