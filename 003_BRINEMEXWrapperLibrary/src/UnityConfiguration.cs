@@ -54,6 +54,12 @@ namespace BRINEMEXWrapperLibrary
             unity.RegisterSingleton<ISecurityProvider, SecurityProvider>();
             unity.RegisterSingleton<ISettingsProvider, SettingsProvider>();
             unity.RegisterSingleton<ISubscriptionProvider, SubscriptionProvider>();
+            // 005's session managers take the event and result managers of the tax type's name.
+            foreach (var type in System.Linq.Enumerable.Distinct((BRINEMEX.Infrastructure.Enums.TaxTypeEnum[])Enum.GetValues(typeof(BRINEMEX.Infrastructure.Enums.TaxTypeEnum))))
+            {
+                unity.RegisterInstance<IEventManager>(type.ToString(), new BRINEMEX.Manager.EventManager());
+                unity.RegisterInstance<IResultManager>(type.ToString(), new BRINEMEX.Manager.ResultManager());
+            }
 
             // All registrations must finish before the locator providers are published below, so
             // no resolve sees a partly built container.

@@ -2224,7 +2224,7 @@ namespace BRINEMEX.Manager
 			{
 				IDiagnosticAnalyzer analyzer = null;
 				// Fetch filing specific diagnostic analyzer. 
-				var factory = ServiceLocator.Current.GetInstance<IDDMReportFactory>(request.TaxType.ToString());
+				var factory = ResolveService<IDDMReportFactory>(request.TaxType.ToString()) as IDDMReportFactory;
 				if (factory != null) { analyzer = factory.GetDiagnosticAnalyzer(request, evalMode, reportType); }
 
 				return analyzer ?? StoreFactory.GetStore(request.TaxType, request.TaxYear).DiagnosticAnalyzer;

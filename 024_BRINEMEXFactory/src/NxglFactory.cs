@@ -124,7 +124,7 @@ namespace BRINEMEX.Factory
             if (!context.Structure.Children.Any(q => IDT.CompareIdentPart(q.ID, PartKey.Structure, (int)structKey)))
             {
                var relevance = RelevanceBuilder.AddEnum(StructureType.Litany);
-               relevance.NotStructures(new StructureType[] { default(StructureType) });
+               relevance = relevance.NotStructures(new StructureType[] { default(StructureType) });
                context.Structure.AddChild(new StructureItem(IDT.FromSingle(IdentifierType.Structure, PartType.One, PartKey.Structure, (int)structKey),
                   null, relevance, Enumerable.Empty<IStructureItem>()));
             }
@@ -370,9 +370,9 @@ namespace BRINEMEX.Factory
 
          foreach (var child in layouts)
          {
-            // A row with an ID becomes a node that holds its children. A row without an ID is
+            // A section (row) with an ID becomes a node that holds its children. One without an ID is
             // flattened into the current list.
-            if (child.Type == LayoutType.Row)
+            if (child.Type == LayoutType.Section)
             {
                if (child.ID != null)
                {

@@ -1,7 +1,9 @@
 // Stand-in for CalcWrapperLibrary, the outside tax calculation engine that 014's CalcProvider
 // calls (it is not in the codebase). Compiled into the library with part 014. It computes no tax:
 // a run gives one return per plan holding the run's globals and the plan's data as the return's
-// pages (each item that names its page gives that page one field per value).
+// pages (each item gives its page one field per value entered; an item that names no page, as the data of a
+// fixed interview page, goes on the return's main form, named (in three characters, as every
+// form) after the tax type: T1A, T2A ...).
 using System.Collections.Generic;
 using System.Linq;
 using BRINEMEX.Infrastructure.Enums;
@@ -21,7 +23,7 @@ namespace CalcWrapperLibrary
             foreach (var plan in plans.Where(p => !p.IsRemoved))
             {
                 var pages = new List<xPage>();
-                AddPages(pages, plan.GetData);
+                AddPages(pages, plan.GetData, (type + "A").Substring(0, 3));
                 calc.ReturnData.Add(new xReturnData
                 {
                     ApplicantID = plan.ApplicantID,
@@ -34,18 +36,20 @@ namespace CalcWrapperLibrary
             return calc;
         }
 
-        private static void AddPages(List<xPage> pages, IEnumerable<IStructureData> items)
+        private static void AddPages(List<xPage> pages, IEnumerable<IStructureData> items, string mainForm)
         {
             foreach (var item in items?.Where(q => !q.GetIsRemoved) ?? Enumerable.Empty<IStructureData>())
             {
-                if (!string.IsNullOrEmpty(item.GetPage))
+                var values = item.GetValues?.Where(q => q.Value != null).ToList();
+                if (values?.Count > 0)
                 {
-                    var page = pages.FirstOrDefault(q => q.ID == item.GetPage);
-                    if (page == null) pages.Add(page = new xPage { ID = item.GetPage });
-                    foreach (var value in item.GetValues ?? Enumerable.Empty<IValueData>())
+                    var id = string.IsNullOrEmpty(item.GetPage) ? mainForm : item.GetPage;
+                    var page = pages.FirstOrDefault(q => q.ID == id);
+                    if (page == null) pages.Add(page = new xPage { ID = id });
+                    foreach (var value in values)
                         page.Fields.Add(new xField { ID = value.ID, Value = value.Value, Type = value.Type });
                 }
-                AddPages(pages, item.GetChildren);
+                AddPages(pages, item.GetChildren, mainForm);
             }
         }
     }

@@ -108,7 +108,7 @@ namespace BRINEMEX.IO.Domain
                 var triggerExpression = ExpressionFactory.CreateExpression(null, "SET(~.Triggered, true)", true);
                 foreach (IGlobalLive global in root.Globals)
                 {
-                    global.Link.Subscribers.Add(new ExpressionSubscribe(root, triggerExpression, ExpressionProperty.Triggered));
+                    global.Link.Subscribers.Add(new ExpressionSubscribe(root, triggerExpression, ExpressionProperty.Value));
                 }
             }
         }
