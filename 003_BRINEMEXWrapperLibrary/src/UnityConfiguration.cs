@@ -54,11 +54,16 @@ namespace BRINEMEXWrapperLibrary
             unity.RegisterSingleton<ISecurityProvider, SecurityProvider>();
             unity.RegisterSingleton<ISettingsProvider, SettingsProvider>();
             unity.RegisterSingleton<ISubscriptionProvider, SubscriptionProvider>();
-            // 005's session managers take the event and result managers of the tax type's name.
+            // 005's session managers take the event and result managers of the tax type's name
+            // (ManagerSDK's own, unnamed ones).
+            IEventManager events = new BRINEMEX.Manager.EventManager();
+            IResultManager results = new BRINEMEX.Manager.ResultManager();
+            unity.RegisterInstance(events);
+            unity.RegisterInstance(results);
             foreach (var type in System.Linq.Enumerable.Distinct((BRINEMEX.Infrastructure.Enums.TaxTypeEnum[])Enum.GetValues(typeof(BRINEMEX.Infrastructure.Enums.TaxTypeEnum))))
             {
-                unity.RegisterInstance<IEventManager>(type.ToString(), new BRINEMEX.Manager.EventManager());
-                unity.RegisterInstance<IResultManager>(type.ToString(), new BRINEMEX.Manager.ResultManager());
+                unity.RegisterInstance(type.ToString(), events);
+                unity.RegisterInstance(type.ToString(), results);
             }
 
             // All registrations must finish before the locator providers are published below, so

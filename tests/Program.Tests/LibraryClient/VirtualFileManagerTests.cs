@@ -56,6 +56,34 @@ namespace Program.Tests.LibraryClient
                 Assert.Equal("0123456789ABCDEF", new StreamReader(stream).ReadToEnd());
         }
 
+        /// <summary>
+        /// L11: a library resource named by its path comes from the library provider 003's
+        /// start-up registers (the files in the library's folder).
+        /// </summary>
+        [Fact]
+        public void L11_LibraryResourceIsServedAsAVirtualFile()
+        {
+            var files = VirtualFileManager.Instance;
+            var name = Guid.NewGuid().ToString("N") + ".xml";
+            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name);
+            File.WriteAllText(path, "<Root><Service jur='CRA'/></Root>");
+            try
+            {
+                var handle = files.Open("library://T1/2024/" + name, ReadOnly, DenyNone);
+                Assert.False(files.IsLocalFile(handle));
+                Assert.Equal("<Root>", Read(handle, 6));
+                Assert.Equal(26, files.SeekFile(handle, -7, SeekOrigin.End));
+                Assert.Equal("</Root>", Read(handle));
+                Assert.True(files.CloseFile(handle));
+
+                Assert.Throws<FileNotFoundException>(() => files.Open("library://T1/2024/missing-" + name, ReadOnly, DenyNone));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
         [Fact]
         public void WritesSharingDeniedAndMissingFilesAreRefused()
         {
