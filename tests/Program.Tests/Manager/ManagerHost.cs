@@ -61,7 +61,8 @@ namespace Program.Tests.Manager
                 .Replace("<Global id=\"name\" type=\"String\" shared=\"false\" />", "<Global id=\"name\" type=\"String\" shared=\"false\"><Expression>SET($name, ~#K*101.1)</Expression></Global>")
                 .Replace("<Global id=\"identifier\" type=\"String\" shared=\"false\" />", "<Global id=\"identifier\" type=\"String\" shared=\"false\"><Value>046454286</Value></Global>")
                 .Replace("<Global id=\"date\" type=\"Date\" shared=\"false\" />", "<Global id=\"date\" type=\"Date\" shared=\"false\"><Value>1980-01-01</Value></Global>"));
-            File.WriteAllText(Path.Combine(root, "service.xml"), "<Root><Service jur='CRA' name='T1General' active='true'/></Root>");
+            // The store reads service.xml under the root path the process first had.
+            File.WriteAllText(new BRINEMEX.Utilities.Tools.XmlProvider().MapPath("service.xml"), "<Root><Service jur='CRA' name='T1General' active='true'/></Root>");
             foreach (var language in "EF")
                 DictionaryFile.Write(root, "dt1w1_20.dt" + language, new DictionaryFile.Keyword { Id = 101, Name = "NAME", Type1 = 1 });
             return root;
