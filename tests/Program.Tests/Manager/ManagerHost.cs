@@ -69,7 +69,7 @@ namespace Program.Tests.Manager
         });
 
         private readonly StoreFactoryTests configuration = new StoreFactoryTests();
-        private readonly (string, bool) saved = (ConfigValues.Instance.TempPath, ConfigValues.Instance.IsProduction);
+        private readonly string saved = ConfigValues.Instance.TempPath;
         internal readonly string Dir = Path.Combine(Path.GetTempPath(), "ManagerTests", Guid.NewGuid().ToString("N"));
 
         public ManagerHost()
@@ -83,15 +83,13 @@ namespace Program.Tests.Manager
             config.TaxType = TaxTypeEnum.T1;
             config.TaxYear = Year;
             config.TempPath = Dir;
-            // A test host: no licence is registered outside production.
-            config.IsProduction = false;
             Directory.CreateDirectory(Dir);
         }
 
         public void Dispose()
         {
             configuration.Dispose();
-            (ConfigValues.Instance.TempPath, ConfigValues.Instance.IsProduction) = saved;
+            ConfigValues.Instance.TempPath = saved;
             Directory.Delete(Dir, true);
         }
 

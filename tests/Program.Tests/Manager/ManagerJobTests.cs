@@ -9,6 +9,8 @@ using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.DDM;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Enums.Shared;
+using BRINEMEX.Infrastructure.Interfaces;
+using BRINEMEX.Infrastructure.Interfaces.Providers;
 using BRINEMEX.Manager;
 using BRINEMEX.Portable.Domain;
 using Xunit;
@@ -72,17 +74,37 @@ namespace Program.Tests.Manager
             Assert.Equal("Ann Smith", api.GetApplicant(id, 1).Name);
             Assert.Contains(api.GetData(id, 1, 1, null), d => IDT.Print(d.ID) == "#K*101" && (string)d.Values.Single().Value == "Ann Smith");
             Assert.Empty(api.GetDdm(id, 1, 1, page, DDMEvaluationMode.ApplicantFiling));
-            Assert.Equal("T1A", api.GetTaxReturn(id, 1, 1, NoOptions).GetTaxForms.Single().ID);
-            Assert.StartsWith("%PDF", Encoding.ASCII.GetString(api.GetTaxPDF(id, 1, 1, null, NoOptions), 0, 4));
-            Assert.True(api.SubmitFiling(id, 1, 1, "CRA_T1General", new OnlineOption[0]).Success);
-            Assert.Single(api.GetEvents(id, 1, 1, EventType.filerResult, EventStatus.Succes));
             Assert.Equal("101", api.SearchHelp(TaxTypeEnum.T1, ManagerHost.Year, LanguageEnum.en, "name"));
 
-            // An unknown service or filing is refused, and so is a production host without a licence.
+            // The tax return, its PDF and its e-filing wait for a licence (none is registered here);
+            // an unknown service or filing is refused first.
+            Assert.Equal(ExceptionCodes.ActivationDemoKey.Name, Assert.Throws<KnownException>(() => api.GetTaxReturn(id, 1, 1, NoOptions)).Name);
+            Assert.Equal(ExceptionCodes.ActivationDemoKey.Name, Assert.Throws<KnownException>(() => api.GetTaxPDF(id, 1, 1, null, NoOptions)).Name);
+            Assert.Equal(ExceptionCodes.ActivationDemoKey.Name, Assert.Throws<KnownException>(() => api.SubmitFiling(id, 1, 1, "CRA_T1General", new OnlineOption[0])).Name);
             Assert.Throws<NotImplementedException>(() => api.SubmitFiling(id, 1, 1, "CRA_T2General", new OnlineOption[0]));
             Assert.Equal(ExceptionCodes.FilingNotFound.Name, Assert.Throws<KnownException>(() => api.GetApplicants(Guid.NewGuid())).Name);
-            ConfigValues.Instance.IsProduction = true;
-            Assert.Equal(ExceptionCodes.ActivationDemoKey.Name, Assert.Throws<KnownException>(() => api.GetTaxReturn(id, 1, 1, NoOptions)).Name);
+        }
+
+        /// <summary>
+        /// L9, L10: the calculated return rendered and e-filed by the return and filing providers
+        /// 003's start-up registers (014 over 013's PdfWrapper).
+        /// </summary>
+        [Fact]
+        public void L9_CalculatedReturnIsRenderedAndFiledByTheLocalProviders()
+        {
+            var sdk = new ManagerSDK();
+            var request = sdk.CreateReturn(Path.Combine(host.Dir, "smith.u20"));
+            ManagerHost.EnterName(request.FilingID, "Ann Smith");
+            var data = sdk.RunCalc(request, cache: false).GetReturnData.Single();
+            var locator = CommonServiceLocator.ServiceLocator.Current;
+
+            var renderer = locator.GetInstance<IReturnProvider>();
+            Assert.Equal("T1A", renderer.RenderReturn(request, data, NoOptions).GetTaxForms.Single().ID);
+            Assert.StartsWith("%PDF", Encoding.ASCII.GetString(renderer.RenderPDF(request, data, NoOptions, null), 0, 4));
+            var service = new ManagerAPI().GetTaxServices(TaxTypeEnum.T1, ManagerHost.Year).Single();
+            var filed = locator.GetInstance<IOnlineProvider>().ElectronicSubmission(request, FilingType.EFile, service, data, Enumerable.Empty<IGlobalValue>(), new OnlineOption[0]);
+            Assert.True(filed.Success);
+            Assert.Single(Directory.GetFiles(Path.Combine(host.Dir, "efile")));
         }
 
         [Fact]
