@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using BRINEMEX.Infrastructure;
-using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
+using BRINEMEX.Utilities;
 using BRINEMEX.Utilities.Tools;
 
 namespace BRINEMEX.Manager
@@ -52,10 +52,8 @@ namespace BRINEMEX.Manager
         public string OnRequestForm(IDataRequest request, ISessionManager session, IConversionProvider conversion, IOnlineProvider online,
             ICacheProvider cache, string key) => null;
 
-        /// <summary>Applicant 1 heads the filing, 2 is the spouse, the others are dependants.</summary>
         public IRelevanceContext OnRequestRelevance(IDataRequest request, ISessionManager session)
-            => RelevanceBuilder.BuildContext(request.ApplicantID == 1 ? ApplicantType.Head
-                : request.ApplicantID == 2 ? ApplicantType.Spouse : ApplicantType.Dependant);
+            => RelevanceBuilder.BuildContext(Helpers.ConvertApplicantID(request.ApplicantID));
 
         public string OnSearchHelp(IDataRequest request, string StringToFind) => ManagerTools.SearchHelp(StringToFind);
     }

@@ -31,16 +31,16 @@ namespace BRINEMEX.Manager
 
             public IDDMData DDM { get; }
 
-            public bool ContainsReturn(short app, short? plan = 1) => GetReturn(app, plan) != null;
+            public bool ContainsReturn(short app, short? plan = 1) => throw new NotSupportedException();
 
             public bool HasReturn(short applicant, short? plan = 1) => GetReturn(applicant, plan)?.HasTaxReturn ?? false;
 
-            public bool IsFree(short applicant, short? plan = 1) => SpecialOffer(applicant, plan) != Offer.NoOffer;
+            public bool IsFree(short applicant, short? plan = 1) => false;
 
             public Offer SpecialOffer(short applicant, short? plan = 1) => Offer.NoOffer;
 
             public IReturnData GetReturn(short applicant, short? plan = 1)
-                => calc?.GetReturnData.FirstOrDefault(q => q.ApplicantID == applicant && q.PlanID == (plan ?? 1));
+                => calc?.GetReturnData.FirstOrDefault(q => q.ApplicantID == applicant && q.PlanID == plan);
 
             public decimal Balance(ITaxService service, short applicant, short? plan = 1) => 0m;
 

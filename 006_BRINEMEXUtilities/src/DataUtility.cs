@@ -115,7 +115,7 @@ namespace BRINEMEX.Utilities
                 {
                     if (kw.IsRelevant == false && HasAnyData(kw))
                     {
-                        kw.Link.SetProperty(ExpressionProperty.Clear, true, false);
+                        kw.Link.SetProperty(ExpressionProperty.Clear, true);
                     }
                     else
                     {
@@ -123,7 +123,7 @@ namespace BRINEMEX.Utilities
                         {
                             if (kw.Relevance.CheckContext(context) == false)
                             {
-                                kw.Link.SetProperty(ExpressionProperty.Clear, true, false);
+                                kw.Link.SetProperty(ExpressionProperty.Clear, true);
                                 continue;
                             }
                             // Values with IDs of 100 or more are treated as per-jurisdiction: each

@@ -91,7 +91,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Boolean? BooleanNullValue(this XAttribute x)
+        public static Boolean? BooleanNullValue(XAttribute x)
         {
             // Tri-state: null means the attribute is missing or not a valid boolean, so callers
             // can tell this from an explicit false.
@@ -126,7 +126,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Byte? ByteValue(this XAttribute x)
+        public static Byte? ByteValue(XAttribute x)
         {
             if (x == null)
             {
@@ -148,7 +148,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Byte? ByteSafe(this XAttribute x)
+        public static Byte? ByteSafe(XAttribute x)
         {
             // Unlike ByteValue, this never returns null. A missing, non-numeric or out-of-range
             // value such as "300" yields 0, because TryParse leaves result at 0 when it fails.
@@ -167,7 +167,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static UInt16? UShortValue(this XAttribute x)
+        public static UInt16? UShortValue(XAttribute x)
         {
             if (x == null)
             {
@@ -191,7 +191,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Int16? ShortValue(this XAttribute x)
+        public static Int16? ShortValue(XAttribute x)
         {
             if (x == null)
             {
@@ -213,7 +213,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static UInt32? UIntValue(this XAttribute x)
+        public static UInt32? UIntValue(XAttribute x)
         {
             if (x == null)
             {
@@ -235,7 +235,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>       
-        public static Int32? IntValue(this XAttribute x)
+        public static Int32? IntValue(XAttribute x)
         {
             if (x == null)
             {
@@ -257,7 +257,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Double? DoubleValue(this XAttribute x)
+        public static Double? DoubleValue(XAttribute x)
         {
             if (x == null)
             {
@@ -324,7 +324,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Guid? GuidValue(this XAttribute x)
+        public static Guid? GuidValue(XAttribute x)
         {
             if (x == null)
             {
@@ -355,7 +355,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static IEnumerable<XElement> ElementChildren(this XElement x)
+        public static IEnumerable<XElement> ElementChildren(XElement x)
         {
             // Returns null rather than an empty sequence for a missing element, so callers must
             // check before enumerating.
@@ -367,7 +367,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static Identifier IdentifierValue(this XAttribute x)
+        public static Identifier IdentifierValue(XAttribute x)
         {
             // A call with only one argument binds to this overload, because C# prefers the
             // overload that needs no optional parameter.
@@ -384,7 +384,7 @@ namespace BRINEMEX.Utilities
         /// <param name="x">The x.</param>
         /// <param name="repeats">if set to <c>true</c> [repeats].</param>
         /// <returns></returns>
-        public static Identifier IdentifierValue(this XAttribute x, bool repeats = false)
+        public static Identifier IdentifierValue(XAttribute x, bool repeats = false)
         {
             if (x == null || string.IsNullOrEmpty(x.Value))
             {
@@ -407,7 +407,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="x">The x.</param>
         /// <returns></returns>
-        public static IdentifierPath PathValue(this XAttribute x)
+        public static IdentifierPath PathValue(XAttribute x)
         {
             if (x == null || string.IsNullOrEmpty(x.Value))
             {
@@ -448,7 +448,7 @@ namespace BRINEMEX.Utilities
         /// </summary>
         /// <param name="xml">The XML.</param>
         /// <returns></returns>
-        public static byte[] WriteStream(this XElement xml)
+        public static byte[] WriteStream(XElement xml)
         {
             using (MemoryStream memory = new MemoryStream())
             {

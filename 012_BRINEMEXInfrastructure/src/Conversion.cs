@@ -300,7 +300,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Value to convert.</param>
 		/// <returns>Nullable Byte value.</returns>
-		public static byte? ConvertToByte(this object obj)
+		public static byte? ConvertToByte(object obj)
 		{
 			if (obj == null) return null;
 			if (obj is Byte) return (byte)obj;
@@ -323,7 +323,7 @@ namespace BRINEMEX.Infrastructure
         /// </summary>
         /// <param name="obj">Value to convert.</param>
         /// <returns>Nullable SByte value.</returns>
-        public static sbyte? ConvertToSByte(this object obj)
+        public static sbyte? ConvertToSByte(object obj)
         {
             if (obj == null) return null;
             if (obj is sbyte) return (sbyte)obj;
@@ -343,7 +343,7 @@ namespace BRINEMEX.Infrastructure
         /// </summary>
         /// <param name="obj">Value to convert.</param>
         /// <returns>Nullable Char value.</returns>
-        public static char? ConvertToChar(this object obj)
+        public static char? ConvertToChar(object obj)
         {
             if (obj == null) return null;
             if (obj is Char) return (char)obj;
@@ -363,7 +363,7 @@ namespace BRINEMEX.Infrastructure
         /// </summary>
         /// <param name="obj">Value to convert.</param>
         /// <returns>Converted DateTime value.</returns>
-        public static DateTime ConvertToDate(this object obj)
+        public static DateTime ConvertToDate(object obj)
         {
             // Convert from database (or other DateTime serialization).
             DateTime val = DateTime.MinValue;
@@ -472,7 +472,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Value to convert.</param>
 		/// <returns>Nullable Int64 value.</returns>
-		public static long? ConvertToLong(this object obj)
+		public static long? ConvertToLong(object obj)
 		{
 			if (obj == null) return null;
 			if (obj is long) return (long?)obj;
@@ -491,7 +491,7 @@ namespace BRINEMEX.Infrastructure
 		/// </summary>
 		/// <param name="obj">Value to convert.</param>
 		/// <returns>Nullable unsigned Int64 value.</returns>
-		public static UInt64? ConvertToULong(this object obj)
+		public static UInt64? ConvertToULong(object obj)
 		{
 			if (obj == null) return null;
 			if (obj is UInt64) return (UInt64?)obj;

@@ -87,7 +87,7 @@ namespace BRINEMEX.Infrastructure
         /// <param name="a">The identifier.</param>
         /// <param name="many">The list of identifiers.</param>
         /// <returns>A bool, True if matches any; Otherwise, False.</returns>
-        public static bool ComparePartsMany(this Identifier a, IEnumerable<Identifier> many)
+        public static bool ComparePartsMany(Identifier a, IEnumerable<Identifier> many)
         {
             foreach (Identifier i in many)
             {
@@ -130,7 +130,7 @@ namespace BRINEMEX.Infrastructure
         /// <param name="a">The identifier.</param>
         /// <param name="b">The partial.</param>
         /// <returns>A bool, True if matching; Otherwise, false.</returns>
-        public static bool CompareOnly(this Identifier a, Identifier b)
+        public static bool CompareOnly(Identifier a, Identifier b)
         {
             if (a == null || b == null) return false;
 
@@ -147,7 +147,7 @@ namespace BRINEMEX.Infrastructure
         /// <param name="a">The identifier.</param>
         /// <param name="many">The partial.</param>
         /// <returns>A bool, True if matching; Otherwise, false.</returns>
-        public static bool CompareOnlyMany(this Identifier a, IEnumerable<Identifier> many)
+        public static bool CompareOnlyMany(Identifier a, IEnumerable<Identifier> many)
         {
             foreach (Identifier i in many)
             {
@@ -164,7 +164,7 @@ namespace BRINEMEX.Infrastructure
         /// <param name="a">Identifier to test against.</param>
         /// <param name="partial">Partial identifier.</param>
         /// <returns></returns>
-        public static bool ComparePartial(this Identifier a, Identifier partial)
+        public static bool ComparePartial(Identifier a, Identifier partial)
         {
             if (a == null || partial == null) return false;
             if (a.Type == IdentifierType.Partial) return false;
@@ -234,7 +234,7 @@ namespace BRINEMEX.Infrastructure
         /// <param name="template">Flag, if True only template identifiers will be compared against; otherwise,
         /// instances will only be compared against.</param>
         /// <returns>A bool, True if 'a' matches any; Otherwise, False.</returns>
-        public static bool CompareManyTemplate(this Identifier a, IEnumerable<Identifier> many, bool template)
+        public static bool CompareManyTemplate(Identifier a, IEnumerable<Identifier> many, bool template)
         {
             foreach (Identifier i in many)
             {
@@ -249,7 +249,7 @@ namespace BRINEMEX.Infrastructure
         /// <param name="a">The identifier to test against.</param>
         /// <param name="b">The comparator.</param>
         /// <returns>A bool, True if matching; Otherwise, False.</returns>
-        public static bool CompareInstance(this Identifier a, Identifier b, short instance)
+        public static bool CompareInstance(Identifier a, Identifier b, short instance)
         {
             if (a == null || b == null) return false;
             if (a.Instance != instance) return false;
@@ -264,7 +264,7 @@ namespace BRINEMEX.Infrastructure
         /// <param name="a">The identifier to test against.</param>
         /// <param name="b">The comparator.</param>
         /// <returns>A bool, True if matching; Otherwise, False.</returns>
-        public static bool CompareSkip(this Identifier a, Identifier b, PartKey skip)
+        public static bool CompareSkip(Identifier a, Identifier b, PartKey skip)
         {
             if (a == null || b == null) return false;
             // Parts with the skipped key are left out on both sides before counting, so they may
@@ -285,7 +285,7 @@ namespace BRINEMEX.Infrastructure
         /// <param name="a">The identifier to test against.</param>
         /// <param name="b">The comparator.</param>
         /// <returns>A bool, True if matching; Otherwise, False.</returns>
-        public static bool CompareNoEnum(this Identifier a, Identifier b)
+        public static bool CompareNoEnum(Identifier a, Identifier b)
         {
             if (a == null || b == null) return false;
             // If a holds an enum part the result is always false; otherwise b may hold any enum
@@ -305,7 +305,7 @@ namespace BRINEMEX.Infrastructure
         /// <param name="a">First path, identifier to test against.</param>
         /// <param name="b">Second path, comparator.</param>
         /// <returns>A bool, True if matching; Otherwise, False.</returns>
-        public static bool ComparePath(this IdentifierPath a, IdentifierPath b)
+        public static bool ComparePath(IdentifierPath a, IdentifierPath b)
         {
             if (a == null && b == null) return true;
             if (a == null || b == null) return false;
@@ -355,7 +355,7 @@ namespace BRINEMEX.Infrastructure
             return id.GetParts.Any(q => q.Key == key);
         }
 
-        public static bool HasPartNotEqualTo(this Identifier id, PartKey key,Object value)
+        public static bool HasPartNotEqualTo(Identifier id, PartKey key,Object value)
         {
             if (!HasPart(id,key)) return false ;
             // The part is known to exist here, so false means its value differs or has a different
@@ -488,7 +488,7 @@ namespace BRINEMEX.Infrastructure
         /// </summary>
         /// <param name="id">The identifier to convert to string.</param>
         /// <returns>A string of the identifier; Otherwise, null is returned.</returns>
-        public static string PrintKeyword(this Identifier id)
+        public static string PrintKeyword(Identifier id)
         {
             if (id == null) return null;
             if (id.Type != IdentifierType.Structure || vr == null) throw new FormatException();
@@ -539,7 +539,7 @@ namespace BRINEMEX.Infrastructure
         /// </summary>
         /// <param name="id">The identifier to convert to string.</param>
         /// <returns>A string of the identifier; Otherwise, null is returned.</returns>
-        public static string PrintStripSpecials(this Identifier id)
+        public static string PrintStripSpecials(Identifier id)
         {
             StringBuilder b = new StringBuilder();
             // id must not be null; this method dereferences it before any check.
@@ -579,7 +579,7 @@ namespace BRINEMEX.Infrastructure
         /// </summary>
         /// <param name="id">The identifier to convert to string.</param>
         /// <returns>A string of the identifier; Otherwise, null is returned.</returns>
-        public static string PrintSource(this Identifier id)
+        public static string PrintSource(Identifier id)
         {
             if (id == null) return null;
             if (id.Type != IdentifierType.Structure)
@@ -594,7 +594,7 @@ namespace BRINEMEX.Infrastructure
         /// </summary>
         /// <param name="path">The IdentifierPath to convert to string.</param>
         /// <returns>A string of the path. If there are no identifiers in the path, the string will just contain the 'E' character.</returns>
-        public static string PrintPath(this IdentifierPath path)
+        public static string PrintPath(IdentifierPath path)
         {
             StringBuilder b = new StringBuilder();
             char? start = null;
@@ -914,7 +914,7 @@ namespace BRINEMEX.Infrastructure
         /// </summary>
         /// <param name="source"></param>
         /// <returns></returns>
-        public static Identifier FromCombine(this Identifier source,PartType t, PartKey key, object val, PartKey? skip = null)
+        public static Identifier FromCombine(Identifier source,PartType t, PartKey key, object val, PartKey? skip = null)
         {
             IdentBuilder b = new IdentBuilder(source.Type);
             b.Combine(source);
@@ -986,7 +986,7 @@ namespace BRINEMEX.Infrastructure
             return new IdentPath(start, idents);
         }
 
-        public static string PrintLocation(this ILocation location)
+        public static string PrintLocation(ILocation location)
         {
             StringBuilder b = new StringBuilder();
             if (location != null)
@@ -1077,7 +1077,7 @@ namespace BRINEMEX.Infrastructure
             return new Location(ApplicantID, PlanID, TocPath, FieldPath);
         }
 
-        public static bool CompareLocation(this ILocation x, ILocation y)
+        public static bool CompareLocation(ILocation x, ILocation y)
         {
             if (x == null) return (y == null);
             if (y == null) return false;
@@ -1097,7 +1097,7 @@ namespace BRINEMEX.Infrastructure
         /// <param name="enumID"></param>
         /// <param name="instanceID"></param>
         /// <returns></returns>
-        public static bool MatchesCondition(this Identifier id, int? keywordID = null, int? groupID = null,
+        public static bool MatchesCondition(Identifier id, int? keywordID = null, int? groupID = null,
             int? enumID = null, short? instanceID = null)
         {
             if (id == null) return false;

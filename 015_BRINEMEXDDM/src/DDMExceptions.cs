@@ -28,10 +28,7 @@ namespace BRINEMEX.DDM
 		public DuplicateVariableException(string identifier)
 			: base(DDMExceptionMessage.Format("DDMStrings.DuplicateVariableException", identifier))
 		{
-			Identifier = identifier;
 		}
-
-		public string Identifier { get; private set; }
 	}
 
 	/// <summary>
@@ -42,13 +39,7 @@ namespace BRINEMEX.DDM
 		public RuleCompilationException(int count)
 			: base(DDMExceptionMessage.Format("DDMStrings.RuleCompilationException", count))
 		{
-			Count = count;
 		}
-
-		/// <summary>
-		/// The number of root elements that did not compile.
-		/// </summary>
-		public int Count { get; private set; }
 	}
 
 	/// <summary>
@@ -57,15 +48,9 @@ namespace BRINEMEX.DDM
 	public class DuplicateFunctionException : Exception
 	{
 		public DuplicateFunctionException(string functionName, XPathResultType[] argTypes)
-			: base($"{functionName}({string.Join(", ", (argTypes ?? new XPathResultType[0]).Select(x => x.ToString()))})")
+			: base($"{functionName}({string.Join(", ", argTypes.Select(x => x.ToString()))})")
 		{
-			FunctionName = functionName;
-			ArgTypes = argTypes;
 		}
-
-		public string FunctionName { get; private set; }
-
-		public XPathResultType[] ArgTypes { get; private set; }
 	}
 
 	internal static class DDMExceptionMessage

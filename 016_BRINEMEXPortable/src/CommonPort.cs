@@ -27,7 +27,7 @@ namespace BRINEMEX.Portable
             return list;
         }
 
-        public static xGlobalValue CopyGlobalValue(this IGlobalValue s)
+        public static xGlobalValue CopyGlobalValue(IGlobalValue s)
         {
             if (s == null) return null;
 
@@ -43,7 +43,7 @@ namespace BRINEMEX.Portable
         /// The source must not be null. A null element becomes a null entry in the result rather
         /// than being skipped.
         /// </summary>
-        public static List<xIdentifierPath> CopyIdentifierPaths(this IEnumerable<IdentifierPath> source)
+        public static List<xIdentifierPath> CopyIdentifierPaths(IEnumerable<IdentifierPath> source)
         {
             List<xIdentifierPath> list = new List<xIdentifierPath>();
             foreach (var item in source)
@@ -51,7 +51,7 @@ namespace BRINEMEX.Portable
             return list;
         }
 
-        public static xIdentifierPath CopyIdentifierPath(this IdentifierPath s)
+        public static xIdentifierPath CopyIdentifierPath(IdentifierPath s)
         {
             if (s == null) return null;
 
@@ -66,7 +66,7 @@ namespace BRINEMEX.Portable
         /// A null source gives an empty list. Nesting is copied recursively through
         /// CopyIdentifierNode, so depth is bounded only by the stack.
         /// </summary>
-        public static List<xIdentifierNode> CopyIdentifierNodes(this IEnumerable<IdentifierNode> source)
+        public static List<xIdentifierNode> CopyIdentifierNodes(IEnumerable<IdentifierNode> source)
         {
             List<xIdentifierNode> list = new List<xIdentifierNode>();
             if (source != null)
@@ -81,7 +81,7 @@ namespace BRINEMEX.Portable
         /// Relevance is always left null here, so relevance data on a node does not survive the
         /// copy.
         /// </summary>
-        public static xIdentifierNode CopyIdentifierNode(this IdentifierNode s)
+        public static xIdentifierNode CopyIdentifierNode(IdentifierNode s)
         {
             return new xIdentifierNode
             {
@@ -96,7 +96,7 @@ namespace BRINEMEX.Portable
         /// A null source gives an empty list. A null element is kept as a null entry, so the list
         /// length always matches the source.
         /// </summary>
-        public static List<xIdentifier> CopyIdentifiers(this IEnumerable<Identifier> source)
+        public static List<xIdentifier> CopyIdentifiers(IEnumerable<Identifier> source)
         {
             List<xIdentifier> list = new List<xIdentifier>();
             if (source != null)
@@ -119,7 +119,7 @@ namespace BRINEMEX.Portable
             };
         }
 
-        public static List<xIdentifierPart> CopyIdentifierParts(this IEnumerable<IdentifierPart> source)
+        public static List<xIdentifierPart> CopyIdentifierParts(IEnumerable<IdentifierPart> source)
         {
             List<xIdentifierPart> list = new List<xIdentifierPart>();
             if (source != null)
@@ -130,7 +130,7 @@ namespace BRINEMEX.Portable
             return list;
         }
 
-        public static xIdentifierPart CopyIdentifierPart(this IdentifierPart s)
+        public static xIdentifierPart CopyIdentifierPart(IdentifierPart s)
         {
             if (s == null) return null;
 
@@ -145,7 +145,7 @@ namespace BRINEMEX.Portable
         /// <summary>
         /// Only the Includes set is carried over, under the name Keys.
         /// </summary>
-        public static xRelevance CopyRelevance(this IRelevance s)
+        public static xRelevance CopyRelevance(IRelevance s)
         {
             if (s == null) return null;
 
@@ -155,7 +155,7 @@ namespace BRINEMEX.Portable
             };
         }
 
-        public static List<xRelevancePart> CopyRelevanceParts(this IEnumerable<IRelevancePart> source)
+        public static List<xRelevancePart> CopyRelevanceParts(IEnumerable<IRelevancePart> source)
         {
             List<xRelevancePart> list = new List<xRelevancePart>();
             if (source != null)
@@ -166,7 +166,7 @@ namespace BRINEMEX.Portable
             return list;
         }
 
-        public static xRelevancePart CopyRelevancePart(this IRelevancePart s)
+        public static xRelevancePart CopyRelevancePart(IRelevancePart s)
         {
             if (s == null) return null;
 
@@ -180,7 +180,7 @@ namespace BRINEMEX.Portable
         /// <summary>
         /// A null source gives an empty list, not null, so callers can always enumerate the result.
         /// </summary>
-        public static List<xExpression> CopyExpressions(this IEnumerable<IExpression> source)
+        public static List<xExpression> CopyExpressions(IEnumerable<IExpression> source)
         {
             List<xExpression> list = new List<xExpression>();
             if (source != null)
@@ -191,7 +191,7 @@ namespace BRINEMEX.Portable
             return list;
         }
 
-        public static xExpression CopyExpression(this IExpression s)
+        public static xExpression CopyExpression(IExpression s)
         {
             if (s == null) return null;
 
@@ -203,7 +203,7 @@ namespace BRINEMEX.Portable
             };
         }
 
-        public static List<xExpressionPart> CopyExpressionParts(this IEnumerable<IExpressionPart> source)
+        public static List<xExpressionPart> CopyExpressionParts(IEnumerable<IExpressionPart> source)
         {
             List<xExpressionPart> list = new List<xExpressionPart>();
             if (source != null)
@@ -219,7 +219,7 @@ namespace BRINEMEX.Portable
         /// the part's reported type. Each case casts with "as", so a part whose reported type does
         /// not match its interface fails with a null dereference.
         /// </summary>
-        public static xExpressionPart CopyExpressionPart(this IExpressionPart s)
+        public static xExpressionPart CopyExpressionPart(IExpressionPart s)
         {
             if (s == null) return null;
 
@@ -308,7 +308,7 @@ namespace BRINEMEX.Portable
         /// <summary>
         /// A null source gives an empty list, and each element is copied one to one.
         /// </summary>
-        public static List<xValidationProperty> CopyValidationPropertys(this IEnumerable<IValidationProperty> source)
+        public static List<xValidationProperty> CopyValidationPropertys(IEnumerable<IValidationProperty> source)
         {
             List<xValidationProperty> list = new List<xValidationProperty>();
             if (source != null)
@@ -319,7 +319,7 @@ namespace BRINEMEX.Portable
             return list;
         }
 
-        public static xValidationProperty CopyIValidationProperty(this IValidationProperty s)
+        public static xValidationProperty CopyIValidationProperty(IValidationProperty s)
         {
             if (s == null) return null;
 
@@ -335,7 +335,7 @@ namespace BRINEMEX.Portable
         /// <summary>
         /// Both paths are copied deeply through CopyIdentifierPath, and a null path stays null.
         /// </summary>
-        public static xLocation CopyLocation(this ILocation s)
+        public static xLocation CopyLocation(ILocation s)
         {
             if (s == null) return null;
 

@@ -32,7 +32,7 @@ namespace BRINEMEX.Portable
         /// The item must not be null. Values are passed to CopyVals, which throws on a null
         /// collection.
         /// </summary>
-        public static xData CopyData(this IStructureData s)
+        public static xData CopyData(IStructureData s)
         {
             return new xData
             {
@@ -49,7 +49,7 @@ namespace BRINEMEX.Portable
         /// This copies only identity, page and removal state, and gives empty collections that
         /// callers can fill later.
         /// </summary>
-        public static xData SetupData(this IStructureData s)
+        public static xData SetupData(IStructureData s)
         {
             return new xData
             {
@@ -65,7 +65,7 @@ namespace BRINEMEX.Portable
         /// <summary>
         /// The source must not be null, because there is no guard here.
         /// </summary>
-        public static List<xVal> CopyVals(this IEnumerable<IValueData> source)
+        public static List<xVal> CopyVals(IEnumerable<IValueData> source)
         {
             List<xVal> list = new List<xVal>();
             foreach (var item in source)
@@ -73,7 +73,7 @@ namespace BRINEMEX.Portable
             return list;
         }
 
-        public static xVal CopyVal(this IValueData s)
+        public static xVal CopyVal(IValueData s)
         {
             return new xVal
             {
@@ -91,7 +91,7 @@ namespace BRINEMEX.Portable
             return list;
         }
 
-        public static xGlobal CopyGlobal(this IGlobalItem s)
+        public static xGlobal CopyGlobal(IGlobalItem s)
         {
             return new xGlobal
             {
@@ -116,7 +116,7 @@ namespace BRINEMEX.Portable
             return list;
         }
 
-        public static xStructure CopyStructure(this IStructureItem s, IRelevanceContext context = null)
+        public static xStructure CopyStructure(IStructureItem s, IRelevanceContext context = null)
         {
             xStructure r = new xStructure();
 
@@ -151,7 +151,7 @@ namespace BRINEMEX.Portable
             return r;
         }
 
-        public static List<xValue> CopyValues(this IEnumerable<IValueItem> source, IRelevanceContext context = null)
+        public static List<xValue> CopyValues(IEnumerable<IValueItem> source, IRelevanceContext context = null)
         {
             List<xValue> list = new List<xValue>();
             foreach (var item in source)
@@ -163,7 +163,7 @@ namespace BRINEMEX.Portable
         /// Validation is copied only when a context is given. Mock rules always pass the filter,
         /// and every other rule needs a non-null relevance that matches the context.
         /// </summary>
-        public static xValue CopyValue(this IValueItem s, IRelevanceContext context = null)
+        public static xValue CopyValue(IValueItem s, IRelevanceContext context = null)
         {
             return new xValue
             {
@@ -177,7 +177,7 @@ namespace BRINEMEX.Portable
             };
         }
 
-        public static List<xNote> CopyNotes(this IEnumerable<IStructureNote> source, IRelevanceContext context = null)
+        public static List<xNote> CopyNotes(IEnumerable<IStructureNote> source, IRelevanceContext context = null)
         {
             List<xNote> list = new List<xNote>();
             if (source != null)
@@ -192,7 +192,7 @@ namespace BRINEMEX.Portable
         /// The context is accepted for signature symmetry but is not used, so notes are never
         /// filtered.
         /// </summary>
-        public static xNote CopyNote(this IStructureNote s, IRelevanceContext context = null)
+        public static xNote CopyNote(IStructureNote s, IRelevanceContext context = null)
         {
             return new xNote
             {
@@ -218,7 +218,7 @@ namespace BRINEMEX.Portable
         /// Export uses the same xData shape as CopyData but leaves Notes unset, and it takes values
         /// as strings.
         /// </summary>
-        public static xData ExportStructure(this IStructureItem s)
+        public static xData ExportStructure(IStructureItem s)
         {
             xData r = new xData();
             r.Children = ExportStructures(s.Children);
@@ -250,7 +250,7 @@ namespace BRINEMEX.Portable
             return list;
         }
 
-        public static xVal ExportValue(this IValueItem s)
+        public static xVal ExportValue(IValueItem s)
         {
             xVal r = new xVal();
 
@@ -302,7 +302,7 @@ namespace BRINEMEX.Portable
             return list;
         }
 
-        public static xToc CopyItem(this ITocItem s)
+        public static xToc CopyItem(ITocItem s)
         {
             xToc r = new xToc();
 

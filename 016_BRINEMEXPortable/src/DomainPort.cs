@@ -17,7 +17,7 @@ namespace BRINEMEX.Portable
 		/// Copies the filing header and applicants, then fills each plan's Data from the live data
 		/// of the matching source plan; events stay null as CopyPlan leaves them.
 		/// </summary>
-		public static xFiling ExportFilingData(this IFiling s) {
+		public static xFiling ExportFilingData(IFiling s) {
 			var copy = DomainPort.CopyFiling(s);
 			foreach(var app in copy.Applicants) {
 				foreach(var plan in app.Plans) {
@@ -48,7 +48,7 @@ namespace BRINEMEX.Portable
 				Applicants = recurse ? DomainPort.CopyApplicants(s.Applicants) : new List<xApplicant>()
 			};
 		}
-		public static xFiling CopyFilingData(this IFilingData filingData) {
+		public static xFiling CopyFilingData(IFilingData filingData) {
 			return new xFiling {
 				FilingID = filingData.FilingID,
 				TaxType = filingData.TaxType,
@@ -84,11 +84,11 @@ namespace BRINEMEX.Portable
 				Plans = recurse ? DomainPort.CopyPlans(s.Plans) : new List<xPlan>()
 			};
 		}
-		public static List<xApplicant> CopyApplicantDatas(this IEnumerable<IApplicantData> source) { 
+		public static List<xApplicant> CopyApplicantDatas(IEnumerable<IApplicantData> source) { 
 			// A null source gives an empty list, not null.
 			return (source ?? Enumerable.Empty<IApplicantData>()).Select(x => DomainPort.CopyApplicantData(x)).ToList();
 		}
-		public static xApplicant CopyApplicantData(this IApplicantData source) {
+		public static xApplicant CopyApplicantData(IApplicantData source) {
 			return new xApplicant {
 				GlobalID = source.GlobalID,
 				ApplicantID = source.ApplicantID,
@@ -122,14 +122,14 @@ namespace BRINEMEX.Portable
 				Events = null
 			};
 		}
-		public static List<xPlan> CopyPlanDatas(this IEnumerable<IPlanData> source) { 
+		public static List<xPlan> CopyPlanDatas(IEnumerable<IPlanData> source) { 
 			return (source ?? Enumerable.Empty<IPlanData>()).Select(x => DomainPort.CopyPlanData(x)).ToList();
 		}
 		/// <summary>
 		/// Null data or event sequences become empty lists, so the copy never carries null
 		/// collections.
 		/// </summary>
-		public static xPlan CopyPlanData(this IPlanData source) { 
+		public static xPlan CopyPlanData(IPlanData source) { 
 			return new xPlan {
 				ApplicantID = source.ApplicantID,
 				PlanID = source.PlanID,
@@ -139,10 +139,10 @@ namespace BRINEMEX.Portable
 				Events = DomainPort.CopyEventDatas(source.GetEvents ?? Enumerable.Empty<IEventData>())
 			};
 		}
-		public static List<xEvent> CopyEventDatas(this IEnumerable<IEventData> source) { 
+		public static List<xEvent> CopyEventDatas(IEnumerable<IEventData> source) { 
 			return (source ?? Enumerable.Empty<IEventData>()).Select(x => DomainPort.CopyEventData(x)).ToList();
 		}
-		public static xEvent CopyEventData(this IEventData source) { 
+		public static xEvent CopyEventData(IEventData source) { 
 			// A null event maps to null, so a list from CopyEventDatas may hold null entries.
 			if(source == null) { return null; }
 			return new xEvent {

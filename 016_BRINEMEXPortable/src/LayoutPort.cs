@@ -7,7 +7,7 @@ using BRINEMEX.Infrastructure.Interfaces;
 namespace BRINEMEX.Portable
 {
 	public static partial class LayoutPort { 
-		public static List<xArea> CopyAreas(this IEnumerable<ILayoutArea> source) { 
+		public static List<xArea> CopyAreas(IEnumerable<ILayoutArea> source) { 
 			var ret = new List<xArea>();
 			foreach(var s in source) { 
 				ret.Add(LayoutPort.CopyArea(s));
@@ -18,7 +18,7 @@ namespace BRINEMEX.Portable
 		/// Any exception during the copy, including a type outside the three cases, which leaves
 		/// ret null, is swallowed, and the area becomes null.
 		/// </summary>
-		public static xArea CopyArea(this ILayoutArea s) {
+		public static xArea CopyArea(ILayoutArea s) {
 			try {
 				xArea ret = null;
 				switch(s.Type) { 
@@ -59,7 +59,7 @@ namespace BRINEMEX.Portable
 			}
 			return ret;
 		}
-		public static xItem CopyItem(this ILayoutItem s) { 
+		public static xItem CopyItem(ILayoutItem s) { 
 			xItem ret = null;
 			// Input items are copied as xInput with options and validation; other items as plain
 			// xItem, after which the common fields are set on either one.
@@ -80,7 +80,7 @@ namespace BRINEMEX.Portable
 			ret.Height = s.Height;
 			return ret;
 		}
-		public static xPosition CopyPosition(this IPosition s) { 
+		public static xPosition CopyPosition(IPosition s) { 
 			if(s == null) { return null; }
 			return new xPosition {
 				Left = s.Left,
@@ -94,7 +94,7 @@ namespace BRINEMEX.Portable
 		/// <summary>
 		/// A null meta list stays null, unlike options, where null throws.
 		/// </summary>
-		public static List<xMeta> CopyMeta(this IEnumerable<IMeta> s) {
+		public static List<xMeta> CopyMeta(IEnumerable<IMeta> s) {
 			if(s == null) { return null; }
 			var ret = new List<xMeta>();
 			foreach(var item in s) {
@@ -109,14 +109,14 @@ namespace BRINEMEX.Portable
 			if(s == null) { return null; }
 			return new List<LayoutStyle>(s);
 		}
-		public static List<xOption> CopyOptions(this IEnumerable<IOption> source) {
+		public static List<xOption> CopyOptions(IEnumerable<IOption> source) {
 			var ret = new List<xOption>();
 			foreach(var s in source) { 
 				ret.Add(LayoutPort.CopyOption(s));
 			}
 			return ret;
 		}
-		public static xOption CopyOption(this IOption s) {
+		public static xOption CopyOption(IOption s) {
 			return new xOption {
 				Contents = LayoutPort.CopyOptions(s.Contents),
 				Text = s.Text,

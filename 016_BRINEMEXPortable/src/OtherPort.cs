@@ -13,14 +13,14 @@ namespace BRINEMEX.Portable
 		/// <summary>
 		/// A null source throws; each element is copied one to one, keeping order.
 		/// </summary>
-		public static List<xDiagnostic> CopyDiagnostics(this IEnumerable<IDisplayableDiagnostic> source) {
+		public static List<xDiagnostic> CopyDiagnostics(IEnumerable<IDisplayableDiagnostic> source) {
 			var ret = new List<xDiagnostic>();
 			foreach(var s in source) { 
 				ret.Add(OtherPort.CopyDiagnostic(s));
 			}
 			return ret;
 		}
-		public static xDiagnostic CopyDiagnostic(this IDisplayableDiagnostic s) {
+		public static xDiagnostic CopyDiagnostic(IDisplayableDiagnostic s) {
 			return new xDiagnostic {
 				Details = s.Details,
 				Location = CommonPort.CopyLocation(s.Location),
@@ -31,14 +31,14 @@ namespace BRINEMEX.Portable
 				ApplicantID = s.ApplicantID,
 			};
 		}
-		public static List<xHelp> CopyHelps(this IEnumerable<IHelpObject> source) { 
+		public static List<xHelp> CopyHelps(IEnumerable<IHelpObject> source) { 
 			var ret = new List<xHelp>();
 			foreach(var s in source) { 
 				ret.Add(OtherPort.CopyHelp(s));
 			}
 			return ret;
 		}
-		public static xHelp CopyHelp(this IHelpObject s) { 
+		public static xHelp CopyHelp(IHelpObject s) { 
 			return new xHelp {
 				ID = s.ID,
 				Link = s.Link,
@@ -47,7 +47,7 @@ namespace BRINEMEX.Portable
 				Description = s.Description	
 			};
 		}
-		public static List<xLink> CopyLinks(this IEnumerable<ILinkItem> source) { 
+		public static List<xLink> CopyLinks(IEnumerable<ILinkItem> source) { 
 			var ret = new List<xLink>();
 			foreach(var s in source) { 
 				ret.Add(OtherPort.CopyLink(s));
@@ -57,7 +57,7 @@ namespace BRINEMEX.Portable
 		/// <summary>
 		/// Child links are copied recursively, so a null Items collection throws.
 		/// </summary>
-		public static xLink CopyLink(this ILinkItem s) {
+		public static xLink CopyLink(ILinkItem s) {
 			return new xLink {
 				Description = s.Description,
 				ID = s.ID,
@@ -69,7 +69,7 @@ namespace BRINEMEX.Portable
 				Tooltip = s.Tooltip,
 			};
 		}
-		public static List<xMessage> CopyMessages(this IEnumerable<IMessageBase> source) {
+		public static List<xMessage> CopyMessages(IEnumerable<IMessageBase> source) {
 			var ret = new List<xMessage>();
 			foreach(var s in source) { 
 				ret.Add(OtherPort.CopyMessage(s));
@@ -79,7 +79,7 @@ namespace BRINEMEX.Portable
 		/// <summary>
 		/// Only Level and TimeStamp are carried over to the copy.
 		/// </summary>
-		public static xMessage CopyMessage(this IMessageBase s) {
+		public static xMessage CopyMessage(IMessageBase s) {
 			var ret = new xMessage();
 			ret.Level = s.Level;
 			ret.TimeStamp = s.TimeStamp;

@@ -46,7 +46,7 @@ namespace BRINEMEX.Portable
         /// Returns null, not an empty list, for a null source, so callers can tell "no pages" from
         /// "zero pages".
         /// </summary>
-        public static List<xPage> CopyPages(this IEnumerable<IPage> source)
+        public static List<xPage> CopyPages(IEnumerable<IPage> source)
         {
             if (source == null)
             {
@@ -63,7 +63,7 @@ namespace BRINEMEX.Portable
         /// <summary>
         /// FormTypes is snapshotted with ToList, so a null GetFormTypes throws here.
         /// </summary>
-        public static xPage CopyPage(this IPage s) => new xPage()
+        public static xPage CopyPage(IPage s) => new xPage()
         {
             ID = s.ID,
             Instance = s.Instance,
@@ -74,7 +74,7 @@ namespace BRINEMEX.Portable
         /// <summary>
         /// Null in gives null out; recursion through CopyField copies the whole child tree.
         /// </summary>
-        public static List<xField> CopyFields(this IEnumerable<IField> source)
+        public static List<xField> CopyFields(IEnumerable<IField> source)
         {
             if (source == null)
             {
@@ -91,7 +91,7 @@ namespace BRINEMEX.Portable
         /// <summary>
         /// Children recurse through CopyFields, so a leaf with null children keeps null.
         /// </summary>
-        public static xField CopyField(this IField s) => new xField()
+        public static xField CopyField(IField s) => new xField()
         {
             ID = s.ID,
             Instance = s.Instance,
@@ -103,7 +103,7 @@ namespace BRINEMEX.Portable
         /// <summary>
         /// Null in gives null out, matching CopyPages and CopyFields.
         /// </summary>
-        public static List<xCalcDiagnostic> CopyCalcDiags(this IEnumerable<IDiagnostic> source)
+        public static List<xCalcDiagnostic> CopyCalcDiags(IEnumerable<IDiagnostic> source)
         {
             if (source == null)
             {
@@ -117,7 +117,7 @@ namespace BRINEMEX.Portable
             }
             return list;
         }
-        public static xCalcDiagnostic CopyCalcDiag(this IDiagnostic s)
+        public static xCalcDiagnostic CopyCalcDiag(IDiagnostic s)
         {
             xCalcDiagnostic d = new xCalcDiagnostic();
 
@@ -133,7 +133,7 @@ namespace BRINEMEX.Portable
             return d;
         }
         
-        public static xTaxReturn CopyReturn(this ITaxReturn s)
+        public static xTaxReturn CopyReturn(ITaxReturn s)
         {
             if(s == null)
             {
@@ -162,7 +162,7 @@ namespace BRINEMEX.Portable
         /// <summary>
         /// Unlike the other list copiers this one has no null guard, so callers must check first.
         /// </summary>
-        public static List<xTaxForm> CopyForms(this IEnumerable<ITaxForm> source)
+        public static List<xTaxForm> CopyForms(IEnumerable<ITaxForm> source)
         {
             var list = new List<xTaxForm>();
 
@@ -175,7 +175,7 @@ namespace BRINEMEX.Portable
         /// <summary>
         /// PrintingDestinations is not copied, so it is null on the result.
         /// </summary>
-        public static xTaxForm CopyForm(this ITaxForm s) => new xTaxForm()
+        public static xTaxForm CopyForm(ITaxForm s) => new xTaxForm()
         {
             ID = s.ID,
             Page = s.Page,
@@ -193,7 +193,7 @@ namespace BRINEMEX.Portable
         /// <summary>
         /// Overload for tax fields; null in gives null out, and children are copied recursively.
         /// </summary>
-        public static List<xTaxField> CopyFields(this IEnumerable<ITaxField> source)
+        public static List<xTaxField> CopyFields(IEnumerable<ITaxField> source)
         {
             if (source == null)
                 return null;
@@ -209,7 +209,7 @@ namespace BRINEMEX.Portable
         /// <summary>
         /// Position is copied through LayoutPort so the layout type is a serializable xPosition.
         /// </summary>
-        public static xTaxField CopyField(this ITaxField s) => new xTaxField()
+        public static xTaxField CopyField(ITaxField s) => new xTaxField()
         {
             ID = s.ID,
             Instance = s.Instance,
@@ -221,7 +221,7 @@ namespace BRINEMEX.Portable
             Position = LayoutPort.CopyPosition(s.GetPosition)
         };
 
-        public static xReport CopyReport(this IFilingSummary s)
+        public static xReport CopyReport(IFilingSummary s)
         {
             if (s == null)
             {
@@ -235,7 +235,7 @@ namespace BRINEMEX.Portable
         /// <summary>
         /// No null guard: a summary with null results throws on enumeration.
         /// </summary>
-        public static List<xResult> CopyResults(this IEnumerable<IFilingResult> source)
+        public static List<xResult> CopyResults(IEnumerable<IFilingResult> source)
         {
             var list = new List<xResult>();
 
@@ -249,7 +249,7 @@ namespace BRINEMEX.Portable
         /// Each ErrorCodes entry is copied into a fresh dictionary; a null source map throws.
         /// CVIndicator has no slot on xResult and is dropped.
         /// </summary>
-        public static xResult CopyResult(this IFilingResult s)
+        public static xResult CopyResult(IFilingResult s)
         {
             if (s == null)
             {

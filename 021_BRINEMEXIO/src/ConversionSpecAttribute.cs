@@ -21,16 +21,16 @@ namespace BRINEMEX.IO
         /// <summary>
         /// Init.
         /// </summary>
-        /// <param name="TaxType">The tax system that this conversion supports.</param>
-        /// <param name="Year">The minimum year this conversion supports.</param>
-        public ConversionSpecAttribute(TaxTypeEnum TaxType, short Year)
+        /// <param name="taxType">The tax system that this conversion supports.</param>
+        /// <param name="fromYear">The minimum year this conversion supports.</param>
+        public ConversionSpecAttribute(TaxTypeEnum taxType, short fromYear)
         {
-            this.TaxType = TaxType;
-            FromYear = Year;
+            TaxType = taxType;
+            FromYear = fromYear;
 
             if (!ValidateSpec())
             {
-                throw new ArgumentException(Year.ToString());
+                throw new ArgumentException(fromYear.ToString());
             }
         }
         #endregion

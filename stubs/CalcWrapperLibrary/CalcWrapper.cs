@@ -19,7 +19,7 @@ namespace CalcWrapperLibrary
     {
         public static ICalcData RunCalc(TaxTypeEnum type, short year, IEnumerable<IGlobalValue> globals, IEnumerable<IPlanData> plans)
         {
-            var calc = new xCalcData { Version = $"{(int)type}-{year}" };
+            var calc = new xCalcData();
             foreach (var plan in plans.Where(p => !p.IsRemoved))
             {
                 var pages = new List<xPage>();

@@ -60,8 +60,6 @@ namespace Microsoft.Office.Interop.Excel
 
         internal WorkbooksClass(ApplicationClass application) { app = application; }
 
-        public int Count => List.Count;
-
         /// <summary>A new workbook holds one sheet, Sheet1.</summary>
         public Workbook Add(object Template = null)
         {

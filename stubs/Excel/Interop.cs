@@ -38,7 +38,6 @@ namespace Microsoft.Office.Interop.Excel
     [ComImport, Guid("000208DB-0000-0000-C000-000000000046")]
     public interface Workbooks
     {
-        int Count { get; }
         Workbook Add(object Template = null);
         Workbook Open(string Filename, object UpdateLinks = null, object ReadOnly = null, object Format = null, object Password = null,
             object WriteResPassword = null, object IgnoreReadOnlyRecommended = null, object Origin = null, object Delimiter = null,

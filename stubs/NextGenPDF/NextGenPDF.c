@@ -1,12 +1,13 @@
 /* Stand-in for NextGenPDF.dll, the native renderer that 013's PdfWrapper calls (it is not in the
  * codebase). A plain renderer: each page of the print queue (a PAGECODE record, 228, with its
  * three-character ID and instance) becomes a blank page showing its ID, as screen markup (SVG, or
- * XAML), as a PDF page, or on paper (Print renders nothing). ExpandBuffer hands the buffer back as
- * it is. Buffers handed out are malloc'ed; the caller frees them (Marshal.FreeHGlobal).
+ * XAML), as a PDF page, or on paper (Print renders nothing); an indexes filter keeps the pages of
+ * those numbers (from 1). ExpandBuffer hands the buffer back as it is. Buffers handed out are malloc'ed; the caller frees them (Marshal.FreeHGlobal).
  * NextGenPDF.csproj builds it with gcc into NextGenPDF.dll beside BRINEMEX.dll. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <ctype.h>
 
 #define PAGECODE 228
 #define ENDOFPAGE 239
@@ -14,12 +15,15 @@
 
 typedef struct { char id[4]; int instance; } page_t;
 
-/* The reader's rule: the stream starts at the first PAGECODE; later pages follow an ENDOFPAGE. */
+/* The reader's rule: the pages start at the first PAGECODE followed by a three-character ID of
+ * letters and digits (the header before it holds binary values, such as the date, that may hold a
+ * PAGECODE byte); later pages follow an ENDOFPAGE. */
 static int read_pages(const unsigned char *pq, int len, page_t *pages)
 {
     int n = 0, i;
     for (i = 0; i + 4 < len && n < MAXPAGES; i++)
-        if (pq[i] == PAGECODE && (n == 0 || pq[i - 1] == ENDOFPAGE)) {
+        if (pq[i] == PAGECODE && (n > 0 ? pq[i - 1] == ENDOFPAGE
+                                        : isalnum(pq[i + 1]) && isalnum(pq[i + 2]) && isalnum(pq[i + 3]))) {
             memcpy(pages[n].id, pq + i + 1, 3);
             pages[n].id[3] = 0;
             pages[n].instance = pq[i + 4];
@@ -27,6 +31,16 @@ static int read_pages(const unsigned char *pq, int len, page_t *pages)
             i += 4;
         }
     return n;
+}
+
+static int filter_pages(page_t *pages, int n, const int *filter, int filterLen)
+{
+    int i, j, kept = 0;
+    if (filter == NULL || filterLen <= 0) return n;
+    for (i = 0; i < n; i++)
+        for (j = 0; j < filterLen; j++)
+            if (filter[j] == i + 1) { pages[kept++] = pages[i]; break; }
+    return kept;
 }
 
 static char *dup_text(const char *text, int *len)
@@ -110,7 +124,7 @@ int GetPDF(const unsigned char *printQueue, int printQueueLen, const unsigned ch
            const char *resourcePath, const char *efileAgentQ, const char *password, void **pdfBuffer, int *pdfBufferLen)
 {
     page_t pages[MAXPAGES];
-    int n = read_pages(printQueue, printQueueLen, pages);
+    int n = filter_pages(pages, read_pages(printQueue, printQueueLen, pages), indexesFilter, indexesFilterLen);
     *pdfBuffer = render_pdf(pages, n, nTaxYear, pdfBufferLen);
     return 0;
 }
@@ -142,7 +156,7 @@ int GetSVGPages(const unsigned char *printQueue, int printQueueLen, const unsign
                 void **svgBuffer, int *svgBufferLen, const char *letterFileName_E, const char *letterFileName_F)
 {
     page_t pages[MAXPAGES];
-    int n = read_pages(printQueue, printQueueLen, pages);
+    int n = filter_pages(pages, read_pages(printQueue, printQueueLen, pages), indexesFilter, indexesFilterLen);
     render_screen(pages, n, bGenerateXAML, nTaxYear, pageFormInfo, pageFormInfoLen, svgBuffer, svgBufferLen);
     return 0;
 }

@@ -40,12 +40,11 @@ namespace Modules.T1.Conversions.FENVALIN.PInvoke
 			{
 				String updateDllName = PInvokeHelper.ExpandDllPath(dllName);
 				IntPtr pDll = IntPtr.Zero;
-				Semaphore calcSem = null;
+				// This takes the same machine-wide semaphore as the translation calls, so a probe
+				// cannot overlap a running translation.
+				Semaphore calcSem = PInvokeHelper.OpenGlobalSemaphore(dllName);
 				try
 				{
-					// This takes the same machine-wide semaphore as the translation calls, so a probe
-					// cannot overlap a running translation. Where it can't be had, the probe fails.
-					calcSem = PInvokeHelper.OpenGlobalSemaphore(dllName);
 					calcSem.WaitOne(PInvokeHelper.SemaphoreTimeout);
 					pDll = PInvokeHelper.NativeMethods.LoadLibrary(updateDllName);
 					// The last error is read immediately after the load, before any other call can
@@ -70,7 +69,7 @@ namespace Modules.T1.Conversions.FENVALIN.PInvoke
 					{
 						PInvokeHelper.NativeMethods.FreeLibrary(pDll);
 					}
-					calcSem?.Release();
+					calcSem.Release();
 				}
 			}
 			return result;

@@ -116,7 +116,7 @@ namespace BRINEMEX.Infrastructure.Enums
         /// Формат-метод, который переводит ValType в символьное представление.
         /// </summary>
         /// <param name="type">Тип</param>
-        public static char Char(this ValType type)
+        public static char Char(ValType type)
         {
             switch (type)
             {
@@ -218,7 +218,7 @@ namespace BRINEMEX.Infrastructure.Enums
         /// <summary>
         /// Same mapping as ValueEnum(char), but an unknown letter returns null instead of throwing.
         /// </summary>
-        public static ValType? ValueEnumSafe(this char input)
+        public static ValType? ValueEnumSafe(char input)
         {
             //try to convert char easy
             switch (input)
@@ -389,7 +389,7 @@ namespace BRINEMEX.Infrastructure.Enums
         /// Формат-метод, который переводит строку в значение типа TocType.
         /// </summary>
         /// <param name="input">Строковое представление</param>
-        public static TocType TocEnum(this string input)
+        public static TocType TocEnum(string input)
         {
             // Matching is case-sensitive, and numeric strings are accepted just as Enum.TryParse
             // accepts them.

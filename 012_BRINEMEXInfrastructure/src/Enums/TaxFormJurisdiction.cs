@@ -9,9 +9,7 @@ namespace BRINEMEX.Infrastructure.Enums
         Quebec = 2,
         Alberta = 3,
         Other = 4,
-        // Names the other parts use that this list lacked (new values).
-        FederalAndState = 5,
-        MultiState = 6,
+        // A name the other parts use that this list lacked (a new value).
         NA = 7,
     }
 }

@@ -4,6 +4,20 @@ using BRINEMEX.Infrastructure.Enums;
 
 namespace BRINEMEX.Infrastructure.Interfaces {
 
+#if OLD_TAX_SERVICE // another version of BRINEMEX.Infrastructure.ITaxService, which is built
+    /// <summary>
+    /// A filing service, identified by name and filing type.
+    /// </summary>
+    public interface ITaxService {
+        string GetName { get; }
+
+        /// <summary>
+        /// This hides object.GetType() on the interface type, so it returns the FilingType.
+        /// </summary>
+        FilingType GetType { get; }
+    }
+#endif
+
     /// <summary>
     /// Currently Canada and US Only
     /// </summary>

@@ -19,7 +19,6 @@ namespace BRINEMEX.DDM.Report
         internal FullReport(IDDMReportContext ddmContext)
             : base(ddmContext?.Language ?? Enums.LanguageEnum.none)
         {
-            SetApplicantSelector(null);
             SetDescriptorSelector(null);
         }
 

@@ -15,7 +15,7 @@ namespace BRINEMEX.DDM.Report
         /// </summary>
         internal const InputType MessageInput = InputType.Label;
 
-        public MessageValueItem(string value, byte instance = 1)
+        public MessageValueItem(string value, byte instance)
         {
             ID = instance;
             Value = value;

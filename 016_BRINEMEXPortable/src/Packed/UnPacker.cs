@@ -47,7 +47,7 @@ namespace BRINEMEX.Portable.Packed
             {
                 var d = new Data.xData();
 
-                d.ID = CommonPort.CopyIdentifier(UnpackIdentifier(item.ID));
+                d.ID = Common.CommonPort.CopyIdentifier(UnpackIdentifier(item.ID));
                 d.IsRemoved = item.IsRemoved;
                 d.Page = item.Page;
                 d.Children = Unpack(item.Children);

@@ -21,10 +21,7 @@ namespace FennoLix.Forms
         public CheckBox chk04;
         public CheckBox chk2;
         public bool hasTable;
-        /// <summary>
-        /// The export report: written and opened once the checked tables are sent.
-        /// </summary>
-        private readonly Rapports rapport = new Rapports();
+        private readonly string rapport = string.Empty;
         private System.ComponentModel.IContainer components;
         private Panel pFoot;
         public Button btnClose;
@@ -368,7 +365,7 @@ namespace FennoLix.Forms
                         // is.
                         if (importedT1 || importedT2 || importedT3 || importedT4)
                         {
-                            rapport.GenerateRapport(f);
+                            new Rapports().GenerateRapport(f);
                             Informations.I01_Export_Successfull(f.pref.program_langue, string.Empty);
                             return;
                         }
@@ -410,7 +407,7 @@ namespace FennoLix.Forms
                 // would give index -1 and throw.
                 sql += r.Add_S01(f.s01.data.Rows[f.s01.data.Rows.Count - 1]);
                 sql += r.Bottom();
-                f.import.Imports(f.requete.dtmax, client.id, f.filename, sql, rapport.rapport);
+                f.import.Imports(f.requete.dtmax, client.id, f.filename, sql, rapport);
                 return true;
             }
             return false;
@@ -448,7 +445,7 @@ namespace FennoLix.Forms
                 sql += r.Bottom();
                 if (imp)
                 {
-                    f.import.Imports(f.requete.dtmax, client.id, f.filename, sql, rapport.rapport);
+                    f.import.Imports(f.requete.dtmax, client.id, f.filename, sql, rapport);
                     imported = true;
                 }
             }
@@ -466,7 +463,7 @@ namespace FennoLix.Forms
                 string sql = r.Top(client.id, f.filename, f.type, f.taxyear, f.module);
                 sql += r.Add_S03(f.s03.data.Rows[dataRow]);
                 sql += r.Bottom();
-                f.import.Imports(f.requete.dtmax, client.id, f.filename, sql, rapport.rapport);
+                f.import.Imports(f.requete.dtmax, client.id, f.filename, sql, rapport);
                 return true;
             }
             return false;
@@ -505,7 +502,7 @@ namespace FennoLix.Forms
                         {
                             sql += sqlt4;
                             sql += r.Bottom();
-                            f.import.Imports(f.requete.dtmax, membre.id, f.filename, sql, rapport.rapport);
+                            f.import.Imports(f.requete.dtmax, membre.id, f.filename, sql, rapport);
                         }
                     }
                     // Reports success once the split path is taken, even if every member came back
@@ -517,7 +514,7 @@ namespace FennoLix.Forms
                 string sqlEnd = r.Top(client.id, f.filename, f.type, f.taxyear, f.module);
                 sqlEnd += r.Add_S04(f.s04.data, med, false, relation, juri, client.first);
                 sqlEnd += r.Bottom();
-                f.import.Imports(f.requete.dtmax, client.id, f.filename, sqlEnd, rapport.rapport);
+                f.import.Imports(f.requete.dtmax, client.id, f.filename, sqlEnd, rapport);
                 return true;
             }
             return false;

@@ -26,12 +26,6 @@ namespace FennoLix.Properties
             }
         }
 
-        internal static global::System.Globalization.CultureInfo Culture
-        {
-            get { return resourceCulture; }
-            set { resourceCulture = value; }
-        }
-
         internal static global::System.Drawing.Bitmap a_down
         {
             get { return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("a_down", resourceCulture))); }

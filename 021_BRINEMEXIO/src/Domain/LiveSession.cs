@@ -597,7 +597,7 @@ namespace BRINEMEX.IO.Domain
             if (partialPlan) return globals;
             foreach (var item in reference)
             {
-                globals.Add(GlobalFactory.Create(item, null));
+                globals.Add(GlobalFactory.Create(item));
             }
             if (injected != null)
             {

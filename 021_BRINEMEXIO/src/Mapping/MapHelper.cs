@@ -18,7 +18,7 @@ namespace BRINEMEX.IO.Mapping {
 		/// Keeps only ordinary data attributes: namespace declarations, mapping-name attributes and
 		/// xml: attributes never take part in matching.
 		/// </summary>
-		public static bool AttributeFilter(this XAttribute attribute) {
+		public static bool AttributeFilter(XAttribute attribute) {
 			return (null != attribute) &&
 				!attribute.IsNamespaceDeclaration &&
 				!MappingName.IsName(attribute.Name) &&
@@ -52,7 +52,7 @@ namespace BRINEMEX.IO.Mapping {
 			return false;
 		}
 
-		public static XAttribute GetNamedAttribute(this XObject source, XName attributeName) {
+		public static XAttribute GetNamedAttribute(XObject source, XName attributeName) {
 			if (source is XAttribute attribute) {
 				if (attribute.Name != attributeName) {
 					throw new MappingException(source, $"Expecting attribute with the name '{attributeName}'");
@@ -66,7 +66,7 @@ namespace BRINEMEX.IO.Mapping {
 		/// Returns null when the name is null, the attribute is absent or named differently, or the
 		/// source is neither an attribute nor an element.
 		/// </summary>
-		public static XAttribute GetOptNamedAttribute(this XObject source, XName attributeName) {
+		public static XAttribute GetOptNamedAttribute(XObject source, XName attributeName) {
 			XAttribute optAttr = null;
 			if (null != attributeName) {
 				switch (source) {
@@ -107,7 +107,7 @@ namespace BRINEMEX.IO.Mapping {
 			return value;
 		}
 
-		public static string GetMandatoryOrEmptyAttribute(this XElement source, XName attributeName) {
+		public static string GetMandatoryOrEmptyAttribute(XElement source, XName attributeName) {
 			string value = source.Attribute(attributeName)?.Value;
 
 			// Unlike GetMandatoryAttribute, an empty or whitespace value is accepted here; only
@@ -131,7 +131,7 @@ namespace BRINEMEX.IO.Mapping {
 		/// Text that does not parse as an integer yields null rather than an error, so callers
 		/// cannot tell it from absence.
 		/// </summary>
-		public static int? GetOptAttributeInt(this XElement source, XName attributeName) {
+		public static int? GetOptAttributeInt(XElement source, XName attributeName) {
 			int? optResult = null;
 
 			string csharp = GetOptAttribute(source, attributeName);
@@ -147,7 +147,7 @@ namespace BRINEMEX.IO.Mapping {
 		/// Enum.TryParse is case-sensitive here and also accepts numeric text, e.g. "3" parses even
 		/// if no member has that value.
 		/// </summary>
-		public static TEnum? GetOptAttributeEnum<TEnum>(this XElement source, XName attributeName)
+		public static TEnum? GetOptAttributeEnum<TEnum>(XElement source, XName attributeName)
 			where TEnum : struct {
 			TEnum? optResult = null;
 
@@ -188,7 +188,7 @@ namespace BRINEMEX.IO.Mapping {
 		/// The rewrites run before compiling, so a compile error message shows the rewritten
 		/// expression, e.g. "True" appears as "true()".
 		/// </summary>
-		public static XPathExpression XPathCompile(this XObject source, string expression, MappingContext context, XPathResultType expectedResultType = XPathResultType.Any) {
+		public static XPathExpression XPathCompile(XObject source, string expression, MappingContext context, XPathResultType expectedResultType = XPathResultType.Any) {
 			try {
 				expression = _FixExpressionForBoolConstant(expression);
 				expression = _FixExpressionForLoneVariable(expression, context);
@@ -204,7 +204,7 @@ namespace BRINEMEX.IO.Mapping {
 		/// otherwise is the text compiled, and a compile failure is read as Navigator. Empty input
 		/// gives Any.
 		/// </summary>
-		public static XPathResultType DetectXPathType(this XObject source, string expression, MappingContext context) {
+		public static XPathResultType DetectXPathType(XObject source, string expression, MappingContext context) {
 			XPathResultType? result = null;
 
 			if (!string.IsNullOrEmpty(expression)) {
@@ -299,7 +299,7 @@ namespace BRINEMEX.IO.Mapping {
 		/// Collects annotations from the element itself, then from each of its attributes; child
 		/// elements are not visited. A null element gives an empty list.
 		/// </summary>
-		public static IEnumerable<IMapping> EnumerateMappings(this XElement source) {
+		public static IEnumerable<IMapping> EnumerateMappings(XElement source) {
 			var result = new List<IMapping>();
 
 			if (null != source) {
@@ -309,14 +309,14 @@ namespace BRINEMEX.IO.Mapping {
 			return result;
 		}
 
-		public static IEnumerable<IMapping> EnumerateMappings(this XAttribute source) =>
+		public static IEnumerable<IMapping> EnumerateMappings(XAttribute source) =>
 			source?.Annotations<IMapping>() ?? Enumerable.Empty<IMapping>();
 
 		/// <summary>
 		/// Only elements are supported; any other node kind throws, and a null source throws
 		/// NullReferenceException.
 		/// </summary>
-		public static IEnumerable<IMapping> EnumerateMappings(this XNode source) {
+		public static IEnumerable<IMapping> EnumerateMappings(XNode source) {
 			if (source is XElement element) {
 				return EnumerateMappings(element);
 			}
@@ -334,7 +334,7 @@ namespace BRINEMEX.IO.Mapping {
 			return result;
 		}
 
-		public static IEnumerable<TOut> EnumerateMappings<TOut>(this XAttribute source)
+		public static IEnumerable<TOut> EnumerateMappings<TOut>(XAttribute source)
 			where TOut : class, IMapping =>
 			source?.Annotations<TOut>() ?? Enumerable.Empty<TOut>();
 
@@ -348,7 +348,7 @@ namespace BRINEMEX.IO.Mapping {
 			return result;
 		}
 
-		public static IXmlNamespaceResolver BuildNamespaceResolver(this XObject source) =>
+		public static IXmlNamespaceResolver BuildNamespaceResolver(XObject source) =>
 			new NamespaceResolverBuilder()
 				.AddAncestorsAndSelf(source)
 				.Build();
@@ -362,7 +362,7 @@ namespace BRINEMEX.IO.Mapping {
 				context.PopScope();
 			});
 
-		public static string PrintHint(this IEnumerable<XElement> source) {
+		public static string PrintHint(IEnumerable<XElement> source) {
 			var sb = new StringBuilder();
 
 			foreach (var element in source) {
@@ -375,10 +375,10 @@ namespace BRINEMEX.IO.Mapping {
 		/// Produces a one-line opening tag such as &lt;map name='a' kind='b'&gt; for error
 		/// messages.
 		/// </summary>
-		public static string PrintHint(this XElement source) => source.HasAttributes ? $"<{source.Name} {PrintHint(source.Attributes())}>" : $"<{source.Name}>";
+		public static string PrintHint(XElement source) => source.HasAttributes ? $"<{source.Name} {PrintHint(source.Attributes())}>" : $"<{source.Name}>";
 
-		public static string PrintHint(this IEnumerable<XAttribute> source) => string.Join(" ", source.Select(a => PrintHint(a)).ToArray());
+		public static string PrintHint(IEnumerable<XAttribute> source) => string.Join(" ", source.Select(a => PrintHint(a)).ToArray());
 
-		public static string PrintHint(this XAttribute source) => $"{source.Name}='{source.Value}'";
+		public static string PrintHint(XAttribute source) => $"{source.Name}='{source.Value}'";
 	}
 }

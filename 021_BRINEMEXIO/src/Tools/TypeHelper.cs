@@ -30,8 +30,8 @@ namespace BRINEMEX.IO.Tools
         /// Exact match only; derived types and interfaces do not count.
         /// </summary>
         public static bool Matches<T>(this Type type) { return type == typeof(T); }
-        public static bool MatchesAny<T1, T2>(this Type type) { return Matches<T1>(type) || Matches<T2>(type); }
-        public static bool MatchesAny<T1, T2, T3>(this Type type) { return Matches<T1>(type) || MatchesAny<T2, T3>(type); }
-        public static bool MatchesAny<T1, T2, T3, T4>(this Type type) { return Matches<T1>(type) || MatchesAny<T2, T3, T4>(type); }
+        public static bool MatchesAny<T1, T2>(Type type) { return Matches<T1>(type) || Matches<T2>(type); }
+        public static bool MatchesAny<T1, T2, T3>(Type type) { return Matches<T1>(type) || MatchesAny<T2, T3>(type); }
+        public static bool MatchesAny<T1, T2, T3, T4>(Type type) { return Matches<T1>(type) || MatchesAny<T2, T3, T4>(type); }
     }
 }

@@ -77,7 +77,7 @@ namespace BRINEMEX.Factory.Objects
 		{
 			string p = null;
 			byte i = 0;
-			return ValidateProperties.Validate(this.Type, this.Object, this.Validation, out p, out i, false);
+			return this.Type.Validate(this.Object, this.Validation, out p, out i, false);
 		}
 
 		public string ObjectString { get { return this.Object.ConvertToString(); } }

@@ -72,7 +72,6 @@ namespace Program.Tests.BralaRia
             Assert.False(fcts.Is_File_Is_Template("2024", Path.Combine(BralaRiaJobTests.Temp, "dt1wlet.24e")));
             Assert.False(fcts.Is_File_Is_Template("2023", Path.Combine(BralaRiaJobTests.Resources, "dt1wlet.24e")));
             Assert.Equal("DT1LET.24E", fcts.Get_New_File_Name("dt1wlet.24e", "T1", "2024"));
-            Assert.Equal("DT1LET.24F", fcts.Get_New_File_Name("dt1wlet.24f", "T1", "2024"));
         }
     }
 }

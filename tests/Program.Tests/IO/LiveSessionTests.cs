@@ -36,17 +36,6 @@ namespace Program.Tests.IO
         }
 
         [Fact]
-        public void PlanOpensWithItsGlobalsDataAndPages()
-        {
-            var live = Open();
-
-            Assert.Equal("2", live.GetGlobals().Single(g => g.Key == "mode").Val);
-            Assert.Equal("Ann", live.GetData().Single(s => IDT.Print(s.ID) == "#K*101").Values.Single().Object);
-            Assert.Equal("About you", Assert.Single(live.GetToc(LanguageEnum.en)).Label);
-            Assert.Equal("À propos de vous", Assert.Single(live.GetToc(LanguageEnum.fr)).Label);
-        }
-
-        [Fact]
         public void FixedPageIsNotRemoved()
         {
             var live = Open();

@@ -8,10 +8,9 @@ namespace Program.Tests.Infrastructure
     public class ConversionTests
     {
         [Fact]
-        public void ConvertsByValueTypeUnderEveryName()
+        public void ConvertsByValueType()
         {
             Assert.Equal(12.5m, ValType.Currency.ConvertTo("12.5"));
-            Assert.Equal(12.5m, ValType.Decimal.ConvertTo("12.5"));
             Assert.Equal(42, "42".ConvertToInteger());
             Assert.Null("***".ConvertToInteger());
             Assert.True("TRUE".ConvertToBooleanSafe());

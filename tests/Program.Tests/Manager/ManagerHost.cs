@@ -104,3 +104,9 @@ namespace Program.Tests.Manager
             .Select(p => p.ID + ":" + string.Join(" ", p.GetFields.Select(f => $"{f.ID}={f.Value}"))));
     }
 }
+
+namespace System.Runtime.CompilerServices
+{
+    // The compiler's module initializer, which .NET Framework 4.8 does not declare.
+    internal sealed class ModuleInitializerAttribute : Attribute { }
+}

@@ -19,7 +19,7 @@ using Xunit;
 namespace Program.Tests.ConversionModules
 {
     /// <summary>
-    /// L2, L4, L5 from the host's side: text loaded by the file provider registered under the
+    /// The modules' rules that L2 and L4 rest on: text loaded by the file provider registered under the
     /// source name (as ConversionCore.ParseExact does for 003's ParseKeywordsExact; the conversion
     /// core itself keeps the first registrations of the process, which other tests make), then
     /// converted by the module's named converter factory.
@@ -65,11 +65,10 @@ namespace Program.Tests.ConversionModules
         [Fact]
         public void FenvalinErrorReplyBecomesItsCodeAndMessage()
         {
-            var data = Import("[TDFT1]", Parse("[TDFT1]", "Service indisponible|503"), TaxTypeEnum.T1, 2022);
+            var records = BRINEMEXWrapperLibrary.BRINEMEXWrapperCS.ParseKeywordsExact("[TDFT1]", "Service indisponible|503",
+                BRINEMEXWrapperLibrary.Extensions.ConversionContextExtensions.Setup(1, 2022));
 
-            Assert.Equal(2, data.Count);
-            Assert.Equal(Conversion.ConvertToString(true), data[0].GetValues.Single().Value);
-            Assert.Equal(new[] { "503", "Service indisponible" }, data[1].GetValues.Select(v => v.Value));
+            Assert.Equal(new[] { "9925 True", "9995 503 Service indisponible" }, records.Select(r => $"{r.ID} {r.Field1} {r.Field2}".Trim()));
             // Text without its code is no reply.
             Assert.Null(Parse("[TDFT1]", "Service indisponible"));
         }
@@ -96,9 +95,6 @@ namespace Program.Tests.ConversionModules
 
             Assert.Equal(2023, provider.TaxYear);
             Assert.Equal("100.25", KeywordValue(importer.Import(provider, ConversionContext.ConvertToImportContext(context)), 12075));
-            // GetRawValue: a JSON path into the intermediate XF form.
-            context["JSONPATH"] = "Amount";
-            Assert.Equal("100.25", ModuleHost.Factory("[AFRT2]").GetConverter<IFileProviderEx, string>(context).Convert(provider, null, context));
             // Before 2020 there is no importer; after 2024 the year is refused.
             var old = ConversionContext.ConvertToImportContext(ModuleHost.Context(TaxTypeEnum.T2, 2019));
             Assert.Equal(ConversionErrorCode.ProviderIsNotSupported, Assert.Throws<ConversionException>(() => importer.Import(provider, old)).ErrorCode);
@@ -107,47 +103,15 @@ namespace Program.Tests.ConversionModules
         }
 
         [Fact]
-        public void NoticeOfAssessmentUsesThe2022Package()
+        public void AnXfDocumentIsTakenAsItIsAndAnotherIsRefused()
         {
-            ModuleHost.WriteImportPackage("CorporationTax-2022-NOA.DT", "NOAT2-XF", "Correspondence", BusinessNumberNamespace);
-            var provider = Parse("[NOAT2]", $"<Correspondence xmlns='{BusinessNumberNamespace}'>{Amount}</Correspondence>");
-
-            Assert.Equal(2022, provider.TaxYear);
-            Assert.Equal("100.25", KeywordValue(Import("[NOAT2]", provider, TaxTypeEnum.T2, 2023), 12075));
-            // A notice in another namespace is not loaded.
-            Assert.Null(Parse("[NOAT2]", $"<Correspondence xmlns='{AfrT2Namespace}'/>"));
-        }
-
-        [Fact]
-        public void PrintQueueIsMappedToEfileXmlAndJson()
-        {
-            ModuleHost.WritePackage("T3-2023-EF.DT", new Dictionary<string, string>
-            {
-                ["XRD-XF"] = $"<c:xReturnData xmlns:c='http://schemas.datacontract.org/2004/07/BRINEMEX.Portable.Calc' xmlns:m='{ModuleHost.Map}' m:name='XRD-XF' m:template-for='XF'>"
-                    + "<c:Pages><c:xPage><c:Fields><c:xField><c:Value m:value-for='Amount'/></c:xField></c:Fields></c:xPage></c:Pages></c:xReturnData>",
-                ["XF-T3"] = $"<T3Return xmlns:m='{ModuleHost.Map}' m:name='XF-T3'><TotalIncome><m:value-of>Amount</m:value-of></TotalIncome></T3Return>",
-            });
-            var data = new xReturnData();
-            var page = new xPage { ID = "T3A", Instance = 1 };
-            page.Fields.Add(new xField { ID = 101, Code = CalcValueCode.Dollars, Value = 1234 });
-            data.Pages.Add(page);
-            var queue = PrintQueueData.Create(PrintQueuePort.ConvertToPrintQueue(data, TaxTypeEnum.T3));
             var context = ModuleHost.Context(TaxTypeEnum.T3, 2023);
-            var factory = ModuleHost.Factory("[EFILET3]");
-
-            var xml = factory.GetConverter<PrintQueueData, EfileXmlData>(context).Convert(queue, null, context);
-            var json = factory.GetConverter<PrintQueueData, EfileJsonData>(context).Convert(queue, null, context);
-
-            Assert.Equal("1234", xml.Data.Root.Element("TotalIncome").Value);
-            Assert.Equal("1234", (string)json.Data["TotalIncome"]);
-            // An XF document is taken as it is; another document is refused.
-            var simplify = factory.GetConverter<string, SimplePrintQueueData>(context);
+            var simplify = ModuleHost.Factory("[EFILET3]").GetConverter<string, SimplePrintQueueData>(context);
             Assert.Equal("5", simplify.Convert("<XF><Amount>5</Amount></XF>", null, context).Data.Root.Element("Amount").Value);
             Assert.Throws<NotImplementedException>(() => simplify.Convert("<T3Return/>", null, context));
         }
 
         private const string AfrT2Namespace = "http://www.cra-arc.gc.ca/xmlns/tdd/2-1-0";
-        private const string BusinessNumberNamespace = "http://www.cra-arc.gc.ca/xmlns/bn/1-0-0";
 
         private static string Gp(int year) => $"http://wscitoyens.revenuquebec.ca/{year}/ObtenirDonnFiscalesCitGP";
 

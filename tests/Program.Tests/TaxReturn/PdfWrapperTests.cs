@@ -31,8 +31,11 @@ namespace Program.Tests.TaxReturn
             Assert.Equal((ushort)2, pages.TaxForms[1].Page);
             Assert.All(pages.TaxForms, f => Assert.EndsWith("</svg>", f.Markup));
 
-            var pdf = PdfWrapper.GetPDF(request, data, null, new[] { 2, 1 });
-            Assert.StartsWith("%PDF", Encoding.ASCII.GetString(pdf, 0, 4));
+            // The filter keeps the second page only.
+            var pdf = Encoding.ASCII.GetString(PdfWrapper.GetPDF(request, data, null, new[] { 2 }));
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains("/Count 1 ", pdf);
+            Assert.Contains("(S1X 2024)", pdf);
 
             Assert.Equal("T4A", ((xTaxReturn)PdfWrapper.GetBlankForm(request, "T4A", null)).TaxForms.Single().ID);
             Assert.Null(PdfWrapper.GetBlankForm(request, "T4", null));

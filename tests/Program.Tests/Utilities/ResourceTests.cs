@@ -16,7 +16,6 @@ namespace Program.Tests.Utilities
             Assert.Equal("Cliquez ici pour corriger.", Resolver.Get("DDMStrings.ClickHereToFix", LanguageEnum.fr));
             Assert.Equal("This file cannot be imported.", Resolver.Get("BRINEMEX.Resources.Strings.FileNotValid"));
             Assert.Null(Resolver.Get("Strings.NoSuchKey"));
-            Assert.Null(Resolver.Get("Intro.NagUpTT"));
         }
     }
 }

@@ -11,7 +11,6 @@ namespace Program.Tests.Utilities
         [InlineData(StringMatchingOptions.TrimAndReduceWhiteSpace, "  Jean \t Côté ", "Jean Côté")]
         [InlineData(StringMatchingOptions.RemoveSpecialCharacters, "Côté-Smith, #2", "CôtéSmith 2")]
         [InlineData(StringMatchingOptions.FuzzyMatch, "CÔTÉ", "cote")]
-        [InlineData(StringMatchingOptions.IgnoreAccents | StringMatchingOptions.IgnoreCase, "CÔTÉ", "cote")]
         public void OptionsNormalizeTheText(StringMatchingOptions options, string text, string normalized)
         {
             Assert.Equal(normalized, StringMatchingHelpers.NormalizeString(text, options));

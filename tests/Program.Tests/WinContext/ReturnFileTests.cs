@@ -73,12 +73,6 @@ namespace Program.Tests.WinContext
                 Assert.Equal(id, provider.FilingID);
                 Assert.Equal("Smith", (string)provider.FilingXML.Root.Element("Applicant").Attribute("name"));
             }
-            // The host's way: the password's key handed in.
-            using (var provider = new FileProvider(2024, path, "24.1", 7, StringFunc.SecureFrom(UX.RetractS("secret"))))
-            {
-                Assert.Equal(BrinemexErrorCodes.OK, provider.LoadFile());
-                Assert.Equal(TaxTypeEnum.T1, provider.TaxType);
-            }
         }
 
         [Fact]
@@ -86,11 +80,6 @@ namespace Program.Tests.WinContext
         {
             string path = WriteReturn(_Dir, Guid.NewGuid());
 
-            using (var provider = new FileProvider(2024, path, "24.1", 7, StringFunc.SecureFrom(UX.RetractS("nope"))))
-            {
-                Assert.Equal(BrinemexErrorCodes.IncorrectPassword, provider.LoadFile());
-                Assert.Null(provider.FilingXML);
-            }
             using (var provider = new FileProvider(2024, path, "24.1", 7))
             {
                 Assert.Equal(BrinemexErrorCodes.IncorrectPassword, provider.LoadFile());

@@ -95,7 +95,7 @@ namespace FennoLix.Tableaux.T1
             // The last saved row is the total, so ct - 1 input rows are made before it.
             for (int c = 0; c < (table.Rows.Count - 1); c++) { fct.Add_Row(); }
             fct.Add_Total();
-            for (int r = 0; r < table.Rows.Count && r < data.Rows.Count; r++)
+            for (int r = 0; r < table.Rows.Count; r++)
             {
                 System.Data.DataRow rw = table.Rows[r];
                 foreach (string name in colnames)
@@ -124,15 +124,14 @@ namespace FennoLix.Tableaux.T1
         {
             data.ClearSelection();
             // Only the total row (or nothing) is left: nothing to select.
-            if (data.Rows.Count < 2 || current_row < 0 || current_row >= data.Rows.Count) { return; }
+            if (data.Rows.Count < 2) { return; }
             data.Rows[current_row].Cells[1].Selected = true;
             data.Focus();
         } // End of Set_Focus
 
         public void Table_Saved() // Update the lists after a saving
         {
-            old_list = comparatif.Create_list(data);
-            cur_list = comparatif.Create_list(data);
+            Generate_Lists();
             Table_Changed();
         } // End of Table_Saved
 
@@ -273,7 +272,7 @@ namespace FennoLix.Tableaux.T1
 
         private void Cell_Keypress(object sender, DataGridViewEditingControlShowingEventArgs e)
         {
-            if (!(e.Control is DataGridViewTextBoxEditingControl control)) { return; }
+            var control = (DataGridViewTextBoxEditingControl)e.Control;
             control.KeyPress -= Key_Evenement.IsDate_Keypress;
             control.KeyPress -= Key_Evenement.IsNumber_Keypress;
             if (e.CellStyle.Format == "dd/MM")
@@ -312,7 +311,7 @@ namespace FennoLix.Tableaux.T1
         #region //-----------------   ContextMenu actions   ------------------------->
         private void Context_Open(object sender, DataGridViewCellMouseEventArgs e)
         {
-            if (e.Button != MouseButtons.Right || e.RowIndex < 0) { return; }
+            if (e.Button != MouseButtons.Right) { return; }
             current_row = e.RowIndex;
             cont.S01_Enabled(Getting.ConversionType(data.Rows[current_row].Cells[1]));
             cont.Show(data, new Point(e.X, e.Y));

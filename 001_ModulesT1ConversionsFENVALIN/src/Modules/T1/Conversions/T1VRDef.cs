@@ -9,7 +9,7 @@ namespace Modules.T1.Conversions
   /// <summary>
   /// DEFINIITION T1 CONVERSION VALUE REDEFINITION
   /// </summary>
-  [ConversionSpec(TaxType: TaxTypeEnum.T1, Year: 2016, FromVersion = "19.00")]
+  [ConversionSpec(taxType: TaxTypeEnum.T1, fromYear: 2016, FromVersion = "19.00")]
   internal class T1VRDef
   {
     /// <summary>
