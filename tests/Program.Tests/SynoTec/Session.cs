@@ -4,6 +4,7 @@ namespace Program.Tests.SynoTec
 {
     using global::SynoTec.Forms;
     using global::SynoTec.Utiles;
+    using Microsoft.Win32;
     using System;
     using System.Collections.Generic;
     using System.IO;
@@ -41,18 +42,18 @@ namespace Program.Tests.SynoTec
         public string Family(string id) => File.ReadAllText(Path.Combine(this.Data, "T1", "2025", "family-" + id + ".xml"));
 
         /// <summary>
-        /// What the Login button does once the SDK is registered (Evenements.DTMAX_Login).
+        /// The Login button, with the SDK's COM class registered as its installer leaves it.
         /// </summary>
         public void Login(string year = "2025")
         {
+            if (Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Classes\DtMaxSdk.DtMaxCom") == null)
+                Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Classes\DtMaxSdk.DtMaxCom").SetValue("", "DtMaxCom Class");
             this.Form.cboTaxYear.SelectedItem = year;
             this.Form.txtUser.Text = "ADM";
             this.Form.txtPwd.Text = "secret";
             this.Form.txtSDKpwd.Text = "sdk";
             this.Form.txtDatabase.Text = this.Data + "\\";
-            this.Form.requete.Open();
-            this.Form.language.Switch();
-            this.Form.IsActive();
+            this.Form.btnLogin.PerformClick();
         }
 
         public void List(int groupe, string fed, string que)

@@ -1,7 +1,6 @@
 namespace Program.Tests.SynoTec
 {
     using global::SynoTec.Forms;
-    using global::SynoTec.Warnings;
     using System;
     using System.IO;
     using System.Linq;
@@ -19,8 +18,9 @@ namespace Program.Tests.SynoTec
         {
             using (var s = new Session())
             {
-                // -- What Program.Main does when the mutex is already held
-                Avertissement.Alreadyrunning(new MainForm("F"));
+                // A running SynoTec holds the mutex; the second start warns in its language.
+                using (new System.Threading.Mutex(true, "DTMaximport", out _))
+                    typeof(MainForm).Assembly.GetType("SynoTec.Forms.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new[] { "/F" } });
                 Assert.Contains("Le programme est déjà ouvert", s.Shown.Last());
             }
         }
