@@ -1,0 +1,34 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Xml.Linq;
+using Xunit;
+
+namespace Program.Tests.DTWebViewApp
+{
+    /// <summary>
+    /// 010 is built only (WPF does not run under Mono): its compiled pages are read from the built exe.
+    /// </summary>
+    public class DTWebViewAppTests
+    {
+        [Fact]
+        public void W1_the_page_StartupUri_names_is_compiled_where_it_looks()
+        {
+            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(dir.FullName, "010_DTWebViewApp")))
+                dir = dir.Parent;
+            var app = Path.Combine(dir.FullName, "010_DTWebViewApp");
+            var startup = (string)XDocument.Load(Path.Combine(app, "src", "App.xaml")).Root.Attribute("StartupUri");
+
+            var exe = Assembly.ReflectionOnlyLoadFrom(Path.Combine(app, "bin", "Debug", "net48", "DTWebViewApp.exe"));
+            using (var reader = new ResourceReader(exe.GetManifestResourceStream("DTWebViewApp.g.resources")))
+            {
+                var names = reader.Cast<DictionaryEntry>().Select(e => (string)e.Key).ToList();
+                Assert.Contains(Path.ChangeExtension(startup, ".baml").ToLowerInvariant(), names);
+            }
+        }
+    }
+}
