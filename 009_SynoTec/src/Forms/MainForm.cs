@@ -74,7 +74,8 @@ namespace SynoTec.Forms
 
         #region public method
         /// <summary>
-        /// Shows whether DT Max is connected; a closed session clears what came from it.
+        /// Shows whether DT Max is connected; a closed session clears what came from it, an open
+        /// one matches the selected client as a click on it does.
         /// </summary>
         public void IsActive()
         {
@@ -84,6 +85,10 @@ namespace SynoTec.Forms
             if (!active)
             {
                 this.Clear_Host();
+            }
+            else
+            {
+                this.Select_Client();
             }
         }
 
@@ -106,7 +111,6 @@ namespace SynoTec.Forms
             this.txtQue1Path.Text = string.Empty;
             this.txtQue2Path.Text = string.Empty;
             this.txtResearch.Text = string.Empty;
-            this.lstInfo.Items.Clear();
             this.federaName = string.Empty;
             this.quebecName = string.Empty;
             this.language.SetFederalFileName();
@@ -188,7 +192,9 @@ namespace SynoTec.Forms
             string produit = Tools.GetSlipProd(path);
             if (produit != slips[groupe])
             {
-                if (isFederal)
+                if (produit == string.Empty)
+                    Erreur.BadXmlFile(this);
+                else if (isFederal)
                     Erreur.MustBeFederalSlip(this, produit, slips[groupe]);
                 else
                     Erreur.MustBeQuebecSlip(this, produit, slips[groupe]);
@@ -454,6 +460,7 @@ namespace SynoTec.Forms
             this.lNasValue.Text = string.Empty;
             this.lIncomeValue.Text = string.Empty;
             this.lEmployerValue.Text = string.Empty;
+            this.lstInfo.Items.Clear();
             this.Clear_Host();
         }
 

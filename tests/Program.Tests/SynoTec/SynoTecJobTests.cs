@@ -8,7 +8,8 @@ namespace Program.Tests.SynoTec
     using Xunit;
 
     /// <summary>
-    /// One test a job (S1-S9) through SynoTec's MainForm with the DtMaxSdkLib stand-in beneath.
+    /// One test a job (S1-S9), and one a mended fault, through SynoTec's MainForm with the
+    /// DtMaxSdkLib stand-in beneath.
     /// </summary>
     [Collection("SynoTec")]
     public class SynoTecJobTests
@@ -30,11 +31,11 @@ namespace Program.Tests.SynoTec
         {
             using (var s = new Session())
             {
-                s.Login("2026");
-                Assert.False(s.Form.requete.isActive);
-                Assert.Contains("no T1 files for 2026", s.Shown.Last());
+                // -- Exporting before logging in is refused by the program
+                s.Form.Export_Client();
+                Assert.Contains("Make sure to login to the database", s.Shown.Last());
 
-                s.Login("2025");
+                s.Login();
                 Assert.True(s.Form.requete.isActive);
                 Assert.Equal("Connected", s.Form.btnLogin.Text);
 
@@ -85,6 +86,17 @@ namespace Program.Tests.SynoTec
                 s.Form.cboTaxYear.SelectedItem = "2025";
                 Assert.True(s.Form.Set_Fed_File(Session.Slip("T4_2025.xml")));
                 Assert.Equal("Xml file (Federal) - T4 - 2025 - O - ACME Construction Inc.", s.Form.lblFedPath.Text);
+            }
+        }
+
+        [Fact]
+        public void AFileThatIsNoSlipIsRefusedAsNotValid()
+        {
+            using (var s = new Session())
+            {
+                s.Form.cboGroupe.SelectedIndex = 1;
+                Assert.False(s.Form.Set_Fed_File(Path.Combine(s.Data, "T1", "2025", "family-1001.xml")));
+                Assert.Contains("not valid for this program", s.Shown.Last());
             }
         }
 
@@ -148,6 +160,18 @@ namespace Program.Tests.SynoTec
         }
 
         [Fact]
+        public void LoginAfterGetListMatchesTheSelectedClient()
+        {
+            using (var s = new Session())
+            {
+                s.Form.cboTaxYear.SelectedItem = "2025";
+                s.List(1, Session.Slip("T4_2025.xml"), Session.Slip("RL1_2025.xml"));
+                s.Login();
+                Assert.Equal("1001", s.Form.cboClientId.Text);
+            }
+        }
+
+        [Fact]
         public void ExportWritesTheSlipsIntoTheClientsFamilyFile()
         {
             using (var s = new Session())
@@ -160,6 +184,31 @@ namespace Program.Tests.SynoTec
                 string family = s.Family("1001");
                 Assert.Contains("<KW id=\"15079\" insert=\"true\">52000.00 ACME Construction Inc.</KW>", family);
                 Assert.Contains("<KW id=\"12512..E113..J1\">550.00</KW>", family);
+            }
+        }
+
+        [Fact]
+        public void T4ExportWritesTheProvinceOnce()
+        {
+            using (var s = new Session())
+            {
+                s.Login();
+                s.List(1, Session.Slip("T4_2025.xml"), Session.Slip("RL1_2025.xml"));
+                s.Form.Export_Client();
+                Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(s.Family("1001"), "<KW id=\"12469\">QC</KW>").Count);
+            }
+        }
+
+        [Fact]
+        public void AnotherClientDoesNotShowThePreviousExport()
+        {
+            using (var s = new Session())
+            {
+                s.Login();
+                s.List(1, Session.Slip("T4_2025.xml"), Session.Slip("RL1_2025.xml"));
+                s.Form.Export_Client();
+                s.Form.Search("Gagnon");
+                Assert.Empty(s.Form.lstInfo.Items);
             }
         }
 
