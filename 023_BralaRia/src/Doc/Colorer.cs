@@ -33,8 +33,9 @@ namespace BralaRia.Doc
             foreach (string line in lines)
             {
                 // Characters past ASCII go in as RTF escapes: an RTF reader that takes the text as
-                // ASCII (Mono's) would turn them into '?'.
-                string str = string.Concat(System.Linq.Enumerable.Select(line, c => c > 127 ? "\\u" + (short)c + "?" : c.ToString()));
+                // ASCII (Mono's) would turn them into '?'. '\\', '{' and '}' are RTF syntax (an
+                // image line "{path}" would become a group) and are escaped too.
+                string str = string.Concat(System.Linq.Enumerable.Select(line, c => c > 127 ? "\\u" + (short)c + "?" : c == '\\' || c == '{' || c == '}' ? "\\" + c : c.ToString()));
 
                 // Markup is replaced before the percent passes, so tag names inserted here are
                 // already coloured when placeholders are processed.

@@ -71,7 +71,7 @@ namespace BralaRia.Forms
             // Set_Search found the combo list empty.
             if (!string.IsNullOrEmpty(t) && !string.IsNullOrEmpty(s))
             {
-                // No match anywhere leaves the selection unchanged and says so on the message line.
+                // No match anywhere leaves the selection and the message line unchanged.
                 if (find.Index_Get_Count(t, s) > 0)
                 {
                     if (!Global.SEARCH_UP)
@@ -113,8 +113,6 @@ namespace BralaRia.Forms
                         }
                     }
                 }
-                else
-                    lblInfo.Text = Message_02_Search_Not_Found(search);
             }
 
         }
@@ -228,8 +226,6 @@ namespace BralaRia.Forms
                         }
                     }
                 }
-                else
-                    lblInfo.Text = Message_02_Search_Not_Found(search);
             }
 
         }

@@ -9,13 +9,14 @@ using BralaRia.Forms;
 using BralaRia.Gestion;
 using BralaRia.Utiles;
 using BRINEMEX.Infrastructure.Enums;
+using Program.Tests.FennoLix;
 using Xunit;
 using Global = BralaRia.Static.CtlVariables.Global;
 
 namespace Program.Tests.BralaRia
 {
     [CollectionDefinition("BralaRia", DisableParallelization = true)]
-    public class BralaRiaCollection { }
+    public class BralaRiaCollection : ICollectionFixture<HomeFiles> { }
 
     /// <summary>
     /// The jobs B1-B6 of the client-letter editor, on the host stand-in's templates, variables and
@@ -132,7 +133,8 @@ namespace Program.Tests.BralaRia
                 find.Text = "xyzzy";
                 Call(f.fsearch, "Combo_Lost_Focus", find);
                 Call(f.fsearch, "Button_Find_Next");
-                Assert.Equal("Search of \"xyzzy\" : 0 occurrence match.", Get<Label>(f.fsearch, "lblInfo").Text);
+                Assert.Equal(f.rtb1.Text.LastIndexOf("balance"), f.rtb1.SelectionStart);
+                Assert.Equal(string.Empty, Get<Label>(f.fsearch, "lblInfo").Text);
 
                 var find2 = Get<ComboBox>(f.fsearch, "cboFind2");
                 var replace = Get<ComboBox>(f.fsearch, "cboRepl2");
@@ -190,6 +192,20 @@ namespace Program.Tests.BralaRia
                 Assert.DoesNotContain("\n", saved.Replace("\r\n", ""));
                 Assert.EndsWith("Merci é", saved);
                 Assert.Equal("DT1LET.24E", Get<Label>(f, "lblFile").Text);
+            }
+        }
+
+        [Fact]
+        public void B5_A_saved_letter_reopens_with_its_image_line()
+        {
+            string path = Path.Combine(Temp, "DT1LET.24E");
+            using (var f = New_Letter("mNewE"))
+            {
+                f.doc.Set_Path(path);
+                f.rtb1.AppendText("\n{C:\\logo.bmp}");
+                Call(f, "Menu_Save_Click");
+                Ui.Run(() => Call(f, "Menu_Open_Click"), path);
+                Assert.Contains("\n{C:\\logo.bmp}", f.rtb1.Text);
             }
         }
 

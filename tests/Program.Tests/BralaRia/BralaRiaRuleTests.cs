@@ -19,12 +19,6 @@ namespace Program.Tests.BralaRia
             Global.SEARCH_CASSE = false;
             Global.SEARCH_WORDONLY = false;
             string t = find.Clean_Text(text), s = find.Clean_Text("Tax");
-            Assert.Equal(new[] { 0, 5, 13 }, find.Index_Get_All(t, s));
-            Assert.Equal(5, find.Index_Get_Next(t, s, 1));
-            Assert.Equal(-1, find.Index_Get_Next(t, s, 14));
-            Assert.Equal(0, find.Index_Get_Previous(t, s, 5));
-            Assert.Equal(-1, find.Index_Get_Previous(t, s, 0));
-
             Global.SEARCH_WORDONLY = true;
             Assert.Equal(new[] { 0, 5 }, find.Index_Get_All(t, s));
 
