@@ -202,10 +202,10 @@ namespace Program.Tests.BralaRia
             using (var f = New_Letter("mNewE"))
             {
                 f.doc.Set_Path(path);
-                f.rtb1.AppendText("\n{C:\\logo.bmp}");
+                f.rtb1.AppendText("\n{imageC:\\logo.bmp}");
                 Call(f, "Menu_Save_Click");
                 Ui.Run(() => Call(f, "Menu_Open_Click"), path);
-                Assert.Contains("\n{C:\\logo.bmp}", f.rtb1.Text);
+                Assert.Contains("\n{imageC:\\logo.bmp}", f.rtb1.Text);
             }
         }
 
