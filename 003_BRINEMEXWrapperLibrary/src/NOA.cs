@@ -236,18 +236,18 @@ namespace BRINEMEXWrapperLibrary
                             {
                                 case "STRING":
 									valType = BRINEMEX.Infrastructure.Enums.ValType.Str;
-									calcCode = BRINEMEX.Infrastructure.Enums.Shared.CalcValueCode.RegularText;
+									calcCode = BRINEMEX.Infrastructure.Enums.Shared.CalcValueCode.Numeric;
 									break;
                                 case "TITLE":
                                     addExtraSpace = true;
                                     lineMaxLength = 95;
 									valType = BRINEMEX.Infrastructure.Enums.ValType.Str;
-									calcCode = BRINEMEX.Infrastructure.Enums.Shared.CalcValueCode.RegularText;
+									calcCode = BRINEMEX.Infrastructure.Enums.Shared.CalcValueCode.Numeric;
 									break;
                                 case "PARA":
                                     textAsPara = true;
 									valType = BRINEMEX.Infrastructure.Enums.ValType.Str;
-									calcCode = BRINEMEX.Infrastructure.Enums.Shared.CalcValueCode.RegularText;
+									calcCode = BRINEMEX.Infrastructure.Enums.Shared.CalcValueCode.Numeric;
 									break;
                                 case "FORMFEED":
 									valType = BRINEMEX.Infrastructure.Enums.ValType.Empty;
@@ -255,11 +255,11 @@ namespace BRINEMEXWrapperLibrary
 									break;
                                 case "DOLLARDS":
 									valType = BRINEMEX.Infrastructure.Enums.ValType.Int32;
-									calcCode = BRINEMEX.Infrastructure.Enums.Shared.CalcValueCode.Numeric;
+									calcCode = BRINEMEX.Infrastructure.Enums.Shared.CalcValueCode.Dollar;
 									break;
                                 case "CENTS":
 									valType = BRINEMEX.Infrastructure.Enums.ValType.Int32;
-									calcCode = BRINEMEX.Infrastructure.Enums.Shared.CalcValueCode.Numeric_Percent;
+									calcCode = BRINEMEX.Infrastructure.Enums.Shared.CalcValueCode.Cents;
 									break;
                                 case "DOLLARDS64":
 									valType = BRINEMEX.Infrastructure.Enums.ValType.INSURABLE_EARNINGS;
@@ -267,7 +267,7 @@ namespace BRINEMEXWrapperLibrary
 									break;
                                 case "CENTS64":
 									valType = BRINEMEX.Infrastructure.Enums.ValType.INSURABLE_EARNINGS;
-									calcCode = BRINEMEX.Infrastructure.Enums.Shared.CalcValueCode.IntegerPercent;
+									calcCode = BRINEMEX.Infrastructure.Enums.Shared.CalcValueCode.Cents64;
 									break;
                                 case "NEWLINE":
 									valType = BRINEMEX.Infrastructure.Enums.ValType.Empty;
@@ -320,12 +320,12 @@ namespace BRINEMEXWrapperLibrary
                                     case CalcValueCode.EfileOnly:
                                         AddField(formData, 0, valType, calcCode, null, fieldIsTable);
                                         break;
-                                    case CalcValueCode.Numeric:
-                                    case CalcValueCode.Numeric_Percent:
+                                    case CalcValueCode.Dollar:
+                                    case CalcValueCode.Cents:
                                         int intAmount = Convert.ToInt32(fieldValue);
                                         AddField(formData, fieldId, valType, calcCode, intAmount, fieldIsTable);
                                         break;
-                                    case CalcValueCode.RegularText:
+                                    case CalcValueCode.Numeric:
                                         if (fieldIsTable)
                                         {
                                             // Greedy word wrap. A word joins the line while
@@ -381,7 +381,7 @@ namespace BRINEMEXWrapperLibrary
                                         AddField(formData, fieldId, valType, calcCode, boolAmount, fieldIsTable);
                                         break;
                                     case CalcValueCode.MoneyAmounts:
-                                    case CalcValueCode.IntegerPercent:
+                                    case CalcValueCode.Cents64:
                                         long longAmount = Convert.ToInt64(fieldValue);
                                         AddField(formData, fieldId, valType, calcCode, longAmount, fieldIsTable);
                                         break;
@@ -845,7 +845,7 @@ namespace BRINEMEXWrapperLibrary
 			BRINEMEX.Portable.Calc.xField tableField = new BRINEMEX.Portable.Calc.xField();
 			tableField.ID = tableId;
 			tableField.Type = ValType.Table;
-			tableField.Code = CalcValueCode.Continuing;
+			tableField.Code = CalcValueCode.Table;
 
 			var subFields = new List<xField>();
 			tableField.Children = subFields;

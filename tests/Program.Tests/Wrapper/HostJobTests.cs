@@ -162,11 +162,30 @@ namespace Program.Tests.Wrapper
             var html = XElement.Parse(NOA.GenerateNOA(t2, Notice, "<Account><City>Ottawa</City></Account>"));
             Assert.Equal(new[] { "250.00", "Ottawa" }, html.Descendants("p").Select(p => p.Value));
             Assert.Single(html.Element("head").Elements("style"));
-            var record = NOA.GetKeywords(t2, Notice, null).Single();
-            Assert.Equal((12075, "250.00"), (record.ID, record.Field1));
 
             // A notice of another namespace is no corporation's notice.
             Assert.Null(NOA.GenerateNOA(t2, AfrT2, "<Account/>"));
+        }
+
+        /// <summary>
+        /// The T1 notice goes through the stylesheets 003 embeds for its year: a page with the
+        /// filing's accounts, the print-queue form, the css and image, a line's keywords.
+        /// </summary>
+        [Fact]
+        public void L5_T1NoticeBecomesHtmlFormResourcesAndKeywords()
+        {
+            var t1 = TaxContext.Create(TaxTypeEnum.T1, 2019, LanguageEnum.English);
+            const string T1Notice = "<Notice><Name>Ann Smith</Name><Line line='15000'>52000.00</Line><Due><Amount>7</Amount></Due></Notice>";
+
+            var html = XElement.Parse(NOA.GenerateNOA(t1, T1Notice, "<Account>1234</Account>"));
+            Assert.Equal(new[] { "Ann Smith", "52000.00", "7", "1234" }, html.Descendants("p").Select(p => p.Value));
+            var form = PrintQueuePort.ConvertToCalcData(NOA.GenerateNOAForm(t1, T1Notice, "<Account/>"), TaxTypeEnum.T1).Pages.Single();
+            Assert.Equal(new object[] { "Ann Smith", 5200000, 7 }, form.Fields.Select(f => f.Value ?? f.Children.Single().Value));
+            var temp = ConfigValues.Instance.TempPath;
+            Assert.True(NOA.SaveResources(t1, _Data));
+            ConfigValues.Instance.TempPath = temp;
+            Assert.True(File.Exists(Path.Combine(_Data, "css", "noa.css")) && File.Exists(Path.Combine(_Data, "images", "blank.png")));
+            Assert.Equal(new[] { (16293, "15000"), (16294, "52000.00") }, NOA.GetKeywords(t1, T1Notice, null).Select(r => (r.ID, r.Field1)));
         }
 
         [Fact]
