@@ -15,12 +15,13 @@ namespace BRINEMEX.Portable
 	public static class DomainPort { 
 		/// <summary>
 		/// Copies the filing header and applicants, then fills each plan's Data from the live data
-		/// of the matching source plan; events stay null as CopyPlan leaves them.
+		/// of the matching source plan; events stay null as CopyPlan leaves them. A removed plan
+		/// (also each plan of a removed applicant) has no live data and is copied without Data.
 		/// </summary>
 		public static xFiling ExportFilingData(IFiling s) {
 			var copy = DomainPort.CopyFiling(s);
 			foreach(var app in copy.Applicants) {
-				foreach(var plan in app.Plans) {
+				foreach(var plan in app.Plans.Where(q => !q.IsRemoved)) {
 					// The lookup takes the first plan with this PlanID that is not removed; if
 					// none exists, or the applicant is missing, FirstOrDefault yields null and the
 					// member access throws.

@@ -23,19 +23,21 @@ namespace BRINEMEX.Infrastructure.DDM
         Filing = 10,
         PostFiling = 11,
         Saving = 12,
-        // Names the other parts use that this list lacked (new values).
-        Relevance = 13,
+        // Names the other parts use that this list lacked (new values), in 005's order: the
+        // modes from EvalDone to Final give complete results; those up to Relevance run the
+        // structure-item diagnostics; each mode comes after the modes it builds on.
+        EvalDone = 13,
         Applicant = 14,
         AllApplicants = 15,
-        ApplicantInterview = 16,
+        Relevance = 16,
         ApplicantFiling = 17,
-        ApplicantTaxReturn = 18,
-        ApplicantFilingResults = 19,
-        FilingSummary = 20,
-        SingleCalculate = 21,
-        CalcAllErrors = 22,
-        PreCommit = 23,
-        EvalDone = 24,
+        CalcAllErrors = 18,
+        FilingSummary = 19,
+        ApplicantInterview = 20,
+        ApplicantTaxReturn = 21,
+        ApplicantFilingResults = 22,
+        SingleCalculate = 23,
+        PreCommit = 24,
         Final = 25,
     }
 }

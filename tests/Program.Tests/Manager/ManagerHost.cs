@@ -22,8 +22,8 @@ namespace Program.Tests.Manager
     /// <summary>
     /// What a host of 005 does: 003's start-up, its own SDK handed in (returns made and opened by
     /// 002's FileProvider), and the T1 2020 library, built in compiler mode from the sample library
-    /// with the applicant's name taken from keyword 101, a keyword dictionary and one e-filing
-    /// service. Each test puts the configuration back.
+    /// with the applicant's name taken from keyword 101 (required), a keyword dictionary and one
+    /// e-filing service. Each test puts the configuration back.
     /// </summary>
     internal sealed class ManagerHost : IDisposable
     {
@@ -61,6 +61,9 @@ namespace Program.Tests.Manager
                 .Replace("<Global id=\"name\" type=\"String\" shared=\"false\" />", "<Global id=\"name\" type=\"String\" shared=\"false\"><Expression>SET($name, ~#K*101.1)</Expression></Global>")
                 .Replace("<Global id=\"identifier\" type=\"String\" shared=\"false\" />", "<Global id=\"identifier\" type=\"String\" shared=\"false\"><Value>046454286</Value></Global>")
                 .Replace("<Global id=\"date\" type=\"Date\" shared=\"false\" />", "<Global id=\"date\" type=\"Date\" shared=\"false\"><Value>1980-01-01</Value></Global>"));
+            // The name is required.
+            var structure = Path.Combine(root, "XIGL", "_structure.xml");
+            File.WriteAllText(structure, File.ReadAllText(structure).Replace("input=\"Text\" />", "input=\"Text\"><Required>true</Required></V>"));
             // The store reads service.xml under the root path the process first had.
             File.WriteAllText(new BRINEMEX.Utilities.Tools.XmlProvider().MapPath("service.xml"), "<Root><Service jur='CRA' name='T1General' active='true'/></Root>");
             foreach (var language in "EF")

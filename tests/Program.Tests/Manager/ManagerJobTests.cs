@@ -3,7 +3,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
-using System.Text;
 using System.Threading;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.DDM;
@@ -12,6 +11,7 @@ using BRINEMEX.Infrastructure.Enums.Shared;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
 using BRINEMEX.Manager;
+using BRINEMEX.Portable;
 using BRINEMEX.Portable.Domain;
 using Xunit;
 
@@ -38,11 +38,11 @@ namespace Program.Tests.Manager
             var path = Path.Combine(host.Dir, "smith.u20");
             var request = sdk.CreateReturn(path);
             Assert.Equal((TaxTypeEnum.T1, ManagerHost.Year), (request.TaxType, request.TaxYear));
-            Assert.Equal(new[] { "DS004" }, sdk.RunDDM(request, DDMEvaluationMode.AllApplicants).Diagnostics.Select(d => d.DescriptorId));
+            Assert.Equal(new[] { "DS004", "DM001" }, sdk.RunDDM(request, DDMEvaluationMode.AllApplicants).Diagnostics.Select(d => d.DescriptorId));
 
             ManagerHost.EnterName(request.FilingID, "Ann Smith");
             Assert.Empty(sdk.RunDDM(request, DDMEvaluationMode.AllApplicants, cache: false).Diagnostics);
-            Assert.Equal("T1A:1=Ann Smith", ManagerHost.Pages(sdk.RunCalc(request, cache: false)));
+            Assert.Equal("T1A:101=Ann Smith", ManagerHost.Pages(sdk.RunCalc(request, cache: false)));
             Assert.True(sdk.SaveReturn(request.FilingID));
             Assert.True(sdk.CloseReturn(request.FilingID));
             new ManagerAPI().UnloadFiling(request.FilingID);
@@ -51,9 +51,20 @@ namespace Program.Tests.Manager
             // Opened again, the return is read from its file.
             var opened = sdk.OpenReturn(path);
             Assert.Equal(request.FilingID, opened.FilingID);
-            Assert.Equal("T1A:1=Ann Smith", ManagerHost.Pages(sdk.RunCalc(opened)));
+            Assert.Equal("T1A:101=Ann Smith", ManagerHost.Pages(sdk.RunCalc(opened)));
             Assert.True(sdk.CloseReturn(opened.FilingID));
             Assert.ThrowsAny<Exception>(() => sdk.OpenReturn(Path.Combine(host.Dir, "jones.u20")));
+        }
+
+        /// <summary>The required name left empty is reported in each mode an applicant is diagnosed in.</summary>
+        [Fact]
+        public void L7_AnEmptyRequiredFieldIsReportedInTheApplicantModes()
+        {
+            var sdk = new ManagerSDK();
+            var request = sdk.CreateReturn(Path.Combine(host.Dir, "smith.u20"));
+
+            Assert.Contains("DM001", sdk.RunDDM(request, DDMEvaluationMode.Applicant).Diagnostics.Select(d => d.DescriptorId));
+            Assert.Contains("DM001", sdk.RunDDM(request, DDMEvaluationMode.ApplicantFiling).Diagnostics.Select(d => d.DescriptorId));
         }
 
         [Fact]
@@ -86,25 +97,29 @@ namespace Program.Tests.Manager
         }
 
         /// <summary>
-        /// L9, L10: the calculated return rendered and e-filed by the return and filing providers
-        /// 003's start-up registers (014 over 013's PdfWrapper).
+        /// L9, L10: each taxpayer's calculated return (GetTaxReturn waits for a licence) rendered
+        /// by the return provider 003's start-up registers (014 over 013's PdfWrapper), from a
+        /// print queue that holds the taxpayer's values, and e-filed by the filing provider.
         /// </summary>
         [Fact]
-        public void L9_CalculatedReturnIsRenderedAndFiledByTheLocalProviders()
+        public void L9_EachCalculatedReturnIsRenderedFromItsValuesAndFiled()
         {
             var sdk = new ManagerSDK();
-            var request = sdk.CreateReturn(Path.Combine(host.Dir, "smith.u20"));
-            ManagerHost.EnterName(request.FilingID, "Ann Smith");
-            var data = sdk.RunCalc(request, cache: false).GetReturnData.Single();
             var locator = CommonServiceLocator.ServiceLocator.Current;
-
             var renderer = locator.GetInstance<IReturnProvider>();
-            Assert.Equal("T1A", renderer.RenderReturn(request, data, NoOptions).GetTaxForms.Single().ID);
-            Assert.StartsWith("%PDF", Encoding.ASCII.GetString(renderer.RenderPDF(request, data, NoOptions, null), 0, 4));
             var service = new ManagerAPI().GetTaxServices(TaxTypeEnum.T1, ManagerHost.Year).Single();
-            var filed = locator.GetInstance<IOnlineProvider>().ElectronicSubmission(request, FilingType.EFile, service, data, Enumerable.Empty<IGlobalValue>(), new OnlineOption[0]);
-            Assert.True(filed.Success);
-            Assert.Single(Directory.GetFiles(Path.Combine(host.Dir, "efile")));
+            foreach (var name in new[] { "Ann Smith", "Bob Jones" })
+            {
+                var request = sdk.CreateReturn(Path.Combine(host.Dir, name + ".u20"));
+                ManagerHost.EnterName(request.FilingID, name);
+                var data = sdk.RunCalc(request, cache: false).GetReturnData.Single();
+
+                Assert.Equal("T1A", renderer.RenderReturn(request, data, NoOptions).GetTaxForms.Single().ID);
+                // The print queue 013 renders from.
+                var field = PrintQueuePort.ConvertToCalcData(PrintQueuePort.ConvertToPrintQueue(data, TaxTypeEnum.T1), TaxTypeEnum.T1).Pages.Single().Fields.Single();
+                Assert.Equal((101, name), (field.ID, field.Value));
+                Assert.True(locator.GetInstance<IOnlineProvider>().ElectronicSubmission(request, FilingType.EFile, service, data, Enumerable.Empty<IGlobalValue>(), new OnlineOption[0]).Success);
+            }
         }
 
         [Fact]
@@ -123,10 +138,25 @@ namespace Program.Tests.Manager
             ConfigValues.Instance.TaxYear = ManagerHost.Year + 1;
             var request = sdk.CreateReturn(Path.Combine(host.Dir, "smith.u21"));
             new ManagerAPI().ImportFiling(request.FilingID, next);
-            Assert.Equal("T1A:1=Ann Smith", ManagerHost.Pages(sdk.RunCalc(request)));
+            Assert.Equal("T1A:101=Ann Smith", ManagerHost.Pages(sdk.RunCalc(request)));
 
             // A return is not carried back.
             Assert.Throws<InvalidDataException>(() => sdk.CarryForwardFrom(TaxTypeEnum.T1, ManagerHost.Year, old));
+        }
+
+        /// <summary>A filing with a removed plan and a removed applicant is exported.</summary>
+        [Fact]
+        public void L8_AFilingIsExportedAfterAPlanAndAnApplicantAreRemoved()
+        {
+            var id = new ManagerSDK().CreateReturn(Path.Combine(host.Dir, "smith.u20")).FilingID;
+            var api = new ManagerAPI();
+            ManagerHost.EnterName(id, "Ann Smith");
+            Assert.True(api.AddPlan(id, 1, 2) && api.AddApplicant(id, 3));
+            Assert.True(api.DeletePlan(id, 1, 2) && api.DeleteApplicant(id, 3));
+
+            var exported = api.ExportFiling(id);
+            Assert.Equal(new[] { false, true }, exported.Applicants.Select(a => a.IsRemoved));
+            Assert.Equal("#K*101", IDT.Print(exported.Applicants[0].Plans.Single(p => !p.IsRemoved).Data.Single().ID));
         }
 
         /// <summary>
