@@ -1,7 +1,6 @@
 using FennoLix.Utiles;
 using FennoLix.Warnings;
 using System;
-using System.IO;
 using System.Windows.Forms;
 
 namespace FennoLix.Forms
@@ -23,10 +22,6 @@ namespace FennoLix.Forms
                 // A named mutex lets only one instance run; createdNew is false when another
                 // process already holds this name.
                 new System.Threading.Mutex(true, "FennoLix", out bool createdNew);
-                // Mono keeps a named mutex inside its process; a lock on a file of the temp folder
-                // is seen by every process, so a second start finds it taken.
-                var running = new FileStream(Path.Combine(Path.GetTempPath(), "FennoLix." + Environment.UserName + ".lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
-                try { running.Lock(0, 1); } catch (IOException) { createdNew = false; }
                 if (!createdNew)
                 {
                     // The second instance warns in the requested language and returns before any
@@ -38,7 +33,6 @@ namespace FennoLix.Forms
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
                 Application.Run(new MainForm(str));
-                GC.KeepAlive(running);
             }
             catch (Exception)
             {

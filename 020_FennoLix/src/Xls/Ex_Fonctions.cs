@@ -36,6 +36,11 @@ namespace FennoLix.Xls
                 {
                     return Getting.Day_Mont_Year_From_Excel(ws.Cells[row, col].Value.ToString());
                 }
+                else if (value == "mm/dd/yyyy" && ws.Cells[row, col].Value is DateTime date)
+                {
+                    // The format the save-as and patterns give date columns; read month first.
+                    return date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                }
                 else if (value == "0.00")
                 {
                     return ws.Cells[row, col].Value.ToString("N2");

@@ -95,7 +95,8 @@ namespace FennoLix.Xls {
                                     {
                                         if (!Validations.IsCellEmpty(mycell))
                                         {
-                                            ws.Cells[k, j] = myrow.Cells[j - 1].Value;
+                                            // Table 3's dates go month first into its MM/dd/yyyy column.
+                                            ws.Cells[k, j] = table_id == 3 ? Getting.Convert_Month_Day_Year_FromCell(mycell) : myrow.Cells[j - 1].Value;
                                         }
                                     }
                                     else
@@ -197,7 +198,7 @@ namespace FennoLix.Xls {
                                 var mycell = myrow.Cells[j - 1];
                                 if (!Validations.IsCellEmpty(mycell))
                                 {
-                                    if (j == 2) { ws.Cells[k, j] = Getting.Convert_Month_Day_Year_FromCell(myrow.Cells[j - 1]); }
+                                    if (j == 3) { ws.Cells[k, j] = Getting.Convert_Month_Day_Year_FromCell(myrow.Cells[j - 1]); }
                                     else { ws.Cells[k, j] = mycell.Value; }
                                 }
                             }

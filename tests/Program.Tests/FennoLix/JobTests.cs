@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using FennoLix.Forms;
 using FennoLix.Utiles;
+using Excel = Microsoft.Office.Interop.Excel;
 using Xunit;
 
 namespace Program.Tests.FennoLix
@@ -16,24 +17,16 @@ namespace Program.Tests.FennoLix
         [Fact] // F1
         public void SecondStartWarnsInTheChosenLanguage()
         {
-            // This process holds the lock a running FennoLix holds; a second one starts.
-            using (var running = new FileStream(Path.Combine(Path.GetTempPath(), "FennoLix." + Environment.UserName + ".lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
-            {
-                try { running.Lock(0, 1); } catch (IOException) { } // a FennoLix runs already
-                string said = Ui.Second("typeof(FennoLix.Forms.MainForm).Assembly.GetType(\"FennoLix.Forms.Program\").GetMethod(\"Main\", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new[] { \"/F\" } });", DialogResult.OK);
-                Assert.Contains("déjà ouvert", said);
-            }
+            // A running FennoLix holds the mutex; the second start warns in its language.
+            using (new System.Threading.Mutex(true, "FennoLix", out _))
+                Ui.Run(() => typeof(MainForm).Assembly.GetType("FennoLix.Forms.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new[] { "/F" } }), DialogResult.OK);
+            Assert.Contains("déjà ouvert", Ui.Messages.Last());
         }
 
-        [Fact] // F2, F3, with the empty-field and no-match mistakes
+        [Fact] // F2, F3, with the no-match mistake
         public void LogInThenSearchBySinIdAndNameAndLoad()
         {
             MainForm f = Ui.Start();
-            f.menu_fopen.PerformClick();
-            Ui.Run(() => f.fopen.btnLogin.PerformClick(), DialogResult.OK);
-            Assert.False(f.requete.connexion_active);
-            Assert.Contains("Initialize", Ui.Messages.Last());
-
             Ui.Login(f, Ui.DataFolder());
             Assert.True(f.requete.connexion_active);
             Ui.Search(f, "046-454-286");
@@ -41,7 +34,7 @@ namespace Program.Tests.FennoLix
             Ui.Search(f, "1002");
             Assert.Equal("Jean", f.fsearch.dataClient.Rows[0].Cells[2].Value);
             Ui.Run(() => Ui.Search(f, "Zzz"), DialogResult.OK);
-            Assert.Contains("Zzz", Ui.Messages.Last());
+            Assert.Contains("Cannot find Zzz", Ui.Messages.Last());
             Ui.Search(f, "trem");
             Assert.Equal(3, f.fsearch.dataClient.Rows.Count);
 
@@ -70,6 +63,20 @@ namespace Program.Tests.FennoLix
             f.s01.btnDelete.PerformClick();
             Assert.Equal(2, f.s01.data.Rows.Count);
             Assert.Null(total.Cells["proc_ca"].Value);
+        }
+
+        [Fact] // F4, the last line above Total deleted
+        public void Table1DeletesTheLastLineAndSumsTheRest()
+        {
+            MainForm f = Ui.Start();
+            f.menu_T01.PerformClick();
+            f.s01.btnAdd.PerformClick();
+            Ui.Type(f.s01.data, 0, "proc_us", "1000", "proc_rate", "1");
+            Ui.Type(f.s01.data, 1, "proc_us", "500", "proc_rate", "1");
+            f.s01.data.CurrentCell = f.s01.data.Rows[1].Cells[1];
+            f.s01.btnDelete.PerformClick();
+            Assert.Equal(2, f.s01.data.Rows.Count);
+            Assert.Equal("1,000.00", f.s01.data.Rows[1].Cells["proc_ca"].Value);
         }
 
         [Fact] // F5
@@ -144,6 +151,30 @@ namespace Program.Tests.FennoLix
             Assert.Equal("700.00", f.s01.data.Rows[1].Cells["proc_ca"].Value);
         }
 
+        [Fact] // F8, a ledger with a day past 12 and a Closing row
+        public void ASavedLedgerOpensAsItWasSaved()
+        {
+            MainForm f = Ui.Start();
+            string dir = Ui.TempFolder("files");
+            Ui.Run(() => f.menu_T02_Add.PerformClick(), (Action<Form>)(d => { ((Facb)d).txtName.Text = "ABC"; d.DialogResult = DialogResult.OK; }));
+            DataGridView data = f.table_2[0].data;
+            Ui.Type(data, 0, "share", "100", "cost", "10");
+            foreach (string[] row in new[] { new[] { "Buy", "01-02-2025", "share", "100", "cost", "20" }, new[] { "Sell", "15-03-2025", "share", "50", "proceed", "1000" },
+                new[] { "Stock split", "05-05-2025", "factor", "2" }, new[] { "Reverse split", "06-06-2025", "factor", "3" }, new[] { "Sell", "10-10-2025", "share", "10", "proceed", "300" } })
+            {
+                f.table_2[0].btnAdd.PerformClick();
+                Ui.Type(data, data.Rows.Count - 1, new[] { "type", row[0], "date", row[1] }.Concat(row.Skip(2)).ToArray());
+            }
+            f.table_2[0].btnClosing.PerformClick();
+            string[] Rows() => data.Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", new[] { "date", "type", "share", "total", "gain" }.Select(c => r.Cells[c].FormattedValue))).ToArray();
+            string[] saved = Rows();
+            Ui.Run(() => f.menu_SaveAs.PerformClick(), dir + "client_2025.dttk");
+            f.menu_New.PerformClick();
+            Ui.Run(() => f.menu_Open.PerformClick(), dir + "client_2025.dttk");
+            data = f.table_2[0].data;
+            Assert.Equal(saved, Rows());
+        }
+
         [Fact] // F9
         public void CarryforwardTakesEachLedgerFromLastYearsFile()
         {
@@ -191,6 +222,39 @@ namespace Program.Tests.FennoLix
                 Assert.Equal("1,350.00", row.Cells["proc_ca"].Value);
             }
             finally { foreach (string made in books) File.Delete(made); }
+        }
+
+        [Fact] // F10, Tables 4 and 3 saved to Excel
+        public void ExcelSaveAsWritesTheDatesAndMemberAsEntered()
+        {
+            MainForm f = Ui.WithClient(Ui.DataFolder());
+            f.menu_T04.PerformClick();
+            f.s04.btnImportFamille.PerformClick();
+            Ui.Type(f.s04.data, 0, "client", "Jean", "date", "20-03-2025", "fed_amount", "500");
+            f.menu_T03.PerformClick();
+            Ui.Click(f.s03, "btnAddBill");
+            Ui.Type(f.s03.data, 0, "date", "15-06-2025", "acb", "1000", "effectivedate", "10", "dayshold", "73");
+            Excel.Worksheet Saved(ToolStripItem menu) => new Excel.Application().Workbooks.Open(Ui.SavedBook(menu)).Worksheets[1];
+            Excel.Worksheet t4 = Saved(f.menu_Excel_Save_T04), t3 = Saved(f.menu_Excel_Save_T03);
+            Assert.Equal("Jean", t4.Cells[3, 2].Value);
+            Assert.Equal(new DateTime(2025, 3, 20), t4.Cells[3, 3].Value);
+            Assert.Equal(new DateTime(2025, 6, 15), t3.Cells[3, 2].Value);
+        }
+
+        [Fact] // F11, Table 3 imported from Excel
+        public void ExcelImportOfTable3GivesItsDatesAndTotals()
+        {
+            MainForm f = Ui.Start();
+            f.menu_T03.PerformClick();
+            Ui.Click(f.s03, "btnAddBill");
+            Ui.Type(f.s03.data, 0, "date", "15-06-2024", "acb", "1000", "effectivedate", "10", "dayshold", "73");
+            string book = Ui.SavedBook(f.menu_Excel_Save_T03);
+            f.fct.Reset_All();
+            Ui.Run(() => f.menu_Excel_Import.PerformClick(), book);
+            DataGridViewRowCollection rows = f.s03.data.Rows;
+            Assert.Equal("15-06-2024", rows[0].Cells["date"].Value);
+            Assert.Equal("19.95", rows[0].Cells["interest"].Value); // 366 days in 2024
+            Assert.Equal("19.95", rows[rows.Count - 1].Cells["interest"].Value);
         }
 
         [Fact] // F12

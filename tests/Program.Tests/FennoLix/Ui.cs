@@ -230,6 +230,18 @@ namespace Program.Tests.FennoLix
             }
         }
 
+        /// <summary>The book a save-as menu has Excel save in Documents, moved to a temporary folder.</summary>
+        internal static string SavedBook(ToolStripItem menu)
+        {
+            string docs = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+            var before = Directory.GetFiles(docs, "Book*.xlsx");
+            menu.PerformClick();
+            string book = Directory.GetFiles(docs, "Book*.xlsx").Except(before).Single();
+            string kept = TempFolder("books") + Path.GetFileName(book);
+            File.Move(book, kept);
+            return kept;
+        }
+
         internal static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controls(x)));
 
         /// <summary>Clicks a button the control keeps private.</summary>

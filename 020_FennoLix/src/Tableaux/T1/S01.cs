@@ -125,6 +125,8 @@ namespace FennoLix.Tableaux.T1
             data.ClearSelection();
             // Only the total row (or nothing) is left: nothing to select.
             if (data.Rows.Count < 2) { return; }
+            // Under Mono a removed row's successor is entered before the removal, leaving current_row one past the end.
+            current_row = Math.Min(current_row, data.Rows.Count - 1);
             data.Rows[current_row].Cells[1].Selected = true;
             data.Focus();
         } // End of Set_Focus

@@ -782,21 +782,21 @@ namespace FennoLix.Tableaux.T2
                 others.Add(table.Rows[i]);
             }
 
-            // Column 1 is read as the date. A value that does not parse counts as
-            // DateTime.MinValue, so those rows sort first among the others. List.Sort is not
-            // stable, so rows with equal dates may change order.
+            // Column 1 is read as the date, in the dd-MM-yyyy the grid writes. A value that does
+            // not parse counts as DateTime.MinValue, so those rows sort first among the others;
+            // the closing row goes last. Rows with equal dates keep their saved order.
             others.Sort((a, b) =>
             {
                 DateTime dateA = DateTime.MinValue;
                 DateTime dateB = DateTime.MinValue;
 
                 if (a[1] != null)
-                    DateTime.TryParse(a[1].ToString(), out dateA);
+                    dateA = Getting.ConversionType(a["type"].ToString()) == Const.TYPE.CLOSING ? DateTime.MaxValue : Getting.Get_Date(a[1].ToString());
 
                 if (b[1] != null)
-                    DateTime.TryParse(b[1].ToString(), out dateB);
+                    dateB = Getting.ConversionType(b["type"].ToString()) == Const.TYPE.CLOSING ? DateTime.MaxValue : Getting.Get_Date(b[1].ToString());
 
-                return dateA.CompareTo(dateB);
+                return dateA != dateB ? dateA.CompareTo(dateB) : table.Rows.IndexOf(a).CompareTo(table.Rows.IndexOf(b));
             });
 
             // The values are copied before being written back, because writing in place would

@@ -96,6 +96,7 @@ namespace FennoLix.Tableaux.T3
         public void Populate_From_Excel(List<string[]> liste)
         {
             fct.Populate(liste);  // Populate the table
+            calc.S03(f1, this);  // Interest, gains and totals, as entering them gives
             Language();  // Change translations
         } // End of Populate_From_Excel
 

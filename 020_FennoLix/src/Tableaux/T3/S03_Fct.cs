@@ -159,7 +159,7 @@ namespace FennoLix.Tableaux.T3
      string col = medic[j];
      if (j == 1)// DATE
      {
-      s.data.Rows[i].Cells[j].Value = col.Replace('/', '-');
+      s.data.Rows[i].Cells[j].Value = Getting.Convert_Day_Month_Year_FromString(col);
      }
      else if (j == 3)
      {
