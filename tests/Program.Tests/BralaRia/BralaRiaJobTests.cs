@@ -26,7 +26,7 @@ namespace Program.Tests.BralaRia
     public class BralaRiaJobTests
     {
         internal static readonly string Temp = Path.Combine(Path.GetTempPath(), "BralaRiaTests");
-        internal static readonly string Resources = Find_Resources();
+        internal static readonly string Resources = Path.Combine(Shared.Root, "stubs", "DtMaxSdkLib", "Resources");
 
         static BralaRiaJobTests()
         {
@@ -41,19 +41,11 @@ namespace Program.Tests.BralaRia
             Utility.Save_Config(new Config { DEFAULT_PATH = Temp, TAXYEAR = "2024" });
         }
 
-        static string Find_Resources()
-        {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "DtMaxSdkLib", "Resources")))
-                dir = dir.Parent;
-            return Path.Combine(dir.FullName, "stubs", "DtMaxSdkLib", "Resources");
-        }
-
         static T Get<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 
         static void Call(object o, string name, object sender = null, EventArgs e = null) =>
-            o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, new[] { sender, e ?? EventArgs.Empty });
+            Shared.Call(o, name, sender, e ?? EventArgs.Empty);
 
         static DTClientLettre New_Letter(string menu)
         {

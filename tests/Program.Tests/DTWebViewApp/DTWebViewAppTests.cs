@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
@@ -17,10 +16,7 @@ namespace Program.Tests.DTWebViewApp
         [Fact]
         public void W1_the_page_StartupUri_names_is_compiled_where_it_looks()
         {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "010_DTWebViewApp")))
-                dir = dir.Parent;
-            var app = Path.Combine(dir.FullName, "010_DTWebViewApp");
+            var app = Path.Combine(Shared.Root, "010_DTWebViewApp");
             var startup = (string)XDocument.Load(Path.Combine(app, "src", "App.xaml")).Root.Attribute("StartupUri");
 
             var exe = Assembly.ReflectionOnlyLoadFrom(Path.Combine(app, "bin", "Debug", "net48", "DTWebViewApp.exe"));

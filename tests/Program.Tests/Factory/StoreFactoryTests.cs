@@ -38,7 +38,7 @@ namespace Program.Tests.Factory
         {
             var here = Path.GetDirectoryName(new Uri(typeof(StoreFactoryTests).Assembly.CodeBase).LocalPath);
             var root = Path.Combine(Path.GetTempPath(), "brinemex-lib-" + Guid.NewGuid().ToString("N"));
-            Copy(Path.Combine(here, "Factory", "SampleLibrary"), root);
+            Shared.Copy(Path.Combine(here, "Factory", "SampleLibrary"), root);
             var config = ConfigValues.Instance;
             config.RootPath = root;
             config.SchemaRootPath = Path.Combine(here, "Factory", "Schemas");
@@ -47,13 +47,6 @@ namespace Program.Tests.Factory
             config.TaxType = TaxTypeEnum.T1;
             config.TaxYear = 2024;
             return root;
-        }
-
-        private static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (var file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-            foreach (var dir in Directory.GetDirectories(from)) Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
         }
 
         [Fact]

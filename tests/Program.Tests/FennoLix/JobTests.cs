@@ -39,7 +39,7 @@ namespace Program.Tests.FennoLix
             Assert.Equal(3, f.fsearch.dataClient.Rows.Count);
 
             f.fsearch.dataClient.CurrentCell = f.fsearch.dataClient.Rows[1].Cells[0];
-            Ui.Call(f.fsearch, "Data_Click", f.fsearch.dataClient, EventArgs.Empty);
+            Shared.Call(f.fsearch, "Data_Click", f.fsearch.dataClient, EventArgs.Empty);
             Assert.Equal("1002", f.client.id);
             Assert.Equal("Tremblay", f.txtClientLast.Text);
             Assert.Equal(3, f.client.famille.Count);

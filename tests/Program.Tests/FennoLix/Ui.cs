@@ -56,16 +56,8 @@ namespace Program.Tests.FennoLix
     /// </summary>
     internal static class Ui
     {
-        internal static readonly string Root = FindRoot();
         internal static readonly List<string> Messages = new List<string>();
         internal static readonly List<string> Temporary = new List<string>();
-
-        private static string FindRoot()
-        {
-            string d = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(d, "stubs"))) { d = Path.GetDirectoryName(d.TrimEnd('/')); }
-            return d;
-        }
 
         internal static string TempFolder(string name)
         {
@@ -78,14 +70,8 @@ namespace Program.Tests.FennoLix
         /// <summary>A copy of the SDK stand-in's sample data folder.</summary>
         internal static string DataFolder()
         {
-            string sample = Path.Combine(Root, "stubs", "DtMaxSdkLib", "SampleData");
             string dest = TempFolder("data");
-            foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
-            {
-                string target = dest + file.Substring(sample.Length + 1);
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
+            Shared.Copy(Path.Combine(Shared.Root, "stubs", "DtMaxSdkLib", "SampleData"), dest);
             return dest;
         }
 
@@ -139,7 +125,7 @@ namespace Program.Tests.FennoLix
             Login(f, data);
             Search(f, "1001");
             f.fsearch.dataClient.CurrentCell = f.fsearch.dataClient.Rows[0].Cells[0];
-            Call(f.fsearch, "Data_Click", f.fsearch.dataClient, EventArgs.Empty);
+            Shared.Call(f.fsearch, "Data_Click", f.fsearch.dataClient, EventArgs.Empty);
             return f;
         }
 
@@ -247,8 +233,5 @@ namespace Program.Tests.FennoLix
         /// <summary>Clicks a button the control keeps private.</summary>
         internal static void Click(Control owner, string button) =>
             ((Button)owner.GetType().GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner)).PerformClick();
-
-        internal static object Call(object target, string method, params object[] args) =>
-            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).Invoke(target, args);
     }
 }

@@ -14,20 +14,13 @@ namespace Program.Tests.IO
     /// </summary>
     public class HealerTests
     {
-        static xData Record(string id, string value) => new xData
-        {
-            ID = IDT.Parse(id).CopyIdentifier(),
-            Values = new List<xVal> { new xVal { ID = 1, Type = ValType.String, Value = value } },
-            Children = new List<xData>(),
-        };
-
         [Fact]
         public void RuleHealsTheMatchingRecordOnce()
         {
             var healer = StructureDataHealer.Create().AddRule("upper", 30, null, null, x => { x.Values[0].Value = x.Values[0].Value.ToUpper(); });
             var notes = new List<xNote>();
 
-            var healed = healer.Heal(new[] { Record("#G*30", "ab"), Record("#G*31", "cd") }, notes.Add);
+            var healed = healer.Heal(new[] { Shared.Record("#G*30", "ab"), Shared.Record("#G*31", "cd") }, notes.Add);
             healed = healer.Heal(healed, notes.Add);
 
             Assert.Equal(new[] { "AB", "cd" }, healed.Select(x => x.Values[0].Value));
@@ -39,7 +32,7 @@ namespace Program.Tests.IO
         {
             var healer = StructureDataHealer.Create().AddRule("cancel", 30, null, null, x => { throw new CancelDataHealException("cancel"); });
 
-            var healed = Assert.Single(healer.Heal(new[] { Record("#G*30", "ab") }, null));
+            var healed = Assert.Single(healer.Heal(new[] { Shared.Record("#G*30", "ab") }, null));
 
             Assert.Null(healed.Notes);
         }

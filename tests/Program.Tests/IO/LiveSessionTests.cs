@@ -26,13 +26,7 @@ namespace Program.Tests.IO
         static LiveSession Open()
         {
             StoreFactoryTests.Configure(compiler: true);
-            var name = new xData
-            {
-                ID = IDT.Parse("#K*101").CopyIdentifier(),
-                Values = new List<xVal> { new xVal { ID = 1, Type = ValType.String, Value = "Ann" } },
-                Children = new List<xData>(),
-            };
-            return new LiveSession(TaxTypeEnum.T1, 2024, 1, 1, new IStructureData[] { name }, null);
+            return new LiveSession(TaxTypeEnum.T1, 2024, 1, 1, new IStructureData[] { Shared.Record("#K*101", "Ann") }, null);
         }
 
         [Fact]

@@ -99,7 +99,7 @@ namespace Program.Tests.Manager
         /// <summary>The applicant's name, keyword 101, as the host's interview enters it.</summary>
         internal static bool EnterName(Guid filingID, string name) => new ManagerAPI().UpdateData(filingID, 1, 1, new IStructureData[]
         {
-            new xData { ID = IDT.Parse("#K*101").CopyIdentifier(), Values = new List<xVal> { new xVal { ID = 1, Type = ValType.String, Value = name } }, Children = new List<xData>() },
+            Shared.Record("#K*101", name),
         });
 
         /// <summary>The calculated return's pages: "page:field=value ...".</summary>

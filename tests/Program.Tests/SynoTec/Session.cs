@@ -10,12 +10,10 @@ namespace Program.Tests.SynoTec
     using System.IO;
     using System.Linq;
     using System.Reflection;
-    using System.Runtime.CompilerServices;
     using System.Windows.Forms;
 
     internal sealed class Session : IDisposable
     {
-        public static readonly string Repo = Path.GetFullPath(Path.Combine(Here(), "..", "..", ".."));
         public readonly MainForm Form;
         public readonly string Data;                              // -- the host's data folder
         public readonly List<string> Shown = new List<string>();  // -- title and text of each box
@@ -27,8 +25,8 @@ namespace Program.Tests.SynoTec
         {
             this.temp = Path.Combine(Path.GetTempPath(), "synotec-" + Guid.NewGuid().ToString("N"));
             this.Data = Path.Combine(this.temp, "data");
-            Copy(Path.Combine(Repo, "stubs", "DtMaxSdkLib", "SampleData"), this.Data);
-            Vars.PATH = catalogues ?? Path.Combine(Repo, "009_SynoTec", "XML");
+            Shared.Copy(Path.Combine(Shared.Root, "stubs", "DtMaxSdkLib", "SampleData"), this.Data);
+            Vars.PATH = catalogues ?? Path.Combine(Shared.Root, "009_SynoTec", "XML");
             Vars.CONFIG_PATH = (config ?? this.temp) + Path.DirectorySeparatorChar;
             Vars.CONFIG = Vars.CONFIG_PATH + "Config.xml";
             this.timer.Tick += this.Answer_Boxes;
@@ -37,7 +35,7 @@ namespace Program.Tests.SynoTec
             this.Form.Show();
         }
 
-        public static string Slip(string name) => Path.Combine(Repo, "tests", "Program.Tests", "SynoTec", "Slips", name);
+        public static string Slip(string name) => Path.Combine(Shared.Root, "tests", "Program.Tests", "SynoTec", "Slips", name);
 
         public string Family(string id) => File.ReadAllText(Path.Combine(this.Data, "T1", "2025", "family-" + id + ".xml"));
 
@@ -83,16 +81,5 @@ namespace Program.Tests.SynoTec
                 box.DialogResult = this.Answer;
             }
         }
-
-        private static void Copy(string from, string to)
-        {
-            foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
-                Directory.CreateDirectory(dir.Replace(from, to));
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-                File.Copy(file, file.Replace(from, to));
-        }
-
-        private static string Here([CallerFilePath] string path = "") => Path.GetDirectoryName(path);
     }
 }
