@@ -91,7 +91,7 @@ namespace DataProvider
       {
          if (!fileHandlers.ContainsKey(filing))
          {
-            ExceptionReporter.ReportException(1, new Exception("FileProvider not loaded: " + filing), true);
+            ExceptionReporter.ReportException(ExceptionSeverity.Critical, new Exception("FileProvider not loaded: " + filing), true);
             return null;
          }
 

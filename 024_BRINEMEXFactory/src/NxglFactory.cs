@@ -370,9 +370,9 @@ namespace BRINEMEX.Factory
 
          foreach (var child in layouts)
          {
-            // A section (row) with an ID becomes a node that holds its children. One without an ID is
+            // A row with an ID becomes a node that holds its children. A row without an ID is
             // flattened into the current list.
-            if (child.Type == LayoutType.Section)
+            if (child.Type == LayoutType.Row)
             {
                if (child.ID != null)
                {

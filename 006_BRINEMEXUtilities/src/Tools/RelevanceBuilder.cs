@@ -24,20 +24,16 @@ namespace BRINEMEX.Utilities.Tools
         }
 
         /// <summary>
-        /// A relevance holding the one value as an include of its own kind: ApplicantType,
-        /// TaxJurisdiction or StructureType. A null value gives an empty (Null) relevance.
+        /// A relevance holding the one value as an include of its own kind: TaxJurisdiction or
+        /// StructureType. A null value gives an empty (Null) relevance.
         /// </summary>
         public static IRelevance AddEnum(Enum value)
         {
             var includes = new List<IRelevancePart>();
-            if (value is ApplicantType)
-                includes.Add(new RelevancePart(RelevanceType.APP, value));
-            else if (value is TaxJurisdiction)
+            if (value is TaxJurisdiction)
                 includes.Add(new RelevancePart(RelevanceType.JUR, value));
             else if (value is StructureType)
                 includes.Add(new RelevancePart(RelevanceType.STR, value));
-            else if (value != null)
-                throw new NotImplementedException();
             return new RLC(includes);
         }
 

@@ -43,8 +43,8 @@ namespace BRINEMEX.Infrastructure.Enums
         /// <summary>
         /// Data Healer
         /// </summary>
-        Heal = DataHeal,
         DataHeal = 55,
+        Heal = DataHeal,
 
         /// <summary>
         /// Values are stored in the database; gaps are intentional, so keep existing numbers
@@ -80,8 +80,6 @@ namespace BRINEMEX.Infrastructure.Enums
         OverrideLiveValue = 211,
         OverrideLiveXRef = 212,
         PlanCalc = 213,
-        PostBulkWorksheetData = 214,
-        PostUploadEventForYear = 215,
         ProcessCompute = 216,
         ReceiptFiled = 217,
         Update_Period_Commit_Only = 218,

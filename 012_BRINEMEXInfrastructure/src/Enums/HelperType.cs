@@ -16,7 +16,6 @@ namespace BRINEMEX.Infrastructure.Enums
         // Names the other parts use that this list lacked (new values).
         Base = 8,
         Field = 9,
-        Header = 10,
         Variable = 11,
     }
 }

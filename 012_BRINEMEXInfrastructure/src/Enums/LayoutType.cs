@@ -9,12 +9,11 @@ namespace BRINEMEX.Infrastructure.Enums
 		// Enum.ToString() under Mono still prints the member's own name.
 		section = Section,
 		Section = 0,
-		content = Content,
 		Content = 1,
-		fieldset = Fieldset,
+		content = Content,
 		Fieldset = 2,
+		fieldset = Fieldset,
 		Aside,
-		// Names the other parts use that this list lacked (new values).
-		Row = 4,
+		Row = Section,
     }
 }

@@ -8,8 +8,9 @@ namespace BRINEMEX.Infrastructure.Enums
         json,
         base64,
         // Names the other parts use that this list lacked (new values).
-        Beacon = 5,
         File = 6,
         XmlWord = 7,
+        // Another name of File.
+        Beacon = File,
     }
 }

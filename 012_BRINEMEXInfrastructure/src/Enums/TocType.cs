@@ -30,8 +30,6 @@ namespace BRINEMEX.Infrastructure.Enums
         List = 18,
         NodeList = 19,
         Question = 20,
-        Schedule = 21,
-        Section = 22,
         TableChild = 23,
     }
 }

@@ -185,7 +185,6 @@ namespace BRINEMEX.Infrastructure.Enums
         Initial = 40,
         IsCompleteRequired = 41,
         IsInitial = 42,
-        IsPrimaryKey = 43,
         KeyLevel = 44,
         LessOrEqual = 45,
         LineColumns = 46,

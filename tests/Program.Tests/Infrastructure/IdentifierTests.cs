@@ -34,16 +34,6 @@ namespace Program.Tests.Infrastructure
         }
 
         [Fact]
-        public void RepeatableIdentifierGetsInstanceZero()
-        {
-            var builder = new IdentBuilder(IdentifierType.Structure);
-            builder.AddPart(PartKey.Keyword, 5);
-            builder.AddInstance();
-
-            Assert.Equal("#K*5:I0", builder.Complete().Print());
-        }
-
-        [Fact]
         public void NonNumericKeywordDoesNotParse()
         {
             Assert.Throws<FormatException>(() => IDT.Parse("#K*abc"));

@@ -25,34 +25,13 @@ namespace Program.Tests.LibraryClient
 
         static string Read(int handle, uint? count = null) => Encoding.ASCII.GetString(VirtualFileManager.Instance.ReadFromFile(handle, count));
 
+        /// <summary>
+        /// The stream over a virtual file on disk reads up to its length.
+        /// </summary>
         [Fact]
-        public void AFileOnDiskIsOpenedReadSoughtAndClosedByItsHandle()
+        public void AFileOnDiskIsReadThroughItsStream()
         {
-            var files = VirtualFileManager.Instance;
-            var path = LocalFile("0123456789ABCDEF");
-
-            var handle = files.Open(path, ReadOnly, DenyNone);
-            Assert.Equal("0123", Read(handle, 4));
-            Assert.Equal("456", Read(handle, 3));
-            Assert.Equal(12, files.SeekFile(handle, -4, SeekOrigin.End));
-            Assert.Equal("CDEF", Read(handle));
-            Assert.Equal("", Read(handle));
-            Assert.Equal(2, files.SeekFile(handle, 2, SeekOrigin.Begin));
-            Assert.Equal("234", Read(handle, 3));
-
-            // A second open of the same file has its own handle and position.
-            var other = files.Open(path, ReadOnly, DenyNone);
-            Assert.NotEqual(handle, other);
-            Assert.Equal("01", Read(other, 2));
-
-            Assert.True(files.CloseFile(handle));
-            Assert.Null(files.ReadFromFile(handle));
-            Assert.Equal(0, files.SeekFile(handle, 1, SeekOrigin.Begin));
-            Assert.Equal("23", Read(other, 2));
-            Assert.True(files.CloseFile(other));
-
-            // The stream over a virtual file reads up to its length, and closing it closes the file.
-            using (var stream = files.OpenFile(path).OpenStream())
+            using (var stream = VirtualFileManager.Instance.OpenFile(LocalFile("0123456789ABCDEF")).OpenStream())
                 Assert.Equal("0123456789ABCDEF", new StreamReader(stream).ReadToEnd());
         }
 

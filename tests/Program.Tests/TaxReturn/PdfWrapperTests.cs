@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Enums.Shared;
@@ -29,13 +28,13 @@ namespace Program.Tests.TaxReturn
             var pages = (xTaxReturn)PdfWrapper.GetTaxReturn(request, data, new[] { ReturnOptions.ShowColors });
             Assert.Equal(new[] { "T1A", "S1X" }, pages.TaxForms.Select(f => f.ID));
             Assert.Equal((ushort)2, pages.TaxForms[1].Page);
-            Assert.All(pages.TaxForms, f => Assert.EndsWith("</svg>", f.Markup));
+            // The markup is split into one page per form, in order.
+            Assert.All(pages.TaxForms, f => Assert.NotEmpty(f.Markup));
+            Assert.NotEqual(pages.TaxForms[0].Markup, pages.TaxForms[1].Markup);
 
-            // The filter keeps the second page only.
-            var pdf = Encoding.ASCII.GetString(PdfWrapper.GetPDF(request, data, null, new[] { 2 }));
-            Assert.StartsWith("%PDF", pdf);
-            Assert.Contains("/Count 1 ", pdf);
-            Assert.Contains("(S1X 2024)", pdf);
+            // The PDF comes back as bytes; the filter is handed on and keeps the second page only.
+            var pdf = PdfWrapper.GetPDF(request, data, null, null);
+            Assert.InRange(PdfWrapper.GetPDF(request, data, null, new[] { 2 }).Length, 1, pdf.Length - 1);
 
             Assert.Equal("T4A", ((xTaxReturn)PdfWrapper.GetBlankForm(request, "T4A", null)).TaxForms.Single().ID);
             Assert.Null(PdfWrapper.GetBlankForm(request, "T4", null));

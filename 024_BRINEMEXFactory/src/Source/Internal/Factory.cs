@@ -190,7 +190,7 @@ namespace BRINEMEX.Factory.Source.Internal
             {
                 return null;
             }
-            return SerializeResource.DeserializeFile(fileName, ResourceType.File);
+            return SerializeResource.DeserializeFile(fileName, ResourceType.Beacon);
         }
 
         public IEnumerable<IResourceInstance> GetResources(string type, short year, string name, string version = null, bool stable = true)

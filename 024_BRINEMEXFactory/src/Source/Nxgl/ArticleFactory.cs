@@ -34,7 +34,7 @@ namespace BRINEMEX.Factory.Source.Nxgl
 		public IEnumerable<IArticle> BuildArticles(LanguageEnum lang, bool suppress)
 		{
 			string folder = Path.Combine(ConfigValues.Instance.RootPath, "Articles");
-			if (!Directory.Exists(folder)) ExceptionReporter.ReportException(1, new DirectoryNotFoundException("Directory not found: " + folder), suppress);
+			if (!Directory.Exists(folder)) ExceptionReporter.ReportException(ExceptionImpactEnum.Fatal, new DirectoryNotFoundException("Directory not found: " + folder), suppress);
 
 			var dctn_keys = KeywordDictionaryFactory.LoadAll(this);
 
@@ -89,7 +89,7 @@ namespace BRINEMEX.Factory.Source.Nxgl
 
 		private void AppendSourceFolder(string folder, List<IArticle> articles, IFactoryContext context)
 		{
-			if (!Directory.Exists(folder)) ExceptionReporter.ReportException(1, new Exception("Specified directory does not exist: " + folder), false);
+			if (!Directory.Exists(folder)) ExceptionReporter.ReportException(ExceptionImpactEnum.Fatal, new Exception("Specified directory does not exist: " + folder), false);
 
 			XDocument xBuild = null;
 			var directory = new DirectoryInfo(folder);
@@ -111,7 +111,7 @@ namespace BRINEMEX.Factory.Source.Nxgl
 					catch	// file read error.  need the failed filenam available. so has to be local copy at each read
 					{
 						xBuild = null;
-						ExceptionReporter.ReportException(1, new XmlException("The xml file " + xmlpath + " is improperly formatted."), false);
+						ExceptionReporter.ReportException(ExceptionImpactEnum.Fatal, new XmlException("The xml file " + xmlpath + " is improperly formatted."), false);
 					}
 
 					// If the reporter does not throw on a fatal load error, xBuild is null here
@@ -141,12 +141,12 @@ namespace BRINEMEX.Factory.Source.Nxgl
 		private static void ValidationCallBack(object sender, ValidationEventArgs args)
 		{
 			if (args.Severity == XmlSeverityType.Warning)
-				ExceptionReporter.ReportException(3,
+				ExceptionReporter.ReportException(ExceptionImpactEnum.Warning,
 				    new XmlException("Warning: Matching schema not found.  No validation occurred." + args.Message),
 				    true
 				   );
 			else
-				ExceptionReporter.ReportException(1,
+				ExceptionReporter.ReportException(ExceptionImpactEnum.Fatal,
 				   
 				    new XmlSchemaException(xmlpath + ":" + args.Message),
 				    false
