@@ -42,11 +42,11 @@ namespace Program.Tests.SynoTec
         /// <summary>
         /// The Login button, with the SDK's COM class registered as its installer leaves it.
         /// </summary>
-        public void Login(string year = "2025")
+        public void Login()
         {
             if (Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Classes\DtMaxSdk.DtMaxCom") == null)
                 Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Classes\DtMaxSdk.DtMaxCom").SetValue("", "DtMaxCom Class");
-            this.Form.cboTaxYear.SelectedItem = year;
+            this.Form.cboTaxYear.SelectedItem = "2025";
             this.Form.txtUser.Text = "ADM";
             this.Form.txtPwd.Text = "secret";
             this.Form.txtSDKpwd.Text = "sdk";

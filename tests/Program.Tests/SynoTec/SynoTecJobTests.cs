@@ -27,7 +27,7 @@ namespace Program.Tests.SynoTec
         }
 
         [Fact]
-        public void LoginOpensTheHostAndRefusesAYearItDoesNotHold()
+        public void ExportIsRefusedBeforeLoginAndLoginOpensTheHost()
         {
             using (var s = new Session())
             {
@@ -184,18 +184,8 @@ namespace Program.Tests.SynoTec
                 string family = s.Family("1001");
                 Assert.Contains("<KW id=\"15079\" insert=\"true\">52000.00 ACME Construction Inc.</KW>", family);
                 Assert.Contains("<KW id=\"12512..E113..J1\">550.00</KW>", family);
-            }
-        }
-
-        [Fact]
-        public void T4ExportWritesTheProvinceOnce()
-        {
-            using (var s = new Session())
-            {
-                s.Login();
-                s.List(1, Session.Slip("T4_2025.xml"), Session.Slip("RL1_2025.xml"));
-                s.Form.Export_Client();
-                Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(s.Family("1001"), "<KW id=\"12469\">QC</KW>").Count);
+                // -- The T4's province, once
+                Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(family, "<KW id=\"12469\">QC</KW>").Count);
             }
         }
 
@@ -226,7 +216,7 @@ namespace Program.Tests.SynoTec
                     Assert.Equal(0, s.Form.data.Rows.Count);
                     Assert.Equal(string.Empty, s.Form.txtFed1Path.Text);
 
-                    typeof(System.Windows.Forms.Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(s.Form.lblLangue, new object[] { EventArgs.Empty });
+                    Shared.Call(s.Form.lblLangue, "OnClick", EventArgs.Empty);
                     Assert.Equal("Quitter", s.Form.btnQuit.Text);
                     s.Form.btnQuit.PerformClick();
                     Assert.True(s.Form.IsDisposed);

@@ -32,7 +32,7 @@ namespace Program.Tests.TaxReturn
             Assert.All(pages.TaxForms, f => Assert.NotEmpty(f.Markup));
             Assert.NotEqual(pages.TaxForms[0].Markup, pages.TaxForms[1].Markup);
 
-            // The PDF comes back as bytes; the filter is handed on and keeps the second page only.
+            // The PDF comes back as bytes; the filter is handed on: the filtered PDF is shorter.
             var pdf = PdfWrapper.GetPDF(request, data, null, null);
             Assert.InRange(PdfWrapper.GetPDF(request, data, null, new[] { 2 }).Length, 1, pdf.Length - 1);
 
