@@ -59,14 +59,14 @@ namespace BRINEMEXWrapperLibrary
             };
 
         /// <summary>
-        /// Only text values are trimmed (as 018 does for the same queue); other types pass through.
+        /// Only long-form values that are strings are trimmed; other types pass through.
         /// </summary>
         private static void CleanGlobals(xReturnData data)
         {
             for (var g = 0; g < data.Globals.Count; g++)
             {
                 var global = data.Globals[g];
-                if (global.Type == ValType.String)
+                if (global.Type == ValType.LongFormType)
                 {
                     var value = (global.Value as string);
                     if (value != null)
@@ -90,7 +90,7 @@ namespace BRINEMEXWrapperLibrary
                 for (var f = 0; f < data.Pages[p].Fields.Count; f++)
                 {
                     var field = data.Pages[p].Fields[f];
-                    if (field.Type == ValType.String)
+                    if (field.Type == ValType.LongFormType)
                     {
                         var value = field.Value as string;
                         if (value != null)

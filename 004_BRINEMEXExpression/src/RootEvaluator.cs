@@ -220,7 +220,7 @@ namespace BRINEMEX.Expression
                     if (setter == null) return null;
                     switch (subject.GetObjectType)
                     {
-                        case ExpressionObjectType.Root:
+                        case ExpressionObjectType.Header:
                             (context as IBaseHelper)?.SetProperty(subject.GetProperty, setter.GetValue, triggered);
                             break;
                         case ExpressionObjectType.Global:
@@ -1149,7 +1149,7 @@ namespace BRINEMEX.Expression
             var starting = helper as ITocHelper;
             switch (helper?.Type)
             {
-                case HelperType.Root:
+                case HelperType.Header:
                     starting = helper as IRootHelper;
                     break;
                 case HelperType.Global:
@@ -1382,7 +1382,7 @@ namespace BRINEMEX.Expression
                 // Only structure or header helpers can own new keyword copies. Any other starting
                 // point yields null rather than an empty list, so callers have to check for null
                 // as well as for an empty result.
-                if (start.Type != HelperType.Structure && start.Type != HelperType.Root) return null;
+                if (start.Type != HelperType.Structure && start.Type != HelperType.Header) return null;
                 parents.Add(start as IStructureHelper);
             }
             var lastID = path.GetPath.Last();

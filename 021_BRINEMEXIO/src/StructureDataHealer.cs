@@ -71,9 +71,9 @@ namespace BRINEMEX.IO
         private static HealCondition _BuildPredicate(int? g, int? k, int? e)
             => x =>
             {
-                if (g.HasValue && !IDT.CompareIdentPart(x.ID, PartKey.Group, g.Value)) return false;
-                if (k.HasValue && !IDT.CompareIdentPart(x.ID, PartKey.Keyword, k.Value)) return false;
-                if (e.HasValue && !IDT.CompareIdentPart(x.ID, PartKey.Enum, e.Value)) return false;
+                if (g.HasValue && !IDT.CompareIdentPart(x.ID, PartKey.Generation, g.Value)) return false;
+                if (k.HasValue && !IDT.CompareIdentPart(x.ID, PartKey.Class, k.Value)) return false;
+                if (e.HasValue && !IDT.CompareIdentPart(x.ID, PartKey.Entity, e.Value)) return false;
 
                 return true;
             };
@@ -256,7 +256,7 @@ namespace BRINEMEX.IO
         #region merge
 
         /// <summary>
-        /// Groups both sides by each identifier part in turn, group, then keyword, then enum for
+        /// Groups both sides by each identifier part in turn, Generation then Class then Entity for
         /// children. Groups found only on the right are appended after all left groups. A null or
         /// empty side gives back the other side unchanged.
         /// </summary>
@@ -324,7 +324,7 @@ namespace BRINEMEX.IO
 
             r.IsRemoved = true;
 
-            result.Children = Merge(l.Children, r.Children, new[] { PartKey.Group, PartKey.Keyword, PartKey.Enum }).ToList();
+            result.Children = Merge(l.Children, r.Children, new[] { PartKey.Generation, PartKey.Class, PartKey.Entity }).ToList();
 
             var fromLeft_WithCounterparts = from lvalue in l.Values
                                             join rvalue in r.Values on lvalue.ID equals rvalue.ID into temp

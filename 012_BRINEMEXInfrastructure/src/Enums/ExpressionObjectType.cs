@@ -7,19 +7,20 @@ namespace BRINEMEX.Infrastructure.Enums
     {
         // Other spellings alias a member's value. Some stand before their member, so that
         // Enum.ToString() under Mono still prints the member's own name.
+        // [NonSerialized] keeps some of those out of the DataContract XML of the portable files,
+        // which writes the first member declared for a value.
         None = Root,
         V = Root,
         Root = 0,
+        Header = Root,
         D = Global,
-        Global = 1,
         Data = Global,
+        Global = 1,
+        [System.NonSerialized] G = Keyword,
+        [System.NonSerialized] Settings = Keyword,
         Keyword = 2,
-        G = Keyword,
-        Settings = Keyword,
+        [System.NonSerialized] Host = Toc,
         Toc = 3,
-        Host = Toc,
         S = Toc,
-        // Names the other parts use that this list lacked (new values).
-        Header = 4,
     }
 }

@@ -6,7 +6,11 @@ namespace BRINEMEX.Infrastructure.Enums
     public enum HelperType : byte
     {
         NA,
-        Root,
+        // Header is another name of Root. It stands before Root, so that Enum.ToString() under
+        // Mono still prints Root, and [NonSerialized] keeps it out of the DataContract XML, which
+        // writes the first member declared for a value.
+        [System.NonSerialized] Header = Root,
+        Root = 1,
         Toc,
         Global,
         Structure,

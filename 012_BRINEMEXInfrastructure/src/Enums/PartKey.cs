@@ -7,6 +7,8 @@ namespace BRINEMEX.Infrastructure.Enums
     {
         // Other spellings alias a member's value. Some stand before their member, so that
         // Enum.ToString() under Mono still prints the member's own name.
+        // [NonSerialized] keeps F out of the DataContract XML of the portable files, which writes
+        // the first member declared for a value.
         Id = ID,
         Default = ID,
         Undefined = ID,
@@ -28,18 +30,21 @@ namespace BRINEMEX.Infrastructure.Enums
         PrimaryID = Keyword,
         key = Keyword,
         Key = Keyword,
+        Class = Keyword,
         Field2 = 2,
         G = Group,
         GroupID = Group,
-        Secondary = Group,
         SecondaryID = Group,
         group = Group,
         Group = 2,
+        Generation = Group,
+        Secondary = Group,
         E = Enum,
-        EnumVal = Enum,
         EnumValue = Enum,
         KeywordIndex = Enum,
         Enum = 3,
+        EnumVal = Enum,
+        Entity = Enum,
         Tertiary = Enum,
         Instance,
         I = Instance,
@@ -47,14 +52,11 @@ namespace BRINEMEX.Infrastructure.Enums
         Type = 5,
         // Names the other parts use that this list lacked (new values).
         Alpha = 6,
-        Class = 7,
         Element = 10,
-        Entity = 11,
         EnumName = 12,
+        [System.NonSerialized] F = Field,
         Field = 13,
-        F = Field,
         Family = 15,
-        Generation = 16,
         Header = 17,
         IdentNumber = 19,
         Name = 21,
