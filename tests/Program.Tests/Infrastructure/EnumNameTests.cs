@@ -18,6 +18,7 @@ namespace Program.Tests.Infrastructure
         {
             [DataMember] public ValType Type;
             [DataMember] public TaxJurisdiction Jurisdiction;
+            [DataMember] public PartKey Key;
         }
 
         [Fact]
@@ -26,6 +27,7 @@ namespace Program.Tests.Infrastructure
             Assert.Equal("en fr none", $"{LanguageEnum.English} {LanguageEnum.FRA} {LanguageEnum.None}");
             Assert.Equal("T1 T2", $"{TaxTypeEnum.Personal} {TaxTypeEnum.CorporationTax}");
             Assert.Equal("QC ROC NL", $"{TaxJurisdiction.Quebec} {TaxJurisdiction.RestOfCanada} {TaxJurisdiction.NF}");
+            Assert.Equal("ID Keyword Group Enum Instance Type", $"{PartKey.Id} {PartKey.Key} {PartKey.G} {PartKey.E} {PartKey.I} {PartKey.T}");
             foreach (var type in new[] { ValType.Boolean, ValType.Date, ValType.Currency, ValType.Float,
                                          ValType.Integer, ValType.Enum, ValType.String })
                 Assert.Equal(type, type.ToString().ValueEnum());
@@ -36,11 +38,12 @@ namespace Program.Tests.Infrastructure
         {
             var stream = new MemoryStream();
             new DataContractSerializer(typeof(Holder)).WriteObject(stream,
-                new Holder { Type = ValType.Bool, Jurisdiction = TaxJurisdiction.MRQ });
+                new Holder { Type = ValType.Bool, Jurisdiction = TaxJurisdiction.MRQ, Key = PartKey.K });
             var xml = Encoding.UTF8.GetString(stream.ToArray());
 
             Assert.Contains(">Boolean<", xml);
             Assert.Contains(">QC<", xml);
+            Assert.Contains(">Keyword<", xml);
         }
     }
 }

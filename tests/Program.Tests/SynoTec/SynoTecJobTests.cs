@@ -185,7 +185,7 @@ namespace Program.Tests.SynoTec
                 Assert.Contains("<KW id=\"15079\" insert=\"true\">52000.00 ACME Construction Inc.</KW>", family);
                 Assert.Contains("<KW id=\"12512..E113..J1\">550.00</KW>", family);
                 // -- The T4's province, once
-                Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(family, "<KW id=\"12469\">QC</KW>").Count);
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(family, "<KW id=\"12469\">QC</KW>"));
             }
         }
 
