@@ -22,9 +22,7 @@ namespace BRINEMEX.Portable
 			var copy = DomainPort.CopyFiling(s);
 			foreach(var app in copy.Applicants) {
 				foreach(var plan in app.Plans.Where(q => !q.IsRemoved)) {
-					// The lookup takes the first plan with this PlanID that is not removed; if
-					// none exists, or the applicant is missing, FirstOrDefault yields null and the
-					// member access throws.
+					// The lookup takes the first plan with this PlanID that is not removed.
 					plan.Data = DataPort.ExportStructures( 
 						s.Applicants.FirstOrDefault(q => q.ApplicantID == app.ApplicantID).Plans.FirstOrDefault(q => q.PlanID == plan.PlanID && q.IsRemoved == false).LiveData.ExportData()
 					);
