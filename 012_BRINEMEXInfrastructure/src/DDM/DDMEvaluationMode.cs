@@ -25,16 +25,18 @@ namespace BRINEMEX.Infrastructure.DDM
         Saving = 12,
         // Names the other parts use that this list lacked (new values), in 005's order: the
         // modes from EvalDone to Final give complete results; those up to Relevance run the
-        // structure-item diagnostics; each mode comes after the modes it builds on.
+        // structure-item diagnostics; each mode comes after the modes it builds on, and the
+        // one-applicant modes come before the all-applicant ones, so that a cached result of a
+        // higher mode always covers a lower one.
         EvalDone = 13,
         Applicant = 14,
-        AllApplicants = 15,
-        Relevance = 16,
-        ApplicantFiling = 17,
-        CalcAllErrors = 18,
-        FilingSummary = 19,
-        ApplicantInterview = 20,
-        ApplicantTaxReturn = 21,
+        ApplicantInterview = 15,
+        ApplicantTaxReturn = 16,
+        AllApplicants = 17,
+        Relevance = 18,
+        ApplicantFiling = 19,
+        CalcAllErrors = 20,
+        FilingSummary = 21,
         ApplicantFilingResults = 22,
         SingleCalculate = 23,
         PreCommit = 24,

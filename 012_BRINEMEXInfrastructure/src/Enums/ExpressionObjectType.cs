@@ -7,14 +7,14 @@ namespace BRINEMEX.Infrastructure.Enums
     {
         // Other spellings alias a member's value. Some stand before their member, so that
         // Enum.ToString() under Mono still prints the member's own name.
-        // [NonSerialized] keeps some of those out of the DataContract XML of the portable files,
+        // [NonSerialized] keeps those out of the DataContract XML of the portable files,
         // which writes the first member declared for a value.
-        None = Root,
-        V = Root,
+        [System.NonSerialized] None = Root,
+        [System.NonSerialized] V = Root,
         Root = 0,
         Header = Root,
-        D = Global,
-        Data = Global,
+        [System.NonSerialized] D = Global,
+        [System.NonSerialized] Data = Global,
         Global = 1,
         [System.NonSerialized] G = Keyword,
         [System.NonSerialized] Settings = Keyword,

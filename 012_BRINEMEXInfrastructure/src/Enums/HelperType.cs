@@ -6,11 +6,7 @@ namespace BRINEMEX.Infrastructure.Enums
     public enum HelperType : byte
     {
         NA,
-        // Header is another name of Root. It stands before Root, so that Enum.ToString() under
-        // Mono still prints Root, and [NonSerialized] keeps it out of the DataContract XML, which
-        // writes the first member declared for a value.
-        [System.NonSerialized] Header = Root,
-        Root = 1,
+        Root,
         Toc,
         Global,
         Structure,
@@ -21,5 +17,6 @@ namespace BRINEMEX.Infrastructure.Enums
         Base = 8,
         Field = 9,
         Variable = 11,
+        Header = Root,
     }
 }

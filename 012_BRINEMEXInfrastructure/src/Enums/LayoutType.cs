@@ -6,8 +6,10 @@ namespace BRINEMEX.Infrastructure.Enums
     public enum LayoutType : byte
 	{
 		// Other spellings alias a member's value. Some stand before their member, so that
-		// Enum.ToString() under Mono still prints the member's own name.
-		section = Section,
+		// Enum.ToString() under Mono still prints the member's own name; [NonSerialized] keeps
+		// those out of the DataContract XML of the portable files, which writes the first member
+		// declared for a value.
+		[System.NonSerialized] section = Section,
 		Section = 0,
 		Content = 1,
 		content = Content,

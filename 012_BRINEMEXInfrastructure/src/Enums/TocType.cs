@@ -5,12 +5,14 @@ namespace BRINEMEX.Infrastructure.Enums
     /// </summary>
     public enum TocType : byte {
         // Other spellings alias a member's value. Some stand before their member, so that
-        // Enum.ToString() under Mono still prints the member's own name.
+        // Enum.ToString() under Mono still prints the member's own name; [NonSerialized] keeps
+        // those out of the DataContract XML of the portable files, which writes the first member
+        // declared for a value.
         Root = 0,
         Gate = 1,
         Set = 2,
         FormSet = Set,
-        Standard = Page,
+        [System.NonSerialized] Standard = Page,
         Page = 3,
         Sub = 4,
         Link = 5,

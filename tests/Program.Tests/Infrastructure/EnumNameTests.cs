@@ -19,6 +19,11 @@ namespace Program.Tests.Infrastructure
             [DataMember] public ValType Type;
             [DataMember] public TaxJurisdiction Jurisdiction;
             [DataMember] public PartKey Key;
+            [DataMember] public PartType Text, Number;
+            [DataMember] public ExpressionObjectType Object;
+            [DataMember] public LayoutType Layout;
+            [DataMember] public TocType Toc;
+            [DataMember] public ValueValidationType Validation;
         }
 
         [Fact]
@@ -38,12 +43,20 @@ namespace Program.Tests.Infrastructure
         {
             var stream = new MemoryStream();
             new DataContractSerializer(typeof(Holder)).WriteObject(stream,
-                new Holder { Type = ValType.Bool, Jurisdiction = TaxJurisdiction.MRQ, Key = PartKey.K });
+                new Holder { Type = ValType.Bool, Jurisdiction = TaxJurisdiction.MRQ, Key = PartKey.K,
+                    Text = PartType.Custom, Number = PartType.Field, Object = ExpressionObjectType.D,
+                    Layout = LayoutType.section, Toc = TocType.Standard, Validation = ValueValidationType.LengthMinimum });
             var xml = Encoding.UTF8.GetString(stream.ToArray());
 
             Assert.Contains(">Boolean<", xml);
             Assert.Contains(">QC<", xml);
             Assert.Contains(">Keyword<", xml);
+            Assert.Contains("<Text>String</Text>", xml);
+            Assert.Contains("<Number>Integer</Number>", xml);
+            Assert.Contains("<Object>Global</Object>", xml);
+            Assert.Contains("<Layout>Section</Layout>", xml);
+            Assert.Contains("<Toc>Page</Toc>", xml);
+            Assert.Contains("<Validation>Min</Validation>", xml);
         }
     }
 }

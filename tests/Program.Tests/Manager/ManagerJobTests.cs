@@ -56,14 +56,18 @@ namespace Program.Tests.Manager
             Assert.ThrowsAny<Exception>(() => sdk.OpenReturn(Path.Combine(host.Dir, "jones.u20")));
         }
 
-        /// <summary>The required name left empty is reported in each mode an applicant is diagnosed in.</summary>
+        /// <summary>
+        /// The required name left empty is reported in each mode an applicant is diagnosed in,
+        /// also after the tax-return mode's result is cached.
+        /// </summary>
         [Fact]
         public void L7_AnEmptyRequiredFieldIsReportedInTheApplicantModes()
         {
             var sdk = new ManagerSDK();
             var request = sdk.CreateReturn(Path.Combine(host.Dir, "smith.u20"));
 
-            Assert.Contains("DM001", sdk.RunDDM(request, DDMEvaluationMode.Applicant).Diagnostics.Select(d => d.DescriptorId));
+            Assert.Contains("DM001", sdk.RunDDM(request, DDMEvaluationMode.ApplicantTaxReturn).Diagnostics.Select(d => d.DescriptorId));
+            Assert.Contains("DM001", sdk.RunDDM(request, DDMEvaluationMode.AllApplicants).Diagnostics.Select(d => d.DescriptorId));
             Assert.Contains("DM001", sdk.RunDDM(request, DDMEvaluationMode.ApplicantFiling).Diagnostics.Select(d => d.DescriptorId));
         }
 
