@@ -151,7 +151,7 @@ namespace Program.Tests.FennoLix
             Assert.Equal("700.00", f.s01.data.Rows[1].Cells["proc_ca"].Value);
         }
 
-        [Fact] // F8, a ledger with a day past 12 and a Closing row
+        [Fact] // F8, a ledger with a day past 12, an undated sale and a Closing row
         public void ASavedLedgerOpensAsItWasSaved()
         {
             MainForm f = Ui.Start();
@@ -160,7 +160,7 @@ namespace Program.Tests.FennoLix
             DataGridView data = f.table_2[0].data;
             Ui.Type(data, 0, "share", "100", "cost", "10");
             foreach (string[] row in new[] { new[] { "Buy", "01-02-2025", "share", "100", "cost", "20" }, new[] { "Sell", "15-03-2025", "share", "50", "proceed", "1000" },
-                new[] { "Stock split", "05-05-2025", "factor", "2" }, new[] { "Reverse split", "06-06-2025", "factor", "3" }, new[] { "Sell", "10-10-2025", "share", "10", "proceed", "300" } })
+                new[] { "Stock split", "05-05-2025", "factor", "2" }, new[] { "Reverse split", "06-06-2025", "factor", "3" }, new[] { "Sell", "10-10-2025", "share", "10", "proceed", "300" }, new[] { "Sell", "", "share", "20", "proceed", "500" } })
             {
                 f.table_2[0].btnAdd.PerformClick();
                 Ui.Type(data, data.Rows.Count - 1, new[] { "type", row[0], "date", row[1] }.Concat(row.Skip(2)).ToArray());
@@ -255,6 +255,7 @@ namespace Program.Tests.FennoLix
             Assert.Equal("15-06-2024", rows[0].Cells["date"].Value);
             Assert.Equal("19.95", rows[0].Cells["interest"].Value); // 366 days in 2024
             Assert.Equal("19.95", rows[rows.Count - 1].Cells["interest"].Value);
+            Assert.True(f.fct.infochange);
         }
 
         [Fact] // F12

@@ -8,8 +8,7 @@ namespace Program.Tests.SynoTec
     using Xunit;
 
     /// <summary>
-    /// One test a job (S1-S9), and one a mended fault, through SynoTec's MainForm with the
-    /// DtMaxSdkLib stand-in beneath.
+    /// One test a job (S1-S9) through SynoTec's MainForm with the DtMaxSdkLib stand-in beneath.
     /// </summary>
     [Collection("SynoTec")]
     public class SynoTecJobTests
@@ -197,6 +196,7 @@ namespace Program.Tests.SynoTec
                 s.Login();
                 s.List(1, Session.Slip("T4_2025.xml"), Session.Slip("RL1_2025.xml"));
                 s.Form.Export_Client();
+                Assert.NotEmpty(s.Form.lstInfo.Items);
                 s.Form.Search("Gagnon");
                 Assert.Empty(s.Form.lstInfo.Items);
             }

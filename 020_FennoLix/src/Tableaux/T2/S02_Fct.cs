@@ -782,21 +782,47 @@ namespace FennoLix.Tableaux.T2
                 others.Add(table.Rows[i]);
             }
 
-            // Column 1 is read as the date, in the dd-MM-yyyy the grid writes. A value that does
-            // not parse counts as DateTime.MinValue, so those rows sort first among the others;
-            // the closing row goes last. Rows with equal dates keep their saved order.
+            // Column 1 is read as the date, in the dd-MM-yyyy the grid writes. The rows go in three
+            // groups, as the grid keeps them: the dated rows by date, then the rows whose date is
+            // empty or does not parse, then the closing row. Rows with equal dates, and the undated
+            // rows among themselves, keep their saved order.
             others.Sort((a, b) =>
             {
-                DateTime dateA = DateTime.MinValue;
-                DateTime dateB = DateTime.MinValue;
+                DateTime dateA = Getting.Get_Date(a[1].ToString());
+                DateTime dateB = Getting.Get_Date(b[1].ToString());
+                int groupA = 0;
+                int groupB = 0;
 
-                if (a[1] != null)
-                    dateA = Getting.ConversionType(a["type"].ToString()) == Const.TYPE.CLOSING ? DateTime.MaxValue : Getting.Get_Date(a[1].ToString());
+                if (Getting.ConversionType(a["type"].ToString()) == Const.TYPE.CLOSING)
+                {
+                    groupA = 2;
+                }
+                else if (dateA == DateTime.MinValue)
+                {
+                    groupA = 1;
+                }
 
-                if (b[1] != null)
-                    dateB = Getting.ConversionType(b["type"].ToString()) == Const.TYPE.CLOSING ? DateTime.MaxValue : Getting.Get_Date(b[1].ToString());
+                if (Getting.ConversionType(b["type"].ToString()) == Const.TYPE.CLOSING)
+                {
+                    groupB = 2;
+                }
+                else if (dateB == DateTime.MinValue)
+                {
+                    groupB = 1;
+                }
 
-                return dateA != dateB ? dateA.CompareTo(dateB) : table.Rows.IndexOf(a).CompareTo(table.Rows.IndexOf(b));
+                if (groupA != groupB)
+                {
+                    return groupA.CompareTo(groupB);
+                }
+                else if (dateA != dateB)
+                {
+                    return dateA.CompareTo(dateB);
+                }
+                else
+                {
+                    return table.Rows.IndexOf(a).CompareTo(table.Rows.IndexOf(b));
+                }
             });
 
             // The values are copied before being written back, because writing in place would

@@ -98,6 +98,7 @@ namespace FennoLix.Tableaux.T3
             fct.Populate(liste);  // Populate the table
             calc.S03(f1, this);  // Interest, gains and totals, as entering them gives
             Language();  // Change translations
+            Table_Changed();
         } // End of Populate_From_Excel
 
         public void Populate_From_File(System.Data.DataTable table)
