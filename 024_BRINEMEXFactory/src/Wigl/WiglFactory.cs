@@ -820,10 +820,10 @@ namespace BRINEMEX.Factory.Wigl
                     var namePage = tocbuilder.Pages.FirstOrDefault(q=>q.Relevance.CheckApplicant(parenttype));
                     string pageTarget = namePage == null ? null : namePage.Page;
                     // Under an EndOfGate item, a SET page expression is added only when this
-                    // applicant's page differs from the item's page and the existing child has no
-                    // expressions yet.
+                    // applicant's page differs from the item's page and there is no existing child,
+                    // or the existing child has no expressions yet.
                     if(pageTarget!=null && pageTarget!=item.Page){
-                        if(!temptoc.Expressions.Any()){
+                        if(temptoc==null || !temptoc.Expressions.Any()){
                             gatexpression = ExpressionFactory.CreateExpression(null,"SET(@.Page, '"+item.Page+"');",true);
                         }
                     }
