@@ -24,7 +24,7 @@ namespace MelvaBex.CATax.Library.Client.Virtualization
         public VirtualDirectory GetSubDirectory(string name)
         {
             VirtualObject subDir = null;
-            if (_ObjectsInDirectory.TryGetValue(name, out subDir) && subDir.ObjectType != VirtualObjectType.Directory)
+            if (_ObjectsInDirectory.TryGetValue(name, out subDir) && subDir?.ObjectType == VirtualObjectType.File)
                 throw new ArgumentException(name);
 
             return subDir as VirtualDirectory;
@@ -78,7 +78,7 @@ namespace MelvaBex.CATax.Library.Client.Virtualization
             if (_ObjectsInDirectory.TryRemove(name, out removedFile))
             {
                 // The removed object is disposed here, so callers must not keep using it.
-                removedFile.Dispose();
+                removedFile?.Dispose();
                 hasRemovedFile = true;
             }
             return hasRemovedFile;
@@ -93,7 +93,7 @@ namespace MelvaBex.CATax.Library.Client.Virtualization
                     Parent = null;
 
                     // Children are disposed before clearing, so the whole subtree is released.
-                    foreach (var fileInDir in _ObjectsInDirectory) fileInDir.Value.Dispose();
+                    foreach (var fileInDir in _ObjectsInDirectory) fileInDir.Value?.Dispose();
                     _ObjectsInDirectory.Clear();
                 }
 
