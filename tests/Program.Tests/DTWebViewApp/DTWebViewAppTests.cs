@@ -16,7 +16,7 @@ namespace Program.Tests.DTWebViewApp
         [Fact]
         public void W1_the_page_StartupUri_names_is_compiled_where_it_looks()
         {
-            var app = Path.Combine(Shared.Root, "010_DTWebViewApp");
+            var app = Path.Combine(Shared.Root, "DTWebViewApp");
             var startup = (string)XDocument.Load(Path.Combine(app, "src", "App.xaml")).Root.Attribute("StartupUri");
 
             var exe = Assembly.ReflectionOnlyLoadFrom(Path.Combine(app, "bin", "Debug", "net48", "DTWebViewApp.exe"));

@@ -10,7 +10,7 @@ namespace Program.Tests.Factory
 {
     /// <summary>
     /// The library store of a tax type and year, built in compiler mode from the sample library
-    /// (SampleLibrary, schemas from 024_BRINEMEXFactory/Schemas). The store and the configuration
+    /// (SampleLibrary, schemas from BRINEMEX.Factory/Schemas). The store and the configuration
     /// are process-wide, so these tests run one at a time.
     /// </summary>
     [Collection("Library store")]

@@ -26,7 +26,7 @@ namespace Program.Tests.SynoTec
             this.temp = Path.Combine(Path.GetTempPath(), "synotec-" + Guid.NewGuid().ToString("N"));
             this.Data = Path.Combine(this.temp, "data");
             Shared.Copy(Path.Combine(Shared.Root, "stubs", "DtMaxSdkLib", "SampleData"), this.Data);
-            Vars.PATH = catalogues ?? Path.Combine(Shared.Root, "009_SynoTec", "XML");
+            Vars.PATH = catalogues ?? Path.Combine(Shared.Root, "SynoTec", "XML");
             Vars.CONFIG_PATH = (config ?? this.temp) + Path.DirectorySeparatorChar;
             Vars.CONFIG = Vars.CONFIG_PATH + "Config.xml";
             this.timer.Tick += this.Answer_Boxes;
