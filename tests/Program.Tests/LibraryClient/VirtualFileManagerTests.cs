@@ -36,11 +36,11 @@ namespace Program.Tests.LibraryClient
         }
 
         /// <summary>
-        /// L11: a library resource named by its path comes from the library provider 003's
+        /// A library resource named by its path comes from the library provider 003's
         /// start-up registers (the files in the library's folder).
         /// </summary>
         [Fact]
-        public void L11_LibraryResourceIsServedAsAVirtualFile()
+        public void LibraryResourceIsServedAsAVirtualFile()
         {
             var files = VirtualFileManager.Instance;
             var name = Guid.NewGuid().ToString("N") + ".xml";

@@ -18,7 +18,7 @@ using Xunit;
 namespace Program.Tests.Manager
 {
     /// <summary>
-    /// Jobs L7, L8 and L10 as a host calls 005 (ManagerSDK, ManagerAPI) over the local providers
+    /// The jobs as a host calls 005 (ManagerSDK, ManagerAPI) over the local providers
     /// of 014 (calculation, return through 013, filing, carry-forward), on the library ManagerHost
     /// builds.
     /// </summary>
@@ -32,7 +32,7 @@ namespace Program.Tests.Manager
         private static readonly ReturnOptions[] NoOptions = new ReturnOptions[0];
 
         [Fact]
-        public void L7_ReturnIsCreatedCalculatedDiagnosedSavedClosedAndOpened()
+        public void ReturnIsCreatedCalculatedDiagnosedSavedClosedAndOpened()
         {
             var sdk = new ManagerSDK();
             var path = Path.Combine(host.Dir, "smith.u20");
@@ -61,7 +61,7 @@ namespace Program.Tests.Manager
         /// also after the tax-return mode's result is cached.
         /// </summary>
         [Fact]
-        public void L7_AnEmptyRequiredFieldIsReportedInTheApplicantModes()
+        public void AnEmptyRequiredFieldIsReportedInTheApplicantModes()
         {
             var sdk = new ManagerSDK();
             var request = sdk.CreateReturn(Path.Combine(host.Dir, "smith.u20"));
@@ -72,7 +72,7 @@ namespace Program.Tests.Manager
         }
 
         [Fact]
-        public void L8_FilingKeyedApiServesPagesDataDiagnosticsReturnAndFiling()
+        public void FilingKeyedApiServesPagesDataDiagnosticsReturnAndFiling()
         {
             var id = new ManagerSDK().CreateReturn(Path.Combine(host.Dir, "smith.u20")).FilingID;
             var api = new ManagerAPI();
@@ -101,12 +101,12 @@ namespace Program.Tests.Manager
         }
 
         /// <summary>
-        /// L9, L10: each taxpayer's calculated return (GetTaxReturn waits for a licence) rendered
+        /// Each taxpayer's calculated return (GetTaxReturn waits for a licence) rendered
         /// by the return provider 003's start-up registers (014 over 013's PdfWrapper), from a
         /// print queue that holds the taxpayer's values, and e-filed by the filing provider.
         /// </summary>
         [Fact]
-        public void L9_EachCalculatedReturnIsRenderedFromItsValuesAndFiled()
+        public void EachCalculatedReturnIsRenderedFromItsValuesAndFiled()
         {
             var sdk = new ManagerSDK();
             var locator = CommonServiceLocator.ServiceLocator.Current;
@@ -127,7 +127,7 @@ namespace Program.Tests.Manager
         }
 
         [Fact]
-        public void L10_ReturnIsCarriedForwardIntoTheNextYear()
+        public void ReturnIsCarriedForwardIntoTheNextYear()
         {
             var sdk = new ManagerSDK();
             var id = sdk.CreateReturn(Path.Combine(host.Dir, "smith.u20")).FilingID;
@@ -150,7 +150,7 @@ namespace Program.Tests.Manager
 
         /// <summary>A filing with a removed plan and a removed applicant is exported.</summary>
         [Fact]
-        public void L8_AFilingIsExportedAfterAPlanAndAnApplicantAreRemoved()
+        public void AFilingIsExportedAfterAPlanAndAnApplicantAreRemoved()
         {
             var id = new ManagerSDK().CreateReturn(Path.Combine(host.Dir, "smith.u20")).FilingID;
             var api = new ManagerAPI();

@@ -11,7 +11,7 @@ using Xunit;
 namespace Program.Tests.TaxReturn
 {
     /// <summary>
-    /// L9: a return rendered as screen pages, as a PDF, a blank form and an e-file buffer, through
+    /// A return rendered as screen pages, as a PDF, a blank form and an e-file buffer, through
     /// 013's PdfWrapper with the NextGenPDF stand-in beneath.
     /// </summary>
     public class PdfWrapperTests
