@@ -725,19 +725,19 @@ namespace BRINEMEX.Manager
 			var income = data.FirstOrDefault(q => IDT.CompareIdentPart(q.GetID, PartKey.Special, StructureKey.UpdateTransmit));
 			if (income != null)
 			{
-				var children = new DataRequest(request) { PlanID = 99 };
+				var children = new DataRequest(request) { PlanID = Core.AFR_Plan };
 				manager.UpdateData(children, income.GetChildren);
 			}
 			var income0 = data.FirstOrDefault(q => IDT.CompareIdentPart(q.GetID, PartKey.Special, StructureKey.UpdateSocialBenefits));
 			if (income0 != null)
 			{
-				var children0 = new DataRequest(request) { PlanID = 98 };
+				var children0 = new DataRequest(request) { PlanID = Core.FENVALIN_Plan };
 				manager.UpdateData(children0, income0.GetChildren);
 			}
 			var income1 = data.FirstOrDefault(q => IDT.CompareIdentPart(q.GetID, PartKey.Special, StructureKey.UpdateSocialBenefits2));
 			if (income1 != null)
 			{
-				var children1 = new DataRequest(request) { PlanID = 96 };
+				var children1 = new DataRequest(request) { PlanID = Core.OnBalance_Plan };
 				manager.UpdateData(children1, income1.GetChildren);
 			}
 			return manager.UpdateData(request, data);
@@ -1561,7 +1561,7 @@ namespace BRINEMEX.Manager
 		private static bool WriteProgressKeyword(IDataRequest request, DateTime? stamp, int enumID)
 		{
 			var manager = ManagerCore.GetManager(request);
-			var groupDefinition = ((IKeywordDictionary)StoreFactory.GetStore(request.TaxType, request.TaxYear).KeywordDictionary).Groups.FirstOrDefault(x => x.GroupHeader.KeywordID == 12502);
+			var groupDefinition = ((IKeywordDictionary)StoreFactory.GetStore(request.TaxType, request.TaxYear).KeywordDictionary).Groups.FirstOrDefault(x => x.GroupHeader.KeywordID == ReservedKeywordID.PROGRESS);
 			if (groupDefinition != null)
 			{
 				var data0 = new TaxDataBuilder(
