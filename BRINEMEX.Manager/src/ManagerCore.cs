@@ -1805,7 +1805,7 @@ namespace BRINEMEX.Manager
 			// Debug output is generated even when the return cannot be calculated, then from
 			// results with no calc data.
 			response.AddRange(manager.Views.GenerateDebug(request, results ?? manager.Results.Create(null, ddmData), GetGlobals(request)));
-			response.Add((IStructureItem)DDM.GetPostCalcMessages(request));
+			response.Add(DDM.GetPostCalcMessages(request));
 			response.AddRange(DDM.GenerateTaxTipFlags(DDM.GetData(request, DDMEvaluationMode.FilingSummary)));
 			if (timestamp != null)
 			{
@@ -1995,7 +1995,7 @@ namespace BRINEMEX.Manager
 					var store = StoreFactory.GetStore(request.TaxType, request.TaxYear);
 					if (store != null)
 					{
-						var allDiagnostics = (IDiagnosticBag)new DiagnosticBag();
+						var allDiagnostics = new DiagnosticBag();
 						var applicants = _GetApplicants(filing);
 						var cts = new CancellationTokenSource();
 						var parallelOptions = new ParallelOptions
@@ -2065,7 +2065,7 @@ namespace BRINEMEX.Manager
 				// filing service status records.
 				var service = ManagerCore.GetManager(request).GetSession(request).Capabilities.GetEfileMode;
 				var calcData = ManagerCore.GetRelevanceContext(request);
-				var response = (IDiagnosticBag)new DiagnosticBag();
+				var response = new DiagnosticBag();
 				var dda = GetData(request, DDMEvaluationMode.ApplicantTaxReturn);
 				var prevDiagnostics = dda.Diagnostics.Where(x => x.ApplicantID == request.ApplicantID).ToList();
 				if (!dda.CanCalc)
@@ -2116,7 +2116,7 @@ namespace BRINEMEX.Manager
 						}
 						if (evalEnabled)
 						{
-							if(dda.CanFile((int)request.ApplicantID, service, svc))
+							if(dda.CanFile(request.ApplicantID, service, svc))
 							{
 								IFilingResult existingResult = null;
 								// Unlimited services, or ones without a recorded success, use the

@@ -302,7 +302,7 @@ namespace MelvaBex.CATax.TaxReturn.Helper
                 // table number but a different "ti" go into separate table entries. The lookup
                 // only matches entries typed Table10, so a plain field with the same ID is never
                 // taken for a table.
-                var table = fields.FirstOrDefault(q => q.Type == FieldType.Table10 && (int?)q.Instance == tableInstance && q.ID == tableNumber);
+                var table = fields.FirstOrDefault(q => q.Type == FieldType.Table10 && q.Instance == tableInstance && q.ID == tableNumber);
                 if (table == null)
                 {
                     table = CreateTaxTable(tableNumber, tableInstance);
@@ -322,7 +322,7 @@ namespace MelvaBex.CATax.TaxReturn.Helper
         {
             // Height and width are derived from the edges, for example top 100 and bottom 130 give
             // a height of 30. Reversed edges give negative sizes.
-            return new xPosition() { Top = ((double) top), Bottom = ((double) bottom), Left = ((double) left), Right = ((double) right), Height = ((double) (bottom - top)), Width = ((double)(right - left)) };
+            return new xPosition() { Top = top, Bottom = bottom, Left = left, Right = right, Height = bottom - top, Width = right - left };
         }
 
         private static string StringValue(XAttribute x)
