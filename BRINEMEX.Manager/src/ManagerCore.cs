@@ -1307,24 +1307,22 @@ namespace BRINEMEX.Manager
                     {
                         List<IStructureData> myK16136 = new List<IStructureData>();
 
-                        IDataRequest myRequest = request;
                         var mystructure = DataFactory.CreateItem(IDT.Parse("#K16136;", null), null,
                             new List<xVal>() { DataFactory.CreateValue(1, ValType.Unsigned, 1) });
                         mystructure.IsRemoved = true;
                         myK16136.Add(mystructure);
-                        manager.UpdateData(myRequest, myK16136);
+                        manager.UpdateData(request, myK16136);
 
                     }
                     else if (service.Name == "TP1General")
                     {
                         List<IStructureData> myK16419 = new List<IStructureData>();
 
-                        IDataRequest myRequest = request;
                         var mystructure = DataFactory.CreateItem(IDT.Parse("#K16419;", null), null,
                             new List<xVal>() { DataFactory.CreateValue(1, ValType.Unsigned, 1) });
                         mystructure.IsRemoved = true;
                         myK16419.Add(mystructure);
-                        manager.UpdateData(myRequest, myK16419);
+                        manager.UpdateData(request, myK16419);
                     }
                 }
 				// The cache level is raised to 5 only when a progress keyword was written.
