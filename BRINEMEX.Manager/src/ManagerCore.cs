@@ -311,8 +311,8 @@ namespace BRINEMEX.Manager
 			   request.TaxYear == 0) return Enumerable.Empty<IHelpObject>();
 			var store = StoreFactory.GetStore(request.TaxType, request.TaxYear);
 			// Only the first entry of types is used; an empty array throws here.
-			var store2 = store.HelpObjects.Where(q => q.Types.Contains(types[0]));
-			return HelpFactory.GetHelp(store2, request.Language);
+			var helpObjects = store.HelpObjects.Where(q => q.Types.Contains(types[0]));
+			return HelpFactory.GetHelp(helpObjects, request.Language);
 		}
 
 		/// <summary>
@@ -1047,8 +1047,8 @@ namespace BRINEMEX.Manager
 			}
 			else
 			{
-				var foundPerc = result.Globals.FirstOrDefault(q => q.Key == "PasswordPDF");
-				if (foundPerc != null) result.Globals.Remove(foundPerc);
+				var foundPassword = result.Globals.FirstOrDefault(q => q.Key == "PasswordPDF");
+				if (foundPassword != null) result.Globals.Remove(foundPassword);
 			}
 			var pdf = xReturn.RenderPDF(request, result, options, filter);
 			// Usage is reported after rendering, even when the PDF comes back empty.

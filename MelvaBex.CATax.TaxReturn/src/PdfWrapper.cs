@@ -834,10 +834,10 @@ namespace MelvaBex.CATax.TaxReturn
 
             // This flag is set by the ONLINE option, and its only effect is to make the resource
             // path get read from the context.
-            var DemoWatermark = options?.Any(q => q == ReturnOptions.ONLINE) ?? false;
+            var Online = options?.Any(q => q == ReturnOptions.ONLINE) ?? false;
 
             string resourcePath = "";
-            if (DemoWatermark)
+            if (Online)
             {
                 resourcePath = request.GetContext("respath") as string ?? "";
             }
