@@ -26,7 +26,7 @@ namespace ServiceProvider.LOCAL
         /// A value of -1 makes Monitor.TryEnter wait forever, so the TimeoutException branches
         /// below can only run if this value changes.
         /// </summary>
-        private const Int32 timeout = -1; // Infinate timeout
+        private const Int32 timeout = Timeout.Infinite; // Infinate timeout
 
         public string SearchHelp(string stringToFind)
         {
