@@ -311,8 +311,8 @@ namespace BRINEMEX.Manager
 			   request.TaxYear == 0) return Enumerable.Empty<IHelpObject>();
 			var store = StoreFactory.GetStore(request.TaxType, request.TaxYear);
 			// Only the first entry of types is used; an empty array throws here.
-			var store2 = store.HelpObjects.Where(q => q.Types.Contains(types[0]));
-			return HelpFactory.GetHelp(store2, request.Language);
+			var helpObjects = store.HelpObjects.Where(q => q.Types.Contains(types[0]));
+			return HelpFactory.GetHelp(helpObjects, request.Language);
 		}
 
 		/// <summary>
@@ -725,19 +725,19 @@ namespace BRINEMEX.Manager
 			var income = data.FirstOrDefault(q => IDT.CompareIdentPart(q.GetID, PartKey.Special, StructureKey.UpdateTransmit));
 			if (income != null)
 			{
-				var children = new DataRequest(request) { PlanID = 99 };
+				var children = new DataRequest(request) { PlanID = Core.AFR_Plan };
 				manager.UpdateData(children, income.GetChildren);
 			}
 			var income0 = data.FirstOrDefault(q => IDT.CompareIdentPart(q.GetID, PartKey.Special, StructureKey.UpdateSocialBenefits));
 			if (income0 != null)
 			{
-				var children0 = new DataRequest(request) { PlanID = 98 };
+				var children0 = new DataRequest(request) { PlanID = Core.FENVALIN_Plan };
 				manager.UpdateData(children0, income0.GetChildren);
 			}
 			var income1 = data.FirstOrDefault(q => IDT.CompareIdentPart(q.GetID, PartKey.Special, StructureKey.UpdateSocialBenefits2));
 			if (income1 != null)
 			{
-				var children1 = new DataRequest(request) { PlanID = 96 };
+				var children1 = new DataRequest(request) { PlanID = Core.OnBalance_Plan };
 				manager.UpdateData(children1, income1.GetChildren);
 			}
 			return manager.UpdateData(request, data);
@@ -1047,8 +1047,8 @@ namespace BRINEMEX.Manager
 			}
 			else
 			{
-				var foundPerc = result.Globals.FirstOrDefault(q => q.Key == "PasswordPDF");
-				if (foundPerc != null) result.Globals.Remove(foundPerc);
+				var foundPassword = result.Globals.FirstOrDefault(q => q.Key == "PasswordPDF");
+				if (foundPassword != null) result.Globals.Remove(foundPassword);
 			}
 			var pdf = xReturn.RenderPDF(request, result, options, filter);
 			// Usage is reported after rendering, even when the PDF comes back empty.
@@ -1307,24 +1307,22 @@ namespace BRINEMEX.Manager
                     {
                         List<IStructureData> myK16136 = new List<IStructureData>();
 
-                        IDataRequest myRequest = request;
                         var mystructure = DataFactory.CreateItem(IDT.Parse("#K16136;", null), null,
                             new List<xVal>() { DataFactory.CreateValue(1, ValType.Unsigned, 1) });
                         mystructure.IsRemoved = true;
                         myK16136.Add(mystructure);
-                        manager.UpdateData(myRequest, myK16136);
+                        manager.UpdateData(request, myK16136);
 
                     }
                     else if (service.Name == "TP1General")
                     {
                         List<IStructureData> myK16419 = new List<IStructureData>();
 
-                        IDataRequest myRequest = request;
                         var mystructure = DataFactory.CreateItem(IDT.Parse("#K16419;", null), null,
                             new List<xVal>() { DataFactory.CreateValue(1, ValType.Unsigned, 1) });
                         mystructure.IsRemoved = true;
                         myK16419.Add(mystructure);
-                        manager.UpdateData(myRequest, myK16419);
+                        manager.UpdateData(request, myK16419);
                     }
                 }
 				// The cache level is raised to 5 only when a progress keyword was written.
@@ -1561,7 +1559,7 @@ namespace BRINEMEX.Manager
 		private static bool WriteProgressKeyword(IDataRequest request, DateTime? stamp, int enumID)
 		{
 			var manager = ManagerCore.GetManager(request);
-			var groupDefinition = ((IKeywordDictionary)StoreFactory.GetStore(request.TaxType, request.TaxYear).KeywordDictionary).Groups.FirstOrDefault(x => x.GroupHeader.KeywordID == 12502);
+			var groupDefinition = ((IKeywordDictionary)StoreFactory.GetStore(request.TaxType, request.TaxYear).KeywordDictionary).Groups.FirstOrDefault(x => x.GroupHeader.KeywordID == ReservedKeywordID.PROGRESS);
 			if (groupDefinition != null)
 			{
 				var data0 = new TaxDataBuilder(
@@ -1805,7 +1803,7 @@ namespace BRINEMEX.Manager
 			// Debug output is generated even when the return cannot be calculated, then from
 			// results with no calc data.
 			response.AddRange(manager.Views.GenerateDebug(request, results ?? manager.Results.Create(null, ddmData), GetGlobals(request)));
-			response.Add((IStructureItem)DDM.GetPostCalcMessages(request));
+			response.Add(DDM.GetPostCalcMessages(request));
 			response.AddRange(DDM.GenerateTaxTipFlags(DDM.GetData(request, DDMEvaluationMode.FilingSummary)));
 			if (timestamp != null)
 			{
@@ -1995,7 +1993,7 @@ namespace BRINEMEX.Manager
 					var store = StoreFactory.GetStore(request.TaxType, request.TaxYear);
 					if (store != null)
 					{
-						var allDiagnostics = (IDiagnosticBag)new DiagnosticBag();
+						var allDiagnostics = new DiagnosticBag();
 						var applicants = _GetApplicants(filing);
 						var cts = new CancellationTokenSource();
 						var parallelOptions = new ParallelOptions
@@ -2065,7 +2063,7 @@ namespace BRINEMEX.Manager
 				// filing service status records.
 				var service = ManagerCore.GetManager(request).GetSession(request).Capabilities.GetEfileMode;
 				var calcData = ManagerCore.GetRelevanceContext(request);
-				var response = (IDiagnosticBag)new DiagnosticBag();
+				var response = new DiagnosticBag();
 				var dda = GetData(request, DDMEvaluationMode.ApplicantTaxReturn);
 				var prevDiagnostics = dda.Diagnostics.Where(x => x.ApplicantID == request.ApplicantID).ToList();
 				if (!dda.CanCalc)
@@ -2116,7 +2114,7 @@ namespace BRINEMEX.Manager
 						}
 						if (evalEnabled)
 						{
-							if(dda.CanFile((int)request.ApplicantID, service, svc))
+							if(dda.CanFile(request.ApplicantID, service, svc))
 							{
 								IFilingResult existingResult = null;
 								// Unlimited services, or ones without a recorded success, use the
