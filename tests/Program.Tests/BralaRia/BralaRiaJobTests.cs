@@ -19,7 +19,7 @@ namespace Program.Tests.BralaRia
     public class BralaRiaCollection : ICollectionFixture<HomeFiles> { }
 
     /// <summary>
-    /// The jobs B1-B6 of the client-letter editor, on the host stand-in's templates, variables and
+    /// The jobs of the client-letter editor, on the host stand-in's templates, variables and
     /// samples (stubs/DtMaxSdkLib/Resources), the form's handlers called as its menus call them.
     /// </summary>
     [Collection("BralaRia")]
@@ -55,7 +55,7 @@ namespace Program.Tests.BralaRia
         }
 
         [Fact]
-        public void B1_New_letter_opens_the_template_of_the_year_and_language()
+        public void New_letter_opens_the_template_of_the_year_and_language()
         {
             using (var f = new DTClientLettre(LanguageEnum.English))
             {
@@ -71,7 +71,7 @@ namespace Program.Tests.BralaRia
         }
 
         [Fact]
-        public void B2_Sections_tick_and_untick_a_variable_is_found_and_inserted()
+        public void Sections_tick_and_untick_a_variable_is_found_and_inserted()
         {
             using (var f = New_Letter("mNewE"))
             {
@@ -99,7 +99,7 @@ namespace Program.Tests.BralaRia
         }
 
         [Fact]
-        public void B3_Find_next_previous_all_no_match_and_replace()
+        public void Find_next_previous_all_no_match_and_replace()
         {
             using (var f = New_Letter("mNewE"))
             {
@@ -142,7 +142,7 @@ namespace Program.Tests.BralaRia
         }
 
         [Fact]
-        public void B4_Preview_renders_the_letter_for_each_sample_in_pages()
+        public void Preview_renders_the_letter_for_each_sample_in_pages()
         {
             using (var f = New_Letter("mNewE"))
             {
@@ -169,7 +169,7 @@ namespace Program.Tests.BralaRia
         }
 
         [Fact]
-        public void B5_Save_writes_the_user_copy_in_Latin1_with_CRLF()
+        public void Save_writes_the_user_copy_in_Latin1_with_CRLF()
         {
             string path = Path.Combine(Temp, "DT1LET.24E");
             using (var f = New_Letter("mNewE"))
@@ -188,7 +188,7 @@ namespace Program.Tests.BralaRia
         }
 
         [Fact]
-        public void B5_A_saved_letter_reopens_with_its_image_line()
+        public void A_saved_letter_reopens_with_its_image_line()
         {
             string path = Path.Combine(Temp, "DT1LET.24E");
             using (var f = New_Letter("mNewE"))
@@ -202,7 +202,7 @@ namespace Program.Tests.BralaRia
         }
 
         [Fact]
-        public void B6_Language_switch_is_kept_and_the_start_language_wins()
+        public void Language_switch_is_kept_and_the_start_language_wins()
         {
             using (var f = new DTClientLettre(LanguageEnum.none))
             {

@@ -8,7 +8,7 @@ namespace Program.Tests.SynoTec
     using Xunit;
 
     /// <summary>
-    /// One test a job (S1-S9) through SynoTec's MainForm with the DtMaxSdkLib stand-in beneath.
+    /// One test a job through SynoTec's MainForm with the DtMaxSdkLib stand-in beneath.
     /// </summary>
     [Collection("SynoTec")]
     public class SynoTecJobTests
