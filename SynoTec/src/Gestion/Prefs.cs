@@ -8,7 +8,7 @@ namespace SynoTec.Gestion
     /// <summary>
     /// Serialized, so renaming or retyping public fields breaks loading of saved preference files.
     /// </summary>
-    [Serializable]               // -- MOD_V11.0.14
+    [Serializable]
     public class Prefs
     {
         #region public field
@@ -70,10 +70,10 @@ namespace SynoTec.Gestion
             f1.txtDatabase.Text = this.datapath;
             f1.txtSDKpwd.Text = this.sdkpswd;
 
-            // -- MOD_V11.0.14 Note that this was set to SelectedIndex before which is not correct
+            // -- Note that this was set to SelectedIndex before which is not correct
             f1.cboTaxYear.SelectedItem = this.taxyear.ToString();
 
-            // -- MOD_V11.0.14 - Ensure we don't arrive here with a nothing item selected
+            // -- Ensure we don't arrive here with a nothing item selected
             if (Convert.ToString(f1.cboTaxYear.SelectedItem) == string.Empty)
             {
                 // Selecting an item that is not in the list leaves SelectedItem null, and
@@ -96,7 +96,6 @@ namespace SynoTec.Gestion
         /// <param name="f1"></param>
         public void Select(MainForm f1)
         {
-            // -- MOD_V11.0.14 
             if (Convert.ToString(f1.cboTaxYear.SelectedItem) == string.Empty)
             {
                 // Focuses the first control still empty, in form order, so the user is led field
@@ -144,10 +143,10 @@ namespace SynoTec.Gestion
             this.datapath = f1.txtDatabase.Text;
             this.sdkpswd = f1.txtSDKpwd.Text;
 
-            // -- MOD_V11.0.13 - Check if cboTaxYear.SelectedItem is null; meaning we don't have a year selected.  
+            // -- Check if cboTaxYear.SelectedItem is null; meaning we don't have a year selected.  
             if (f1.cboTaxYear.SelectedItem != null)
             {
-                // -- MOD_V11.0.13 - Use Int32.TryParse for the conversion
+                // -- Use Int32.TryParse for the conversion
                 int conv_result;
                 // An unparsable year leaves conv_result at 0, which is then stored as the tax
                 // year.

@@ -19,7 +19,7 @@ namespace SynoTec.Utiles
         /// </summary>
         public const int SPS = 2;             // -- SPS mode for Quebec slips
 
-        // -- Groupes of slips - MOD_V11.0.14
+        // -- Groupes of slips
         public const int DEP_HH = 3;         // -- DEP handmade file
         /// <summary>
         /// Slip-group values continue after the two Quebec modes.
