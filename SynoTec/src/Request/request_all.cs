@@ -55,7 +55,7 @@ namespace SynoTec.Request
 
             // Besides returning the header, this fills info for display, in English only when
             // PROG_LANGUE is 1.
-            if (Global.PROG_LANGUE == 1)
+            if (Global.PROG_LANGUE == Const.ENG)
                 SetInfoEng(clientid, taxyear, module, client);
             else
                 SetInfoFra(clientid, taxyear, module, client);
@@ -97,7 +97,7 @@ namespace SynoTec.Request
 
             foreach (Element e in client.list_info)
             {
-                info = info + GetDescription(e.description, 2) + " : " + e.value + "\n";
+                info = info + GetDescription(e.description, Const.FRA) + " : " + e.value + "\n";
             }
         }
 
@@ -118,7 +118,7 @@ namespace SynoTec.Request
 
             foreach (Element e in client.list_info)
             {
-                info = info + GetDescription(e.description, 1) + " : " + e.value + "\n";
+                info = info + GetDescription(e.description, Const.ENG) + " : " + e.value + "\n";
             }
         }
 
@@ -183,7 +183,7 @@ namespace SynoTec.Request
             if (strtexte != string.Empty)
             {
                 // In French, a leading "Box" label is shown as "Case".
-                if (Global.PROG_LANGUE == 2 && strtexte.StartsWith("Box"))
+                if (Global.PROG_LANGUE == Const.FRA && strtexte.StartsWith("Box"))
                 {
                     strtexte = strtexte.Replace("Box", "Case");
                 }
@@ -198,7 +198,7 @@ namespace SynoTec.Request
 
             // "Box 14 - opt" gives "Box 14 - option opt"; with no label, only the option text is
             // shown.
-            if (langue == 1)
+            if (langue == Const.ENG)
             {
                 if (strdef.Trim() != string.Empty && strtexte != string.Empty)
                     crt_id = crt_id + "option " + strdef;
