@@ -127,7 +127,7 @@ namespace SynoTec.Importation
 
                     if(indexFirst > -1 && indexLast > -1 && indexFirst != indexLast)
                     {
-                        client.list_info[indexFirst].value = Calculs.SumValueFromString(client.list_info[indexFirst].value, client.list_info[indexLast].value).ToString();
+                        client.list_info[indexFirst].value = Calculs.SumValueFromString(client.list_info[indexFirst].value, client.list_info[indexLast].value);
                         client.list_info.RemoveAt(indexLast);
                     }
                 }

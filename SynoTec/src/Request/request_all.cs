@@ -46,8 +46,8 @@ namespace SynoTec.Request
             s += "<VERSION> 0.01 </VERSION>\n";
             s += "<AUTHENTICATION>FUTURE</AUTHENTICATION>\n";
 
-            s += "<PRODUCT>ELRINOR" + System.Convert.ToString(module) + "</PRODUCT>\n";
-            s += "<YEAR>" + System.Convert.ToString(taxyear) + "</YEAR>\n";
+            s += "<PRODUCT>ELRINOR" + module + "</PRODUCT>\n";
+            s += "<YEAR>" + taxyear + "</YEAR>\n";
             // The CLIENT element opened here is not closed by Bottom, which closes CLIENTTEMPLATE
             // instead.
             s += "<CLIENT id=\"" + clientid + "\" file = \"" + file + "\" type=\"" + type + "\">\n";
