@@ -1509,9 +1509,9 @@ namespace BralaRia.Forms
                     else
                     {
                         if (CtlVariables.Global.PROG_LANGUE == "e")
-                            curtip.Show("The field \"%" + row.ToString() + "\" is undefined or not supported.", rtb1);
+                            curtip.Show("The field \"%" + row + "\" is undefined or not supported.", rtb1);
                         else
-                            curtip.Show("Le champ \"%" + row.ToString() + "\" est non défini ou non supporté.", rtb1);
+                            curtip.Show("Le champ \"%" + row + "\" est non défini ou non supporté.", rtb1);
                     }
                 }
                 else
@@ -1554,7 +1554,7 @@ namespace BralaRia.Forms
             {
                 // A field is looked up by "%" plus its digits, in topic order. The first match
                 // wins.
-                int i = sujet.champs.FindIndex(x => x.no == "%" + word.ToString());
+                int i = sujet.champs.FindIndex(x => x.no == "%" + word);
                 if (i > -1)
                 {
                     return sujet.champs[i];
