@@ -228,7 +228,7 @@ namespace SynoTec.Gestion
             {
                 // InstallSDK ends the program by calling Quit whether or not registration was
                 // started, so the return value is not used.
-                bool registrered = InstallSDK(this.f1.pref.program_langue);
+                InstallSDK(this.f1.pref.program_langue);
             }
         }
         /// <summary>

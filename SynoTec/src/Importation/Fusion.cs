@@ -128,10 +128,8 @@ namespace SynoTec.Importation
         {
             Excepts.Exception_Footnotes_33_113(c.list_info, rl1.list_info);
 
-            foreach (Element e in rl1.list_info)
+            foreach (Element current in rl1.list_info)
             {
-                Element current = e;
-
                 if(current.id == "15633")
                 {
                     Excepts.ExeptionCaseO_OptionRJ(c, current);

@@ -409,7 +409,6 @@ namespace SynoTec.Warnings
             string title;
             string message;
             string produit = string.Empty;
-            string p = groupe;
 
             if (groupe == "T4")
             {
@@ -431,14 +430,14 @@ namespace SynoTec.Warnings
             if (f1.pref.program_langue == "E")
             {
                 title = "XML Files - Different Employer";
-                message = "The " + produit + " Xml file and the "+p +" file do not have the same employer name.\n\n";
+                message = "The " + produit + " Xml file and the "+groupe +" file do not have the same employer name.\n\n";
                 message += "The program will ignore the " + produit + " xml file to generate the client's list.";
             }
 
             else
             {
                 title = "Fichiers XML - Employeur différent";
-                message = "Le fichier xml '" + produit + "' ne contient pas le même nom d'employeur que celui du "+p+".\n\n";
+                message = "Le fichier xml '" + produit + "' ne contient pas le même nom d'employeur que celui du "+groupe+".\n\n";
                 message += "Le programme va ignorer le fichier xml '" + produit + "' afin de générer la liste des clients.";
             }
 
