@@ -199,8 +199,7 @@ namespace BralaRia.Forms
         {
             //Menus that enable product
             mT1.Checked = false; mT2.Checked = false; mT3.Checked = false;
-            string s = config.PRODUIT;
-            switch (s)
+            switch (config.PRODUIT)
             {
                 case "T1":
                     mT1.Checked = true;
@@ -233,8 +232,7 @@ namespace BralaRia.Forms
             if (!found && mYears.Length != 0) { mYears[mYears.Length - 1].Checked = true; CtlVariables.Global.TAXYEAR = mYears[mYears.Length - 1].Text; }
             lblTaxYear.Text = CtlVariables.Global.TAXYEAR;
 
-            int n = config.MODE;
-            switch (n)
+            switch (config.MODE)
             {
                 case 1:
                     mModeBas.Checked = true;
@@ -1443,13 +1441,10 @@ namespace BralaRia.Forms
             // jump to text. The lookup uses the names of the grandparent and the parent.
             if (!n.Name.ToLower().Contains("groupe") && !n.Name.ToLower().Contains("parent"))
             {
-                string txt = n.FullPath;
                 string groupeName = n.Parent.Parent.Name;
                 string parentName = n.Parent.Name;
-                string name = n.Name;
                 Groups g = fsearch.LG.Find(x => x.GroupName == groupeName && x.ParentName == parentName);
                 g.TreeIndex = n.Index;
-                bool title = g.isTitle;
                 //Set group as current
                 tabRtf.SelectedIndex = 0;
                 Found f = g.LEF[g.TreeIndex];

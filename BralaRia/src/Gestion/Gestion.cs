@@ -203,7 +203,6 @@ namespace BralaRia.Gestion
             using (BinaryWriter bnWriter = new BinaryWriter(fileStream, Encoding.GetEncoding("ISO-8859-1")))
             {
                 Byte[] rnpair;
-                Byte[] nextline;
                 Byte[] txtBytes = Encoding.GetEncoding("ISO-8859-1").GetBytes(text);
                 rnpair = new Byte[2] { 13, 10 };
                 int start = 0;
@@ -217,13 +216,11 @@ namespace BralaRia.Gestion
                         // An LF at position 0 has no preceding byte, so it gets a CR added.
                         if ((index > 0) && (txtBytes[index - 1] == 13))
                         {
-                            nextline = txtBytes;
-                            bnWriter.Write(nextline, start, index - start + 1);
+                            bnWriter.Write(txtBytes, start, index - start + 1);
                         }
                         else
                         {
-                            nextline = txtBytes;
-                            bnWriter.Write(nextline, start, index - start);
+                            bnWriter.Write(txtBytes, start, index - start);
                             bnWriter.Write(rnpair);
                         }
                         start = index + 1;

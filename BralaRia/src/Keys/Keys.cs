@@ -464,7 +464,6 @@ namespace BralaRia.Keys
         }
         void Create_Section_With_Tags_And_End(string text)
         {
-            var s = text.Split('\n');
             // Splitting removes the "%*@END" delimiter, so it is put back on each piece. The text
             // after the last @END keeps one too, unless that text is blank.
             var paraGraphes = text.Split(new string[] { "%*@END" }, StringSplitOptions.None);
