@@ -636,8 +636,8 @@ namespace BralaRia.Keys
             string paragraph = string.Empty;
             string look = string.Empty;
             int mode = 0;
-            int guul = 0;
-            int vert = 0;
+            int titleFrames = 0;
+            int subjectFrames = 0;
             for (int i = 0; i < lines.Length; i++)
             {
                 string line = lines[i];
@@ -656,8 +656,8 @@ namespace BralaRia.Keys
                     }
                     else if (line.Contains("===="))
                     {
-                        guul++;
-                        if (guul % 2 == 1)
+                        titleFrames++;
+                        if (titleFrames % 2 == 1)
                         {
                             lsection.Add(new Section(titre, look, paragraph, mode));
                             paragraph = string.Empty;
@@ -665,20 +665,20 @@ namespace BralaRia.Keys
                     }
                     else if (line.Contains("------"))
                     {
-                        vert++;
-                        if (vert % 2 == 1)
+                        subjectFrames++;
+                        if (subjectFrames % 2 == 1)
                         {
                             lsection.Add(new Section(titre, look, paragraph, mode));
                             paragraph = string.Empty;
                         }
                     }
-                    else if (guul % 2 == 1)
+                    else if (titleFrames % 2 == 1)
                     {
                         titre = Get_Title(line);
                         look = line;
                         mode = 1;
                     }
-                    else if (vert % 2 == 1)
+                    else if (subjectFrames % 2 == 1)
                     {
                         titre = Get_Title(line);
                         look = line;
