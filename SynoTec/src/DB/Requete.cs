@@ -57,9 +57,9 @@ namespace SynoTec.DB
                 // login.
                 this.isActive = true;
             }
-            catch (Exception P1)
+            catch (Exception ex)
             {
-                Avertissement.Missing_DataInfo(this.f1, P1.Message);
+                Avertissement.Missing_DataInfo(this.f1, ex.Message);
             }
         }
 
