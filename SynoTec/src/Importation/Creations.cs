@@ -240,9 +240,9 @@ namespace SynoTec.Importation
             }
             else
             {
-                // Once groupe is known, the provincial name may match either fullname or rl1name
+                // Once groupe is known, the provincial name may match either fullname or rlname
                 // of the same group.
-                index = f1.Allslips.FindIndex(x => x.year == year && x.groupe == groupe && (x.fullname == slipname || x.rl1name == slipname));
+                index = f1.Allslips.FindIndex(x => x.year == year && x.groupe == groupe && (x.fullname == slipname || x.rlname == slipname));
             }
 
             if (index > -1)

@@ -16,8 +16,8 @@ namespace SynoTec.Kw
         // t4 or t5
         public string groupe    = string.Empty; 
 
-        // t4, rl1_t4, t5, rl3 ...
-        public string rl1name   = string.Empty;
+        // RL-1, RL-3 or RL-16: the name of a Quebec slip (empty for a federal one)
+        public string rlname    = string.Empty;
 
         // my list
         public List<Keyword> lkeywords = new List<Keyword>(); 
@@ -31,7 +31,7 @@ namespace SynoTec.Kw
         /// <param name="list">the keywords</param>
         public Group(int year, string slipgroup, string slipname, List<Keyword> list)
         {
-            // rl1name is not set here; SetInformationGroup fills it for Quebec slips.
+            // rlname is not set here; SetInformationGroup fills it for Quebec slips.
             this.year       = year;
             fullname        = slipname;
             groupe          = slipgroup;

@@ -58,12 +58,12 @@ namespace SynoTec.Utiles
             if (slipname.Contains("RL1_"))
             {
                 // Both "RL1_..." names map to the single name "RL-1".
-                itm.rl1name = "RL-1";
+                itm.rlname = "RL-1";
             }
             else if (slipname.Contains("RL") && !slipname.Contains("-"))
             {
                 // A dash goes after the "L": "RL3" gives "RL-3", "RL16" gives "RL-16".
-                itm.rl1name = slipname.Insert(slipname.IndexOf("L") + 1, "-");
+                itm.rlname = slipname.Insert(slipname.IndexOf("L") + 1, "-");
             }
 
             return itm;

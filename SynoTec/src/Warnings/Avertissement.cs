@@ -549,12 +549,12 @@ namespace SynoTec.Warnings
                 {
                     if (obj.lkeywords == null || obj.lkeywords.Count == 0)
                     {
-                        // A group is named by rl1name when it has one, otherwise by groupe. Only
-                        // an exact string.Empty counts as having no rl1name; null does not.
-                        if (obj.rl1name == string.Empty)
+                        // A group is named by rlname when it has one, otherwise by groupe. Only
+                        // an exact string.Empty counts as having no rlname; null does not.
+                        if (obj.rlname == string.Empty)
                             info = f1.pref.program_langue == "E" ? obj.groupe + " - " + obj.year.ToString()+" - not found.\n" : obj.groupe + " - " + obj.year.ToString() + " - introuvable.\n";
                         else
-                            info = f1.pref.program_langue == "E" ? obj.rl1name + " - " + obj.year.ToString() + " - not found.\n" : obj.rl1name + " - " + obj.year.ToString() + " - introuvable.\n";
+                            info = f1.pref.program_langue == "E" ? obj.rlname + " - " + obj.year.ToString() + " - not found.\n" : obj.rlname + " - " + obj.year.ToString() + " - introuvable.\n";
 
                         issue = true;
                     }
