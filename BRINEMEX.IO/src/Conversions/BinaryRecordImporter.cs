@@ -71,13 +71,13 @@ namespace BRINEMEX.IO.Conversions {
                 ConversionCore.TraceTaxData("healed", healedTaxData, dictionary);
 
                 // pass v
-                var communicator = this.ConvertTaxData(healedTaxData, context).ToList();
+                var converted = this.ConvertTaxData(healedTaxData, context).ToList();
 
                 // pass vi
-                var healedCommunicator = this.HealStructureData(communicator, context).ToList();
-                ConversionCore.TraceData(healedCommunicator);
+                var healed = this.HealStructureData(converted, context).ToList();
+                ConversionCore.TraceData(healed);
 
-                results.AddRange(healedCommunicator);
+                results.AddRange(healed);
             }
 
             return results;

@@ -478,13 +478,13 @@ namespace BRINEMEX.IO.DataIntegration
 	{
 		private static xData BlendImpl(IStructureItem lhs, IStructureData rhs, IDataIntegrationContext integrationContext)
 		{
-			xData csvRow = null;
+			xData blended = null;
 
 			if (MatchedByIdentifier(lhs, rhs))
 			{
 				var lhsIsLive = lhs as IStructureLive;
 
-				csvRow = new xData
+				blended = new xData
 				{
 					ID = Portable.CommonPort.CopyIdentifier(lhs.ID),
 					IsRemoved = lhsIsLive?.IsRemoved ?? rhs.GetIsRemoved,
@@ -495,7 +495,7 @@ namespace BRINEMEX.IO.DataIntegration
 				};
 			}
 
-			return csvRow;
+			return blended;
 		}
 
 		private static IEnumerable<xVal> BlendImpl(IEnumerable<IValueItem> lhs, IEnumerable<IValueData> rhs, IDataIntegrationContext integrationContext)

@@ -134,9 +134,9 @@ namespace BRINEMEX.IO.Mapping {
 		public static int? GetOptAttributeInt(XElement source, XName attributeName) {
 			int? optResult = null;
 
-			string csharp = GetOptAttribute(source, attributeName);
-			if (!string.IsNullOrWhiteSpace(csharp)) {
-				if (int.TryParse(csharp, out int tmp)) {
+			string text = GetOptAttribute(source, attributeName);
+			if (!string.IsNullOrWhiteSpace(text)) {
+				if (int.TryParse(text, out int tmp)) {
 					optResult = tmp;
 				}
 			}
@@ -151,9 +151,9 @@ namespace BRINEMEX.IO.Mapping {
 			where TEnum : struct {
 			TEnum? optResult = null;
 
-			string csharp = GetOptAttribute(source, attributeName);
-			if (!string.IsNullOrEmpty(csharp)) {
-				if (Enum.TryParse<TEnum>(csharp, out TEnum tmp)) {
+			string text = GetOptAttribute(source, attributeName);
+			if (!string.IsNullOrEmpty(text)) {
+				if (Enum.TryParse<TEnum>(text, out TEnum tmp)) {
 					optResult = tmp;
 				}
 			}

@@ -27,7 +27,7 @@ namespace BRINEMEX.IO.Mapping.DSL
 
         public IEnumerable<XObject> Apply(XElement source, IMappingInterpreter mapper, MappingContext context)
         {
-            var sourceInvoicesXT1 = new List<XObject>();
+            var results = new List<XObject>();
 
             // The shared compiled expression is cloned before its context is set, so each call
             // gets its own context.
@@ -40,10 +40,10 @@ namespace BRINEMEX.IO.Mapping.DSL
                 // A result that is not an element, such as text or an attribute, is parsed from
                 // its string value, and that parse throws unless the value is well-formed XML.
                 var el = nextNodes.Current.UnderlyingObject as XElement ?? XElement.Parse(nextNodes.Current.Value);
-                sourceInvoicesXT1.Add(el);
+                results.Add(el);
             }
 
-            return sourceInvoicesXT1;
+            return results;
         }
     }
 }
