@@ -320,9 +320,9 @@ namespace BRINEMEX.Expression
                         this.Item.Page = setterString;
                         if (triggered)
                         {
-                            foreach (var kickstr in this.Structures.Where(q => !q.Template).Cast<IStructureLive>())
+                            foreach (var structure in this.Structures.Where(q => !q.Template).Cast<IStructureLive>())
                             {
-                                kickstr.ClearValues();
+                                structure.ClearValues();
                             }
                         }
                     }
