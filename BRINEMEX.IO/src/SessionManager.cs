@@ -863,7 +863,7 @@ namespace BRINEMEX.IO
 		{
 			var applicant = GetApplicant(request);
             // Identifiers come only from plan 1; without it or its live data nothing changes.
-            var plan = applicant.Plans.FirstOrDefault(q => q.PlanID == (short)1);
+            var plan = applicant.Plans.FirstOrDefault(q => q.PlanID == 1);
             if (plan == null || plan.LiveData == null)
                 return;
 

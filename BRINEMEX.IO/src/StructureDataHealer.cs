@@ -154,7 +154,7 @@ namespace BRINEMEX.IO
 
                     if (conditionMet)
                     {
-                        ConversionCore.TraceVerboseMessage("DataHeal rule '{0}' is applicable on '{1}'", label, IDT.Print((Identifier)x.ID));
+                        ConversionCore.TraceVerboseMessage("DataHeal rule '{0}' is applicable on '{1}'", label, IDT.Print(x.ID));
 
                         try
                         {

@@ -83,14 +83,14 @@ namespace BRINEMEX.IO.Conversions {
                                             // A single applicant and plan are created, both
                                             // numbered 1, and the plan's ApplicantID must match
                                             // the applicant's.
-                                            ApplicantID = ((Int16)1), DateCreated = now, DateModified = now,
+                                            ApplicantID = 1, DateCreated = now, DateModified = now,
 
                                             GlobalID = Guid.NewGuid(),
 
                                             Plans = new List<xPlan> {
                                                     new xPlan {
 
-                                                            ApplicantID = ((Int16)1), DateModified = now, PlanID = ((Int16)1),
+                                                            ApplicantID = 1, DateModified = now, PlanID = 1,
 
                                                             Data = DataPort.CopyDatas(result),
                                                             Events = new List<xEvent>{(xEvent)ImportEvent.FromImporter(this, context)}

@@ -106,7 +106,7 @@ namespace BRINEMEX.IO.DataAlignment {
       /// </summary>
       private static List<xData> SetupForAlignment(List<xData> source) {
          foreach( var Data in source ) {
-            if( Data.ID.Instance != null && 0 < (Int32?)Data.ID.Instance )
+            if( Data.ID.Instance != null && 0 < Data.ID.Instance )
                Data.ID.Instance = (Int16)(-Data.ID.Instance.Value);
 
             SetupForAlignment(Data.Children);

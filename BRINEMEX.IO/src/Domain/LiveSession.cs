@@ -498,7 +498,7 @@ namespace BRINEMEX.IO.Domain
                     }
 
                     var instance = GetHighestInst(data, idents);
-                    newToc = parent.DuplicateChild(template, IDT.FromCombineInstance(template.ID, (short)instance));
+                    newToc = parent.DuplicateChild(template, IDT.FromCombineInstance(template.ID, instance));
                     newToc.Page = pageLink.Page;
 
                     foreach (var id in idents)
@@ -512,7 +512,7 @@ namespace BRINEMEX.IO.Domain
                             {
                                 newToc.Link.AddReference(match);
                             }
-                            struc = data.DuplicateKeyword(match, IDT.FromCombineInstance(id, (short)instance));
+                            struc = data.DuplicateKeyword(match, IDT.FromCombineInstance(id, instance));
                             // The spawned form is tied to this page only when the page has a
                             // single ident. Otherwise it can appear on pages of other idents.
                             if (isSingle) struc.Page = IDT.PrintVal(newToc.ID, PartKey.none);
@@ -851,7 +851,7 @@ namespace BRINEMEX.IO.Domain
                                             && !IDT.CompareIdentPart(item.ID, PartKey.none, test.Page)) continue;
                                     }
 
-                                    var instItem = TocFactory.Create(IDT.FromCombineInstance(item.ID, (short)inst), item, page);
+                                    var instItem = TocFactory.Create(IDT.FromCombineInstance(item.ID, inst), item, page);
                                     var instHelper = new TocHelper(null, instItem);
                                     foreach (var structure in pools[inst])
                                     {

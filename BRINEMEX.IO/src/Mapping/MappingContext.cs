@@ -239,7 +239,7 @@ namespace BRINEMEX.IO.Mapping
             var value = GetStringValue(args[0]);
             var pattern = GetStringValue(args[1]);
             // Flags follow XPath-style letters, so "is" gives IgnoreCase plus Singleline.
-            var flags = (RegexOptions)(args.Length > 2 ? ParseRegexOptions(GetStringValue(args[2])) : RegexOptions.None);
+            var flags = args.Length > 2 ? ParseRegexOptions(GetStringValue(args[2])) : RegexOptions.None;
             var result = Regex.IsMatch(value, pattern, flags);
 
             return result;

@@ -11,7 +11,7 @@ namespace BRINEMEX.IO.Mapping
 	/// </summary>
 	public class MappingFactory : IMappingFactory
     {
-        public MappingFactory() : this((IMappingFunctionFactory)null)
+        public MappingFactory() : this(null)
         {
 
         }

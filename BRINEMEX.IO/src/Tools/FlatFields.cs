@@ -82,7 +82,7 @@ namespace BRINEMEX.IO.Tools
             {
                 // Out-of-range indexes read as null and writes to them are ignored, so extra input
                 // lines are discarded.
-                return index >= 0 && index < this.Data.Length ? this.Data[index] : (String)null;
+                return index >= 0 && index < this.Data.Length ? this.Data[index] : null;
             }
             set
             {
