@@ -243,7 +243,7 @@ namespace BRINEMEX.Expression
                                 // and inst 3. An empty string makes txt[0] throw.
                                 var txt = (string)path.GetValue;
                                 var dex = txt[0];
-                                var inst = (ushort?)Conversion.ConvertToUShort(txt.Substring(1));
+                                var inst = Conversion.ConvertToUShort(txt.Substring(1));
                                 // Narrows the targets to live keywords whose first Object-typed
                                 // value converts to the requested instance number. The int?
                                 // comparison treats a null on both sides as equal, so an
@@ -275,7 +275,7 @@ namespace BRINEMEX.Expression
                             {
                                 var txt = (string)path.GetValue;
                                 var dex = txt[0];
-                                var inst = (ushort?)Conversion.ConvertToUShort(txt.Substring(1));
+                                var inst = Conversion.ConvertToUShort(txt.Substring(1));
 
                                 targets = targets.Where(q => !q.Static && ((q as IStructureLive).Values.FirstOrDefault(x => x.Type == ValType.Object) is IValueLive && (ushort?)Conversion.ConvertToUShort(((q as IStructureLive).Values.FirstOrDefault(x => x.Type == ValType.Object) as IValueLive).Object) == (int?)inst));
                             }
@@ -295,7 +295,7 @@ namespace BRINEMEX.Expression
                                 //      &E0 -> position
                                 var txt = (string)path.GetValue;
                                 var dex = txt[0];
-                                var inst = (ushort?)Conversion.ConvertToUShort(txt.Substring(1));
+                                var inst = Conversion.ConvertToUShort(txt.Substring(1));
                                 // Only the 'E' kind writes the instance number into the new
                                 // copies' first Object value. Other kinds leave the copies
                                 // unnumbered, and the filter that follows can then drop them from
@@ -304,7 +304,7 @@ namespace BRINEMEX.Expression
                                 {
                                     foreach (IStructureLive v in targets)
                                     {
-                                        var idVal = ((IStructureLive)v).Values.FirstOrDefault(q => q.Type == ValType.Object) as IValueLive;
+                                        var idVal = v.Values.FirstOrDefault(q => q.Type == ValType.Object) as IValueLive;
                                         if (idVal != null)
                                         {
                                             idVal.Object = inst;
@@ -350,12 +350,12 @@ namespace BRINEMEX.Expression
                             //      &E0 -> position
                             var txt = (string)path.GetValue;
                             var dex = txt[0];
-                            var inst = (ushort?)Conversion.ConvertToUShort(txt.Substring(1));
+                            var inst = Conversion.ConvertToUShort(txt.Substring(1));
                             if (dex == 'E')
                             {
                                 foreach (IStructureLive v in targets)
                                 {
-                                    var idVal = ((IStructureLive)v).Values.FirstOrDefault(q => q.Type == ValType.Object) as IValueLive;
+                                    var idVal = v.Values.FirstOrDefault(q => q.Type == ValType.Object) as IValueLive;
                                     if (idVal != null)
                                     {
                                         idVal.Object = inst;
@@ -1860,7 +1860,7 @@ namespace BRINEMEX.Expression
                         {
                             // When a keyword is missing a helper, one is created under the
                             // subscribing helper's parent.
-                            if (keyword.Link == null) keyword.Link = new StructureHelper(helper.Parent as IStructureHelper, keyword, null, null) as IStructureHelper;
+                            if (keyword.Link == null) keyword.Link = new StructureHelper(helper.Parent as IStructureHelper, keyword, null, null);
 
                             if (obj.GetInput != null)
                             {
