@@ -222,7 +222,7 @@ namespace BRINEMEX.IO
 			storage.UpdateFiling(request, filing);
 
 			// Get new filing..
-			var ssn = GetFiling(request);
+			GetFiling(request);
 			#endregion
 
 			#region Add applicant rows if they don't exist or for imports modify 'em accordingly

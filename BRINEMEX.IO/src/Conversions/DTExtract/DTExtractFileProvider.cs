@@ -93,14 +93,12 @@ namespace BRINEMEX.IO.Conversions.DTExtract
 						// from its start.
 						sourceStream.Rewind();
 
-						var newUnderlyingStream = sourceStream;
-
 						result =
 							new DTExtractFileProvider(this, userID)
 							{
 								SourceIdentifier = (this.SourceIdentifier + taxType.ToString()) ,
 								TaxType = taxType ,
-								UnderlyingStream = newUnderlyingStream
+								UnderlyingStream = sourceStream
 							};
 					}
 				}
