@@ -116,12 +116,11 @@ namespace BRINEMEX.Expression
         /// <param name="item">The item</param>
         public void AddReference(IStructureLive item)
         {
-            var structure = item as IStructureLive;
-            if (structure != null)
+            if (item != null)
             {
                 // Adding a reference restores relevance from the structure's own removed flag
                 // before the link is made.
-                SetRelevence(structure, !structure.IsRemoved);
+                SetRelevence(item, !item.IsRemoved);
             }
             item.AddTocLink(this);
             this.structures.Add(item);
