@@ -70,7 +70,7 @@ namespace BRINEMEX.IO.DataAlignment
         {
           // Scores run from 0 to 1000, for example 3 matches in 4 attempts give 750. Integer
           // division truncates.
-          score = (match_count * 1000) / AttemptCount;
+          score = (match_count * MatchScore.TopScore) / AttemptCount;
         }
 
         return score;
@@ -464,7 +464,7 @@ namespace BRINEMEX.IO.DataAlignment
     /// </summary>
     public bool CouldAlign => (0 == KeyLevel || MatchCount == AttemptCount);
 
-    public int Score => MatchCount == 1 ? 1000 : 0;
+    public int Score => MatchCount == 1 ? MatchScore.TopScore : 0;
 
     public IMatchScore Promote() => Create(MatchCount == 1, Math.Max(0, this.KeyLevel - 1));
 

@@ -54,7 +54,7 @@ namespace BRINEMEX.IO.Domain
             // Plan codes 99, 98 and 95 mark a partial plan. It builds no globals and no table of
             // contents, and skips relevance evaluation, so many later branches return early when
             // partialPlan is set.
-            this.partialPlan = plan == 99 || plan == 98 || plan == 95;
+            this.partialPlan = plan == Core.AFR_Plan || plan == Core.FENVALIN_Plan || plan == Core.PriorCF_Plan;
 
             root = new RootHelper(app, plan, true);
 
