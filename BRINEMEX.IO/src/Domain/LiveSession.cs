@@ -54,7 +54,7 @@ namespace BRINEMEX.IO.Domain
             // Plan codes 99, 98 and 95 mark a partial plan. It builds no globals and no table of
             // contents, and skips relevance evaluation, so many later branches return early when
             // partialPlan is set.
-            this.partialPlan = plan == 99 || plan == 98 || plan == 95;
+            this.partialPlan = plan == Core.AFR_Plan || plan == Core.FENVALIN_Plan || plan == Core.PriorCF_Plan;
 
             root = new RootHelper(app, plan, true);
 
@@ -498,7 +498,7 @@ namespace BRINEMEX.IO.Domain
                     }
 
                     var instance = GetHighestInst(data, idents);
-                    newToc = parent.DuplicateChild(template, IDT.FromCombineInstance(template.ID, (short)instance));
+                    newToc = parent.DuplicateChild(template, IDT.FromCombineInstance(template.ID, instance));
                     newToc.Page = pageLink.Page;
 
                     foreach (var id in idents)
@@ -512,7 +512,7 @@ namespace BRINEMEX.IO.Domain
                             {
                                 newToc.Link.AddReference(match);
                             }
-                            struc = data.DuplicateKeyword(match, IDT.FromCombineInstance(id, (short)instance));
+                            struc = data.DuplicateKeyword(match, IDT.FromCombineInstance(id, instance));
                             // The spawned form is tied to this page only when the page has a
                             // single ident. Otherwise it can appear on pages of other idents.
                             if (isSingle) struc.Page = IDT.PrintVal(newToc.ID, PartKey.none);
@@ -851,7 +851,7 @@ namespace BRINEMEX.IO.Domain
                                             && !IDT.CompareIdentPart(item.ID, PartKey.none, test.Page)) continue;
                                     }
 
-                                    var instItem = TocFactory.Create(IDT.FromCombineInstance(item.ID, (short)inst), item, page);
+                                    var instItem = TocFactory.Create(IDT.FromCombineInstance(item.ID, inst), item, page);
                                     var instHelper = new TocHelper(null, instItem);
                                     foreach (var structure in pools[inst])
                                     {
