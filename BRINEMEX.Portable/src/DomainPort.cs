@@ -228,21 +228,21 @@ namespace BRINEMEX.Portable
 		/// Wraps the data in a new applicant holding a single plan with PlanID 1.
 		/// </summary>
 		public static xApplicant SerializeMemberData(TaxTypeEnum taxType, int memberId, IEnumerable<IStructureData> kwData) {
-			var as_ = new xApplicant { 
+			var applicant = new xApplicant { 
 				ApplicantID = Convert.ToInt16(memberId), 
 				GlobalID = Guid.NewGuid(),
 				DateCreated = DateTime.UtcNow,
 				Plans = new List<xPlan>(),
 			};
-			var ap_ = new xPlan {
-				ApplicantID = as_.ApplicantID,
+			var plan = new xPlan {
+				ApplicantID = applicant.ApplicantID,
 				PlanID = 1,
 				IsRemoved = false,
 				DateModified = DateTime.UtcNow,
 				Data = new List<xData>(kwData.OfType<xData>())
 			};
-			as_.Plans.Add(ap_);
-			return as_;
+			applicant.Plans.Add(plan);
+			return applicant;
 		}
 	}
 }

@@ -40,13 +40,13 @@ namespace BRINEMEX.Utilities
         }
 
         /// <summary>
-        /// twid counts the elements recognised at block level. When none are found, the whole
+        /// wrapped counts the elements recognised at block level. When none are found, the whole
         /// string is rendered inline instead.
         /// </summary>
         private static void recurseBlock(StringBuilder collection, string str)
         {
             if (String.IsNullOrEmpty(str)) { return; } //ignore empty
-            int twid = 0;
+            int wrapped = 0;
             var c = str.Elements();
             foreach (var t in c)
             {
@@ -55,14 +55,14 @@ namespace BRINEMEX.Utilities
                 {
                     case "section":
                         {
-                            collection.Append("<div>"); twid++;
+                            collection.Append("<div>"); wrapped++;
                             recurseInline(collection, inner);
                             collection.Append("</div>");
                         }
                         break;
                     case "table":
                         {
-                            collection.Append("<table>"); twid++;
+                            collection.Append("<table>"); wrapped++;
                             // Rows and cells are taken positionally, and their tag names are
                             // ignored; any child element becomes a row or cell.
                             foreach (var tr in inner.Elements())
@@ -81,7 +81,7 @@ namespace BRINEMEX.Utilities
                         break;
                     case "list":
                         {
-                            collection.Append("<ul>"); twid++;
+                            collection.Append("<ul>"); wrapped++;
                             foreach (var li in inner.Elements())
                             {
                                 collection.Append("<li>");
@@ -93,32 +93,32 @@ namespace BRINEMEX.Utilities
                         break;
                     case "break":
                         {
-                            collection.Append("<p>"); twid++;
+                            collection.Append("<p>"); wrapped++;
                             recurseInline(collection, inner);
                             collection.Append("</p>");
                         }
                         break;
                     case "para":
                         {
-                            collection.Append("<p>"); twid++;
+                            collection.Append("<p>"); wrapped++;
                             recurseInline(collection, inner);
                             collection.Append("</p>");
                         }
                         break;
                     // A block element counts as wrapped but emits nothing, including its content.
                     case "block":
-                        twid++;
+                        wrapped++;
                         break;
                     case "head":
                         {
-                            collection.Append("<h3>"); twid++;
+                            collection.Append("<h3>"); wrapped++;
                             recurseInline(collection, inner);
                             collection.Append("</h3>");
                         }
                         break;
                 }
             }
-            if (twid == 0) { twid++; recurseInline(collection, str); } //this is a guard verify that something was wrapped in an element
+            if (wrapped == 0) { wrapped++; recurseInline(collection, str); } //this is a guard verify that something was wrapped in an element
         }
 
         private static void recurseInline(StringBuilder collection, string str)
