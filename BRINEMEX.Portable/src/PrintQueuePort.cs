@@ -1003,8 +1003,7 @@ namespace BRINEMEX.Portable
         {
             object objValue = globals.FirstOrDefault(q => q.Key == key)?.Value;
             Byte value = objValue != null ? (Byte)Conversion.ConvertTo(ValType.Byte, objValue) : (Byte)0;
-            Byte byteValue = value;
-            printQueue.Add(byteValue);
+            printQueue.Add(value);
         }
         private static void EncodeValueSByte(String key, List<Byte> printQueue, IEnumerable<IGlobalValue> globals)
         {

@@ -270,8 +270,7 @@ namespace BRINEMEX.Infrastructure.Enums
 
         public static string String(this InputType type)
         {
-            var strRepresentation = type.ToString();
-            return strRepresentation;
+            return type.ToString();
         }
 
         public static InputType InputEnum(this char input)

@@ -27,8 +27,7 @@ public class XmlProvider
 	/// <returns>The fully qualified file path to the object in question for dispensation.</returns>
 	public string MapPath(string path)
 	{
-		string toReturn = Path.Combine(appPath, path);
-		return toReturn;
+		return Path.Combine(appPath, path);
 	}
 
 	/// <summary>
