@@ -74,8 +74,8 @@ namespace BRINEMEX.Infrastructure
 			if (obj is bool) return !(bool)obj;
 			if (obj is float) return (float)obj * (-1f);
 			if (obj is double) return (double)obj * (-1.0);
-			if (obj is decimal) return (decimal)obj * (decimal)(-1);
-			if (obj is short) return (short)obj * (short)(-1);
+			if (obj is decimal) return (decimal)obj * (-1);
+			if (obj is short) return (short)obj * (-1);
 			if (obj is int) return (int)obj * (-1);
 			if (obj is long) return (long)obj * (-1L);
 			if (obj is byte) throw new NotSupportedException();
@@ -90,9 +90,9 @@ namespace BRINEMEX.Infrastructure
 			if (obj is float && (float)obj < 0.00f) return true;
 			if (obj is double && (double)obj < 0.00) return true;
 			if (obj is decimal && (decimal)obj < (decimal)0.00) return true;
-			if (obj is short && (short)obj < (short)0) return true;
-			if (obj is int && (int)obj < (int)0) return true;
-			if (obj is long && (long)obj < (long)0) return true;
+			if (obj is short && (short)obj < 0) return true;
+			if (obj is int && (int)obj < 0) return true;
+			if (obj is long && (long)obj < 0) return true;
 			return false;
 		}
 
@@ -553,9 +553,9 @@ namespace BRINEMEX.Infrastructure
 
 			if (obj is bool)
 			{
-				if ((bool)obj) return (UInt16)1;
+				if ((bool)obj) return 1;
 				// False maps to 2 rather than 0, as in the other unsigned converters.
-				return (UInt16)2;
+				return 2;
 			}
 
 			throw new Exception("Not a valid unsigned short.");

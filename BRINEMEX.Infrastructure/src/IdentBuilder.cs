@@ -38,7 +38,7 @@ namespace BRINEMEX.Infrastructure
 
             // The parts are copied into a new array, so later changes to this builder do not alter
             // an identifier it already returned.
-            if (list.Any() || instance != null) return new Ident(type, list.Cast<IdentifierPart>().ToArray(), instance);
+            if (list.Any() || instance != null) return new Ident(type, list.ToArray(), instance);
             else return null;
         }
         
@@ -139,7 +139,7 @@ namespace BRINEMEX.Infrastructure
         public IdentifierPath Complete()
         {
             if (!list.Any()) return null;
-            return new IdentPath(start, list.Cast<Identifier>().ToArray());
+            return new IdentPath(start, list.ToArray());
         }
 
         public void Append(Identifier id)

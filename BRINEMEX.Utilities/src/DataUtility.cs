@@ -246,7 +246,7 @@ namespace BRINEMEX.Utilities
                 bool? bRes = Conversion.ParseBoolean(o as string);
                 if (bRes.HasValue) { return bRes.Value; }
                 ushort? sRes = Conversion.ParseUShort(o as string);
-                if (sRes.HasValue) { return (int?)sRes == 1; }
+                if (sRes.HasValue) { return sRes == 1; }
                 int? iRes = Conversion.ParseInteger(o as string);
                 if (iRes.HasValue) { return iRes == 1; }
                 if (string.IsNullOrWhiteSpace(o as string)) { return false; }

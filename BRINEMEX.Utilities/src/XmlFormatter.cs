@@ -395,11 +395,11 @@ namespace BRINEMEX.Utilities
             // the parser, and false passes null.
             if (!x.Value.Contains("++"))
             {
-                return IDT.Parse(x.Value, repeats ? (short?)0: null);
+                return IDT.Parse(x.Value, repeats ? 0: null);
             }
             else
             {
-                return IDT.ParseKeyword(x.Value, repeats ? (short?)0 : null);
+                return IDT.ParseKeyword(x.Value, repeats ? 0 : null);
             }
         }
         /// <summary>

@@ -20,7 +20,7 @@ namespace BRINEMEX.Portable.Calc {
 		public xPage() {
 			this.ID = null;
 			// Instance starts at 0 here, while xField.Instance starts null; the type allows both.
-			this.Instance = (short)0;
+			this.Instance = 0;
 			this.PrintReason = 0;
 			this.Fields = new List<xField>();
 			this.FormTypes = new List<FormType>();

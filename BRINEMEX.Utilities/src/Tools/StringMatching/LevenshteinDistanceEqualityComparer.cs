@@ -100,7 +100,7 @@ public class LevenshteinDistanceEqualityComparer
 		float nearZero = (float)-1e-45;
 		float d = (Math.Max(_x, _y) + ZeroF);
 		if( d > nearZero && d < Single.Epsilon ) d = Single.Epsilon;
-		float dist = (float)edit_distance / d;
+		float dist = edit_distance / d;
 		return (dist <= _Threshold);
 	}
 
@@ -115,8 +115,8 @@ public class LevenshteinDistanceEqualityComparer
 
 	private float _Threshold = 0.3F;
 	public readonly StringMatchingOptions Options;
-	private const float OneF = (float)1;
-	private const float ZeroF = (float)0;
+	private const float OneF = 1;
+	private const float ZeroF = 0;
 
 	#endregion Dependencies
 
