@@ -734,7 +734,7 @@ namespace BRINEMEX.Infrastructure
                 // A '*' splits the part into key and value, for example "G*030" gives key "G" and
                 // value "030"; only the first two pieces are used, so any text after a second '*'
                 // is dropped.
-                if (s.Contains('*'))
+                if (s.Contains(_d1))
                 {
                     string[] two = s.Split(_d1);
                     sub = two[0];

@@ -76,7 +76,7 @@ namespace BRINEMEX.Infrastructure.Comparers
             for (var i = 0; i < SignificantPositions; i++)
             {
                 sum = intComparer.Compare(Parts[i](x), Parts[i](y));
-                if (sum != 0)
+                if (sum != equal)
                 {
                     return sum;
                 }

@@ -137,7 +137,7 @@ namespace BRINEMEX.Utilities.Tools
 		{
 			// The "system" tag match is exact and case-sensitive. A null diagnostic or null tag
 			// list gives false.
-			return diagnostic?.DescriptorTags?.Contains("system") == true;
+			return diagnostic?.DescriptorTags?.Contains(SystemDescriptors.TAG_SYSTEM) == true;
 		}
 
 		#region SimpleDiagnosticAdapter
