@@ -861,9 +861,9 @@ namespace BRINEMEX.Factory
                         }
                     }
 
-                    var ee = segments.OrderedDistinct().Select(x => startsAtThis ? String.Format(".{0}", x) : isRooted ? x : String.Format("/{0}", x));
+                    var paths = segments.OrderedDistinct().Select(x => startsAtThis ? String.Format(".{0}", x) : isRooted ? x : String.Format("/{0}", x));
 
-                    result = ee.Any() ? String.Join(_pipe_, ee) : null;
+                    result = paths.Any() ? String.Join(_pipe_, paths) : null;
                 }
 
                 return result;

@@ -227,8 +227,8 @@ namespace BRINEMEX.Factory
                     if (lstore.RuleSets == null)
                     { // Load RuleSet info
                         var rulePath = xGetXml.MapXmlPath(type, year, default(LanguageEnum), "rulesets.xml");
-                        var sourceHelp = xGetXml.XmlElem(rulePath, true, true, "UTF-8");
-                        lstore.RuleSets = RuleSetParser.BuildRuleSets(sourceHelp);
+                        var ruleContainer = xGetXml.XmlElem(rulePath, true, true, "UTF-8");
+                        lstore.RuleSets = RuleSetParser.BuildRuleSets(ruleContainer);
                     }
 
                     // Debug only: structural analysis runs in the background, and the text
@@ -541,11 +541,11 @@ namespace BRINEMEX.Factory
                 }
                 // Every value ID above 2 that does not map to a TaxJurisdiction is reported.
                 foreach (
-                    var ieCtrl in
+                    var altJ in
                         values.Where(x => x.Key > 2)
-                            .Where(ieCtrl => !DataUtility.TryAltIntToEnum(ieCtrl.Key, out TaxJurisdiction _)))
+                            .Where(altJ => !DataUtility.TryAltIntToEnum(altJ.Key, out TaxJurisdiction _)))
                 {
-                    _TRACE.TraceEvent(TraceEventType.Warning, 1, "'{0} AltJ {1}': Does not translate into valid jurisdiction.", itemPrint.Value, ieCtrl.Key);
+                    _TRACE.TraceEvent(TraceEventType.Warning, 1, "'{0} AltJ {1}': Does not translate into valid jurisdiction.", itemPrint.Value, altJ.Key);
                 }
             }
 

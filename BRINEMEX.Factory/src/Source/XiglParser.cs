@@ -572,10 +572,10 @@ namespace BRINEMEX.Factory.Source
                 // Only the last node is built as a keyword identifier and all earlier ones as
                 // groups. For "/~GRP;~KEY", GRP is a group and KEY is the keyword. The
                 // pre-increment compares the 1-based position with the node count.
-                Identifier prutty = nodes.Length == ++i ? CreateIdentifier(node, false, context) : CreateGroupIdentifier(node, false, context);
+                Identifier ident = nodes.Length == ++i ? CreateIdentifier(node, false, context) : CreateGroupIdentifier(node, false, context);
 
-                if (prutty != null)
-                    builder.Append(prutty);
+                if (ident != null)
+                    builder.Append(ident);
             }
 
             return builder.Complete();

@@ -972,13 +972,13 @@ namespace BRINEMEX.Factory.Wigl
 
             if(layout.FieldPair>0){
                 if(layout.Fieldset.Inputs.Where(q=>q is BuildInput).Count()>1){
-                    BuildInput bitem=layout.Fieldset.Inputs.FirstOrDefault(q=>    q.ID==1) as BuildInput;
-                    BuildInput bsidea=layout.Fieldset.Inputs.FirstOrDefault(q=>    q.ID==2) as BuildInput;
+                    BuildInput input1=layout.Fieldset.Inputs.FirstOrDefault(q=>    q.ID==1) as BuildInput;
+                    BuildInput input2=layout.Fieldset.Inputs.FirstOrDefault(q=>    q.ID==2) as BuildInput;
 
                     // In a pair, an enum input is moved to slot 2 and the other input to slot 1.
-                    if(bitem!=null && bitem.ValueType==ValType.IntegerEnum){
-                        bitem.ID=2;
-                        bsidea.ID=1;
+                    if(input1!=null && input1.ValueType==ValType.IntegerEnum){
+                        input1.ID=2;
+                        input2.ID=1;
                     }
 
                     foreach (BuildInput bi in layout.Fieldset.Inputs.Where(q=>q is BuildInput)){

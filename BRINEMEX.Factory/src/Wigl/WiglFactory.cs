@@ -413,8 +413,8 @@ namespace BRINEMEX.Factory.Wigl
             }
 
             context.Language=BRINEMEX.Infrastructure.Enums.LanguageEnum.French;
-            var del = XiglParser.CreatePages(resultsXML, context);
-            foreach (var kvp in del)
+            var fre = XiglParser.CreatePages(resultsXML, context);
+            foreach (var kvp in fre)
             {
                 string pageName = kvp.Key;
                 IPageIndexBuilder page = null; 
@@ -907,21 +907,21 @@ namespace BRINEMEX.Factory.Wigl
                         }
                     }
                     #endregion
-                    var tempkiddo=TocFactory.CopyToLive(
+                    var newChild=TocFactory.CopyToLive(
                                                 item,
                                                 null,
                                                 true,
                                                 newexpressions);
                     
                     // Layout children with no count default to one occurrence.
-                    if(tempkiddo.Type==TocType.Layout){
-                        if(tempkiddo.MaxOccurs==null){
-                            tempkiddo.MaxOccurs=1;
+                    if(newChild.Type==TocType.Layout){
+                        if(newChild.MaxOccurs==null){
+                            newChild.MaxOccurs=1;
                         }
                     }
 
-                    ((parent as ITocLive)).AddChild(tempkiddo);
-                    temptoc=tempkiddo;
+                    ((parent as ITocLive)).AddChild(newChild);
+                    temptoc=newChild;
                 }
                 if(item.Children.Any()){
                     // Nested children are passed a count of 1, which no page list can fall below.
@@ -955,49 +955,49 @@ namespace BRINEMEX.Factory.Wigl
                     if(!item.Expressions.Any(q=>q.GetPart is IExpressionMethod && 
                         ((q.GetPart as IExpressionMethod).GetParameters.First() as IExpressionObject).GetProperty==ExpressionProperty.Append))
                     {
-                        var diabled=IDT.PrintPath(indextoc.AppendValue);
+                        var appendPath=IDT.PrintPath(indextoc.AppendValue);
                         // When the path ends in a value part, that segment is cut off and replaced
                         // with ".<value>.Append".
                         if(indextoc.AppendValue.GetPath.Last().Type==IdentifierType.Value)
                         {
-                            diabled=diabled.Substring(0,diabled.TrimEnd(';').LastIndexOf(';'));
-                            diabled+="."+IDT.Print(indextoc.AppendValue.GetPath.Last())+"."+ExpressionProperty.Append.ToString();
+                            appendPath=appendPath.Substring(0,appendPath.TrimEnd(';').LastIndexOf(';'));
+                            appendPath+="."+IDT.Print(indextoc.AppendValue.GetPath.Last())+"."+ExpressionProperty.Append.ToString();
                         }
 
                         // EndOfGate items prefix a fixed path to the expression.
                         if(item.Type==TocType.EndOfGate)
-                            diabled="#G35:K12002:E1;"+diabled;
+                            appendPath="#G35:K12002:E1;"+appendPath;
                         newexpressions.Add(
                                                 ExpressionFactory.CreateExpression(
                                                     null,
-                                                    "SET(@.Value, " + diabled +")",
+                                                    "SET(@.Value, " + appendPath +")",
                                                     true));
                     }
                 }
 
-                var ttemp=list.FirstOrDefault(q=>IDT.Compare(q.ID,item.ID));
+                var liveItem=list.FirstOrDefault(q=>IDT.Compare(q.ID,item.ID));
 
-                if(ttemp==null){
-                    ttemp=TocFactory.CopyToLive(item,null,false,newexpressions);
-                    list.Add(ttemp);
+                if(liveItem==null){
+                    liveItem=TocFactory.CopyToLive(item,null,false,newexpressions);
+                    list.Add(liveItem);
                 }
 
                 // Questions never carry a max occurs.
                 if(item.Type==TocType.Question){
-                    ttemp.MaxOccurs=null;
+                    liveItem.MaxOccurs=null;
                 }
                 
                 if(item.Children.Any()){
                     foreach(var child in InterpretToc(tocIndex,pageIndex,item.Children)){
                         string tempchildkey=IDT.PrintVal(child.ID);
 
-                        var childfind = ttemp.Children.FirstOrDefault(q=>IDT.Compare(q.ID,child.ID)) as ITocLive;
+                        var childfind = liveItem.Children.FirstOrDefault(q=>IDT.Compare(q.ID,child.ID)) as ITocLive;
                         var childindex = tocIndex[tempchildkey];
 
                         // A child already present under the merged item is not added again, so the
                         // first copy wins.
                         if(childfind==null){
-                            ttemp.AddChild(child);
+                            liveItem.AddChild(child);
                         }
                     }
                 }
