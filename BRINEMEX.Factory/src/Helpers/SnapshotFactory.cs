@@ -17,8 +17,7 @@ namespace BRINEMEX.Factory.Helpers
         {
             // With no source event, the snapshot gets a fresh ID and the current UTC time.
             var eventId = Guid.NewGuid();
-            var snap = new SnapshotData(eventId, DateTime.UtcNow, strm);
-            return snap;
+            return new SnapshotData(eventId, DateTime.UtcNow, strm);
         }
 
 
@@ -27,8 +26,7 @@ namespace BRINEMEX.Factory.Helpers
             if (eventData == null)
                 return CreateNew(strm);
 
-            var snap = new SnapshotData(eventData.EventID, eventData.DateStamp, strm);
-            return snap;
+            return new SnapshotData(eventData.EventID, eventData.DateStamp, strm);
         }
 
         public static ISnapshotData CreateFromEvent(IEventData eventData, IReturnData data, TaxTypeEnum type)
@@ -39,8 +37,7 @@ namespace BRINEMEX.Factory.Helpers
             if (eventData == null)
                 return CreateNew(ss);
 
-            var snap = new SnapshotData(eventData.EventID, eventData.DateStamp, ss);
-            return snap;
+            return new SnapshotData(eventData.EventID, eventData.DateStamp, ss);
         }
     }
 }

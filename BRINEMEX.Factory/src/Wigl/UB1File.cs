@@ -26,15 +26,11 @@ namespace BRINEMEX.Factory.Wigl
             this.Header = this.ReadStructure<FormWiglDBFileHdr_t>();
 
             // read all index into memory
-            int curIdxSize = Marshal.SizeOf(typeof(FormWiglPageIndex_t));
-
             // CountIdx records are read back to back starting at OffsetIdx, each
             // Marshal.SizeOf(FormWiglPageIndex_t) bytes long.
-            var files = Header.CountIdx;
-
             this.Position = this.Header.OffsetIdx;
 
-            for (var i = 0; i < files; ++i)
+            for (var i = 0; i < this.Header.CountIdx; ++i)
             {
                 var idx = this.ReadStructure<FormWiglPageIndex_t>();
 
@@ -108,9 +104,7 @@ namespace BRINEMEX.Factory.Wigl
                 {
                     this.Seek(offset, SeekOrigin.Begin);
 
-                    var temp = this.ReadString(len);
-
-                    yield return new KeyValuePair<string, string>(k.Key, temp);
+                    yield return new KeyValuePair<string, string>(k.Key, this.ReadString(len));
                 }
             }
         }
@@ -195,8 +189,7 @@ namespace BRINEMEX.Factory.Wigl
         {
             // Page text is decoded as code page 1252; on .NET Core this code page needs an
             // encoding provider registered first.
-            var eul = Encoding.GetEncoding(1252);
-            return eul.GetString(this.ReadBytes(numBytes));
+            return Encoding.GetEncoding(1252).GetString(this.ReadBytes(numBytes));
         }
 
         internal static TStruct MarshalTheBytes<TStruct>(byte[] bytes)

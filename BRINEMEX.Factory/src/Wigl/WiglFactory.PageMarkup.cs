@@ -27,8 +27,6 @@ namespace BRINEMEX.Factory.Wigl
         /// </summary>
         private ILayoutSection AppendDataItems(LanguageEnum lang, string sWigl, IPageIndexBuilder build)
         {
-            var rgxKey = new Regex("~E.*?[^~E]", RegexOptions.Compiled);
-
             short? lastOccurs = null;
             short? lastStructureOccurs = null;
 
@@ -983,9 +981,8 @@ namespace BRINEMEX.Factory.Wigl
 
                     foreach (BuildInput bi in layout.Fieldset.Inputs.Where(q=>q is BuildInput)){
                         if(bi.ID!=null){
-                            var bival=bi.ID;
                             // Inputs with IDs above 100 are never required.
-                            if(bival>100){
+                            if(bi.ID>100){
                                 bi.Required=false;
                             }
                         }
@@ -1001,8 +998,7 @@ namespace BRINEMEX.Factory.Wigl
                     // Outside pairs, inputs with no value type are not stored in the structure.
                     if(bi.ValueType!=ValType.None){
                         if(bi.ID!=null){
-                            var bival=bi.ID;
-                            if(bival>100){
+                            if(bi.ID>100){
                                 bi.Required=false;
                             }
                         }
@@ -1017,9 +1013,8 @@ namespace BRINEMEX.Factory.Wigl
 
             // Unwrapped fields add an Instance input: ID 1 for keyword 10003, otherwise 2.
             if(!structure.IsNull && layout.Unwrapped){
-                byte insideorout=IDT.MatchesCondition(kwid,10003)? (byte)1:(byte)2;
                 var tinput=new BuildInput();
-                tinput.ID=insideorout;
+                tinput.ID=IDT.MatchesCondition(kwid,10003)? (byte)1:(byte)2;
                 tinput.SetInputType(InputType.Instance);
                 structure.AddValue(tinput);
             }

@@ -170,7 +170,6 @@ namespace BRINEMEX.Factory.Wigl
             int applicantvarities = 0;
             foreach (var p in Enum.GetValues(typeof(ApplicantType)))
             {
-                ApplicantType access = (ApplicantType)p;
                 ++applicantvarities;
             }
 
@@ -200,7 +199,7 @@ namespace BRINEMEX.Factory.Wigl
 
             // The variable index is passed as built, without a read-only wrapper like the page and
             // toc indexes get.
-            var WGReturn = new LibraryStore(taxType, taxYear,
+            return new LibraryStore(taxType, taxYear,
                 GlobalFactory.ReadOnlyGlobals(globalDict),
                 TocFactory.ReadonlyCollection(newToc),
                 StructureFactory.ReadonlyCollection(newStructure),
@@ -212,7 +211,6 @@ namespace BRINEMEX.Factory.Wigl
             {
                 KeywordDictionary = context.VR
             };
-            return WGReturn;
         }
 
         /// <summary>
@@ -288,7 +286,6 @@ namespace BRINEMEX.Factory.Wigl
             string wiglpagename;
             IPageIndexBuilder page;
             ILayoutSection layout;
-            IPageIndexBuilder setterpage;
 
             using (var english = new UB1File(xGetXml.MapPath (xGetXml.MapXmlPath (
                                                                 this.taxType,
@@ -308,7 +305,7 @@ namespace BRINEMEX.Factory.Wigl
                     {
                         // Reuses an existing builder so that data from both languages, and pages
                         // seen twice, merge into one entry.
-                        page = this.indexPageBuilder.ContainsKey (wiglpagename) ? this.indexPageBuilder [wiglpagename] : (setterpage = new PageIndexBuilder());
+                        page = this.indexPageBuilder.ContainsKey (wiglpagename) ? this.indexPageBuilder [wiglpagename] : new PageIndexBuilder();
 
                         // The base page of a varying page is tagged RestOfCanada. Its Quebec
                         // counterpart is stored under the name plus "-QC".
@@ -328,7 +325,7 @@ namespace BRINEMEX.Factory.Wigl
                         if(page.QuebecVaries){
                             string name= wiglpagename+"-QC";
                             //pageindex
-                            IPageIndexBuilder qcpage = this.indexPageBuilder.ContainsKey (name) ? this.indexPageBuilder [name] : (setterpage = new PageIndexBuilder());
+                            IPageIndexBuilder qcpage = this.indexPageBuilder.ContainsKey (name) ? this.indexPageBuilder [name] : new PageIndexBuilder();
                             qcpage.Relevance = TaxJurisdiction.Quebec;
                             // The Quebec markup of the same page is taken from GetPageWigl with
                             // the flag set, and it fills the separate "-QC" builder.
@@ -357,7 +354,7 @@ namespace BRINEMEX.Factory.Wigl
 
                     if (!wiglpagename.StartsWith("RES"))
                     {
-                        page = this.indexPageBuilder.ContainsKey (wiglpagename) ? this.indexPageBuilder [wiglpagename] : (setterpage = new PageIndexBuilder());
+                        page = this.indexPageBuilder.ContainsKey (wiglpagename) ? this.indexPageBuilder [wiglpagename] : new PageIndexBuilder();
 
                         if (french.QuebecVaries (wiglpagename)) {
                             page.Relevance = TaxJurisdiction.RestOfCanada;
@@ -373,7 +370,7 @@ namespace BRINEMEX.Factory.Wigl
                         if(page.QuebecVaries){
                             string name= wiglpagename+"-QC";
                             //pageindex
-                            IPageIndexBuilder qcpage = this.indexPageBuilder.ContainsKey (name) ? this.indexPageBuilder [name] : (setterpage = new PageIndexBuilder());
+                            IPageIndexBuilder qcpage = this.indexPageBuilder.ContainsKey (name) ? this.indexPageBuilder [name] : new PageIndexBuilder();
                             qcpage.Relevance = TaxJurisdiction.Quebec;
                             ILayoutSection qclayout = AppendDataItems (LanguageEnum.French, french.GetPageWigl(wiglpagename,true), qcpage);
 
@@ -802,7 +799,6 @@ namespace BRINEMEX.Factory.Wigl
         /// item's Value.
         /// </summary>
         private void BuildTocGate(IEnumerable<ITocItem> combined,ITocItem parent, int varients, TaxJurisdiction? relevance,ApplicantType parenttype){
-            var temp=parent.Children.Any();
             string strkey = IDT.PrintVal(parent.ID);
             string lowerkey=strkey.ToLower();
             

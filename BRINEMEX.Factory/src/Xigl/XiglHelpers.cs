@@ -213,8 +213,7 @@ namespace BRINEMEX.Factory.Xigl
             if (String.Compare("e", input, true) == 0 || String.Compare("en", input, true) == 0)
                 return LanguageEnum.E;
 
-            var en = (LanguageEnum)Enum.Parse(typeof(LanguageEnum), input);
-            return en;
+            return (LanguageEnum)Enum.Parse(typeof(LanguageEnum), input);
         }
 
         #endregion methods

@@ -218,8 +218,7 @@ namespace BRINEMEX.Factory.Source.Internal
             IEnumerable<IExpression> links = DeserializeExpressions(x.Elements(xmlExp));
             var rules = ValidationParser.DeserializeRules(x.Element(xmlRules));
 
-            IStructureItem i = new StructureItem(id, maxOccurs, rel, children, values, links, rules);
-            return i;
+            return new StructureItem(id, maxOccurs, rel, children, values, links, rules);
         }
         /// <summary>
         /// Deserialize a collection of elements into structures
