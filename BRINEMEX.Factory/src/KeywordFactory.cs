@@ -686,7 +686,7 @@ namespace BRINEMEX.Factory
                     }
 
                     //Add extra JTx data - values[].p[kjs 0-49] 
-                    values.AddRange(CopyAltJData(source.Values, ((ITaxDataItem)data).Children.OfType<IAltJData>()));
+                    values.AddRange(CopyAltJData(source.Values, data.Children.OfType<IAltJData>()));
 
                     xdata.Values = values;
                 }

@@ -288,7 +288,7 @@ namespace BRINEMEX.Factory
         {
             // The instance is compared as a nullable integer, so a missing instance is not treated
             // as 0.
-            if (!raw && 0 == (Int32?)update.GetID.Instance)
+            if (!raw && 0 == update.GetID.Instance)
                 return;
 
             if (!IDT.HasPart(update.GetID, PartKey.Key))
@@ -399,7 +399,7 @@ namespace BRINEMEX.Factory
         {
             // Unlike the merge, unknown items are skipped, and SetDirty runs after the children so
             // the whole matched subtree is marked.
-            if (0 == (Int32?)update.GetID.Instance)
+            if (0 == update.GetID.Instance)
                 return;
 
             if (!IDT.HasPart(update.GetID, PartKey.Key))

@@ -20,16 +20,12 @@ namespace DataProvider
    [PartCreationPolicy(CreationPolicy.Shared)]
    public class DataProvider : IDataProvider, IFileController, IDisposable
    {
-      /// <summary>
-      /// Each registered provider is cast to IDisposable, so every provider added here has to
-      /// implement it or disposal throws.
-      /// </summary>
       public void Dispose()
       {
          // clean up
          foreach (var provider in fileHandlers)
          {
-            ((IDisposable)provider.Value).Dispose();
+            provider.Value.Dispose();
          }
       }
 
@@ -95,7 +91,7 @@ namespace DataProvider
             return null;
          }
 
-         return fileHandlers[filing] as IFileProvider;
+         return fileHandlers[filing];
       }
 
       /// <summary>

@@ -241,7 +241,7 @@ namespace BRINEMEX.Factory.Builders
         }
         public void AddValue(ValType valtype, byte id, InputType type, bool enabled, bool visible, object value, IEnumerable<IValidationProperty> validation)
         {
-            var val = this.Pointer.Values.FirstOrDefault(q => q.ID == (byte)id) as IValueLive;
+            var val = this.Pointer.Values.FirstOrDefault(q => q.ID == id) as IValueLive;
             if (val == null)
             {
                 val = StructureFactory.AnyValueParam(valtype, id, type, enabled, visible, value, validation);
@@ -257,7 +257,7 @@ namespace BRINEMEX.Factory.Builders
                     this.Pointer.AddChild(child);
                 }
             }
-            this.value = val as IValueLive;
+            this.value = val;
         }
 
         /// <summary>

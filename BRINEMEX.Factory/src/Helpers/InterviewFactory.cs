@@ -399,7 +399,7 @@ namespace BRINEMEX.Factory.Helpers
                         foreach (var option in definition.EnumSet.EnumSetOptions)
                         {
                             // Options without text fall back to the numeric value as their label.
-                            builder.FieldInput.Options.Add(new EnumOption((UInt32)option.Value, option.Text ?? option.Value.ToString(), null));
+                            builder.FieldInput.Options.Add(new EnumOption(option.Value, option.Text ?? option.Value.ToString(), null));
                         }
                     }
 

@@ -150,7 +150,7 @@ namespace BRINEMEX.Factory.Source
 
 				if (item == null)
 				{
-					BRINEMEX.Utilities.ExceptionReporter.ReportException((int)DebugLevelEnum.parse, new XiglParseException("The resource key could not be resolved: " + key), true);
+					BRINEMEX.Utilities.ExceptionReporter.ReportException(DebugLevelEnum.parse, new XiglParseException("The resource key could not be resolved: " + key), true);
 				}
 
 				// Resolved values are expanded recursively, so a resource may contain further

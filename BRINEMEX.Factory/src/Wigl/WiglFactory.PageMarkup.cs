@@ -957,7 +957,7 @@ namespace BRINEMEX.Factory.Wigl
                 // The first input of keyword 10003 is moved to ID 2. This needs an input with ID
                 // 1.
                 var inputmatch=layout.Fieldset.Inputs.FirstOrDefault(q=>q.ID==1) as BuildInput;
-                ((BuildInput)inputmatch).ID=2;
+                inputmatch.ID=2;
             }
 
             if(isQuestion){

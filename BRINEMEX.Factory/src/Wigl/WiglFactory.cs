@@ -227,20 +227,20 @@ namespace BRINEMEX.Factory.Wigl
             dataRequest.Language = LanguageEnum.Default;
             tocXML = xGetXml.XmlElem (xGetXml.MapXmlPath (
                                                                 dataRequest.TaxType,
-                                                                (int)dataRequest.TaxYear, 
+                                                                dataRequest.TaxYear, 
                                                                 dataRequest.Language,
                                                                 "_toc.xml"),
                                                     true, false, "UTF-8");
             globalXML = xGetXml.XmlElem (xGetXml.MapXmlPath (
                                                                 dataRequest.TaxType,
-                                                                (int)dataRequest.TaxYear, 
+                                                                dataRequest.TaxYear, 
                                                                 dataRequest.Language,
                                                                 "_globals.xml"),
                                                     true, false, "UTF-8");
 
             resultsXML = xGetXml.XmlElem (xGetXml.MapXmlPath (
                                                                 dataRequest.TaxType,
-                                                                (int)dataRequest.TaxYear, 
+                                                                dataRequest.TaxYear, 
                                                                 dataRequest.Language,
                                                                 "_xigl.xml"),
                                                     true, false, "ISO-8859-1");
@@ -289,7 +289,7 @@ namespace BRINEMEX.Factory.Wigl
 
             using (var english = new UB1File(xGetXml.MapPath (xGetXml.MapXmlPath (
                                                                 this.taxType,
-                                                                (int)this.taxYear, 
+                                                                this.taxYear, 
                                                                 LanguageEnum.Default,
                                                                 ub1Name+".dte"))))
             {
@@ -344,7 +344,7 @@ namespace BRINEMEX.Factory.Wigl
             // English layout.
             using (var french = new UB1File(xGetXml.MapPath (xGetXml.MapXmlPath (
                                                                 this.taxType,
-                                                                (int)this.taxYear, 
+                                                                this.taxYear, 
                                                                 LanguageEnum.Default,
                    	                                            ub1Name+".dtf"))))
             {
@@ -685,7 +685,7 @@ namespace BRINEMEX.Factory.Wigl
                                 // null, is passed on as it is.
                                 short? maxOverride = item.MaxOccurs == 1 ? null : item.MaxOccurs;
 
-                                foreach (var added in RecurseApend(new StructureBuilder(ref structure), (IStructureItem)indexPageBuilder[pageName].Data, maxOverride))
+                                foreach (var added in RecurseApend(new StructureBuilder(ref structure), indexPageBuilder[pageName].Data, maxOverride))
                                 {
                                     index.AddIdentifierFor(type, BuildIdentNode(added));
                                 }
@@ -693,7 +693,7 @@ namespace BRINEMEX.Factory.Wigl
                                 // base page.
                                 if (page.QuebecVaries)
                                 {
-                                    foreach (var added in RecurseApend(new StructureBuilder(ref structure), (IStructureItem)indexPageBuilder[page.QuebecVaries ? pageName + "-QC" : pageName].Data, maxOverride))
+                                    foreach (var added in RecurseApend(new StructureBuilder(ref structure), indexPageBuilder[page.QuebecVaries ? pageName + "-QC" : pageName].Data, maxOverride))
                                     {
                                         index.AddIdentifierFor(type, BuildIdentNode(added));
                                     }
@@ -721,7 +721,7 @@ namespace BRINEMEX.Factory.Wigl
                                 // page's first child, only that child is appended, so the same
                                 // level is not nested twice. Otherwise the whole page data is
                                 // appended.
-                                IStructureItem source = !IDT.CompareParts(structure.ID, first.ID) ? (IStructureItem)indexPageBuilder[pageName].Data : first;
+                                IStructureItem source = !IDT.CompareParts(structure.ID, first.ID) ? indexPageBuilder[pageName].Data : first;
 
                                 // The client/spouse gate keyword is opened before every gate
                                 // page's content.
@@ -735,7 +735,7 @@ namespace BRINEMEX.Factory.Wigl
                                 {
                                     string qcName = page.QuebecVaries ? pageName + "-QC" : pageName;
                                     var qcfirst = indexPageBuilder[qcName].Data.Children.FirstOrDefault();
-                                    IStructureItem qcsource = !IDT.CompareParts(structure.ID, qcfirst.ID) ? (IStructureItem)indexPageBuilder[qcName].Data : qcfirst;
+                                    IStructureItem qcsource = !IDT.CompareParts(structure.ID, qcfirst.ID) ? indexPageBuilder[qcName].Data : qcfirst;
                                     foreach (var added in RecurseApend(new StructureBuilder(ref structure), qcsource, noOverride))
                                     {
                                         index.AddIdentifierFor(type, BuildIdentNode(added));

@@ -179,7 +179,7 @@ namespace BRINEMEX.Factory.Source.Internal
             foreach (var id in identifiers)
             {
                 var i = new XElement(xmlIdentifier,
-                    new XAttribute(attIdentifier, IDT.Print((Identifier)id)),
+                    new XAttribute(attIdentifier, IDT.Print(id)),
                     new XAttribute(attRelInclude, RelevanceBuilder.SerializeIncludes(id.GetRelevance)),
                     new XAttribute(attRelExclude, RelevanceBuilder.SerializeExcludes(id.GetRelevance)));
 

@@ -102,7 +102,7 @@ namespace BRINEMEX.Factory.Source.Vrgl
         {
             ILibraryStore library = null;
 
-            var keys = KeywordDictionaryFactory.LoadAll(this) as IGlobalKeywordDictionary;
+            var keys = KeywordDictionaryFactory.LoadAll(this);
             if (keys != null)
             {
                 // The keyword dictionary is set before the folders are read, because the parsers
@@ -295,7 +295,7 @@ namespace BRINEMEX.Factory.Source.Vrgl
                                 if (language is LanguageEnum && (LanguageEnum)language != LanguageEnum.None)
                                 {
                                     context.Language = (LanguageEnum)language;
-                                    var layout = XiglParser.CreatePage(xml.Root, context) as ILayoutSection;
+                                    var layout = XiglParser.CreatePage(xml.Root, context);
                                     allLayout.Add((LanguageEnum)language, layout);
                                 }
                             }
@@ -586,7 +586,7 @@ namespace BRINEMEX.Factory.Source.Vrgl
                 lastGroup = groupID;
             }
 
-            return ((IStructureItem)dissect).Children;
+            return dissect.Children;
         }
 
         /// <summary>
@@ -789,7 +789,7 @@ namespace BRINEMEX.Factory.Source.Vrgl
                 var reference = this.referenceStructure.Children.FirstOrDefault(q => q.ID.CompareIdentPart(PartKey.Field, kw.KeywordID));
                 if (kw.IsSubGroupBranch)
                 {
-                    AppendGroup(dictionary, GetGroupedDefinitions(dictionary, ((IGroupDefinition)kw.SubGroup).GroupID), sBuild, reference);
+                    AppendGroup(dictionary, GetGroupedDefinitions(dictionary, kw.SubGroup.GroupID), sBuild, reference);
                 }
                 else
                 {
@@ -1401,8 +1401,7 @@ namespace BRINEMEX.Factory.Source.Vrgl
                         foreach (var value in definition.EnumSet.EnumSetOptions)
                         {
                             // Option text falls back to the numeric value when the text is null.
-                            // The value is cast to uint, so negative values wrap around.
-                            input.Options.Add(new EnumOption((uint)value.Value, value.Text ?? value.Value.ToString()));
+                            input.Options.Add(new EnumOption(value.Value, value.Text ?? value.Value.ToString()));
                         }
                     }
                 }
@@ -1508,7 +1507,7 @@ namespace BRINEMEX.Factory.Source.Vrgl
             int id = 0;
             if (definition.IsSubGroupBranch)
             {
-                id = ((IGroupDefinition)definition.SubGroup).GroupID;
+                id = definition.SubGroup.GroupID;
             }
             else if (definition.Group != null)
             {

@@ -36,7 +36,7 @@ namespace BRINEMEX.Factory.Source.Vrgl
 			this.IsGroupHeader = definition.Group != null && definition.Group.GroupHeader != null && definition.Group.GroupHeader.KeywordID == definition.KeywordID;
 			this.IsSubGroupBranch = definition.IsSubGroupBranch;
 			this.MaxChars = definition.MaxChars;
-			_MaxOccurs = ((IKeywordDictionaryItem)definition).MaxOccurs;
+			_MaxOccurs = definition.MaxOccurs;
 
 			CreateField(taxContext, 1, this.TypeField1);
 			CreateField(taxContext, 2, this.TypeField2);
