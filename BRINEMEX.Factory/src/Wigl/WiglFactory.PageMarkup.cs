@@ -594,7 +594,7 @@ namespace BRINEMEX.Factory.Wigl
                             // Values above 65535 are divided by ten once to fit UInt16, e.g.
                             // 123450 gives 12345. Values above 655359 still overflow and Convert
                             // throws.
-                            if(inval>65535){//this is a bad fix, but oh well.
+                            if(inval>UInt16.MaxValue){//this is a bad fix, but oh well.
                                 inval/=10;
                             }
 
@@ -771,22 +771,22 @@ namespace BRINEMEX.Factory.Wigl
                                     {
                                         // Clamped to the Int32 range before casting, so large
                                         // limits do not overflow.
-                                        if(min > 2147483647){
-                                            min=2147483647;
+                                        if(min > Int32.MaxValue){
+                                            min=Int32.MaxValue;
                                         }
-                                        else if (min<-2147483648){
-                                            min=-2147483648;
+                                        else if (min<Int32.MinValue){
+                                            min=Int32.MinValue;
                                         }
                                         else{
                                             min=Convert.ToInt32(min);
                                         }
                                         layout.FieldInput.Min=(int)min;
 
-                                        if(max > 2147483647){
-                                            max=2147483647;
+                                        if(max > Int32.MaxValue){
+                                            max=Int32.MaxValue;
                                         }
-                                        else if (max<-2147483648){
-                                            max=-2147483648;
+                                        else if (max<Int32.MinValue){
+                                            max=Int32.MinValue;
                                         }
                                         else{
                                             max=Convert.ToInt32(max);

@@ -1544,7 +1544,7 @@ namespace BRINEMEX.Factory.Source.Vrgl
         private static short? GetMaxOccurs(IKeywordDefinition definition)
         {
             short? value = null;
-            if (definition != null && definition.MaxOccurs < 32767 && definition.MaxOccurs > 1)
+            if (definition != null && definition.MaxOccurs < Int16.MaxValue && definition.MaxOccurs > 1)
             {
                 value = (Int16)definition.MaxOccurs;
             }
