@@ -170,7 +170,6 @@ namespace BRINEMEX.Factory.Wigl
             int applicantvarities = 0;
             foreach (var p in Enum.GetValues(typeof(ApplicantType)))
             {
-                ApplicantType access = (ApplicantType)p;
                 ++applicantvarities;
             }
 
@@ -200,7 +199,7 @@ namespace BRINEMEX.Factory.Wigl
 
             // The variable index is passed as built, without a read-only wrapper like the page and
             // toc indexes get.
-            var WGReturn = new LibraryStore(taxType, taxYear,
+            return new LibraryStore(taxType, taxYear,
                 GlobalFactory.ReadOnlyGlobals(globalDict),
                 TocFactory.ReadonlyCollection(newToc),
                 StructureFactory.ReadonlyCollection(newStructure),
@@ -212,7 +211,6 @@ namespace BRINEMEX.Factory.Wigl
             {
                 KeywordDictionary = context.VR
             };
-            return WGReturn;
         }
 
         /// <summary>
@@ -229,20 +227,20 @@ namespace BRINEMEX.Factory.Wigl
             dataRequest.Language = LanguageEnum.Default;
             tocXML = xGetXml.XmlElem (xGetXml.MapXmlPath (
                                                                 dataRequest.TaxType,
-                                                                (int)dataRequest.TaxYear, 
+                                                                dataRequest.TaxYear, 
                                                                 dataRequest.Language,
                                                                 "_toc.xml"),
                                                     true, false, "UTF-8");
             globalXML = xGetXml.XmlElem (xGetXml.MapXmlPath (
                                                                 dataRequest.TaxType,
-                                                                (int)dataRequest.TaxYear, 
+                                                                dataRequest.TaxYear, 
                                                                 dataRequest.Language,
                                                                 "_globals.xml"),
                                                     true, false, "UTF-8");
 
             resultsXML = xGetXml.XmlElem (xGetXml.MapXmlPath (
                                                                 dataRequest.TaxType,
-                                                                (int)dataRequest.TaxYear, 
+                                                                dataRequest.TaxYear, 
                                                                 dataRequest.Language,
                                                                 "_xigl.xml"),
                                                     true, false, "ISO-8859-1");
@@ -288,11 +286,10 @@ namespace BRINEMEX.Factory.Wigl
             string wiglpagename;
             IPageIndexBuilder page;
             ILayoutSection layout;
-            IPageIndexBuilder setterpage;
 
             using (var english = new UB1File(xGetXml.MapPath (xGetXml.MapXmlPath (
                                                                 this.taxType,
-                                                                (int)this.taxYear, 
+                                                                this.taxYear, 
                                                                 LanguageEnum.Default,
                                                                 ub1Name+".dte"))))
             {
@@ -308,7 +305,7 @@ namespace BRINEMEX.Factory.Wigl
                     {
                         // Reuses an existing builder so that data from both languages, and pages
                         // seen twice, merge into one entry.
-                        page = this.indexPageBuilder.ContainsKey (wiglpagename) ? this.indexPageBuilder [wiglpagename] : (setterpage = new PageIndexBuilder());
+                        page = this.indexPageBuilder.ContainsKey (wiglpagename) ? this.indexPageBuilder [wiglpagename] : new PageIndexBuilder();
 
                         // The base page of a varying page is tagged RestOfCanada. Its Quebec
                         // counterpart is stored under the name plus "-QC".
@@ -328,7 +325,7 @@ namespace BRINEMEX.Factory.Wigl
                         if(page.QuebecVaries){
                             string name= wiglpagename+"-QC";
                             //pageindex
-                            IPageIndexBuilder qcpage = this.indexPageBuilder.ContainsKey (name) ? this.indexPageBuilder [name] : (setterpage = new PageIndexBuilder());
+                            IPageIndexBuilder qcpage = this.indexPageBuilder.ContainsKey (name) ? this.indexPageBuilder [name] : new PageIndexBuilder();
                             qcpage.Relevance = TaxJurisdiction.Quebec;
                             // The Quebec markup of the same page is taken from GetPageWigl with
                             // the flag set, and it fills the separate "-QC" builder.
@@ -347,7 +344,7 @@ namespace BRINEMEX.Factory.Wigl
             // English layout.
             using (var french = new UB1File(xGetXml.MapPath (xGetXml.MapXmlPath (
                                                                 this.taxType,
-                                                                (int)this.taxYear, 
+                                                                this.taxYear, 
                                                                 LanguageEnum.Default,
                    	                                            ub1Name+".dtf"))))
             {
@@ -357,7 +354,7 @@ namespace BRINEMEX.Factory.Wigl
 
                     if (!wiglpagename.StartsWith("RES"))
                     {
-                        page = this.indexPageBuilder.ContainsKey (wiglpagename) ? this.indexPageBuilder [wiglpagename] : (setterpage = new PageIndexBuilder());
+                        page = this.indexPageBuilder.ContainsKey (wiglpagename) ? this.indexPageBuilder [wiglpagename] : new PageIndexBuilder();
 
                         if (french.QuebecVaries (wiglpagename)) {
                             page.Relevance = TaxJurisdiction.RestOfCanada;
@@ -373,7 +370,7 @@ namespace BRINEMEX.Factory.Wigl
                         if(page.QuebecVaries){
                             string name= wiglpagename+"-QC";
                             //pageindex
-                            IPageIndexBuilder qcpage = this.indexPageBuilder.ContainsKey (name) ? this.indexPageBuilder [name] : (setterpage = new PageIndexBuilder());
+                            IPageIndexBuilder qcpage = this.indexPageBuilder.ContainsKey (name) ? this.indexPageBuilder [name] : new PageIndexBuilder();
                             qcpage.Relevance = TaxJurisdiction.Quebec;
                             ILayoutSection qclayout = AppendDataItems (LanguageEnum.French, french.GetPageWigl(wiglpagename,true), qcpage);
 
@@ -413,8 +410,8 @@ namespace BRINEMEX.Factory.Wigl
             }
 
             context.Language=BRINEMEX.Infrastructure.Enums.LanguageEnum.French;
-            var del = XiglParser.CreatePages(resultsXML, context);
-            foreach (var kvp in del)
+            var fre = XiglParser.CreatePages(resultsXML, context);
+            foreach (var kvp in fre)
             {
                 string pageName = kvp.Key;
                 IPageIndexBuilder page = null; 
@@ -688,7 +685,7 @@ namespace BRINEMEX.Factory.Wigl
                                 // null, is passed on as it is.
                                 short? maxOverride = item.MaxOccurs == 1 ? null : item.MaxOccurs;
 
-                                foreach (var added in RecurseApend(new StructureBuilder(ref structure), (IStructureItem)indexPageBuilder[pageName].Data, maxOverride))
+                                foreach (var added in RecurseApend(new StructureBuilder(ref structure), indexPageBuilder[pageName].Data, maxOverride))
                                 {
                                     index.AddIdentifierFor(type, BuildIdentNode(added));
                                 }
@@ -696,7 +693,7 @@ namespace BRINEMEX.Factory.Wigl
                                 // base page.
                                 if (page.QuebecVaries)
                                 {
-                                    foreach (var added in RecurseApend(new StructureBuilder(ref structure), (IStructureItem)indexPageBuilder[page.QuebecVaries ? pageName + "-QC" : pageName].Data, maxOverride))
+                                    foreach (var added in RecurseApend(new StructureBuilder(ref structure), indexPageBuilder[page.QuebecVaries ? pageName + "-QC" : pageName].Data, maxOverride))
                                     {
                                         index.AddIdentifierFor(type, BuildIdentNode(added));
                                     }
@@ -724,7 +721,7 @@ namespace BRINEMEX.Factory.Wigl
                                 // page's first child, only that child is appended, so the same
                                 // level is not nested twice. Otherwise the whole page data is
                                 // appended.
-                                IStructureItem source = !IDT.CompareParts(structure.ID, first.ID) ? (IStructureItem)indexPageBuilder[pageName].Data : first;
+                                IStructureItem source = !IDT.CompareParts(structure.ID, first.ID) ? indexPageBuilder[pageName].Data : first;
 
                                 // The client/spouse gate keyword is opened before every gate
                                 // page's content.
@@ -738,7 +735,7 @@ namespace BRINEMEX.Factory.Wigl
                                 {
                                     string qcName = page.QuebecVaries ? pageName + "-QC" : pageName;
                                     var qcfirst = indexPageBuilder[qcName].Data.Children.FirstOrDefault();
-                                    IStructureItem qcsource = !IDT.CompareParts(structure.ID, qcfirst.ID) ? (IStructureItem)indexPageBuilder[qcName].Data : qcfirst;
+                                    IStructureItem qcsource = !IDT.CompareParts(structure.ID, qcfirst.ID) ? indexPageBuilder[qcName].Data : qcfirst;
                                     foreach (var added in RecurseApend(new StructureBuilder(ref structure), qcsource, noOverride))
                                     {
                                         index.AddIdentifierFor(type, BuildIdentNode(added));
@@ -802,7 +799,6 @@ namespace BRINEMEX.Factory.Wigl
         /// item's Value.
         /// </summary>
         private void BuildTocGate(IEnumerable<ITocItem> combined,ITocItem parent, int varients, TaxJurisdiction? relevance,ApplicantType parenttype){
-            var temp=parent.Children.Any();
             string strkey = IDT.PrintVal(parent.ID);
             string lowerkey=strkey.ToLower();
             
@@ -907,21 +903,21 @@ namespace BRINEMEX.Factory.Wigl
                         }
                     }
                     #endregion
-                    var tempkiddo=TocFactory.CopyToLive(
+                    var newChild=TocFactory.CopyToLive(
                                                 item,
                                                 null,
                                                 true,
                                                 newexpressions);
                     
                     // Layout children with no count default to one occurrence.
-                    if(tempkiddo.Type==TocType.Layout){
-                        if(tempkiddo.MaxOccurs==null){
-                            tempkiddo.MaxOccurs=1;
+                    if(newChild.Type==TocType.Layout){
+                        if(newChild.MaxOccurs==null){
+                            newChild.MaxOccurs=1;
                         }
                     }
 
-                    ((parent as ITocLive)).AddChild(tempkiddo);
-                    temptoc=tempkiddo;
+                    ((parent as ITocLive)).AddChild(newChild);
+                    temptoc=newChild;
                 }
                 if(item.Children.Any()){
                     // Nested children are passed a count of 1, which no page list can fall below.
@@ -955,49 +951,49 @@ namespace BRINEMEX.Factory.Wigl
                     if(!item.Expressions.Any(q=>q.GetPart is IExpressionMethod && 
                         ((q.GetPart as IExpressionMethod).GetParameters.First() as IExpressionObject).GetProperty==ExpressionProperty.Append))
                     {
-                        var diabled=IDT.PrintPath(indextoc.AppendValue);
+                        var appendPath=IDT.PrintPath(indextoc.AppendValue);
                         // When the path ends in a value part, that segment is cut off and replaced
                         // with ".<value>.Append".
                         if(indextoc.AppendValue.GetPath.Last().Type==IdentifierType.Value)
                         {
-                            diabled=diabled.Substring(0,diabled.TrimEnd(';').LastIndexOf(';'));
-                            diabled+="."+IDT.Print(indextoc.AppendValue.GetPath.Last())+"."+ExpressionProperty.Append.ToString();
+                            appendPath=appendPath.Substring(0,appendPath.TrimEnd(';').LastIndexOf(';'));
+                            appendPath+="."+IDT.Print(indextoc.AppendValue.GetPath.Last())+"."+ExpressionProperty.Append.ToString();
                         }
 
                         // EndOfGate items prefix a fixed path to the expression.
                         if(item.Type==TocType.EndOfGate)
-                            diabled="#G35:K12002:E1;"+diabled;
+                            appendPath="#G35:K12002:E1;"+appendPath;
                         newexpressions.Add(
                                                 ExpressionFactory.CreateExpression(
                                                     null,
-                                                    "SET(@.Value, " + diabled +")",
+                                                    "SET(@.Value, " + appendPath +")",
                                                     true));
                     }
                 }
 
-                var ttemp=list.FirstOrDefault(q=>IDT.Compare(q.ID,item.ID));
+                var liveItem=list.FirstOrDefault(q=>IDT.Compare(q.ID,item.ID));
 
-                if(ttemp==null){
-                    ttemp=TocFactory.CopyToLive(item,null,false,newexpressions);
-                    list.Add(ttemp);
+                if(liveItem==null){
+                    liveItem=TocFactory.CopyToLive(item,null,false,newexpressions);
+                    list.Add(liveItem);
                 }
 
                 // Questions never carry a max occurs.
                 if(item.Type==TocType.Question){
-                    ttemp.MaxOccurs=null;
+                    liveItem.MaxOccurs=null;
                 }
                 
                 if(item.Children.Any()){
                     foreach(var child in InterpretToc(tocIndex,pageIndex,item.Children)){
                         string tempchildkey=IDT.PrintVal(child.ID);
 
-                        var childfind = ttemp.Children.FirstOrDefault(q=>IDT.Compare(q.ID,child.ID)) as ITocLive;
+                        var childfind = liveItem.Children.FirstOrDefault(q=>IDT.Compare(q.ID,child.ID)) as ITocLive;
                         var childindex = tocIndex[tempchildkey];
 
                         // A child already present under the merged item is not added again, so the
                         // first copy wins.
                         if(childfind==null){
-                            ttemp.AddChild(child);
+                            liveItem.AddChild(child);
                         }
                     }
                 }

@@ -27,8 +27,6 @@ namespace BRINEMEX.Factory.Wigl
         /// </summary>
         private ILayoutSection AppendDataItems(LanguageEnum lang, string sWigl, IPageIndexBuilder build)
         {
-            var rgxKey = new Regex("~E.*?[^~E]", RegexOptions.Compiled);
-
             short? lastOccurs = null;
             short? lastStructureOccurs = null;
 
@@ -596,7 +594,7 @@ namespace BRINEMEX.Factory.Wigl
                             // Values above 65535 are divided by ten once to fit UInt16, e.g.
                             // 123450 gives 12345. Values above 655359 still overflow and Convert
                             // throws.
-                            if(inval>65535){//this is a bad fix, but oh well.
+                            if(inval>UInt16.MaxValue){//this is a bad fix, but oh well.
                                 inval/=10;
                             }
 
@@ -773,22 +771,22 @@ namespace BRINEMEX.Factory.Wigl
                                     {
                                         // Clamped to the Int32 range before casting, so large
                                         // limits do not overflow.
-                                        if(min > 2147483647){
-                                            min=2147483647;
+                                        if(min > Int32.MaxValue){
+                                            min=Int32.MaxValue;
                                         }
-                                        else if (min<-2147483648){
-                                            min=-2147483648;
+                                        else if (min<Int32.MinValue){
+                                            min=Int32.MinValue;
                                         }
                                         else{
                                             min=Convert.ToInt32(min);
                                         }
                                         layout.FieldInput.Min=(int)min;
 
-                                        if(max > 2147483647){
-                                            max=2147483647;
+                                        if(max > Int32.MaxValue){
+                                            max=Int32.MaxValue;
                                         }
-                                        else if (max<-2147483648){
-                                            max=-2147483648;
+                                        else if (max<Int32.MinValue){
+                                            max=Int32.MinValue;
                                         }
                                         else{
                                             max=Convert.ToInt32(max);
@@ -959,7 +957,7 @@ namespace BRINEMEX.Factory.Wigl
                 // The first input of keyword 10003 is moved to ID 2. This needs an input with ID
                 // 1.
                 var inputmatch=layout.Fieldset.Inputs.FirstOrDefault(q=>q.ID==1) as BuildInput;
-                ((BuildInput)inputmatch).ID=2;
+                inputmatch.ID=2;
             }
 
             if(isQuestion){
@@ -972,20 +970,19 @@ namespace BRINEMEX.Factory.Wigl
 
             if(layout.FieldPair>0){
                 if(layout.Fieldset.Inputs.Where(q=>q is BuildInput).Count()>1){
-                    BuildInput bitem=layout.Fieldset.Inputs.FirstOrDefault(q=>    q.ID==1) as BuildInput;
-                    BuildInput bsidea=layout.Fieldset.Inputs.FirstOrDefault(q=>    q.ID==2) as BuildInput;
+                    BuildInput input1=layout.Fieldset.Inputs.FirstOrDefault(q=>    q.ID==1) as BuildInput;
+                    BuildInput input2=layout.Fieldset.Inputs.FirstOrDefault(q=>    q.ID==2) as BuildInput;
 
                     // In a pair, an enum input is moved to slot 2 and the other input to slot 1.
-                    if(bitem!=null && bitem.ValueType==ValType.IntegerEnum){
-                        bitem.ID=2;
-                        bsidea.ID=1;
+                    if(input1!=null && input1.ValueType==ValType.IntegerEnum){
+                        input1.ID=2;
+                        input2.ID=1;
                     }
 
                     foreach (BuildInput bi in layout.Fieldset.Inputs.Where(q=>q is BuildInput)){
                         if(bi.ID!=null){
-                            var bival=bi.ID;
                             // Inputs with IDs above 100 are never required.
-                            if(bival>100){
+                            if(bi.ID>100){
                                 bi.Required=false;
                             }
                         }
@@ -1001,8 +998,7 @@ namespace BRINEMEX.Factory.Wigl
                     // Outside pairs, inputs with no value type are not stored in the structure.
                     if(bi.ValueType!=ValType.None){
                         if(bi.ID!=null){
-                            var bival=bi.ID;
-                            if(bival>100){
+                            if(bi.ID>100){
                                 bi.Required=false;
                             }
                         }
@@ -1017,9 +1013,8 @@ namespace BRINEMEX.Factory.Wigl
 
             // Unwrapped fields add an Instance input: ID 1 for keyword 10003, otherwise 2.
             if(!structure.IsNull && layout.Unwrapped){
-                byte insideorout=IDT.MatchesCondition(kwid,10003)? (byte)1:(byte)2;
                 var tinput=new BuildInput();
-                tinput.ID=insideorout;
+                tinput.ID=IDT.MatchesCondition(kwid,10003)? (byte)1:(byte)2;
                 tinput.SetInputType(InputType.Instance);
                 structure.AddValue(tinput);
             }
