@@ -9,12 +9,12 @@ using Xunit;
 namespace Program.Tests.DTWebViewApp
 {
     /// <summary>
-    /// 010 is built only (WPF does not run under Mono): its compiled pages are read from the built exe.
+    /// DTWebViewApp is built only (WPF does not run under Mono): its compiled pages are read from the built exe.
     /// </summary>
     public class DTWebViewAppTests
     {
         [Fact]
-        public void W1_the_page_StartupUri_names_is_compiled_where_it_looks()
+        public void The_page_StartupUri_names_is_compiled_where_it_looks()
         {
             var app = Path.Combine(Shared.Root, "DTWebViewApp");
             var startup = (string)XDocument.Load(Path.Combine(app, "src", "App.xaml")).Root.Attribute("StartupUri");

@@ -10,11 +10,11 @@ using Xunit;
 
 namespace Program.Tests.FennoLix
 {
-    /// <summary>FennoLix's jobs (shared/JOBS.md F1-F14) through the main window's own objects.</summary>
+    /// <summary>FennoLix's jobs through the main window's own objects.</summary>
     [Collection("FennoLix")]
     public class JobTests
     {
-        [Fact] // F1
+        [Fact]
         public void SecondStartWarnsInTheChosenLanguage()
         {
             // A running FennoLix holds the mutex; the second start warns in its language.
@@ -23,7 +23,7 @@ namespace Program.Tests.FennoLix
             Assert.Contains("déjà ouvert", Ui.Messages.Last());
         }
 
-        [Fact] // F2, F3, with the no-match mistake
+        [Fact] // With the no-match mistake
         public void LogInThenSearchBySinIdAndNameAndLoad()
         {
             MainForm f = Ui.Start();
@@ -45,7 +45,7 @@ namespace Program.Tests.FennoLix
             Assert.Equal(3, f.client.famille.Count);
         }
 
-        [Fact] // F4
+        [Fact]
         public void Table1SumsItsRowsAndEditsLines()
         {
             MainForm f = Ui.Start();
@@ -65,7 +65,7 @@ namespace Program.Tests.FennoLix
             Assert.Null(total.Cells["proc_ca"].Value);
         }
 
-        [Fact] // F4, the last line above Total deleted
+        [Fact] // The last line above Total deleted
         public void Table1DeletesTheLastLineAndSumsTheRest()
         {
             MainForm f = Ui.Start();
@@ -79,7 +79,7 @@ namespace Program.Tests.FennoLix
             Assert.Equal("1,000.00", f.s01.data.Rows[1].Cells["proc_ca"].Value);
         }
 
-        [Fact] // F5
+        [Fact]
         public void Table2SheetsAreAddedRenamedAndDeleted()
         {
             MainForm f = Ui.Start();
@@ -94,7 +94,7 @@ namespace Program.Tests.FennoLix
             Assert.Equal("BCE", f.table_2.Single().lblShare.Text);
         }
 
-        [Fact] // F6
+        [Fact]
         public void Table3AddsBillsAndNotesAndWorksOutInterest()
         {
             MainForm f = Ui.Start();
@@ -108,7 +108,7 @@ namespace Program.Tests.FennoLix
             Assert.Equal("40.00", f.s03.data.Rows[2].Cells["gains"].Value);
         }
 
-        [Fact] // F7
+        [Fact]
         public void Table4FindsTheBestTwelveMonthsOfTheFamily()
         {
             MainForm f = Ui.WithClient(Ui.DataFolder());
@@ -128,7 +128,7 @@ namespace Program.Tests.FennoLix
             Assert.Equal("50.00", f.s04.lblAmountReportFed.Text);
         }
 
-        [Fact] // F8
+        [Fact]
         public void NewSaveAsAndOpenWithTheSavePrompts()
         {
             MainForm f = Ui.Start();
@@ -151,7 +151,7 @@ namespace Program.Tests.FennoLix
             Assert.Equal("700.00", f.s01.data.Rows[1].Cells["proc_ca"].Value);
         }
 
-        [Fact] // F8, a ledger with a day past 12, an undated sale and a Closing row
+        [Fact] // A ledger with a day past 12, an undated sale and a Closing row
         public void ASavedLedgerOpensAsItWasSaved()
         {
             MainForm f = Ui.Start();
@@ -175,7 +175,7 @@ namespace Program.Tests.FennoLix
             Assert.Equal(saved, Rows());
         }
 
-        [Fact] // F9
+        [Fact]
         public void CarryforwardTakesEachLedgerFromLastYearsFile()
         {
             MainForm f = Ui.Start();
@@ -198,7 +198,7 @@ namespace Program.Tests.FennoLix
             Assert.Equal(string.Empty, f.client.fullpath);
         }
 
-        [Fact] // F10, F11
+        [Fact]
         public void ExcelSaveAsIsReadBackByExcelImport()
         {
             MainForm f = Ui.Start();
@@ -224,7 +224,7 @@ namespace Program.Tests.FennoLix
             finally { foreach (string made in books) File.Delete(made); }
         }
 
-        [Fact] // F10, Tables 4 and 3 saved to Excel
+        [Fact] // Tables 4 and 3 saved to Excel
         public void ExcelSaveAsWritesTheDatesAndMemberAsEntered()
         {
             MainForm f = Ui.WithClient(Ui.DataFolder());
@@ -241,7 +241,7 @@ namespace Program.Tests.FennoLix
             Assert.Equal(new DateTime(2025, 6, 15), t3.Cells[3, 2].Value);
         }
 
-        [Fact] // F11, Table 3 imported from Excel
+        [Fact] // Table 3 imported from Excel
         public void ExcelImportOfTable3GivesItsDatesAndTotals()
         {
             MainForm f = Ui.Start();
@@ -258,7 +258,7 @@ namespace Program.Tests.FennoLix
             Assert.True(f.fct.infochange);
         }
 
-        [Fact] // F12
+        [Fact]
         public void ExportSendsTheTablesToTheHostWithItsReport()
         {
             string data = Ui.DataFolder();
@@ -278,7 +278,7 @@ namespace Program.Tests.FennoLix
             Assert.Contains("Proceed     : 1,000.00", report);
         }
 
-        [Fact] // F13
+        [Fact]
         public void LanguageShortcutsAndWorkTimer()
         {
             MainForm f = Ui.Start("E");
@@ -299,7 +299,7 @@ namespace Program.Tests.FennoLix
             Assert.Equal("00", f.txtMin.Text);
         }
 
-        [Fact] // F14
+        [Fact]
         public void QuitAsksToSaveAndPreferencesComeBackAtTheNextStart()
         {
             MainForm f = Ui.Start();
