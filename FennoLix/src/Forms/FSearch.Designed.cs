@@ -345,7 +345,7 @@ namespace FennoLix.Forms
             this.progressClients.Increment(1);
             // Value over Maximum as a percentage, cut down to a whole number: 250 of 1000 files
             // shows "25%". Maximum is never 0 here because name search runs only when files exist.
-            this.lProgressClient.Text = ((int)(((double)this.progressClients.Value / (double)this.progressClients.Maximum) * 100)).ToString() + "%";
+            this.lProgressClient.Text = ((int)(((double)this.progressClients.Value / this.progressClients.Maximum) * 100)).ToString() + "%";
             // Refresh repaints at once; the scan runs on the UI thread, so the bar would not
             // redraw until it ended.
             this.progressClients.Refresh();

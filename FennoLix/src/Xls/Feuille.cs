@@ -325,7 +325,7 @@ namespace FennoLix.Xls
                     string format_data = fct.GetNumberFormatValue(s01.data.Columns[i]);
                     // Row 2 holds the header, so its number format per column is compared against
                     // the grid column's expected format; a column index of 1 gives cell "A2".
-                    Microsoft.Office.Interop.Excel.Range r = ((Microsoft.Office.Interop.Excel._Worksheet)ws).Range[Utiles.Getting.CharFromExcelColumn(i + 1).ToString() + 2.ToString()];
+                    Microsoft.Office.Interop.Excel.Range r = ws.Range[Utiles.Getting.CharFromExcelColumn(i + 1).ToString() + 2.ToString()];
                     string format_ws = r.NumberFormat;
 
                     if (format_data != format_ws) { return false; }

@@ -472,7 +472,7 @@ namespace FennoLix.Tableaux.T3
             current_row = e.RowIndex;
             // Menu items are enabled according to the type of the clicked row.
             menu.S03_Enabled(Getting.ConversionType(data.Rows[current_row].Cells["type"]));
-            menu.Show((Control)data, new Point(e.X, e.Y));
+            menu.Show(data, new Point(e.X, e.Y));
         }  // End of Context_Open
 
         private void Context_Click(object sender, EventArgs e)

@@ -458,7 +458,7 @@ namespace FennoLix.Tableaux.T4
                 this.data.Columns[i].SortMode = DataGridViewColumnSortMode.Automatic;
 
                 this.data.Columns[i].HeaderCell.Style.Alignment = DataGridViewContentAlignment.TopCenter;
-                this.data.Columns[i].DefaultCellStyle.Font = new Font("Segoe UI", 8f, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
+                this.data.Columns[i].DefaultCellStyle.Font = new Font("Segoe UI", 8f, FontStyle.Bold, GraphicsUnit.Point, 0);
 
                 // Columns 5 and 6 take the leftover width, and every other column keeps a fixed
                 // width.
@@ -489,8 +489,8 @@ namespace FennoLix.Tableaux.T4
             this.f.Split.Panel2.Controls.Add(this);
 
             this.Location = new Point(0, 10);
-            this.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right));
-            this.Font = new Font("Segoe UI", 9f, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
+            this.Anchor = ((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right;
+            this.Font = new Font("Segoe UI", 9f, FontStyle.Bold, GraphicsUnit.Point, 0);
             // The control fills the host panel, leaving a 10 pixel margin.
             this.Size = new Size(f.Split.Panel2.Size.Width - 10, f.Split.Panel2.Size.Height - 10);
             this.TabIndex = 200;
