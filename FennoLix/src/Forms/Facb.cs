@@ -68,10 +68,8 @@ namespace FennoLix.Forms
             lblEnter.Text = "Share name";
             lblDetail.Text = "";
 
-            int unv2 = (lblEnter.Width + 0) / 2;
-            int unv3 = (lblDetail.Width + 0) / 2;
-            lblEnter.Location = new Point(milieu - unv2, lblEnter.Location.Y);
-            lblDetail.Location = new Point(milieu - unv3, lblDetail.Location.Y);
+            lblEnter.Location = new Point(milieu - lblEnter.Width / 2, lblEnter.Location.Y);
+            lblDetail.Location = new Point(milieu - lblDetail.Width / 2, lblDetail.Location.Y);
             BtnOk.Text = "Add";
             BtnCancel.Text = "Cancel";
 
@@ -91,10 +89,8 @@ namespace FennoLix.Forms
             lblEnter.Text = "Nom de l'action";
             lblDetail.Text = "";
 
-            int unv2 = (lblEnter.Width + 0) / 2;
-            int unv3 = (lblDetail.Width + 0) / 2;
-            lblEnter.Location = new Point(milieu - unv2, lblEnter.Location.Y);
-            lblDetail.Location = new Point(milieu - unv3, lblDetail.Location.Y);
+            lblEnter.Location = new Point(milieu - lblEnter.Width / 2, lblEnter.Location.Y);
+            lblDetail.Location = new Point(milieu - lblDetail.Width / 2, lblDetail.Location.Y);
             BtnOk.Text = "Ajouter";
             BtnCancel.Text = "Annuler";
         }

@@ -233,13 +233,13 @@ namespace FennoLix.Gestion
         private void Menu_Save(object sender, EventArgs e)
         {
             Reset();
-            bool yeah = Save();
+            Save();
         }
 
         private void Menu_Save_As(object sender, EventArgs e)
         {
             Reset();
-            bool yeah = SaveAs();
+            SaveAs();
         }
 
         /// <summary>

@@ -333,8 +333,7 @@ namespace FennoLix.Gestion
                 {
                     foreach (System.Data.DataTable dt in ds.Tables)
                     {
-                        string jpath = dt.TableName;
-                        S02 tmp = new S02(f, jpath);
+                        S02 tmp = new S02(f, dt.TableName);
                         if (isNotReport) { tmp.Populate_From_File(dt); }
                         else { tmp.Populate_From_Report(dt); }
                         f.table_2.Add(tmp);

@@ -173,7 +173,6 @@ namespace FennoLix.Xls
                 Preferences();
 
                 Microsoft.Office.Interop.Excel.Workbook wb = app.Workbooks.Open(path, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-                int totalSheets = wb.Sheets.Count;
                 // Every T2 table and its combo entry are dropped before reading, so each T2 sheet
                 // in the workbook is rebuilt as a new S02 and none is merged with tables already
                 // loaded.
@@ -245,9 +244,8 @@ namespace FennoLix.Xls
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string msg = ex.Message;
                 // Any failure while reading closes Excel; rows already loaded into the application
                 // before the failure stay loaded.
                 app.Quit();
@@ -345,7 +343,6 @@ namespace FennoLix.Xls
                 S03 s03 = new S03(f);
 
                 int columnsUsed = fct.GetColumnsUsed(ws);
-                int count = s03.data.Columns.Count;
             }
 
             return isEqual;

@@ -142,10 +142,9 @@ namespace FennoLix.Tableaux.T1
                 if (z2.FindIndex(x => x.ToLower().Contains("total") || x.ToLower().Contains("sum") || x.ToLower().Contains("som")) != -1) { break; }
                 for (int j = 0; j < z2.Count; j++)
                 {
-                    string t = z2[j];
                     // Cell j takes field j, so an entry must have no more fields than the grid has
                     // columns.
-                    s.data.Rows[i2].Cells[j].Value = t;
+                    s.data.Rows[i2].Cells[j].Value = z2[j];
                 }
             }
 
