@@ -59,14 +59,14 @@ namespace FennoLix.Forms
         {
             this.Text = "Search";
             this.lblDataTitle.Text = "Client list (double click to select)";
-            string[] textArray1 = new string[] { "ID", "Last name", "First name", "SIN" };
-            string[] textArray2 = new string[] { "DT Max client identification number", "Client last name", "Client first name", "Client social insurance number" };
+            string[] headers = new string[] { "ID", "Last name", "First name", "SIN" };
+            string[] tooltips = new string[] { "DT Max client identification number", "Client last name", "Client first name", "Client social insurance number" };
             // The label arrays have four entries, matching the four columns built in
             // InitializeComponent; a new column needs a label in both languages.
             for (int i = 0; i < this.dataClient.Columns.Count; i++)
             {
-                this.dataClient.Columns[i].HeaderText = textArray1[i];
-                this.dataClient.Columns[i].ToolTipText = textArray2[i];
+                this.dataClient.Columns[i].HeaderText = headers[i];
+                this.dataClient.Columns[i].ToolTipText = tooltips[i];
             }
             this.lblResearch.Text = "Search by ID / SIN or Last name";
             this.btnClose.Text = "Close";
@@ -79,12 +79,12 @@ namespace FennoLix.Forms
         {
             this.Text = "Recherche";
             this.lblDataTitle.Text = "Liste des clients (double-cliquer pour sélectionner)";
-            string[] textArray1 = new string[] { "ID", "Nom de famille", "Prénom", "NAS" };
-            string[] textArray2 = new string[] { "Numéro DT Max du client", "Nom du client", "Prénom du client", "Numéro d'assurance social du client" };
+            string[] headers = new string[] { "ID", "Nom de famille", "Prénom", "NAS" };
+            string[] tooltips = new string[] { "Numéro DT Max du client", "Nom du client", "Prénom du client", "Numéro d'assurance social du client" };
             for (int i = 0; i < this.dataClient.Columns.Count; i++)
             {
-                this.dataClient.Columns[i].HeaderText = textArray1[i];
-                this.dataClient.Columns[i].ToolTipText = textArray2[i];
+                this.dataClient.Columns[i].HeaderText = headers[i];
+                this.dataClient.Columns[i].ToolTipText = tooltips[i];
             }
             this.lblResearch.Text = "Recherche par ID, NAS ou Nom de famille";
             this.btnFind.Text = "Rechercher";
@@ -151,17 +151,17 @@ namespace FennoLix.Forms
             string sourceFullPath = this.f.export.GetFamilyFile(this.f.requete.dtmax, id.ToString());
             if (sourceFullPath != string.Empty)
             {
-                string text1 = this.f.export.GetFamilyInfo(this.f.requete.dtmax, sourceFullPath);
-                if (text1 != string.Empty)
+                string familyinfo = this.f.export.GetFamilyInfo(this.f.requete.dtmax, sourceFullPath);
+                if (familyinfo != string.Empty)
                 {
-                    string s = text1.Substring(text1.ToUpper().IndexOf("<CLIENT"));
+                    string s = familyinfo.Substring(familyinfo.ToUpper().IndexOf("<CLIENT"));
                     // The exact id attribute is sought because a family file can hold several
                     // clients; reading tags from the start of the text would pick up another
                     // member's names.
-                    int num1 = s.IndexOf("id=\"" + id.ToString() + "\"");
-                    if (num1 > -1)
+                    int position = s.IndexOf("id=\"" + id.ToString() + "\"");
+                    if (position > -1)
                     {
-                        s = s.Substring(num1);
+                        s = s.Substring(position);
                         string last = Utiles.Getting.StringBetweenTags(s, "<LASTNAME>", "</LASTNAME>");
                         string first = Utiles.Getting.StringBetweenTags(s, "<FIRSTNAME>", "</FIRSTNAME>");
                         string sin = Utiles.Getting.StringBetweenTags(s, "<SIN>", "</SIN>");
@@ -184,15 +184,15 @@ namespace FennoLix.Forms
             {
                 // GetClientID may return several ids joined by commas when one SIN appears in more
                 // than one family; each positive id adds its own row.
-                string[] strArray = id.Split(new char[] { ',' });
-                if (strArray.Length != 0)
+                string[] ids = id.Split(new char[] { ',' });
+                if (ids.Length != 0)
                 {
-                    foreach (string text1 in strArray)
+                    foreach (string item in ids)
                     {
-                        int num1 = Utiles.Getting.IntFromString(text1);
-                        if (num1 > 0)
+                        int clientid = Utiles.Getting.IntFromString(item);
+                        if (clientid > 0)
                         {
-                            this.GetClientById(num1);
+                            this.GetClientById(clientid);
                         }
                     }
                 }
@@ -206,31 +206,31 @@ namespace FennoLix.Forms
         private void GetClientByName(string name, string[] filenames)
         {
             this.OpenProgress(filenames.Count<string>());
-            foreach (string text1 in filenames)
+            foreach (string filename in filenames)
             {
                 // Files whose name contains "dtsum" are skipped but still counted, so
                 // UpdateProgress below still runs for them and the bar reaches its maximum.
-                if (!text1.ToLower().Contains("dtsum"))
+                if (!filename.ToLower().Contains("dtsum"))
                 {
-                    string text2 = string.Empty;
+                    string familyinfo = string.Empty;
                     try
                     {
-                        text2 = this.f.export.GetFamilyInfo(this.f.requete.dtmax, text1);
+                        familyinfo = this.f.export.GetFamilyInfo(this.f.requete.dtmax, filename);
                     }
                     catch (System.Exception)
                     {
                     }
-                    if (text2 != string.Empty)
+                    if (familyinfo != string.Empty)
                     {
                         // IndexOf("<CLIENT") is -1 when the text has no client element, and
                         // Substring(-1) throws; unlike GetClientById this call sits outside the
                         // try, so the exception leaves the name loop.
-                        string text3 = text2.Substring(text2.ToUpper().IndexOf("<CLIENT"));
+                        string clients = familyinfo.Substring(familyinfo.ToUpper().IndexOf("<CLIENT"));
                         string[] separator = new string[] { "<CLIENT" };
                         // Each split piece holds one client's attributes and tags, e.g. "<CLIENT
                         // id=\"12\"><LASTNAME>Roy</LASTNAME>..." becomes "
                         // id=\"12\"><LASTNAME>Roy</LASTNAME>...".
-                        foreach (string s in text3.Split(separator, System.StringSplitOptions.RemoveEmptyEntries))
+                        foreach (string s in clients.Split(separator, System.StringSplitOptions.RemoveEmptyEntries))
                         {
                             try
                             {
@@ -238,8 +238,8 @@ namespace FennoLix.Forms
                                 // startIndex 3 and a bad Substring; the surrounding catch drops
                                 // that fragment and the scan goes on with the next client.
                                 int startIndex = s.IndexOf("id=\"") + 4;
-                                int num2 = s.IndexOf("\"", startIndex);
-                                int id = Utiles.Getting.IntFromString(s.Substring(startIndex, num2 - startIndex).Trim());
+                                int endIndex = s.IndexOf("\"", startIndex);
+                                int id = Utiles.Getting.IntFromString(s.Substring(startIndex, endIndex - startIndex).Trim());
                                 // Prefix match, not case sensitive: searching "ro" matches "Roy"
                                 // and "Rousseau". A matching client is then read again by id so
                                 // every grid row is built one way.
@@ -273,12 +273,12 @@ namespace FennoLix.Forms
             // Rows[0] exists only because AllowUserToAddRows was just set to true, which adds the
             // empty new-row placeholder; cloning it gives a row with the grid's four columns. It
             // is switched back off after the add so the placeholder never shows.
-            DataGridViewRow dataGridViewRow1 = (DataGridViewRow)this.dataClient.Rows[0].Clone();
-            dataGridViewRow1.Cells[0].Value = id.ToString();
-            dataGridViewRow1.Cells[1].Value = Utiles.Cleanup.ReplaceUnicodeChar(last);
-            dataGridViewRow1.Cells[2].Value = Utiles.Cleanup.ReplaceUnicodeChar(first);
-            dataGridViewRow1.Cells[3].Value = sin;
-            this.dataClient.Rows.Add(dataGridViewRow1);
+            DataGridViewRow row = (DataGridViewRow)this.dataClient.Rows[0].Clone();
+            row.Cells[0].Value = id.ToString();
+            row.Cells[1].Value = Utiles.Cleanup.ReplaceUnicodeChar(last);
+            row.Cells[2].Value = Utiles.Cleanup.ReplaceUnicodeChar(first);
+            row.Cells[3].Value = sin;
+            this.dataClient.Rows.Add(row);
             this.dataClient.AllowUserToAddRows = false;
             this.txtResearch.Text = string.Empty;
             this.dataClient.Update();
@@ -391,32 +391,32 @@ namespace FennoLix.Forms
 
         private void Data_Click(object sender, System.EventArgs e)
         {
-            bool flag1 = true;
+            bool proceed = true;
             if (this.dataClient.Rows.Count > 0)
             {
-                string text1 = this.GetInfo(this.dataClient.CurrentRow, 0);
+                string clientid = this.GetInfo(this.dataClient.CurrentRow, 0);
                 // Confirmation is asked only when a different client is already loaded from a
                 // file; Loosing_Data tells the dialog whether dependant rows would be lost.
-                if (((this.f.client.id != string.Empty) && (text1 != this.f.client.id)) && ((this.f.client.fullpath != string.Empty) && (Warnings.Dialogues.Q01_ChangeClientInfo(this.f.pref.program_langue, this.Loosing_Data()) != DialogResult.Yes)))
+                if (((this.f.client.id != string.Empty) && (clientid != this.f.client.id)) && ((this.f.client.fullpath != string.Empty) && (Warnings.Dialogues.Q01_ChangeClientInfo(this.f.pref.program_langue, this.Loosing_Data()) != DialogResult.Yes)))
                 {
-                    flag1 = false;
+                    proceed = false;
                 }
-                if (flag1 == true)
+                if (proceed == true)
                 {
-                    string familyInfo = this.f.export.GetFamilyInfo(this.f.requete.dtmax, this.f.export.GetFamilyFile(this.f.requete.dtmax, text1));
+                    string familyInfo = this.f.export.GetFamilyInfo(this.f.requete.dtmax, this.f.export.GetFamilyFile(this.f.requete.dtmax, clientid));
                     // Double-clicking the client already loaded refreshes it in place; any other
                     // id builds a new client.
-                    if (text1 == this.f.client.id)
+                    if (clientid == this.f.client.id)
                     {
-                        this.f.client.Update_Client(familyInfo, text1);
+                        this.f.client.Update_Client(familyInfo, clientid);
                     }
                     else
                     {
-                        this.f.client.New_Client(this.f, familyInfo, text1);
+                        this.f.client.New_Client(this.f, familyInfo, clientid);
                     }
                     // The family must be loaded before SetClientInformation, which looks the id up
                     // in client.famille.
-                    this.SetClientInformation(text1);
+                    this.SetClientInformation(clientid);
                     this.f.s04.fct.Set_Dependant_From_Family();
                     this.f.s04.Set_Title_Client();
                     this.f.fct.Tables_Changed();
