@@ -108,11 +108,11 @@ namespace FennoLix.Clients
         /// </summary>
         public void GetFamilyMember(string xml)
         {
-            int i2 = xml.IndexOf("<CLIENT");
-            string s2 = xml.Substring(i2).Replace("</CLIENT>", "|");
-            string s3 = s2.Remove(s2.LastIndexOf('|'));
+            int start = xml.IndexOf("<CLIENT");
+            string marked = xml.Substring(start).Replace("</CLIENT>", "|");
+            string members = marked.Remove(marked.LastIndexOf('|'));
             famille = new List<Famille>();
-            foreach (string s in s3.Split('|'))
+            foreach (string s in members.Split('|'))
                 famille.Add(new Famille(s));
         }
 

@@ -125,11 +125,11 @@ namespace FennoLix.Forms
             // The install folder is read from the current user's hive, and null means it is not
             // installed. The executable name is appended directly, so the stored path must already
             // end with a separator.
-            string drwxpath = (string)Registry.GetValue($@"HKEY_CURRENT_USER\Software\Dr Tax\DT Max\Setup", "Program path", null);
-            if (drwxpath != null)
+            string programpath = (string)Registry.GetValue($@"HKEY_CURRENT_USER\Software\Dr Tax\DT Max\Setup", "Program path", null);
+            if (programpath != null)
             {
                 //##### WARNING : REGISTRATION OF SDK MUST BE DONE IN ADMIN MODE #####
-                this.ExecuteCommand(drwxpath + "dtmaxsdk.exe", "/register");
+                this.ExecuteCommand(programpath + "dtmaxsdk.exe", "/register");
                 if (langue == "F")
                 {
                     title = @"Enregistrement du SDK";
@@ -141,7 +141,7 @@ namespace FennoLix.Forms
                     message = @"SDK Registration in progress. Please restart DT Import." + "\n\n";
                 }
             }
-            if (drwxpath == null)
+            if (programpath == null)
             {
                 if (langue == "F")
                 {

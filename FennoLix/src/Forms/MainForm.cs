@@ -485,14 +485,14 @@ namespace FennoLix.Forms
         public void Sheet_2_Addition()
         {
             // An empty name opens the dialog for a new sheet; a name opens it for a rename.
-            Facb fback = new Facb(this, String.Empty);
+            Facb facb = new Facb(this, String.Empty);
 
             //
             // Show testDialog as a modal dialog and determine if DialogResult = OK.
             //
-            if (fback.ShowDialog() == DialogResult.OK)
+            if (facb.ShowDialog() == DialogResult.OK)
             {
-                string nom = fback.txtName.Text.Trim();
+                string nom = facb.txtName.Text.Trim();
                 // Names are compared trimmed; an empty or duplicate name leaves the list
                 // unchanged.
                 if (nom == String.Empty || table_2.Exists(x => x.lblShare.Text.Trim() == nom))
@@ -501,9 +501,9 @@ namespace FennoLix.Forms
                     return;
                 }
 
-                S02 istable2 = new S02(this, nom);
+                S02 sheet = new S02(this, nom);
 
-                table_2.Add(istable2);
+                table_2.Add(sheet);
                 // Sheets are kept sorted by name, so the index must be looked up again after
                 // sorting.
                 table_2 = table_2.OrderBy(x => x.lblShare.Text).ToList();
@@ -541,14 +541,14 @@ namespace FennoLix.Forms
         {
             if (table_2.Count > 0)
             {
-                Facb fback = new Facb(this, sheet.lblShare.Text.Trim());
+                Facb facb = new Facb(this, sheet.lblShare.Text.Trim());
 
                 //
                 // Show testDialog as a modal dialog and determine if DialogResult = OK.
                 //
-                if (fback.ShowDialog() == DialogResult.OK)
+                if (facb.ShowDialog() == DialogResult.OK)
                 {
-                    string nom = fback.txtName.Text.Trim();
+                    string nom = facb.txtName.Text.Trim();
                     if (nom == String.Empty || table_2.Exists(x => x.lblShare.Text.Trim() == nom))
                     {
                         Avertissement.W09_ACBNameExistorEmpty(pref.program_langue, nom);

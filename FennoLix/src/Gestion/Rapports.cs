@@ -20,7 +20,7 @@ namespace FennoLix.Gestion
         /// </summary>
         public void GenerateRapport(MainForm f1)
         {
-            string uneangue = f1.pref.program_langue;
+            string langue = f1.pref.program_langue;
 
             // The header is always written, so the report is never empty when the check further
             // down runs and a file is always produced.
@@ -38,7 +38,7 @@ namespace FennoLix.Gestion
                 string description1 = otherrow1.Cells["description"].Value.ToString();
                 string shares1 = Getting.DoubleFromCell(otherrow1.Cells["shares"]).ToString("N4");
                 // The disposition date is always exported as 31/12, not read from the grid.
-                string location1 = "31/12";
+                string date1 = "31/12";
                 string proceed1 = Getting.DoubleFromCell(otherrow1.Cells["proc_ca"]).ToString("N2");
                 string acb1 = Getting.DoubleFromCell(otherrow1.Cells["sell_ca"]).ToString("N2");
                 string expenses1 = Getting.DoubleFromCell(otherrow1.Cells["exp_ca"]).ToString("N2");
@@ -47,7 +47,7 @@ namespace FennoLix.Gestion
                 rapport += "----------------------------------\n";
                 rapport += "Description : " + description1 + "\n";
                 rapport += "#Shares     : " + shares1 + "\n";
-                rapport += "Date        : " + location1 + "\n";
+                rapport += "Date        : " + date1 + "\n";
                 rapport += "Proceed     : " + proceed1 + "\n";
                 rapport += "ACB         : " + acb1 + "\n";
                 rapport += "Expenses    : " + expenses1 + "\n\n";
@@ -81,7 +81,7 @@ namespace FennoLix.Gestion
                 {
                     rapport += "Bond interest\n";
                     rapport += "-------------\n";
-                    if (uneangue == "F")
+                    if (langue == "F")
                     {
                         rapport += "Description : Voir le sommaire\n";
                         rapport += "Interest    : " + interest + "\n";

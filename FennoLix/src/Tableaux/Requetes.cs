@@ -229,8 +229,8 @@ namespace FennoLix.Tableaux
 		        if (Getting.StringFromCell(row.Cells["export"]).ToLower() == "x") continue;
 		        if (date == string.Empty) continue;
 
-                var lowed_date = Getting.Get_Date(row.Cells["date"]);
-                if (lowed_date >= medical.du && lowed_date <= medical.au)
+                var row_date = Getting.Get_Date(row.Cells["date"]);
+                if (row_date >= medical.du && row_date <= medical.au)
 		        {
                     if (fed != 0 || que != 0)
 			        {

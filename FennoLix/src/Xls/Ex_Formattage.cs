@@ -47,12 +47,12 @@ namespace FennoLix.Xls {
             range.Cells.Font.Color = XlRgbColor.rgbWhite;
             for (var j = 1; j < data.ColumnCount + 1; j++)
             {
-                var ezda = data.Columns[j - 1].HeaderText.Trim();
+                var header = data.Columns[j - 1].HeaderText.Trim();
                 // The header label is rewritten to mm/dd/yyyy so it names the format the column
                 // actually receives in Set_NumberFormat.
                 ws.Cells[rowindex, j] = data.Columns[j - 1].HeaderText.Trim().Replace("dd-mm-yyyy", "mm/dd/yyyy");
                 Set_NumberFormat(ws, j, data.Columns[j - 1]);
-                Set_Column_Width(ws, j, rowindex, ezda);
+                Set_Column_Width(ws, j, rowindex, header);
             }
             if (isBorder)
             {

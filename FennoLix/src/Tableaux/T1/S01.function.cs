@@ -121,10 +121,10 @@ namespace FennoLix.Tableaux.T1
             //Create lines
             for (int i1 = 0; i1 < liste.Count; i1++)
             {
-                var z1 = liste[i1].ToList();
+                var fields = liste[i1].ToList();
                 // A row is treated as a total row when any cell contains "total", "sum" or "som"
                 // in any case, so such rows get no grid row of their own.
-                if (z1.FindIndex(x => x.ToLower().Contains("total") || x.ToLower().Contains("sum") || x.ToLower().Contains("som")) == -1)
+                if (fields.FindIndex(x => x.ToLower().Contains("total") || x.ToLower().Contains("sum") || x.ToLower().Contains("som")) == -1)
                 {
                     // Each call inserts at s.current_row, which was just set to 0, so new rows go
                     // on top and the grid ends with exactly one row per non-total entry.
@@ -135,16 +135,16 @@ namespace FennoLix.Tableaux.T1
             //Fill lines
             for (int i2 = 0; i2 < liste.Count; i2++)
             {
-                var z2 = liste[i2].ToList();
+                var fields = liste[i2].ToList();
                 // Filling stops at the first total-like entry, so entries after it are never
                 // copied. Entry i2 maps to grid row i2, which holds only while total-like entries
                 // come last.
-                if (z2.FindIndex(x => x.ToLower().Contains("total") || x.ToLower().Contains("sum") || x.ToLower().Contains("som")) != -1) { break; }
-                for (int j = 0; j < z2.Count; j++)
+                if (fields.FindIndex(x => x.ToLower().Contains("total") || x.ToLower().Contains("sum") || x.ToLower().Contains("som")) != -1) { break; }
+                for (int j = 0; j < fields.Count; j++)
                 {
                     // Cell j takes field j, so an entry must have no more fields than the grid has
                     // columns.
-                    s.data.Rows[i2].Cells[j].Value = z2[j];
+                    s.data.Rows[i2].Cells[j].Value = fields[j];
                 }
             }
 

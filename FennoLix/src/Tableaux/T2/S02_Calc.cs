@@ -183,15 +183,15 @@ namespace FennoLix.Tableaux.T2
             {
                 // Only sales whose date falls in the preferred tax year show here; other years
                 // stay in ventes.
-                int o = ventes.FindIndex(x => x.taxyear == f.pref.taxyear);
+                int index = ventes.FindIndex(x => x.taxyear == f.pref.taxyear);
 
-                if (o > -1)
+                if (index > -1)
                 {
-                    row.Cells["number"].Value = ventes[o].transactions;
-                    row.Cells["proceed"].Value = ventes[o].proceed;
-                    row.Cells["acb"].Value = ventes[o].acb;
-                    row.Cells["expense"].Value = ventes[o].expense;
-                    row.Cells["gain"].Value = ventes[o].gain;
+                    row.Cells["number"].Value = ventes[index].transactions;
+                    row.Cells["proceed"].Value = ventes[index].proceed;
+                    row.Cells["acb"].Value = ventes[index].acb;
+                    row.Cells["expense"].Value = ventes[index].expense;
+                    row.Cells["gain"].Value = ventes[index].gain;
                 }
             }
         }
@@ -377,12 +377,12 @@ namespace FennoLix.Tableaux.T2
 
                 // Inserting before the first later year keeps ventes sorted by tax year, earliest
                 // first.
-                int o = ventes.FindIndex(x => x.taxyear > year);
+                int later = ventes.FindIndex(x => x.taxyear > year);
 
-                if (o == -1)
+                if (later == -1)
                     ventes.Add(v);
                 else
-                    ventes.Insert(o, v);
+                    ventes.Insert(later, v);
             }
         }
         #endregion

@@ -150,13 +150,13 @@ namespace FennoLix.Tableaux.T2
         {
             string text_en = string.Empty;
             string text_fr = string.Empty;
-            bool s = false;
+            bool isBuilt = false;
 
             if (type == Const.TYPE.CLOSING)
             {
                 text_en = english.fermeture;
                 text_fr = french.fermeture;
-                s = true;
+                isBuilt = true;
                 Combo_Type(data, rowindex, Const.TYPE.CLOSING);
             }
 
@@ -164,14 +164,14 @@ namespace FennoLix.Tableaux.T2
             {
                 text_en = english.ouverture;
                 text_fr = french.ouverture;
-                s = true;
+                isBuilt = true;
                 Combo_Type(data, rowindex, Const.TYPE.OPEN);
                 // An opening row is dated 1 January of the tax year, e.g. tax year 2023 gives
                 // "01-01-2023".
                 data.Rows[rowindex].Cells["date"].Value = "01-01-" + f.pref.taxyear.ToString();
             }
 
-            if (s)
+            if (isBuilt)
             {
                 if (f.pref.program_langue == "F")
                 {
@@ -322,7 +322,7 @@ namespace FennoLix.Tableaux.T2
             // the range when there is none. Undated rows thus gather after the dated ones.
             if (current.Value == null || current.Value.ToString() == string.Empty)
             {
-                int s = -1;
+                int target = -1;
 
                 for (int i = startindex; i < count; i++)
                 {
@@ -332,7 +332,7 @@ namespace FennoLix.Tableaux.T2
 
                         if (previous.Value == null || previous.Value.ToString() == string.Empty)
                         {
-                            s = i;
+                            target = i;
                             break;
                         }
                     }
@@ -340,22 +340,22 @@ namespace FennoLix.Tableaux.T2
 
                 DataGridViewRow currentrow = data.Rows[rowindex];
 
-                if (s < 0)
+                if (target < 0)
                 {
-                    s = count - 1;
+                    target = count - 1;
                     data.Rows.RemoveAt(rowindex);
-                    data.Rows.Insert(s, currentrow);
+                    data.Rows.Insert(target, currentrow);
                     return;
                 }
                 else
                 {
-                    // With s at rowindex + 1 the row already sits just before the undated block,
+                    // With target at rowindex + 1 the row already sits just before the undated block,
                     // so nothing moves.
-                    if (s > rowindex + 1)
+                    if (target > rowindex + 1)
                     {
-                        s -= 1;
+                        target -= 1;
                         data.Rows.RemoveAt(rowindex);
-                        data.Rows.Insert(s, currentrow);
+                        data.Rows.Insert(target, currentrow);
                         return;
                     }
                 }

@@ -291,10 +291,10 @@ namespace FennoLix.Tableaux.T3
         private void Table_Changed()
         {
             // This holds the column index of the current cell, or 0 when there is none.
-            int r = data.CurrentCell != null ? data.CurrentCell.ColumnIndex : 0;
+            int column = data.CurrentCell != null ? data.CurrentCell.ColumnIndex : 0;
 
             // If the date or an amount changed, recalculate
-            if (r == 1 || r > 3) { calc.S03(f1, this); }
+            if (column == 1 || column > 3) { calc.S03(f1, this); }
 
             // Only cur_list is refreshed here; old_list stays as the last saved or loaded state,
             // so data_change stays true until Table_Saved or a reload.

@@ -14,7 +14,7 @@ namespace FennoLix.Tableaux.T3
  {
   internal void S03(MainForm f1, S03 s)
   {
-   string s1 = f1.pref.program_langue == "E" ? "As per summary" : "Voir le sommaire";
+   string summary = f1.pref.program_langue == "E" ? "As per summary" : "Voir le sommaire";
    double totalint = 0;
    double totalgain = 0;
    double dtotal = 0;
@@ -96,7 +96,7 @@ namespace FennoLix.Tableaux.T3
     days += jdetent;
    }
    int last_row = s.data.Rows.Count - 1;
-   s.data.Rows[last_row].Cells["description"].Value = s1;
+   s.data.Rows[last_row].Cells["description"].Value = summary;
    // A grid holding only the total row gets its cells cleared instead of zero sums.
    if (last_row == 0)
    {

@@ -153,22 +153,22 @@ namespace FennoLix.Tableaux.T3
    }
    for (int i = 0; i < liste.Count; i++)
    {
-    List<string> medic = new List<string>(liste[i]);
-    for (int j = 0; j < medic.Count; j++)
+    List<string> fields = new List<string>(liste[i]);
+    for (int j = 0; j < fields.Count; j++)
     {
-     string col = medic[j];
+     string value = fields[j];
      if (j == 1)// DATE
      {
-      s.data.Rows[i].Cells[j].Value = Getting.Convert_Day_Month_Year_FromString(col);
+      s.data.Rows[i].Cells[j].Value = Getting.Convert_Day_Month_Year_FromString(value);
      }
      else if (j == 3)
      {
       // A blank type column defaults to the second type.
-      s.data.Rows[i].Cells[j].Value = (col == null || col == string.Empty) ? s.types[1] : col;
+      s.data.Rows[i].Cells[j].Value = (value == null || value == string.Empty) ? s.types[1] : value;
      }
      else
      {
-      s.data.Rows[i].Cells[j].Value = col;
+      s.data.Rows[i].Cells[j].Value = value;
      }
     }
    }

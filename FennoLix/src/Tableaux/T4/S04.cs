@@ -607,17 +607,17 @@ namespace FennoLix.Tableaux.T4
         /// <param name="keyData">A key keydata</param>
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            bool memory = false;
+            bool change = false;
 
             if (keyData == (Keys.D1 | Keys.Control))
             {
                 this.fct.Row_Addition(this.data, this.hasCloseRow, false, this.dependant);
-                memory = true;
+                change = true;
             }
             else if (keyData == (Keys.D1 | Keys.Shift | Keys.Control))
             {
                 this.fct.Row_Addition(this.data, this.hasCloseRow, true, this.dependant);
-                memory = true;
+                change = true;
             }
             else if (keyData == (Keys.D | Keys.Control))
             {
@@ -626,11 +626,11 @@ namespace FennoLix.Tableaux.T4
                 if (this.data.Rows.Count > 0)
                 {
                     this.data.Rows.RemoveAt(this.data.CurrentRow.Index);
-                    memory = true;
+                    change = true;
                 }
             }
 
-            if (memory == true)
+            if (change == true)
             {
                 this.Table_Changed();
             }

@@ -361,12 +361,12 @@ namespace FennoLix.Tableaux.T4
 
         public void Set_Combo_Date()
         {
-            List<string> benef = new List<string>();
+            List<string> dates = new List<string>();
             for (int i = 0; i < s.data.Rows.Count; i++)
             {
                 if (!Validations.IsCellEmpty(s.data.Rows[i].Cells["date"]))
                 {
-                    benef.Add(s.data.Rows[i].Cells["date"].Value.ToString());
+                    dates.Add(s.data.Rows[i].Cells["date"].Value.ToString());
                 }
             }
 

@@ -73,10 +73,10 @@ namespace FennoLix.Tableaux.T4
   private int Find_Index(string[] line)
   {
    // recuperer the date from the excel table
-   string LeDeblocaille = line[1].Replace("/", "-");
-   if (LeDeblocaille != string.Empty)
+   string date = line[1].Replace("/", "-");
+   if (date != string.Empty)
    {
-    return Getting.Get_Date_Index(s.data, LeDeblocaille);
+    return Getting.Get_Date_Index(s.data, date);
    }
    return -1;
   }
