@@ -7,47 +7,47 @@ namespace FennoLix.Xls
     {
         #region Public Formules
 
-        #region Json From Excel Weighted Average Cost Of Capital Capital Model & Capital Asset Pricing Method
+        #region Table 1
 
         internal void Calcs_T1(Worksheet ws, int rowindex)
         {
-            string MV_debt = string.Format("PRODUCT(E{0}:F{0})", rowindex);
-            string Kd_pre = string.Format("PRODUCT(H{0}:I{0})", rowindex);
-            string Tax_pre = string.Format("PRODUCT(K{0}:L{0})", rowindex);
+            string proc_ca = string.Format("PRODUCT(E{0}:F{0})", rowindex);
+            string sell_ca = string.Format("PRODUCT(H{0}:I{0})", rowindex);
+            string exp_ca = string.Format("PRODUCT(K{0}:L{0})", rowindex);
             // Written as a SUM of one difference, so the result is E minus H minus K for this row
             // only.
-            string Kd_after = string.Format("SUM(E{0}-H{0}-K{0})", rowindex);
-            string Tax_after = string.Format("SUM(G{0}-J{0}-M{0})", rowindex);
+            string gain_us = string.Format("SUM(E{0}-H{0}-K{0})", rowindex);
+            string gain_ca = string.Format("SUM(G{0}-J{0}-M{0})", rowindex);
 
             // Row 3 shows 1, because the numbering assumes two header rows above the data.
             ws.Cells[rowindex, 1].Formula = "=(ROW()-2)";
-            ws.Cells[rowindex, 7].Formula = "=" + MV_debt;
-            ws.Cells[rowindex, 10].Formula = "=" + Kd_pre;
-            ws.Cells[rowindex, 13].Formula = "=" + Tax_pre;
-            ws.Cells[rowindex, 14].Formula = "=" + Kd_after;
-            ws.Cells[rowindex, 15].Formula = "=" + Tax_after;
+            ws.Cells[rowindex, 7].Formula = "=" + proc_ca;
+            ws.Cells[rowindex, 10].Formula = "=" + sell_ca;
+            ws.Cells[rowindex, 13].Formula = "=" + exp_ca;
+            ws.Cells[rowindex, 14].Formula = "=" + gain_us;
+            ws.Cells[rowindex, 15].Formula = "=" + gain_ca;
         }
 
         internal void Total_T1(Worksheet ws, int startrowindex, int endrowindex)
         {
             // The total row is endrowindex and sums the rows above it, so it must be written after
             // every data row. With start 3 and end 10 the range is G3:G9.
-            string Total_MV_Debt = string.Format("G{0}:G{1}", startrowindex, endrowindex - 1);
-            string Total_Kd_pre = string.Format("J{0}:J{1}", startrowindex, endrowindex - 1);
-            string Total_Tax_pre = string.Format("M{0}:M{1}", startrowindex, endrowindex - 1);
-            string Total_Kd_after = string.Format("N{0}:N{1}", startrowindex, endrowindex - 1);
-            string Total_Tax_after = string.Format("O{0}:O{1}", startrowindex, endrowindex - 1);
+            string total_proc_ca = string.Format("G{0}:G{1}", startrowindex, endrowindex - 1);
+            string total_sell_ca = string.Format("J{0}:J{1}", startrowindex, endrowindex - 1);
+            string total_exp_ca = string.Format("M{0}:M{1}", startrowindex, endrowindex - 1);
+            string total_gain_us = string.Format("N{0}:N{1}", startrowindex, endrowindex - 1);
+            string total_gain_ca = string.Format("O{0}:O{1}", startrowindex, endrowindex - 1);
 
-            ws.Cells[endrowindex, 7] = "=SUM(" + Total_MV_Debt + ")";
-            ws.Cells[endrowindex, 10] = "=SUM(" + Total_Kd_pre + ")";
-            ws.Cells[endrowindex, 13] = "=SUM(" + Total_Tax_pre + ")";
-            ws.Cells[endrowindex, 14] = "=SUM(" + Total_Kd_after + ")";
-            ws.Cells[endrowindex, 15] = "=SUM(" + Total_Tax_after + ")";
+            ws.Cells[endrowindex, 7] = "=SUM(" + total_proc_ca + ")";
+            ws.Cells[endrowindex, 10] = "=SUM(" + total_sell_ca + ")";
+            ws.Cells[endrowindex, 13] = "=SUM(" + total_exp_ca + ")";
+            ws.Cells[endrowindex, 14] = "=SUM(" + total_gain_us + ")";
+            ws.Cells[endrowindex, 15] = "=SUM(" + total_gain_ca + ")";
         }
 
-        #endregion Json From Excel Weighted Average Cost Of Capital Capital Model & Capital Asset Pricing Method
+        #endregion Table 1
 
-        #region Json From Excel Other Debts Model
+        #region Table 2
 
         internal void Calcs_T2(Worksheet ws, int rowindex, string[] types)
         {
@@ -65,14 +65,14 @@ namespace FennoLix.Xls
             ws.Cells[endindex, 2].NumberFormat = "@";
         }
 
-        #endregion Json From Excel Other Debts Model
+        #endregion Table 2
 
-        #region Json From Excel (Reserves / Equity) Model
+        #region Table 3
 
         internal void Calcs_T3(Worksheet ws, int rowindex, string[] types, string[] response)
         {
-            string up = string.Format("F{0}*H{0}/100*I{0}/IF(OR(J{0}=\"Yes\",J{0}=\"Oui\"), 366, 365)", rowindex);
-            string pan = string.Format("G{0}-K{0}-F{0}", rowindex);
+            string interest = string.Format("F{0}*H{0}/100*I{0}/IF(OR(J{0}=\"Yes\",J{0}=\"Oui\"), 366, 365)", rowindex);
+            string gains = string.Format("G{0}-K{0}-F{0}", rowindex);
 
             // Overwrites the caller's first type with an empty string; the array is shared, so
             // later calls and Total_T2, which writes types[0], see the blank entry.
@@ -81,35 +81,35 @@ namespace FennoLix.Xls
             Set_Combobox(ws, rowindex, 10, response);
 
             ws.Cells[rowindex, 1].Formula = "=(ROW()-2)";
-            ws.Cells[rowindex, 11].Formula = "=" + up;
-            ws.Cells[rowindex, 12].Formula = "=" + pan;
+            ws.Cells[rowindex, 11].Formula = "=" + interest;
+            ws.Cells[rowindex, 12].Formula = "=" + gains;
         }
 
         internal void Total_T3(Worksheet ws, int startrowindex, int endrowindex)
         {
-            string s = "E" + startrowindex.ToString() + ":" + "E" + (endrowindex - 1).ToString();
-            string s1 = "F" + startrowindex.ToString() + ":" + "F" + (endrowindex - 1).ToString();
-            string s2 = "G" + startrowindex.ToString() + ":" + "G" + (endrowindex - 1).ToString();
-            string s3 = "K" + startrowindex.ToString() + ":" + "K" + (endrowindex - 1).ToString();
-            string s4 = "L" + startrowindex.ToString() + ":" + "L" + (endrowindex - 1).ToString();
+            string total_facevalue = "E" + startrowindex.ToString() + ":" + "E" + (endrowindex - 1).ToString();
+            string total_acb = "F" + startrowindex.ToString() + ":" + "F" + (endrowindex - 1).ToString();
+            string total_proceed = "G" + startrowindex.ToString() + ":" + "G" + (endrowindex - 1).ToString();
+            string total_interest = "K" + startrowindex.ToString() + ":" + "K" + (endrowindex - 1).ToString();
+            string total_gains = "L" + startrowindex.ToString() + ":" + "L" + (endrowindex - 1).ToString();
 
-            ws.Cells[endrowindex, 5] = "=SUM(" + s + ")";
-            ws.Cells[endrowindex, 6] = "=SUM(" + s1 + ")";
-            ws.Cells[endrowindex, 7] = "=SUM(" + s2 + ")";
-            ws.Cells[endrowindex, 11] = "=SUM(" + s3 + ")";
-            ws.Cells[endrowindex, 12] = "=SUM(" + s4 + ")";
+            ws.Cells[endrowindex, 5] = "=SUM(" + total_facevalue + ")";
+            ws.Cells[endrowindex, 6] = "=SUM(" + total_acb + ")";
+            ws.Cells[endrowindex, 7] = "=SUM(" + total_proceed + ")";
+            ws.Cells[endrowindex, 11] = "=SUM(" + total_interest + ")";
+            ws.Cells[endrowindex, 12] = "=SUM(" + total_gains + ")";
         }
 
-        #endregion Json From Excel (Reserves / Equity) Model
+        #endregion Table 3
 
-        #region Json From Excel Report Attachment
+        #region Table 4
 
         internal void Calcs_T4(Worksheet ws, int rowindex)
         {
             ws.Cells[rowindex, 1].Formula = "=(ROW()-2)";
         }
 
-        #endregion Json From Excel Report Attachment
+        #endregion Table 4
 
         #endregion Public Formules
 
