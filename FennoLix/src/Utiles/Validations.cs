@@ -147,11 +147,11 @@ namespace FennoLix.Utiles
             return true;
         }
 
-        public static bool IsLoopYear(string taxyear)
+        public static bool IsLeapYear(string taxyear)
         {
             return DateTime.IsLeapYear(Getting.IntFromString(taxyear));
         }
-        public static bool IsLoopYear(int year)
+        public static bool IsLeapYear(int year)
         {
             if ((year % 4 == 0 && year % 100 != 0) || (year % 400 == 0))
                 return true;

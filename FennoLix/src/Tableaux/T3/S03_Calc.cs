@@ -23,7 +23,7 @@ namespace FennoLix.Tableaux.T3
    int days = 0; // days held
    // The last row is the total row, so it is excluded from the loop.
    for (int i = 0; i < s.data.Rows.Count - 1; i++)
-   {// check is year is 0 or is loop year
+   {// check is year is 0 or is leap year
     DataGridViewRow r = s.data.Rows[i];
     bool isleap = false;
     int year = 0;
@@ -39,7 +39,7 @@ namespace FennoLix.Tableaux.T3
     }
     else
     {
-     if (Validations.IsLoopYear(year))
+     if (Validations.IsLeapYear(year))
      {// 366
       r.Cells[9].Value = s.response[2];
       isleap = true;
