@@ -92,7 +92,7 @@ namespace FennoLix.Tableaux.T1
             data.Rows.Clear();
             fct.Reset_IsTotal();
             current_row = 0;
-            // The last saved row is the total, so ct - 1 input rows are made before it.
+            // The last saved row is the total, so Rows.Count - 1 input rows are made before it.
             for (int c = 0; c < (table.Rows.Count - 1); c++) { fct.Add_Row(); }
             fct.Add_Total();
             for (int r = 0; r < table.Rows.Count; r++)
