@@ -215,7 +215,7 @@ namespace FennoLix.Xls
                     {
                         // The share name is taken from the sheet name by removing the "T2 -"
                         // prefix, so a sheet named "T2 - ABC" yields "ABC".
-                        string s02 = currentSheet.Name.Replace("T2 -", "").Trim();
+                        string sharename = currentSheet.Name.Replace("T2 -", "").Trim();
 
                         // En T2, les lignes d'entetes vont de '3' à '-'.
                         for (int a = 3; a < rowUsed + 1; a++)
@@ -223,7 +223,7 @@ namespace FennoLix.Xls
                             data.Add(fct.GetLineInformation(currentSheet, colUsed, a));
                         }
 
-                        S02 s = new S02(f, s02);
+                        S02 s = new S02(f, sharename);
                         s.Populate_From_Excel(data);
 
                         f.table_2.Add(s);
