@@ -173,7 +173,6 @@ namespace FennoLix.Xls
                 Preferences();
 
                 Microsoft.Office.Interop.Excel.Workbook wb = app.Workbooks.Open(path, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-                int totalSheets = wb.Sheets.Count;
                 // Every T2 table and its combo entry are dropped before reading, so each T2 sheet
                 // in the workbook is rebuilt as a new S02 and none is merged with tables already
                 // loaded.
@@ -216,7 +215,7 @@ namespace FennoLix.Xls
                     {
                         // The share name is taken from the sheet name by removing the "T2 -"
                         // prefix, so a sheet named "T2 - ABC" yields "ABC".
-                        string s02 = currentSheet.Name.Replace("T2 -", "").Trim();
+                        string sharename = currentSheet.Name.Replace("T2 -", "").Trim();
 
                         // En T2, les lignes d'entetes vont de '3' à '-'.
                         for (int a = 3; a < rowUsed + 1; a++)
@@ -224,7 +223,7 @@ namespace FennoLix.Xls
                             data.Add(fct.GetLineInformation(currentSheet, colUsed, a));
                         }
 
-                        S02 s = new S02(f, s02);
+                        S02 s = new S02(f, sharename);
                         s.Populate_From_Excel(data);
 
                         f.table_2.Add(s);
@@ -245,9 +244,8 @@ namespace FennoLix.Xls
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string msg = ex.Message;
                 // Any failure while reading closes Excel; rows already loaded into the application
                 // before the failure stay loaded.
                 app.Quit();
@@ -325,7 +323,7 @@ namespace FennoLix.Xls
                     string format_data = fct.GetNumberFormatValue(s01.data.Columns[i]);
                     // Row 2 holds the header, so its number format per column is compared against
                     // the grid column's expected format; a column index of 1 gives cell "A2".
-                    Microsoft.Office.Interop.Excel.Range r = ((Microsoft.Office.Interop.Excel._Worksheet)ws).Range[Utiles.Getting.CharFromExcelColumn(i + 1).ToString() + 2.ToString()];
+                    Microsoft.Office.Interop.Excel.Range r = ws.Range[Utiles.Getting.CharFromExcelColumn(i + 1).ToString() + 2.ToString()];
                     string format_ws = r.NumberFormat;
 
                     if (format_data != format_ws) { return false; }
@@ -345,7 +343,6 @@ namespace FennoLix.Xls
                 S03 s03 = new S03(f);
 
                 int columnsUsed = fct.GetColumnsUsed(ws);
-                int count = s03.data.Columns.Count;
             }
 
             return isEqual;

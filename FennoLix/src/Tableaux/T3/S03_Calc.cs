@@ -14,7 +14,7 @@ namespace FennoLix.Tableaux.T3
  {
   internal void S03(MainForm f1, S03 s)
   {
-   string s1 = f1.pref.program_langue == "E" ? "As per summary" : "Voir le sommaire";
+   string summary = f1.pref.program_langue == "E" ? "As per summary" : "Voir le sommaire";
    double totalint = 0;
    double totalgain = 0;
    double dtotal = 0;
@@ -23,7 +23,7 @@ namespace FennoLix.Tableaux.T3
    int days = 0; // days held
    // The last row is the total row, so it is excluded from the loop.
    for (int i = 0; i < s.data.Rows.Count - 1; i++)
-   {// check is year is 0 or is loop year
+   {// check is year is 0 or is leap year
     DataGridViewRow r = s.data.Rows[i];
     bool isleap = false;
     int year = 0;
@@ -39,7 +39,7 @@ namespace FennoLix.Tableaux.T3
     }
     else
     {
-     if (Validations.IsLoopYear(year))
+     if (Validations.IsLeapYear(year))
      {// 366
       r.Cells[9].Value = s.response[2];
       isleap = true;
@@ -96,7 +96,7 @@ namespace FennoLix.Tableaux.T3
     days += jdetent;
    }
    int last_row = s.data.Rows.Count - 1;
-   s.data.Rows[last_row].Cells["description"].Value = s1;
+   s.data.Rows[last_row].Cells["description"].Value = summary;
    // A grid holding only the total row gets its cells cleared instead of zero sums.
    if (last_row == 0)
    {
