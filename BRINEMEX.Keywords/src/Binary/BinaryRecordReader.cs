@@ -36,10 +36,10 @@ namespace BRINEMEX.Keywords.Binary
                 {
                         // Keeps reading while records are empty or unparsable, so those are
                         // skipped rather than ending the read.
-                        while (_Peeked == null && Reader != null && Reader.Peek() != -1)
+                        while (_Peeked == null && Reader != null && Reader.Peek() != BinaryHelper.EOF)
                         {
                                 var record = new StringBuilder();
-                                for (var c = Reader.Peek(); c != -1; c = Reader.Peek())
+                                for (var c = Reader.Peek(); c != BinaryHelper.EOF; c = Reader.Peek())
                                 {
                                         char character = (char)c;
                                         Reader.Read();

@@ -61,7 +61,7 @@ namespace BRINEMEX.Keywords.Binary
 			{
 				Reader.ReadBytes(SignatureLength);
 			}
-			while (_Peeked == null && Reader != null && Reader.PeekChar() != -1)
+			while (_Peeked == null && Reader != null && Reader.PeekChar() != BinaryHelper.EOF)
 			{
 				Int16 id = Reader.ReadInt16();
 				StringBuilder sb = new StringBuilder();

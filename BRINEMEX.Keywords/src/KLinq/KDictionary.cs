@@ -584,7 +584,7 @@ namespace BRINEMEX.Keywords.KLinq
                     {
                         // Text entries are stored on 16-byte boundaries within the text section.
                         // StringLen includes a terminator, so one byte less is read.
-                        secSup.Position = sysFile.Header.SectionOffset[CSysFileSections.ENM_TEXT_SECTION] + x.TextIdx * 16;
+                        secSup.Position = sysFile.Header.SectionOffset[CSysFileSections.ENM_TEXT_SECTION] + x.TextIdx * CSysFileSections.ENM_TEXTINDEXFACTOR;
                         var bytes = secSup.ReadBytes(x.StringLen - 1);
                         return Binary.BinaryHelper.LegacyVREncoding.GetString(bytes);
                     };

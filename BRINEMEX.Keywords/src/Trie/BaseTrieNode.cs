@@ -341,7 +341,7 @@ namespace BRINEMEX.Keywords.Trie
                     switch (term[0])
                     {
                         case 'A':
-                        case 'M':
+                        case ApplicantTrieNode.Prefix:
                             type = TrieNodeTermType.Applicant;
                             break;
                         case EnumTrieNode.Prefix:
@@ -360,7 +360,7 @@ namespace BRINEMEX.Keywords.Trie
                 else
                 {
                     // "EANY" is the one non-numeric enum term.
-                    if (term == "EANY")
+                    if (term == AnyEnumTrieNode.ANY_ENUM)
                     {
                         type = TrieNodeTermType.KeywordEnum;
                     }

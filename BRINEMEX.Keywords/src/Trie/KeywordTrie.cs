@@ -237,7 +237,7 @@ namespace BRINEMEX.Keywords.Trie
             switch (termType)
             {
                 case TrieNodeTermType.Applicant:
-                    return "M0";
+                    return ApplicantTrieNode.DefaultKey;
                 case TrieNodeTermType.KeywordEnum:
                     return EnumTrieNode.DefaultKey;
                 case TrieNodeTermType.Instance:
@@ -259,7 +259,7 @@ namespace BRINEMEX.Keywords.Trie
             switch (termType)
             {
                 case TrieNodeTermType.Applicant:
-                    key = ApplicantTrieNode.MakeKey(term) ?? "M0";
+                    key = ApplicantTrieNode.MakeKey(term) ?? ApplicantTrieNode.DefaultKey;
                     break;
                 case TrieNodeTermType.KeywordEnum:
                     key = EnumTrieNode.MakeKey(term) ?? EnumTrieNode.DefaultKey;

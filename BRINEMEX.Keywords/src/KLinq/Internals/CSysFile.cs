@@ -33,7 +33,7 @@ namespace BRINEMEX.Keywords.KLinq.Internals
     {
       // Only ids 1-999 move the stream; any other id leaves the position as it is and just returns
       // it.
-      if ( sectionID > 0 && sectionID < 1000 )
+      if ( sectionID > 0 && sectionID < CSysFileSections.MAX_SYS_FILE_SECTIONS )
         Position = Header.SectionOffset[ sectionID ];
       return Position;
     }
