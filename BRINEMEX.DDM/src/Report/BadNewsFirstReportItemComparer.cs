@@ -22,7 +22,7 @@ namespace BRINEMEX.DDM.Report
         {
             if (Object.ReferenceEquals(x, y))
             {
-                return 0;
+                return x_equals_y;
             }
             if (x == null)
             {
@@ -57,7 +57,7 @@ namespace BRINEMEX.DDM.Report
         {
             if (x == y)
             {
-                return 0;
+                return x_equals_y;
             }
             // A higher diagnostic class means more serious and sorts first; within the same class,
             // missing-data errors come before others.
@@ -173,7 +173,7 @@ namespace BRINEMEX.DDM.Report
 
         public bool Equals(IReportItem x, IReportItem y)
         {
-            return Compare(x, y) == 0;
+            return Compare(x, y) == x_equals_y;
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace BRINEMEX.DDM.Evaluation.Functions.String
         protected static int Check_NEQ(string line)
         {
             if (line == null || line.Length != 10 || line.Span(x => char.IsDigit(x)) != 10)
-                return -2;
+                return (int)ValidRuleErrorCode.WrongLength;
             int i,
                 j = 0;
             // Only digits at indexes 2 to 8 are summed. Even indexes are doubled, and a doubled
@@ -78,12 +78,12 @@ namespace BRINEMEX.DDM.Evaluation.Functions.String
                 j = 0;
             }
             if (j + '0' != line[9])
-                return -1;
+                return (int)ValidRuleErrorCode.CheckDigitFailed;
             // The prefix rule is checked only after the check digit passes: the first two digits
             // must be equal and must be 1, 2 or 3.
             if ((line[0] != line[1]) || !line.StartsWithAny(new[] { '1', '2', '3' }))
-                return -3;
-            return 0;
+                return (int)ValidRuleErrorCode.WrongFormat;
+            return (int)ValidRuleErrorCode.Success;
         }
 
         internal static readonly BaseFunction[] Overloads = new BaseFunction[]
