@@ -20,7 +20,7 @@ namespace BRINEMEX.Keywords.Binary
                 throw new InvalidOperationException();
 
             // IDs 9951 to 9969 map to enum IDs 1 to 19. For example, 9953 gives 3.
-            this.EnumID = (short)(reader.Current.ID-9950);
+            this.EnumID = reader.Current.ID-9950;
 
             // Non-individual tax modes shift the enum ID up by one, so 9953 becomes 4.
             if (reader.KeywordDictionary.TaxMode != Infrastructure.Enums.TaxTypeEnum.Individual)

@@ -168,15 +168,13 @@ namespace BRINEMEX.Keywords.Binary
 		}
 
 		/// <summary>
-		/// 20 bytes in CD_Multiple mode, otherwise 0. The dictionary must implement ITaxContext,
-		/// because the cast throws otherwise and ?. guards only null.
+		/// 20 bytes in CD_Multiple mode, otherwise 0.
 		/// </summary>
 		protected Int32 SignatureLength
 		{
 			get
 			{
-				var context = (ITaxContext)KeywordDictionary;
-				return context?.TaxMode == TaxTypeEnum.CD_Multiple ? 20 : 0;
+				return KeywordDictionary?.TaxMode == TaxTypeEnum.CD_Multiple ? 20 : 0;
 			}
 		}
 

@@ -33,7 +33,7 @@ namespace BRINEMEX.Keywords.Helpers {
 			if (!(data is null) & !(dictionary is null)) {
 				// Only 'G' and 'K' are filtered by persistence; any other type is kept as a
 				// container and its children are filtered one by one.
-				switch ((char)data.Type) {
+				switch (data.Type) {
 					case 'G': {
 							result = ExtractPermanentData(data as IGroupData, dictionary);
 							break;

@@ -107,7 +107,7 @@ namespace BRINEMEX.Keywords.Helpers
             internal virtual void Merge(IGroupData data)
             {
                 // Groups with no children are dropped silently, without a trace line.
-                if (data != null && ((ITaxDataItem)data).Children.Any())
+                if (data != null && data.Children.Any())
                 {
                     // The first group whose definition matches and whose header has a Field1 takes
                     // the data; a group with a null header or null Field1 cannot match and is
@@ -212,10 +212,10 @@ namespace BRINEMEX.Keywords.Helpers
                 if (data != null)
                 {
                     this.GroupID = data.GroupID;
-                    this.Type = ((ITaxDataItem)data).Type;
+                    this.Type = data.Type;
                     MergeGroupHeader(data.GroupHeader);
 
-                    foreach (ITaxDataItem item in ((ITaxDataItem)data).Children)
+                    foreach (ITaxDataItem item in data.Children)
                     {
                         this.Merge((dynamic)item);
                     }
@@ -256,7 +256,7 @@ namespace BRINEMEX.Keywords.Helpers
                     MergeGroupHeader(data.GroupHeader);
 
                     //Merge Sub Items
-                    foreach (ITaxDataItem child in ((ITaxDataItem)data).Children)
+                    foreach (ITaxDataItem child in data.Children)
                     {
                         this.Merge((dynamic)child);
                     }
@@ -355,7 +355,7 @@ namespace BRINEMEX.Keywords.Helpers
                 {
                     base.Initialize(data);
 
-                    this.Instance = ((ITaxDataItem)data).Instance;
+                    this.Instance = data.Instance;
                     // Instance is one more than the source instance, e.g. a source Instance of 0
                     // gives 1. A null source Instance stays null, and because the setter is
                     // write-once, a value already set on this node is kept.
@@ -394,7 +394,7 @@ namespace BRINEMEX.Keywords.Helpers
                     MergeGroupHeader(data.GroupHeader);
 
                     //Merge Children
-                    foreach (ITaxDataItem child in ((ITaxDataItem)data).Children)
+                    foreach (ITaxDataItem child in data.Children)
                     {
                         this.Merge((dynamic)child);
                     }
@@ -447,7 +447,7 @@ namespace BRINEMEX.Keywords.Helpers
                 {
                     base.Initialize(data);
 
-                    this.Instance = ((ITaxDataItem)data).Instance;
+                    this.Instance = data.Instance;
                     this.Instance = (this.Instance + 1);
                 }
             }
@@ -570,7 +570,7 @@ namespace BRINEMEX.Keywords.Helpers
                     this.Field2 = data.Field2;
                     this.OtherText = data.OtherText;
 
-                    foreach (IAltJData child in ((ITaxDataItem)data).Children.OfType<IAltJData>())
+                    foreach (IAltJData child in data.Children.OfType<IAltJData>())
                     {
                         this.Merge(child);
                     }
@@ -644,7 +644,7 @@ namespace BRINEMEX.Keywords.Helpers
                     {
                         Initialize(data);
                     }
-                    foreach (IAltJData child in ((ITaxDataItem)data).Children.OfType<IAltJData>())
+                    foreach (IAltJData child in data.Children.OfType<IAltJData>())
                     {
                         current.Merge(child);
                     }
@@ -656,7 +656,7 @@ namespace BRINEMEX.Keywords.Helpers
                 {
                     base.Initialize(data);
 
-                    this.Instance = ((ITaxDataItem)data).Instance;
+                    this.Instance = data.Instance;
                     this.Instance = (this.Instance + 1);
                 }
             }

@@ -49,7 +49,7 @@ namespace BRINEMEX.Keywords.KLinq
             // The other-text option is kept only if it names an option that is really present;
             // otherwise it stays null.
             if (rawEnumSet.OtherTextHandle > 0
-                 && _EnumSetOptions.Any(x => x.Value == (ushort)rawEnumSet.OtherTextHandle))
+                 && _EnumSetOptions.Any(x => x.Value == rawEnumSet.OtherTextHandle))
             {
                 OtherTextOption = rawEnumSet.OtherTextHandle;
             }

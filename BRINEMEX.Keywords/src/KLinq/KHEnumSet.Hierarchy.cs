@@ -160,7 +160,7 @@ namespace BRINEMEX.Keywords.KLinq
             _EnumSetOptions = optionList.ToArray();
 
             if (rawEnumSet.OtherTextHandle > 0
-                 && _EnumSetOptions.Any(x => x.Value == (ushort)rawEnumSet.OtherTextHandle))
+                 && _EnumSetOptions.Any(x => x.Value == rawEnumSet.OtherTextHandle))
             {
                 OtherTextOption = rawEnumSet.OtherTextHandle;
             }

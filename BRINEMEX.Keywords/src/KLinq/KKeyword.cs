@@ -53,7 +53,7 @@ namespace BRINEMEX.Keywords.KLinq
 
       // Only the low two bits carry the compulsory flag, and only the value 1 counts; 2 and 3 read
       // as not compulsory.
-      IsCompulsory = ( ( ushort ) ( rawKw.nCompulsorynSparegroup & 3 ) ) == 1;
+      IsCompulsory = ( rawKw.nCompulsorynSparegroup & 3 ) == 1;
 
       // The low six bits hold the rule; the Rule setter drops a zero, so a zero rule leaves Rule
       // null.
@@ -75,7 +75,7 @@ namespace BRINEMEX.Keywords.KLinq
         TypeField1 = ( KeywordDataType ) typeField1;
 
       if ( typeField2 > 0 && Enum.IsDefined( typeof( KeywordDataType ), ( int ) typeField2 ) )
-        TypeField2 = ( KeywordDataType ) ( int ) typeField2;
+        TypeField2 = ( KeywordDataType ) typeField2;
 
       // An undefined persistence code becomes -1, which the enum does not define, so callers can
       // tell it apart from any real value.
