@@ -143,8 +143,8 @@ namespace BRINEMEX.DDM
             this._ExternalVariables.Add(DDMVariable.Builder.SetIdentifier("cc").SetVariableType(DDMExpressionReturnType.Number).SetEvaluator(x => x == null ? (object)1 : (object)x.CurrentApplicant).Build());
             // Year goes through short before int, so the year is read as a 16-bit value, e.g. a
             // tax year of 2023 yields 2023.
-            this._ExternalVariables.Add(DDMVariable.Builder.SetIdentifier("taxYear").SetVariableType(DDMExpressionReturnType.Number).SetEvaluator(x => (int)(short)(x == null ? this.Year : ((ITaxContext)x).Year)).Build());
-            this._ExternalVariables.Add(DDMVariable.Builder.SetIdentifier("taxMode").SetVariableType(DDMExpressionReturnType.Number).SetEvaluator(x => (int)(x == null ? this.TaxMode : ((ITaxContext)x).TaxMode)).Build());
+            this._ExternalVariables.Add(DDMVariable.Builder.SetIdentifier("taxYear").SetVariableType(DDMExpressionReturnType.Number).SetEvaluator(x => (int)(short)(x == null ? this.Year : x.Year)).Build());
+            this._ExternalVariables.Add(DDMVariable.Builder.SetIdentifier("taxMode").SetVariableType(DDMExpressionReturnType.Number).SetEvaluator(x => (int)(x == null ? this.TaxMode : x.TaxMode)).Build());
             // Without an evaluation context this yields an empty node set; otherwise it evaluates
             // "." against the current node.
             this._ExternalVariables.Add(DDMVariable.Builder.SetIdentifier("this").SetVariableType(DDMExpressionReturnType.NodeSet).SetEvaluator(x => x == null ? (object)EmptyNodeIterator.GetEmpty() : (object)x.Evaluate(this.Compile("."))).Build());

@@ -235,7 +235,7 @@ namespace BRINEMEX.DDM
         {
             // Relies on the enum's numeric order: every mode from EvalDone up to Final counts as
             // complete.
-            get { return ((int)this.EvaluationMode >= (int)DDMEvaluationMode.EvalDone) && ((int)this.EvaluationMode <= (int)DDMEvaluationMode.Final); }
+            get { return (this.EvaluationMode >= DDMEvaluationMode.EvalDone) && (this.EvaluationMode <= DDMEvaluationMode.Final); }
         }
 
         public IDiagnosticBag Diagnostics

@@ -138,7 +138,7 @@ namespace BRINEMEX.DDM.Language {
             if (properties != null) {
                 foreach (var prop in properties) { SetProperty(prop.Key, prop.Value); }
             }
-            return (IDDMElementBuilder<When>)this;
+            return this;
         }
 
         public void Add(IDDMElement item) {
@@ -170,7 +170,7 @@ namespace BRINEMEX.DDM.Language {
                     Add(element);
                 }
             }
-            return (IDDMElementBuilder<When>)this;
+            return this;
         }
 
         public When Build() {

@@ -231,7 +231,7 @@ namespace BRINEMEX.DDM.Evaluation.Diagnostics
                     }
 
                     // The value's own ID forms the final step of the path.
-                    __PathBuilder.Append(IDT.FromField((short)__ValueLive.ID));
+                    __PathBuilder.Append(IDT.FromField(__ValueLive.ID));
                     this.GetFieldPath = __PathBuilder.Complete();
                     __PathBuilder.Cleanup();
                 }

@@ -9,7 +9,7 @@ namespace BRINEMEX.DDM.Evaluation.Diagnostics
         /// </summary>
         internal sealed class InvalidDiagnosticTypeDiagnostic : XmlEvaluationResult.XmlDiagnostic
         {
-            internal InvalidDiagnosticTypeDiagnostic(object specifiedType) : base((BRINEMEX.Infrastructure.DDM.IDiagnostic)new BRINEMEX.DDM.Evaluation.Diagnostics.CatastrophicFailureDiagnostic())
+            internal InvalidDiagnosticTypeDiagnostic(object specifiedType) : base(new BRINEMEX.DDM.Evaluation.Diagnostics.CatastrophicFailureDiagnostic())
             {
             }
         }

@@ -110,7 +110,7 @@ namespace BRINEMEX.DDM.Evaluation.Functions
 
             // Empty or unparsable text gives null rather than an exception, so rules can test for
             // a missing version.
-            return string.IsNullOrEmpty(s) ? null : Version.TryParse(s, out var v) ? v : (Version)null;
+            return string.IsNullOrEmpty(s) ? null : Version.TryParse(s, out var v) ? v : null;
         }
 
         protected static DateTime? ConvertToDate(object arg)

@@ -49,7 +49,7 @@ namespace BRINEMEX.DDM.Evaluation.Functions
                                 iterator.OfType<IDDMDocumentNavigator>()
                                                     .Select(n => new {n = n, e = n.GetEnumValue() })
                                                     .Where(a => a.e.HasValue)
-                                                    .Select(a => new { n = a.n, v = a.e.Value, selected = incl ? enumsToSelect.Contains((int)a.e.Value) : !enumsToSelect.Contains((int)a.e.Value) })
+                                                    .Select(a => new { n = a.n, v = a.e.Value, selected = incl ? enumsToSelect.Contains(a.e.Value) : !enumsToSelect.Contains(a.e.Value) })
                                                     .Where(x => x.selected)
                                                     .Select(x => x.n)
                                                     );

@@ -37,7 +37,7 @@ namespace BRINEMEX.DDM.Evaluation.Functions.Dates
                 // The result is negative when the end date is before the begin date.
                 var difference = dateEnd.Value.Subtract(dateBegin.Value);
                 // Rounded to whole days, for example 2.6 days becomes 3.
-                totalDays = System.Math.Round((double)difference.TotalDays, 0);
+                totalDays = System.Math.Round(difference.TotalDays, 0);
             }
 
             // Either date missing yields 0, which cannot be told apart from the same day.

@@ -99,7 +99,7 @@ namespace BRINEMEX.DDM.Evaluation.Functions.String
                         return ValidRuleErrorCode.WrongFormat;
                     }
 
-                    var v = (int)line[i] - '0';
+                    var v = line[i] - '0';
                     // The last character is the check digit and is left out of the sum.
                     if ((i + 1) < line.Length)
                     {
