@@ -120,8 +120,7 @@ namespace BRINEMEX.Keywords.Binary
                         if (subGroup.BranchKeyword == null)
                         {
                             // The lastest KWD record allways represents the BranchKeyword
-                            var branchKeyWord = _Children.OfType<IKeywordData>().LastOrDefault();
-                            subGroup.BranchKeyword = branchKeyWord;
+                            subGroup.BranchKeyword = _Children.OfType<IKeywordData>().LastOrDefault();
                         }
                     }
                 }

@@ -126,8 +126,7 @@ namespace BRINEMEX.Keywords.Helpers {
 			/// numbers.
 			/// </summary>
 			static int? CarryForwardInstance(int? instance) {
-				int? result = instance;
-				return result;
+				return instance;
 			}
 			protected virtual string _DebuggerDisplay { get { return string.Format("I{0}, Count = {1}", Instance, Children.Count()); } }
 			/// <summary>

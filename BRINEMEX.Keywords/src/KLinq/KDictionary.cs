@@ -457,8 +457,7 @@ namespace BRINEMEX.Keywords.KLinq
                 this.m_kws = new Internals.KWDICT_raw[kwSectionHeader.nLines];
                 for (var kw = 0; kw < kwSectionHeader.nLines; kw++)
                 {
-                    var aKW = sysFile.ReadStructure<Internals.KWDICT_raw>();
-                    this.m_kws[kw] = aKW;
+                    this.m_kws[kw] = sysFile.ReadStructure<Internals.KWDICT_raw>();
                 }
                 // Skips one 2-byte value per keyword record. This lands on the one-byte count of
                 // limit entries.
@@ -542,16 +541,14 @@ namespace BRINEMEX.Keywords.KLinq
 
                     for (var i = 0; i < nSecCount; i++)
                     {
-                        var eSet = s.ReadStructure<Internals.enumSet_raw>();
-                        enumSets.Add(eSet);
+                        enumSets.Add(s.ReadStructure<Internals.enumSet_raw>());
                     }
 
                     s.MoveToSection(CSysFileSections.ENM_ITEM_SECTION);
 
                     for (var j = 0; j < nTextCount; j++)
                     {
-                        var eItem = s.ReadStructure<Internals.enumItemStruct_raw>();
-                        enumItems.Add(eItem);
+                        enumItems.Add(s.ReadStructure<Internals.enumItemStruct_raw>());
                     }
                     s.ReadUShort();
                 }

@@ -43,8 +43,7 @@ namespace BRINEMEX.Keywords.KLinq
             EnumSetID = enumSetID;
 
             // Raw rows with a zero handle are skipped, since they cannot become options.
-            var setOptions = rawOptions.Where(x => x.Handle != 0).Select(x => new KEnumOption(dictionary, x, textFinder)).ToArray();
-            _EnumSetOptions = setOptions;
+            _EnumSetOptions = rawOptions.Where(x => x.Handle != 0).Select(x => new KEnumOption(dictionary, x, textFinder)).ToArray();
 
             // The other-text option is kept only if it names an option that is really present;
             // otherwise it stays null.

@@ -46,8 +46,7 @@ namespace BRINEMEX.Keywords.TXT
         public static void Write(TextWriter writer, ITaxDataItem data, IKeywordDictionary dictionary = null, TXTWriterSettings settings = null)
         {
             // A fresh writer per call, so indentation starts at zero each time.
-            TXTWriter writerInstance = new TXTWriter(writer, dictionary, settings);
-            writerInstance.Write(data);
+            new TXTWriter(writer, dictionary, settings).Write(data);
         }
 
 		/// <summary>
