@@ -315,8 +315,7 @@ namespace BRINEMEX.DDM
         {
             get
             {
-                int count = this._Diagnostics.Count;
-                return String.Format(@"{0} Count = {1}", this.EvaluationMode, count);
+                return String.Format(@"{0} Count = {1}", this.EvaluationMode, this._Diagnostics.Count);
             }
         }
     }

@@ -110,8 +110,7 @@ namespace BRINEMEX.DDM
         {
             get
             {
-                int count = this._Bag.Count;
-                return String.Format(@"Count: {0}", count);
+                return String.Format(@"Count: {0}", this._Bag.Count);
             }
         }
     }

@@ -133,9 +133,7 @@ namespace BRINEMEX.DDM.Evaluation
             // Navigators of other types are never at the same position.
             if (other is DDMDocumentNavigator nav)
             {
-                var state = State;
-                var other_state = nav.State;
-                res = state.IsSameState(other_state);
+                res = State.IsSameState(nav.State);
             }
 
             return res;
@@ -281,8 +279,7 @@ namespace BRINEMEX.DDM.Evaluation
         {
             get
             {
-                var state = State;
-                return _NameTable.GetOrAdd(state.Name);
+                return _NameTable.GetOrAdd(State.Name);
             }
         }
 
@@ -398,10 +395,9 @@ namespace BRINEMEX.DDM.Evaluation
 
                 // Applicants are ordered by ApplicantID, and each gets its index in that order, so
                 // sibling moves follow the ID order.
-                var applicants = (from x in Document.Applicants
+                _Applicants = (from x in Document.Applicants
                                   orderby x.ApplicantID
                                   select x).Select((x, index) => new ApplicantNavigatorState(this, x) { IndexInParent = index }).ToArray();
-                _Applicants = applicants;
             }
 
             protected RootNavigatorState(RootNavigatorState other)

@@ -244,8 +244,7 @@ namespace BRINEMEX.DDM.Report
 			// Counts only non-template items, because it goes through Diagnostics.
 			get
 			{
-				var count = this.Diagnostics.Count();
-				return $"{IDT.GetVal(this.ID, PartKey.Title).ToString()} Count: {count}";
+				return $"{IDT.GetVal(this.ID, PartKey.Title).ToString()} Count: {this.Diagnostics.Count()}";
 			}
 		}
 

@@ -19,8 +19,7 @@ namespace BRINEMEX.DDM.Evaluation.Diagnostics
         {
             // A null exception gives one empty-string argument, so Arguments always has exactly
             // one entry.
-            object[] args = new string[] { ex != null ? ex.Message : string.Empty };
-            _Arguments = args;
+            _Arguments = new string[] { ex != null ? ex.Message : string.Empty };
         }
 
         /// <summary>
