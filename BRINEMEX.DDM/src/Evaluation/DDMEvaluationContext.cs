@@ -29,30 +29,30 @@ namespace BRINEMEX.DDM.Evaluation
         /// </summary>
         protected DDMEvaluationContext(IDDMEvaluationContext other, DDMDocumentNavigator scope)
         {
-            if (other is DDMEvaluationContext loc)
+            if (other is DDMEvaluationContext otherContext)
             {
                 EvaluationMode = other.EvaluationMode;
                 SetCurrentApplicant(other.CurrentApplicant);
                 SetRelevanceContext(other.RelevanceContext);
 
-                var scopeDef = scope ?? loc.Scope;
+                var scopeDef = scope ?? otherContext.Scope;
                 // The navigator is cloned so moving one context's position never shifts another's;
                 // a null scope here would throw.
                 Scope = scopeDef.Clone() as DDMDocumentNavigator;
 
-                TaxMode = loc.TaxMode;
-                Year = loc.Year;
-                Language = loc.Language;
+                TaxMode = otherContext.TaxMode;
+                Year = otherContext.Year;
+                Language = otherContext.Language;
 
                 // Variables are copied entry by entry into a fresh dictionary, so adding to the
                 // clone leaves the source untouched, though the variable objects are shared.
-                foreach (var kvp in loc._Variables)
+                foreach (var kvp in otherContext._Variables)
                 {
                     _Variables.Add(kvp);
                 }
 
                 //no dependancy on the references of this
-                _Settings = loc._Settings;
+                _Settings = otherContext._Settings;
             }
         }
 

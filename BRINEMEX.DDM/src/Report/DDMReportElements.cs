@@ -218,11 +218,11 @@ namespace BRINEMEX.DDM.Report
                         // range leaves the arguments unchanged, and string.Format then throws.
                         if (index > 1 && int.TryParse(value.Substring(1, index - 1), out paramIndex) && paramIndex < currentArgs.Length)
                         {
-                            var str2 = currentArgs[paramIndex] as string;
+                            var argText = currentArgs[paramIndex] as string;
 
-                            if (str2 != null)
+                            if (argText != null)
                             {
-                                var number = TryConvertToDecimal(str2);
+                                var number = TryConvertToDecimal(argText);
 
                                 if (number.HasValue)
                                 {
@@ -450,11 +450,11 @@ namespace BRINEMEX.DDM.Report
 
             if (templates.Any())
             {
-                foreach (var templates2 in Templates.GroupBy(x=>x.Value.ApplicantID).OrderBy(x=>x.Key))
+                foreach (var applicantTemplates in Templates.GroupBy(x=>x.Value.ApplicantID).OrderBy(x=>x.Key))
                 {
                     // This cast truncates IDs that do not fit in a short. GenerateHashCode has
                     // already rejected such IDs with Convert.ToInt16.
-                    var appId = (short)templates2.Key;
+                    var appId = (short)applicantTemplates.Key;
 
                     // An applicant element with id 0 is added ahead of each applicant's own
                     // section, one per distinct ApplicantID.
@@ -463,7 +463,7 @@ namespace BRINEMEX.DDM.Report
                     var applicantSection = new ReportSectionElement("Applicant", appId,
                         new ReportSectionElement("Name", null, new ReportSectionValue(1, ApplicantSelector(appId))));
 
-                    foreach (var keyValuePair in templates2)
+                    foreach (var keyValuePair in applicantTemplates)
                     {
                         // Indexing an ILookup with a key it does not hold gives an empty sequence,
                         // not an exception. The Any check below then skips templates that have no

@@ -203,15 +203,15 @@ namespace BRINEMEX.DDM.Report
 						// Within one applicant the templates keep their insertion order, and the
 						// items matching each template are sorted by
 						// BadNewsFirstReportItemComparer so their order follows that comparer.
-						var foo = applicant.Where(x => IDT.CompareParts(template.ID, x.ID)).OrderBy(x => x, new BadNewsFirstReportItemComparer());
+						var matchingItems = applicant.Where(x => IDT.CompareParts(template.ID, x.ID)).OrderBy(x => x, new BadNewsFirstReportItemComparer());
 						// A template is written only when the applicant has at least one matching
 						// item, and then directly before those items, so no heading is left empty.
-						if (foo.Any())
+						if (matchingItems.Any())
 						{
 							// AddChild keeps only IStructureLive values; a template or item that
 							// does not implement it is dropped silently.
 							applicantElement.AddChild(template);
-							foreach (var item in foo)
+							foreach (var item in matchingItems)
 								applicantElement.AddChild(item);
 						}
 					}

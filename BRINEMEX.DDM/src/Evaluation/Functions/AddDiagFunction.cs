@@ -16,13 +16,13 @@ namespace BRINEMEX.DDM.Evaluation.Functions
 		/// These defaults apply when an overload does not set a selector: applicant 1, descriptor
 		/// "DS001", no location, no arguments.
 		/// </summary>
-		protected Func<IDDMEvaluationContext, object[], int> GetApplicantID { get; private set; } = (context, a) => 1;
+		protected Func<IDDMEvaluationContext, object[], int> GetApplicantID { get; private set; } = (context, args) => 1;
 
-		protected Func<IDDMEvaluationContext, object[], string> GetDescriptorID { get; private set; } = (context, c) => "DS001";
+		protected Func<IDDMEvaluationContext, object[], string> GetDescriptorID { get; private set; } = (context, args) => "DS001";
 
-		protected Func<IDDMEvaluationContext, object[], ILocation> GetLocation { get; private set; } = (context, d) => null;
+		protected Func<IDDMEvaluationContext, object[], ILocation> GetLocation { get; private set; } = (context, args) => null;
 
-		protected Func<IDDMEvaluationContext, object[], object[]> GetArguments { get; private set; } = (context, e) => null;
+		protected Func<IDDMEvaluationContext, object[], object[]> GetArguments { get; private set; } = (context, args) => null;
 
 		internal AddDiagFunction(params XPathResultType[] args) : base(args) { }
 

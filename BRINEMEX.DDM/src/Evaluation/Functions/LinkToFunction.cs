@@ -16,8 +16,8 @@ namespace BRINEMEX.DDM.Evaluation.Functions
         /// Defaults yield no applicant and no path, so an overload sets only the delegates its
         /// arguments feed.
         /// </summary>
-        protected Func<IDDMEvaluationContext, object[], short?> GetApplicantID = (context, a) => null;
-        protected Func<IDDMEvaluationContext, object[], string> GetPath = (context, c) => null;
+        protected Func<IDDMEvaluationContext, object[], short?> GetApplicantID = (context, args) => null;
+        protected Func<IDDMEvaluationContext, object[], string> GetPath = (context, args) => null;
 
         public override XPathResultType ReturnType { get; } = XPathResultType.Navigator;
 
