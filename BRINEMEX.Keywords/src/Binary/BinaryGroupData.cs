@@ -309,8 +309,8 @@ namespace BRINEMEX.Keywords.Binary
                                     var keyword = Reader.KeywordDictionary.GetKeyword(groupID);
                                     if (keyword != null)
                                     {
-                                        var group2 = keyword.Group;
-                                        if (group2 != null && group2.GroupID == GroupID)
+                                        var keywordGroup = keyword.Group;
+                                        if (keywordGroup != null && keywordGroup.GroupID == GroupID)
                                         {
                                             break;
                                         }
