@@ -222,9 +222,7 @@ namespace BRINEMEX.Keywords.KLinq
       get { return _HighLimit; }
       internal set
       {
-        const decimal max = 9999999999.99M;
-
-        if ( value < max && HasNumericField )
+        if ( value < KDictionary.DefaultHighLimit && HasNumericField )
           _HighLimit = value;
       }
     }
