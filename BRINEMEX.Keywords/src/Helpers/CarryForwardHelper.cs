@@ -33,7 +33,7 @@ namespace BRINEMEX.Keywords.Helpers {
 			if (!(data is null) & !(dictionary is null)) {
 				// Only 'G' and 'K' are filtered by persistence; any other type is kept as a
 				// container and its children are filtered one by one.
-				switch ((char)data.Type) {
+				switch (data.Type) {
 					case 'G': {
 							result = ExtractPermanentData(data as IGroupData, dictionary);
 							break;
@@ -126,8 +126,7 @@ namespace BRINEMEX.Keywords.Helpers {
 			/// numbers.
 			/// </summary>
 			static int? CarryForwardInstance(int? instance) {
-				int? result = instance;
-				return result;
+				return instance;
 			}
 			protected virtual string _DebuggerDisplay { get { return string.Format("I{0}, Count = {1}", Instance, Children.Count()); } }
 			/// <summary>
