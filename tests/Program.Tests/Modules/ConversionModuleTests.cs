@@ -19,7 +19,7 @@ using Xunit;
 namespace Program.Tests.ConversionModules
 {
     /// <summary>
-    /// The modules' rules that L2 and L4 rest on: text loaded by the file provider registered under the
+    /// The modules' rules that 003's facades rest on: text loaded by the file provider registered under the
     /// source name (as ConversionCore.ParseExact does for 003's ParseKeywordsExact; the conversion
     /// core itself keeps the first registrations of the process, which other tests make), then
     /// converted by the module's named converter factory.

@@ -14,7 +14,7 @@ namespace Program.Tests.WinContext
     public class WinContextCollection { }
 
     /// <summary>
-    /// 002's return files, written by FileProvider as the product writes them (the tests of L1 open them).
+    /// 002's return files, written by FileProvider as the product writes them (the wrapper's tests open them).
     /// </summary>
     public static class ReturnFileTests
     {

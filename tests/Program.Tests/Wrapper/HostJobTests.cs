@@ -21,7 +21,7 @@ using Xunit;
 namespace Program.Tests.Wrapper
 {
     /// <summary>
-    /// Jobs L2-L6 as the host calls 003's facades, on input made here and packages in the plainest
+    /// Jobs as the host calls 003's facades, on input made here and packages in the plainest
     /// form (ModuleHost). Keyword records need the year's library: its content archive and keyword
     /// dictionaries, in place before anything reads that year's store (the store is kept for the
     /// process), so they are written when the tests load.
@@ -60,7 +60,7 @@ namespace Program.Tests.Wrapper
             => ModuleHost.WriteImportPackage("CorporationTax-2022-NOA.DT", "NOAT2-XF", "Correspondence", "http://www.cra-arc.gc.ca/xmlns/bn/1-0-0");
 
         [Fact]
-        public void L2_TextIsReadIntoKeywordRecords()
+        public void TextIsReadIntoKeywordRecords()
         {
             NoticePackage();
             ModuleHost.WriteImportPackage("T2-2023-AFR.DT", "AFRT2-XF", "CorporationTaxDataItem", "http://www.cra-arc.gc.ca/xmlns/tdd/2-1-0");
@@ -81,7 +81,7 @@ namespace Program.Tests.Wrapper
         /// named in the buffer's DownloadInfo.
         /// </summary>
         [Fact]
-        public void L3_OversizedBufferLosesItsSlipsToACsv()
+        public void OversizedBufferLosesItsSlipsToACsv()
         {
             const string Ns = "http://www.cra-arc.gc.ca/xmlns/tdd/2-10-1";
             var csv = "<S g='354'><Items><S k='16923' id='T5008_CSV'><V id='1' type='vPortableFile'>"
@@ -126,7 +126,7 @@ namespace Program.Tests.Wrapper
         }
 
         [Fact]
-        public void L4_PrintQueueIsMappedToEfileXmlAndJson()
+        public void PrintQueueIsMappedToEfileXmlAndJson()
         {
             ModuleHost.WritePackage("T3-2022-EF.DT", new Dictionary<string, string>
             {
@@ -144,7 +144,7 @@ namespace Program.Tests.Wrapper
         }
 
         [Fact]
-        public void L5_NoticeOfAssessmentBecomesHtmlAndKeywords()
+        public void NoticeOfAssessmentBecomesHtmlAndKeywords()
         {
             NoticePackage();
             // The notice's stylesheets and art ship in its package (art: blank placeholders).
@@ -172,7 +172,7 @@ namespace Program.Tests.Wrapper
         /// filing's accounts, the print-queue form, the css and image, a line's keywords.
         /// </summary>
         [Fact]
-        public void L5_T1NoticeBecomesHtmlFormResourcesAndKeywords()
+        public void T1NoticeBecomesHtmlFormResourcesAndKeywords()
         {
             var t1 = TaxContext.Create(TaxTypeEnum.T1, 2019, LanguageEnum.English);
             const string T1Notice = "<Notice><Name>Ann Smith</Name><Line line='15000'>52000.00</Line><Due><Amount>7</Amount></Due></Notice>";
@@ -189,7 +189,7 @@ namespace Program.Tests.Wrapper
         }
 
         [Fact]
-        public void L6_PrintQueueBecomesReturnDataAndBack()
+        public void PrintQueueBecomesReturnDataAndBack()
         {
             var queue = Queue(1234);
 

@@ -20,7 +20,7 @@ namespace Program.Tests.Wrapper
 {
     /// <summary>
     /// 003, as the host meets it: the start-up (configuration from the DTWUTIL stand-in, the Unity
-    /// container with every module) and job L1, a return file opened, read as a filing and closed.
+    /// container with every module) and a return file opened, read as a filing and closed.
     /// </summary>
     [Collection("WinContext")]
     public class WrapperTests : IDisposable
