@@ -146,10 +146,9 @@ namespace Modules.T1.Conversions
         /// <summary>
         /// Makes sure we have a G272E1 keyword as first keyword in the subgroup.
         /// Missing G272E1 keyword is introduced to prevent the validation issue with finding instance '1' first.
-        /// Issue: TCDA-182
         /// </summary>
         /// <remarks>
-        /// PCSUP-25566: If the subgroup doesn't have a property clsas field, then introduce the keyword.
+        /// If the subgroup doesn't have a property clsas field, then introduce the keyword.
         /// If the clsas field is provided but G272E1 is missing, then this clsas field is assummed to be a
         /// G272E1, we introduce G272E1 just before this property and later we make sure the clsas field is
         /// given an right instance override.
@@ -738,7 +737,6 @@ namespace Modules.T1.Conversions
         }
 
         /// <summary>
-        /// Ref: PCSUP-11622
         /// PROBLEM: Sometimes Net-Income-QC.h/Federal-Amt_QC gets wrongly id-ed as E2.
         /// There is another catch: E1 maybe associated with QC.
         /// </summary>
@@ -981,11 +979,10 @@ namespace Modules.T1.Conversions
         ///
         /// The interesting thing is that an IN-1's G107E1 E2 and supposts group G5
         /// may contain undeducted contributions, but ONLY E9 of group 107 2 (the supporting group)
-        /// is accessed: PCSUP-5722
+        /// is accessed.
         ///
         /// G107E1.E2+G107E2.E2->G107E1.E2
         ///
-        /// PCSUP-1154
         /// Because we can't get/modify the year-end Spouse's own contributions,
         /// I should override the E2 and provide an undeducated amount for the current year.
         /// </summary>
@@ -1099,7 +1096,7 @@ namespace Modules.T1.Conversions
 
         /// <summary>
         /// Sets 'any instance' for for every occurence of 13406 keyword with enum 2
-        /// if G 107 E2 is found. duplicated with s-107-1.rule (PSCUP-14545)
+        /// if G 107 E2 is found. duplicated with s-107-1.rule
         /// </summary>
         [GroupHealSpec(107, TaxTypeEnum.T1, 2016, Description = "Set kw 10121 if G107E1 Undeducted-Contrib-E2 found")]
         internal static IEnumerable<IStructureData> Introduce10121(IStructureData source, IImportContext context)
@@ -1261,11 +1258,10 @@ namespace Modules.T1.Conversions
         }
 
         /// <summary>
-        /// PCSUP-18124
         /// Copy over Quebec amounts to prior year work income (G49 116/117 or 120/121 (shareable))
         /// Must have 20101, 20107 are not zero, or 20105 contains actual additional amounts
         /// Must override E1, updated from client-r-48
-        /// Must use G49 56 78, PCSUP-19498
+        /// Must use G49 56 78
         /// </summary>
         [GroupHealSpec(213, TaxTypeEnum.T1, 2016, toYear = 2016, Description = "Copy Quebec amounts to prior year work income")]
         internal static IEnumerable<ITaxDataItem> HealGroup213(IGroupData groupData, IImportContext context)
