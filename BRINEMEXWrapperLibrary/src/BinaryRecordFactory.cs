@@ -110,12 +110,12 @@ namespace BRINEMEXWrapperLibrary
             var list = new List<IBinaryRecord>();
             if (source != null && !source.IsRemoved)
             {
-                var e = source.ID.GetG();
+                var g = source.ID.GetG();
                 // A group without a G part, or without data, gives no records at all, not even a
                 // header and sentinel.
-                if (e != null && source.HasAnyData())
+                if (g != null && source.HasAnyData())
                 {
-                    list.Add(CreateGroupHeaderKeyword(e.Value));
+                    list.Add(CreateGroupHeaderKeyword(g.Value));
 
                     var builder = new BinaryRecordBuilder(this.KeywordDictionary, this.FieldFormatter, source.GetKeywordID());
                     builder.SetEnumValue(source.ID.GetE());
@@ -158,8 +158,8 @@ namespace BRINEMEXWrapperLibrary
             var list = new List<IBinaryRecord>();
             if (source != null && !source.IsRemoved)
             {
-                var e = source.ID.GetG();
-                if (e != null && source.HasAnyData())
+                var g = source.ID.GetG();
+                if (g != null && source.HasAnyData())
                 {
                     var builder = new BinaryRecordBuilder(this.KeywordDictionary, this.FieldFormatter, source.GetKeywordID());
                     builder.AddValues(source.GetValuesWithData());
@@ -168,7 +168,7 @@ namespace BRINEMEXWrapperLibrary
                     // where the header comes first.
                     list.Add(builder.GetRecord());
 
-                    list.Add(CreateSubGroupHeaderKeyword(e.Value));
+                    list.Add(CreateSubGroupHeaderKeyword(g.Value));
                     foreach (var child in source.Children.Where(x => !x.IsRemoved))
                     {
                         if (child.ID.HasPart(PartKey.F) == true)

@@ -77,22 +77,22 @@ namespace BRINEMEXWrapperLibrary
             }
             // Indexing "5" assumes the lookup returns an empty sequence when no such key exists.
             // Markers and the type keyword are stripped so only the payload moves.
-            List<IBinaryRecord> foo = lookup["5"].Where(k => k.ID != 9998 && k.ID != 9999 && k.ID != 17038).ToList();
+            List<IBinaryRecord> movedRecords = lookup["5"].Where(k => k.ID != 9998 && k.ID != 9999 && k.ID != 17038).ToList();
             // The type "5" group itself is never emitted; its payload goes only into the first
             // other group, and it is lost if no other group exists.
             foreach (var entry in lookup.Where(x => x.Key != "5"))
             {
-                if (foo.Any())
+                if (movedRecords.Any())
                 {
                     ConversionCore.TraceDataHeal($"Removed Residence..E5");
-                    ConversionCore.TraceRecordCollection($"re-assigned", foo);
+                    ConversionCore.TraceRecordCollection($"re-assigned", movedRecords);
                     // Inserted before the last record, the 9999 end marker, so the moved records
                     // stay inside the target group.
                     result.AddRange(entry.Take(entry.Count() - 1));
-                    result.AddRange(foo);
+                    result.AddRange(movedRecords);
                     result.Add(entry.Last());
                     // Clearing makes sure only the first group receives the payload.
-                    foo.Clear();
+                    movedRecords.Clear();
                     continue;
                 }
                 result.AddRange(entry);

@@ -119,7 +119,7 @@ namespace Modules.T1.Conversions.FENVALIN
         var exceptionMessageProvider = provider as FENVALINExceptionMessage;
         // Keyword 9925 carries an integer value set from true. It is emitted ahead of the 9995
         // record, which holds the code and message.
-        var g92 = new xData
+        var k9925 = new xData
         {
           ID = IDT.FromSingle(IdentifierType.Data, PartType.Literal, PartKey.DataType, 9925).CopyIdentifier(),
           Children = new System.Collections.Generic.List<xData>(),
@@ -134,7 +134,7 @@ namespace Modules.T1.Conversions.FENVALIN
             }
           }
         };
-        var g2 = new xData
+        var k9995 = new xData
         {
           ID = IDT.FromSingle(IdentifierType.Data, PartType.Literal, PartKey.DataType, 9995, (short)2).CopyIdentifier(),
           Children = new System.Collections.Generic.List<xData>(),
@@ -155,8 +155,8 @@ namespace Modules.T1.Conversions.FENVALIN
             }
           }
         };
-        arFinal.Add(g92);
-        arFinal.Add(g2);
+        arFinal.Add(k9925);
+        arFinal.Add(k9995);
       }
       catch (Exception exception)
       {
