@@ -13,10 +13,8 @@ namespace Modules.T1.Conversions.AFR
 		/// </summary>
 		public void Add(string key, object value) 
 		{
-			var objValue = value;
-
-			Items.AddOrUpdate(key, objValue,
-						(k, current) => current ?? objValue);
+			Items.AddOrUpdate(key, value,
+						(k, current) => current ?? value);
 		}
 
 		/// <summary>
@@ -24,10 +22,8 @@ namespace Modules.T1.Conversions.AFR
 		/// </summary>
 		public void AddOrUpdate(string key, object value)
 		{
-			var objValue = value;
-
-			Items.AddOrUpdate(key, objValue,
-						(k, current) => objValue ?? current);
+			Items.AddOrUpdate(key, value,
+						(k, current) => value ?? current);
 		}
 
 		public dynamic Get(string key)

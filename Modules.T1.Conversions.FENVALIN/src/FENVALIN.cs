@@ -611,10 +611,9 @@ namespace Modules.T1.Conversions.FENVALIN
         /// <param name="value">The value.</param>
         public void Add(string key, object value)
         {
-            object objValue = value;
             // On an existing key, a non-null stored value wins and the new value is ignored. A
             // second Add can only fill a key whose current value is null.
-            Items.AddOrUpdate(key, objValue, (k, current) => current != null ? current : objValue);
+            Items.AddOrUpdate(key, value, (k, current) => current != null ? current : value);
         }
 
         /// <summary>
@@ -624,11 +623,10 @@ namespace Modules.T1.Conversions.FENVALIN
         /// <param name="value">The value.</param>
         public void AddOrUpdate(string key, object value)
         {
-            object objValue = value;
             // On an existing key, a null argument leaves the stored value in place, so neither
             // AddOrUpdate nor the indexer setter can clear a key. On a new key, null is stored as
             // given.
-            Items.AddOrUpdate(key, objValue, (k, current) => objValue != null ? objValue : current);
+            Items.AddOrUpdate(key, value, (k, current) => value != null ? value : current);
         }
 
         /// <summary>

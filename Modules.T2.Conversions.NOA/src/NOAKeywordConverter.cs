@@ -28,8 +28,7 @@ namespace Modules.T2.Conversions.NOA
 			IDataConverter<IEnumerable<IStructureData>, IEnumerable<IBinaryRecord>> innerConverter = default(IDataConverter<IEnumerable<IStructureData>, IEnumerable<IBinaryRecord>>))
 		{
 			// Fails fast when the factory is null; the importer itself is not null-checked.
-			var importer = factory?.GetImporter() ?? throw new ArgumentNullException(nameof(factory));
-			_Importer = importer;
+			_Importer = factory?.GetImporter() ?? throw new ArgumentNullException(nameof(factory));
 			// Without an inner converter, structure data is turned into records by a
 			// StructureDataConverter.
 			_InnerConverter = innerConverter ?? new StructureDataConverter();
@@ -53,13 +52,11 @@ namespace Modules.T2.Conversions.NOA
 			{
 				if (TypeHelper.Matches<IEnumerable<IStructureData>>(destinationType))
 				{
-					IEnumerable<IStructureData> result1 = default(IEnumerable<IStructureData>);
-					result = Convert(provider, result1, context);
+					result = Convert(provider, default(IEnumerable<IStructureData>), context);
 				}
 				else if (TypeHelper.Matches<IEnumerable<IBinaryRecord>>(destinationType))
 				{
-					IEnumerable<IBinaryRecord> result2 = default(IEnumerable<IBinaryRecord>);
-					result = Convert(provider, result2, context);
+					result = Convert(provider, default(IEnumerable<IBinaryRecord>), context);
 				}
 				else
 				{
@@ -80,8 +77,7 @@ namespace Modules.T2.Conversions.NOA
 		/// </summary>
 		public IEnumerable<IBinaryRecord> Convert(IFileProviderEx source, IEnumerable<IBinaryRecord> destination, IConversionContext context)
 		{
-			IEnumerable<IStructureData> structureData = default(IEnumerable<IStructureData>);
-			structureData = Convert(source, structureData, context);
+			IEnumerable<IStructureData> structureData = Convert(source, default(IEnumerable<IStructureData>), context);
 
 			destination = Convert(structureData, default(IEnumerable<IBinaryRecord>), context);
 

@@ -49,8 +49,7 @@ namespace BRINEMEXWrapperLibrary.Healers {
 
 				// The buffer size is mandatory; a missing value aborts the rule instead of
 				// guessing a limit.
-				if (!context.TryGetValue("MaxBufferSize", out int maxBufferSize)) throw new ArgumentNullException("MaxBufferSize");
-				int sizeMax = maxBufferSize;
+				if (!context.TryGetValue("MaxBufferSize", out int sizeMax)) throw new ArgumentNullException("MaxBufferSize");
 
 				int docSize;
 				if (context.TryGetValue("DocumentSize", out int documentSize))

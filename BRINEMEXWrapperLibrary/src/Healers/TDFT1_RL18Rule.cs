@@ -55,8 +55,7 @@ namespace BRINEMEXWrapperLibrary.Healers {
 					// any other provider aborts the rule.
 					var fullRootName = source is Modules.T1.Conversions.FENVALIN.FENVALINFileProvider provider ? provider.FullRootName : throw new InvalidOperationException(nameof(provider.FullRootName));
 
-					if (!context.TryGetValue("MaxBufferSize", out int maxBufferSize)) throw new ArgumentNullException("MaxBufferSize");
-					int sizeMax = maxBufferSize;
+					if (!context.TryGetValue("MaxBufferSize", out int sizeMax)) throw new ArgumentNullException("MaxBufferSize");
 
 					int docSize;
 					if (context.TryGetValue("DocumentSize", out int documentSize))

@@ -32,8 +32,7 @@ namespace Modules.T1.Conversions.FENVALIN.Converters
 				if (source is IFileProviderEx &&
 					TypeHelper.Matches<XDocument>(destinationType))
 				{
-					XDocument destination = null;
-					result = Convert(source as IFileProviderEx, destination, context);
+					result = Convert(source as IFileProviderEx, null, context);
 				}
 			}
 			return result;
