@@ -113,7 +113,7 @@ namespace BRINEMEXWrapperLibrary
                     // When both sides are present and one is Bool, the Bool decides: true writes
                     // the opposite side's value, false writes nothing, and the "other" value is
                     // skipped in both cases.
-                    var first = (xVal)new[] { big, small }
+                    var first = new[] { big, small }
                         .FirstOrDefault(x => x.Type == ValType.Bool);
                     if (first != null)
                     {

@@ -271,8 +271,8 @@ namespace BRINEMEXWrapperLibrary
             var empty = false;
             if (source != null)
             {
-                var small = (xVal)source.Values.FirstOrDefault(x => x.ID == 1);
-                var large = (xVal)source.Values.FirstOrDefault(x => x.ID == 2);
+                var small = source.Values.FirstOrDefault(x => x.ID == 1);
+                var large = source.Values.FirstOrDefault(x => x.ID == 2);
 
                 if (small != null && large != null)
                 {

@@ -61,7 +61,7 @@ namespace Modules.T1.Conversions.FENVALIN
         if (transform == null)
           throw new ConversionException(ConversionErrorCode.TaxYearMismatched, string.Format("{0} {1}", Name, TaxYear));
 
-        var sourceDocument = (provider as FENVALINFileProvider).Document;
+        var sourceDocument = fenvalinProvider.Document;
         var args = new XsltArgumentList();
         // The stylesheet parameters are unnamespaced. Page instances are numbered from 0, and the
         // language is passed as "En" or "Fr".

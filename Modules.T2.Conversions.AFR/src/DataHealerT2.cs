@@ -83,7 +83,7 @@ namespace Modules.T2.Conversions.AFR
                         DateTime? date = val.ConvertToDateNull();
                         if (date.HasValue)
                             break;
-                        ((JToken)prop).Remove();
+                        prop.Remove();
                         break;
                     }
                     default:
@@ -102,9 +102,9 @@ namespace Modules.T2.Conversions.AFR
                 // A value naming a TaxJurisdiction member counts as a province; anything else is
                 // treated as a state. The match is case-sensitive here.
                 if (Enum.TryParse(val, out prov))
-                    ((JToken)prop.Parent)[provProp] = prop.Value;
+                    prop.Parent[provProp] = prop.Value;
                 else
-                    ((JToken)prop.Parent)[stateProp] = prop.Value;
+                    prop.Parent[stateProp] = prop.Value;
             }
             private static void SplitPostZipCode(JProperty prop, string postProp, string zipProp, IImportContext context)
             {
@@ -115,9 +115,9 @@ namespace Modules.T2.Conversions.AFR
                 // A code starting with a letter is taken as a postal code, for example "K1A 0B1";
                 // one starting with a digit, as a ZIP code.
                 if (char.IsLetter(val[0]))
-                    ((JToken)prop.Parent)[postProp] = prop.Value;
+                    prop.Parent[postProp] = prop.Value;
                 else
-                    ((JToken)prop.Parent)[zipProp] = prop.Value;
+                    prop.Parent[zipProp] = prop.Value;
             }
         }
         /// <summary>

@@ -32,7 +32,7 @@ namespace Modules.TX.Map.EFILE
             for( var i = 0; i < _Converters.Length; i++ ) {
                 // The typed lookup skips converters that do not implement the exact generic
                 // interface, even when their CanConvert would return true.
-                if( _Converters[ i ] is IDataConverter<TSource, TDestination> typed && ( (IDataConverter)typed ).CanConvert( typeof( TSource ), typeof( TDestination ), context ) )
+                if( _Converters[ i ] is IDataConverter<TSource, TDestination> typed && typed.CanConvert( typeof( TSource ), typeof( TDestination ), context ) )
                     return typed;
             }
             return null;

@@ -101,10 +101,10 @@ namespace BRINEMEXWrapperLibrary.Extensions
                                 // it goes to "Province", and the raw text replaces the numeric
                                 // value.
                                 if (GetTaxType(context) == TaxTypeEnum.T1)
-                                { context["provResidence"] = $"{(TaxJurisdiction?)value}"; }
+                                { context["provResidence"] = $"{value}"; }
                                 else
                                 {
-                                    context["Province"] = $"{(TaxJurisdiction?)value}";
+                                    context["Province"] = $"{value}";
                                     context[key] = xparam.Value;
                                 }
                                 break;
@@ -132,7 +132,7 @@ namespace BRINEMEXWrapperLibrary.Extensions
                 try
                 {
                     var keywordDictionary = BRINEMEX.IO.ConversionCore.GetKeywordDictionary(context);
-                    result = (TaxJurisdiction?)keywordDictionary.GetJurisdiction(value);
+                    result = keywordDictionary.GetJurisdiction(value);
                 }
                 catch (Exception) { }
             }
