@@ -67,7 +67,7 @@ namespace Modules.T1.Conversions.AFR
         static readonly IConversionContext ModuleContext = new ModuleContext
         {
             { ExcludeCarryOverParamName, false }, // true, false
-            { MaxT5008ParamName, 500 },
+            { MaxT5008ParamName, AFRSpec.MaxT5008Slips },
             { MinSupportedYearParamName, AFRSpec.MinSupportedYear }
         };
 
@@ -91,7 +91,7 @@ namespace Modules.T1.Conversions.AFR
             {
                 // A value that cannot be converted becomes 0, which the floor below lifts to 2016.
                 var v = Conversion.ConvertToShort(value).GetValueOrDefault();
-                value = Math.Max((short)2016, v);
+                value = Math.Max(AFRSpec.MinSupportedYear, v);
             }
             // Any other name is stored as given, with no validation.
             ModuleContext[name] = value;

@@ -54,7 +54,7 @@ namespace Modules.T1.Conversions.AFR
         {
             var source = BinaryHelper.LegacyDataEncoding.GetBytes(wigl);
             // Fixed output buffer of 196605 bytes; output that does not fit cannot be returned.
-            const uint targetLength = 0x2FFFD;
+            const uint targetLength = PInvoke.FlatWrapper.MAX_REC_LEN;
             var target = new byte[targetLength];
             uint bytesCopied = 0;
             // Throws if ApplicantID is missing from the context or not convertible.

@@ -40,7 +40,7 @@ namespace Modules.T1.Conversions.FENVALIN
       {
         { MinSupportedYearGPParamName, FENVALINSpec.GetMinSupportedYearByRoot("ObtenirDonneesFiscalesCitoyenGPResponse") },
         { MinSupportedYearPrepParamName, FENVALINSpec.GetMinSupportedYearByRoot("ObtenirDonneesFiscalesCitoyenPrepResponse") },
-        { MaxRL18ParamName, 500 },
+        { MaxRL18ParamName, FENVALINSpec.MaxRL18Slips },
       };
     private static readonly Lazy<ILibraryProvider> _LibraryProviderLoader = new Lazy<ILibraryProvider>(() => new BRINEMEX.Factory.Source.Internal.SimpleLibraryProvider());
 
@@ -116,7 +116,7 @@ namespace Modules.T1.Conversions.FENVALIN
         if (ValueParse != null)
         {
           ValueParse = Math.Max(ValueParse.Value, 0);
-          ValueParse = Math.Min(ValueParse.Value, 500);
+          ValueParse = Math.Min(ValueParse.Value, FENVALINSpec.MaxRL18Slips);
         }
         value = ValueParse;
         break;

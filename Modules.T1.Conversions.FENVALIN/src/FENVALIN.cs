@@ -527,7 +527,7 @@ namespace Modules.T1.Conversions.FENVALIN
 
             // call the flat wrapper function
 
-            uint numberOfBytes = 196605u;
+            uint numberOfBytes = FlatWrapper.MAX_REC_LEN;
             // The buffer capacity is fixed and passed to the native call as buffLen. Output that
             // does not fit is not handled here.
             byte[] data = new byte[(int)numberOfBytes];

@@ -124,7 +124,7 @@ namespace Modules.T2.Conversions.AFR
         /// Runs only when Field1 holds a non-digit character; an all-digit value is already an
         /// option value and passes through untouched.
         /// </summary>
-        [KeywordHealSpec(20200, TaxTypeEnum.T2, 2017, Description = "Convert jur to enum")]
+        [KeywordHealSpec(T2VRDef.Province, TaxTypeEnum.T2, 2017, Description = "Convert jur to enum")]
         public static IEnumerable<IBinaryRecord> ConvertJurisdictionToE1(IBinaryRecord record, IImportContext context)
         {
             var output = new List<IBinaryRecord>();
@@ -192,7 +192,7 @@ namespace Modules.T2.Conversions.AFR
         /// <summary>
         /// Same pass-through rule as the jurisdiction healer, using enum set 192 for states.
         /// </summary>
-        [KeywordHealSpec(20203, TaxTypeEnum.T2, 2017, Description = "Convert state to enum")]
+        [KeywordHealSpec(T2VRDef.State, TaxTypeEnum.T2, 2017, Description = "Convert state to enum")]
         public static IEnumerable<IBinaryRecord> ConvertStateToE192(IBinaryRecord record, IImportContext context)
         {
             var output = new List<IBinaryRecord>();
