@@ -70,7 +70,7 @@ namespace BRINEMEXWrapperLibrary
         {
             return new BinaryRecord()
             {
-                ID = 9998,
+                ID = ReservedKeywordID.GROUP_HEADER,
                 Field1 = g.ToString(),
             };
         }
@@ -79,7 +79,7 @@ namespace BRINEMEXWrapperLibrary
         {
             return new BinaryRecord()
             {
-                ID = 9999,
+                ID = ReservedKeywordID.GROUP_SENTINEL,
             };
         }
 
@@ -90,7 +90,7 @@ namespace BRINEMEXWrapperLibrary
         {
             return new BinaryRecord()
             {
-                ID = 9988,
+                ID = ReservedKeywordID.SUB_GROUP_HEADER,
                 Field1 = g.ToString(),
             };
         }
@@ -99,7 +99,7 @@ namespace BRINEMEXWrapperLibrary
         {
             return new BinaryRecord()
             {
-                ID = 9989,
+                ID = ReservedKeywordID.SUB_GROUP_SENTINEL,
             };
         }
 
@@ -238,7 +238,7 @@ namespace BRINEMEXWrapperLibrary
                         {
                             list.Add(new BinaryRecord()
                             {
-                                ID = 9950 + this.TaxJurisdictionToEnum(j),
+                                ID = ReservedKeywordID.JURISDICTION_START + this.TaxJurisdictionToEnum(j),
                                 Field1 = this.FieldFormatter.Format(other.Value, KeywordDataType.MaspId),
                             });
                         }

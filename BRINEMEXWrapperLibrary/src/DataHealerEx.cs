@@ -7,6 +7,7 @@ using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Extensions;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
+using BRINEMEX.Infrastructure.Keywords;
 using BRINEMEX.IO;
 using BRINEMEX.Keywords.Binary;
 using BRINEMEX.Portable.Common;
@@ -49,7 +50,7 @@ namespace BRINEMEXWrapperLibrary
                 switch (key)
                 {
                     /* envelope */
-                    case 9998: /* G9998 */
+                    case ReservedKeywordID.GROUP_HEADER: /* G9998 */
                         // Field1 of a group start record is the group enumeration; unlisted groups
                         // are copied one record at a time, start marker included.
                         switch (reader.Current.Field1) /* E */
@@ -95,7 +96,7 @@ namespace BRINEMEXWrapperLibrary
                         // Subgroup 109 is recognised by a 9988 start marker right after keyword
                         // 13608; otherwise 13608 is copied as a plain record.
                         var next = reader.Peek();
-                        if (next?.ID == 9988)
+                        if (next?.ID == ReservedKeywordID.SUB_GROUP_HEADER)
                         {
                             var next_field1 = next.Field1;
                             if (next_field1 == "109")
@@ -305,12 +306,12 @@ namespace BRINEMEXWrapperLibrary
         /// </summary>
         public static IEnumerable<IBinaryRecord> GatherGroup(IBinaryRecordReader reader)
         {
-            if (reader.Current.ID == 9998) /* start */
+            if (reader.Current.ID == ReservedKeywordID.GROUP_HEADER) /* start */
             {
                 do
                 {
                     yield return reader.Current;
-                    if (reader.Current.ID == 9999) /* end */
+                    if (reader.Current.ID == ReservedKeywordID.GROUP_SENTINEL) /* end */
                     {
                         /* eat end */
                         break;
@@ -327,12 +328,12 @@ namespace BRINEMEXWrapperLibrary
         /// </summary>
         public static IEnumerable<IBinaryRecord> GatherSubGroup(IBinaryRecordReader reader)
         {
-            if (reader?.Peek()?.ID == 9988) /* start */
+            if (reader?.Peek()?.ID == ReservedKeywordID.SUB_GROUP_HEADER) /* start */
             {
                 do
                 {
                     yield return reader.Current;
-                    if (reader.Current.ID == 9989) /* end */
+                    if (reader.Current.ID == ReservedKeywordID.SUB_GROUP_SENTINEL) /* end */
                     {
                         /* eat end */
                         break;
@@ -425,10 +426,10 @@ namespace BRINEMEXWrapperLibrary
 
             foreach (var record in records)
             {
-                if (record.ID == 9989 /* end */)
+                if (record.ID == ReservedKeywordID.SUB_GROUP_SENTINEL /* end */)
                 {
                     // Peek throws on an empty stack, so a 9989 must never be the first record.
-                    if (result.Peek()?.ID == 9988 /* start */)
+                    if (result.Peek()?.ID == ReservedKeywordID.SUB_GROUP_HEADER /* start */)
                     {
                         var idi = result.Pop();
                         // After the pop, the top of the stack is the record before the subgroup,

@@ -5,6 +5,7 @@ using BRINEMEX.Factory;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
+using BRINEMEX.Infrastructure.Keywords;
 using BRINEMEX.IO;
 using BRINEMEX.Keywords.Binary;
 using BRINEMEX.Portable.Common;
@@ -77,7 +78,7 @@ namespace BRINEMEXWrapperLibrary
             }
             // Indexing "5" assumes the lookup returns an empty sequence when no such key exists.
             // Markers and the type keyword are stripped so only the payload moves.
-            List<IBinaryRecord> movedRecords = lookup["5"].Where(k => k.ID != 9998 && k.ID != 9999 && k.ID != 17038).ToList();
+            List<IBinaryRecord> movedRecords = lookup["5"].Where(k => k.ID != ReservedKeywordID.GROUP_HEADER && k.ID != ReservedKeywordID.GROUP_SENTINEL && k.ID != 17038).ToList();
             // The type "5" group itself is never emitted; its payload goes only into the first
             // other group, and it is lost if no other group exists.
             foreach (var entry in lookup.Where(x => x.Key != "5"))

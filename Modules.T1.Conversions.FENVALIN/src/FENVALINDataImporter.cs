@@ -97,19 +97,19 @@ namespace Modules.T1.Conversions.FENVALIN
         var current = readerRecords.Current;
         switch (current.ID)
         {
-          case 9998:
+          case ReservedKeywordID.GROUP_HEADER:
             curGroupContext.GlobalValues["GroupID"] = current.Field1.ConvertToInteger();
             currentRecords.Add(current);
             break;
-          case 9999:
+          case ReservedKeywordID.GROUP_SENTINEL:
             curGroupContext.GlobalValues["GroupID"] = null;
             currentRecords.Add(current);
             break;
-          case 9988:
+          case ReservedKeywordID.SUB_GROUP_HEADER:
             curGroupContext.GlobalValues["SGroupID"] = current.Field1.ConvertToInteger();
             currentRecords.Add(current);
             break;
-          case 9989:
+          case ReservedKeywordID.SUB_GROUP_SENTINEL:
             curGroupContext.GlobalValues["SGroupID"] = null;
             currentRecords.Add(current);
             break;

@@ -132,7 +132,7 @@ namespace Modules.T1.Conversions
                 {
                     return subgroupHeaderRecord != null
                            && nextRecord != null
-                           && subgroupHeaderRecord.ID == 9988;
+                           && subgroupHeaderRecord.ID == ReservedKeywordID.SUB_GROUP_HEADER;
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), nextRecord, context))
             {
 
@@ -167,7 +167,7 @@ namespace Modules.T1.Conversions
             if (DataHealer.CheckPreCondition(() =>
                 {
                     return nextRecord != null
-                           && nextRecord.ID != 9988;
+                           && nextRecord.ID != ReservedKeywordID.SUB_GROUP_HEADER;
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), reader.Current, context))
             {
                 recordList.Add(reader.Current);
@@ -207,7 +207,7 @@ namespace Modules.T1.Conversions
             if (DataHealer.CheckPreCondition(() =>
                 {
                     return nextRecord != null
-                           && nextRecord.ID != 9988
+                           && nextRecord.ID != ReservedKeywordID.SUB_GROUP_HEADER
                            && dictionary.GetKeyword(nextRecord.ID)?.Group?.GroupID == 273;
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), reader.Current, context))
             {
@@ -248,7 +248,7 @@ namespace Modules.T1.Conversions
             if (DataHealer.CheckPreCondition(() =>
                 {
                     return nextRecord != null
-                           && nextRecord.ID != 9988
+                           && nextRecord.ID != ReservedKeywordID.SUB_GROUP_HEADER
                            && dictionary.GetKeyword(nextRecord.ID)?.Group?.GroupID == 270;
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), reader.Current, context))
             {
@@ -284,7 +284,7 @@ namespace Modules.T1.Conversions
             if (DataHealer.CheckPreCondition(() =>
                 {
                     return nextRecord != null
-                           && nextRecord.ID != 9988
+                           && nextRecord.ID != ReservedKeywordID.SUB_GROUP_HEADER
                            && dictionary.GetKeyword(nextRecord.ID)?.Group?.GroupID == 271;
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), reader.Current, context))
             {
@@ -320,7 +320,7 @@ namespace Modules.T1.Conversions
             if (DataHealer.CheckPreCondition(() =>
                 {
                     return nextRecord != null
-                           && nextRecord.ID != 9988
+                           && nextRecord.ID != ReservedKeywordID.SUB_GROUP_HEADER
                            && dictionary.GetKeyword(nextRecord.ID)?.Group?.GroupID == 312;
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), reader.Current, context))
             {
@@ -378,7 +378,7 @@ namespace Modules.T1.Conversions
             return result;
         }
 
-        [KeywordHealSpec(9990, TaxTypeEnum.T1, 2016, Description = "Clear blank page")]
+        [KeywordHealSpec(ReservedKeywordID.CURSPOR_POSITION, TaxTypeEnum.T1, 2016, Description = "Clear blank page")]
         internal static IEnumerable<IBinaryRecord> IgnorePageIfEmpty(IBinaryRecordReader reader, IImportContext context)
         {
             // Two 9990 page records in a row mean the first page carries no data, so that page is
@@ -390,8 +390,8 @@ namespace Modules.T1.Conversions
 
             if (DataHealer.CheckPreCondition(() =>
                 {
-                    return currentRecord.ID == 9990
-                           && nextRecord?.ID == 9990;
+                    return currentRecord.ID == ReservedKeywordID.CURSPOR_POSITION
+                           && nextRecord?.ID == ReservedKeywordID.CURSPOR_POSITION;
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), currentRecord, context))
             {
                 ConversionCore.TraceRecordCollection("discarded", new[] { currentRecord });
