@@ -27,7 +27,7 @@ namespace Modules.T1.Conversions
          * Keyword / KeywordHealSpecAttribute
          ***/
 
-        [KeywordHealSpec(15479, TaxTypeEnum.T1, 2015, Description = "Skip keyword")]
+        [KeywordHealSpec(T1VRDef.RRSP_Issuer, TaxTypeEnum.T1, 2015, Description = "Skip keyword")]
         internal static KeywordResultList SkipRecord(IBinaryRecord record, IImportContext context)
         {
             if (DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), record, context))
@@ -37,7 +37,7 @@ namespace Modules.T1.Conversions
             return new[] { record };
         }
 
-        [KeywordHealSpec(14141, TaxTypeEnum.T1, 2019, Description = "Min 0")]
+        [KeywordHealSpec(T1VRDef.Amount_ch, TaxTypeEnum.T1, 2019, Description = "Min 0")]
         internal static KeywordResultList ForceZeroOnNegative1(IBinaryRecord record, IImportContext context)
         {
             var recordList = new List<IBinaryRecord>();
@@ -67,7 +67,7 @@ namespace Modules.T1.Conversions
             return recordList;
         }
 
-        [KeywordHealSpec(14311, TaxTypeEnum.T1, 2016, Description = "Reassign Def-StockOpt to G154")]
+        [KeywordHealSpec(T1VRDef.Def_StockOpt, TaxTypeEnum.T1, 2016, Description = "Reassign Def-StockOpt to G154")]
         internal static IEnumerable<IBinaryRecord> ReassignDefStockOptToGroup(IBinaryRecord record, IImportContext context)
         {
             var recordList = new List<IBinaryRecord>();
@@ -90,7 +90,7 @@ namespace Modules.T1.Conversions
             return recordList;
         }
 
-        [KeywordHealSpec(14275, TaxTypeEnum.T1, 2016, Description = "Fix yearly enum")]
+        [KeywordHealSpec(T1VRDef.SB_ITC_CF, TaxTypeEnum.T1, 2016, Description = "Fix yearly enum")]
         internal static IEnumerable<IBinaryRecord> HealYearlyEnum(IBinaryRecord record, IImportContext context)
         {
             var recordList = new List<IBinaryRecord>();
@@ -117,8 +117,8 @@ namespace Modules.T1.Conversions
             return recordList;
         }
 
-        [KeywordHealSpec(16420, TaxTypeEnum.T1, 2019, Description = "Branch keyword should come before subgroup"),
-         KeywordHealSpec(13523, TaxTypeEnum.T1, 2016, Description = "Branch keyword should come before subgroup")]
+        [KeywordHealSpec(T1VRDef.Business_Address, TaxTypeEnum.T1, 2019, Description = "Branch keyword should come before subgroup"),
+         KeywordHealSpec(T1VRDef.QStratInvCFH, TaxTypeEnum.T1, 2016, Description = "Branch keyword should come before subgroup")]
         internal static KeywordResultList MoveBranchOutsideOfSubGroup(IBinaryRecordReader reader, IImportContext context)
         {
             // Only when the current record is a 9988 subgroup header does this emit the record
@@ -153,7 +153,7 @@ namespace Modules.T1.Conversions
         /// G272E1, we introduce G272E1 just before this property and later we make sure the clsas field is
         /// given an right instance override.
         /// </remarks>
-        [KeywordHealSpec(16215, TaxTypeEnum.T1, 2016, Description = "Create subgroup G272 if missing")]
+        [KeywordHealSpec(T1VRDef.RL22_ProtectBegin, TaxTypeEnum.T1, 2016, Description = "Create subgroup G272 if missing")]
         internal static IEnumerable<IBinaryRecord> HealSubG272(IBinaryRecordReader reader, IImportContext context)
         {
             // Wraps the record that triggers this spec into a new G272 subgroup, so the subgroup
@@ -175,7 +175,7 @@ namespace Modules.T1.Conversions
                 // subgroup therefore holds at most that one following record before the sentinel
                 // closes it.
                 recordList.Add(BinaryRecordFactory.CreateSubGroupHeaderKeyword(272));
-                if (nextRecord.ID == 16216)
+                if (nextRecord.ID == T1VRDef.RL22_ProtectEnd)
                 {
                     recordList.Add(nextRecord);
                     // Advancing the reader consumes the 16216 that was copied above, so it is not
@@ -192,7 +192,7 @@ namespace Modules.T1.Conversions
         /// <summary>
         /// Makes sure that all the G273 keyword are within a group.
         /// </summary>
-        [KeywordHealSpec(16217, TaxTypeEnum.T1, 2016, Description = "Create subgroup 273")]
+        [KeywordHealSpec(T1VRDef.Universal_Year, TaxTypeEnum.T1, 2016, Description = "Create subgroup 273")]
         internal static IEnumerable<IBinaryRecord> HealSubG273(IBinaryRecordReader reader, IImportContext context)
         {
             // Gathers the run of records that follows the current one and belongs to group 273
@@ -236,7 +236,7 @@ namespace Modules.T1.Conversions
         /// <summary>
         /// Makes sure that all the G270 keyword are within a subgroup.
         /// </summary>
-        [KeywordHealSpec(16180, TaxTypeEnum.T1, 2016, Description = "Create subgroup 270")]
+        [KeywordHealSpec(T1VRDef.TDD_Child_FName, TaxTypeEnum.T1, 2016, Description = "Create subgroup 270")]
         internal static IEnumerable<IBinaryRecord> HealSubG270(IBinaryRecordReader reader, IImportContext context)
         {
             // Same run-gathering as for G273, applied to group 270. Consecutive G270 records are
@@ -273,7 +273,7 @@ namespace Modules.T1.Conversions
         /// <summary>
         /// Makes sure that all the G271 keyword are within a subgroup.
         /// </summary>
-        [KeywordHealSpec(16195, TaxTypeEnum.T1, 2016, Description = "Create subgroup 271")]
+        [KeywordHealSpec(T1VRDef.TDD_Child_FName_30, TaxTypeEnum.T1, 2016, Description = "Create subgroup 271")]
         internal static IEnumerable<IBinaryRecord> HealSubG271(IBinaryRecordReader reader, IImportContext context)
         {
             // Same run-gathering as for G273, applied to group 271.
@@ -309,7 +309,7 @@ namespace Modules.T1.Conversions
         /// <summary>
         /// Makes sure that all the G312 keyword are within a subgroup.
         /// </summary>
-        [KeywordHealSpec(16532, TaxTypeEnum.T1, 2018, Description = "Create subgroup 312")]
+        [KeywordHealSpec(T1VRDef.Split_Source_t, TaxTypeEnum.T1, 2018, Description = "Create subgroup 312")]
         internal static IEnumerable<IBinaryRecord> HealSubG312(IBinaryRecordReader reader, IImportContext context)
         {
             // Same run-gathering as for G273, applied to group 312. It applies from 2018 onward.
@@ -408,7 +408,7 @@ namespace Modules.T1.Conversions
         internal static IEnumerable<IStructureData> DetectRL22(IStructureData source, IImportContext context)
         {
             var recordList = new List<IStructureData>();
-            var rl22keywords = new[] { 16214, 12851, 16215 };
+            var rl22keywords = new[] { 16214, 12851, T1VRDef.RL22_ProtectBegin };
 
             if (DataHealer.CheckPreCondition(() =>
                 {
@@ -467,23 +467,23 @@ namespace Modules.T1.Conversions
         {
             var resultSet = new List<ITaxDataItem>();
 
-            var provEmployIsQC = groupData.ContainsKeyword(12469, GetField1, "1");
+            var provEmployIsQC = groupData.ContainsKeyword(T1VRDef.Prov_Employ, GetField1, "1");
             // A missing 13908 or a blank amount converts to a value that is not above zero, so the
             // precondition below fails.
-            var cppContrib = (groupData.FindKeyword(13908).FirstOrDefault()?.Field1).ConvertToDecimal();
+            var cppContrib = (groupData.FindKeyword(T1VRDef.CPP_Contrib).FirstOrDefault()?.Field1).ConvertToDecimal();
 
             if (DataHealer.CheckPreCondition(() =>
                 {
-                    return provEmployIsQC && cppContrib > 0 && groupData.ContainsKeyword(13514);
+                    return provEmployIsQC && cppContrib > 0 && groupData.ContainsKeyword(T1VRDef.QPP_Earn);
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), groupData, context))
             {
                 var source = TaxDataBuilder.G.Copy(groupData);
                 // 13514 is moved out of the group and its values are carried by a new 13909 with a
                 // fresh instance. Checking for 13514 in the precondition guarantees that it is
                 // found here.
-                var cppQuebecContrib = source.ExtractChildFirstOrDefault<IKeywordData>(x => x.KeywordID == 13514);
+                var cppQuebecContrib = source.ExtractChildFirstOrDefault<IKeywordData>(x => x.KeywordID == T1VRDef.QPP_Earn);
 
-                var eq = new TaxDataBuilder.K(13909)
+                var eq = new TaxDataBuilder.K(T1VRDef.CPP_Earn)
                 {
                     Field1 = cppQuebecContrib.Field1,
                     Field2 = cppQuebecContrib.Field2,
@@ -562,7 +562,7 @@ namespace Modules.T1.Conversions
                 var newSource = DataPort.CopyData(source);
                 var applicanttype = global::BRINEMEX.Utilities.Helpers.ConvertApplicantID(Convert.ToInt32(context.GlobalValues["ApplicantID"]));
 
-                if (source.GetChildren.ContainsAnyListedKeywords(14031, 14032, 14401))
+                if (source.GetChildren.ContainsAnyListedKeywords(T1VRDef.Loan_Interest, T1VRDef.Loan_Int_CF, T1VRDef.Loan_Limit))
                 {
                     newSource.Page = "EDINT";
                 }
@@ -593,7 +593,7 @@ namespace Modules.T1.Conversions
 
             if (DataHealer.CheckPreCondition(() =>
                 {
-                    return groupData.ContainsKeyword(15269, GetField2, enumValues);
+                    return groupData.ContainsKeyword(T1VRDef.Tuition_Tax_Hist, GetField2, enumValues);
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), groupData, context))
             {
                 var source = TaxDataBuilder.G.Copy(groupData);
@@ -602,13 +602,13 @@ namespace Modules.T1.Conversions
                 // entry holding their total. When every amount is blank the sum is null: the
                 // entries are still removed, but nothing is added back.
                 decimal? other = source
-                    .ExtractAllKeywords(15269, GetField2, enumValues)
+                    .ExtractAllKeywords(T1VRDef.Tuition_Tax_Hist, GetField2, enumValues)
                     .Select(x => x.Field1)
                     .SumAsDecimals();
 
                 if (other != null)
                 {
-                    var g20e16 = new TaxDataBuilder.K(15269)
+                    var g20e16 = new TaxDataBuilder.K(T1VRDef.Tuition_Tax_Hist)
                     {
                         Field1 = other.Value.ConvertToString(),
                         Field2 = "16",
@@ -638,7 +638,7 @@ namespace Modules.T1.Conversions
                     // Applies only when a subgroup 114 exists and no 16420 branch keyword is
                     // present yet. Once 16420 has been added, a second pass leaves the group
                     // alone.
-                    return groupData.Children.OfType<ISubGroupData>().Any(s => s.GroupID == 114) && !groupData.ContainsKeyword(16420);
+                    return groupData.Children.OfType<ISubGroupData>().Any(s => s.GroupID == 114) && !groupData.ContainsKeyword(T1VRDef.Business_Address);
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), groupData, context))
             {
                 var source = TaxDataBuilder.G.Copy(groupData);
@@ -654,12 +654,12 @@ namespace Modules.T1.Conversions
                     var s35W114 = TaxDataBuilder.S.Copy(s33W114);
                     source.Add(s35W114);
 
-                    var keywordsToMove = new[] { 13611, 14624, 13612, 13613, 13614 };
+                    var keywordsToMove = new[] { T1VRDef.Street_bus, T1VRDef.Apartment_bus, T1VRDef.City_bu, T1VRDef.Province_bu, T1VRDef.PostCode_bu };
                     var newKeywords = s35W114.ExtractAllChildren<IKeywordData>(k => keywordsToMove.Contains(k.KeywordID));
                     
                     // The branch keyword starts as "2" and is switched to "1" only when at least
                     // one address keyword was moved into the new G292 subgroup.
-                    var e2 = new TaxDataBuilder.K(16420)
+                    var e2 = new TaxDataBuilder.K(T1VRDef.Business_Address)
                     {
                         Field1 = "2",
                         Instance = context.NextAvailableInstance
@@ -692,7 +692,7 @@ namespace Modules.T1.Conversions
             return recordList;
         }
 
-        [KeywordHealSpec(12633, TaxTypeEnum.T1, 2017, Description = "Cap-Reserves E5toE10")]
+        [KeywordHealSpec(T1VRDef.Cap_Reserves, TaxTypeEnum.T1, 2017, Description = "Cap-Reserves E5toE10")]
         internal static KeywordResultList HealCapReservesE5(IBinaryRecord record, IImportContext context)
         {
             var resultSet = new List<IBinaryRecord>();
@@ -715,7 +715,7 @@ namespace Modules.T1.Conversions
             return resultSet;
         }
 
-        [KeywordHealSpec(12633, TaxTypeEnum.T1, 2017, Description = "Cap-Reserves E8toE11")]
+        [KeywordHealSpec(T1VRDef.Cap_Reserves, TaxTypeEnum.T1, 2017, Description = "Cap-Reserves E8toE11")]
         internal static KeywordResultList HealCapReservesE8(IBinaryRecord record, IImportContext context)
         {
             var resultSet = new List<IBinaryRecord>();
@@ -750,12 +750,12 @@ namespace Modules.T1.Conversions
             // takes effect.
             var source = TaxDataBuilder.G.Copy(groupData);
             var netincome_h = TaxDataBuilder.K.CopyOrDefault(
-                   source.ExtractKeywordFirstOrDefault(12075)
+                   source.ExtractKeywordFirstOrDefault(T1VRDef.Net_Income_h)
                );
 
             var altJ_QC = netincome_h.ExtractAltJ(TaxJurisdiction.QC);
 
-            var provice_h_E1 = source.FindKeyword(14570, GetField1, "1").FirstOrDefault();
+            var provice_h_E1 = source.FindKeyword(T1VRDef.Province_h, GetField1, "1").FirstOrDefault();
 
             // The QC AltJ value on 12075 takes priority. The federal amount of 12075 is used only
             // when there is no AltJ value and a 14570 with Field1 "1" is present.
@@ -765,7 +765,7 @@ namespace Modules.T1.Conversions
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), groupData, context))
             {
                 ConversionCore.TraceVerboseMessage("From AltJ");
-                var k = new TaxDataBuilder.K(15947)
+                var k = new TaxDataBuilder.K(T1VRDef.Net_Income_QC_h)
                 {
                     Field1 = altJ_QC.Value,
                     Instance = context.NextAvailableInstance
@@ -783,7 +783,7 @@ namespace Modules.T1.Conversions
             {
                 ConversionCore.TraceVerboseMessage("From Federal amount");
 
-                var k = new TaxDataBuilder.K(15947)
+                var k = new TaxDataBuilder.K(T1VRDef.Net_Income_QC_h)
                 {
                     Field1 = netincome_h.Field1,
                     Instance = context.NextAvailableInstance
@@ -802,7 +802,7 @@ namespace Modules.T1.Conversions
             return recordList;
         }
 
-        [KeywordHealSpec(14274, TaxTypeEnum.T1, 2017, Description = "Fix yearly enum")]
+        [KeywordHealSpec(T1VRDef.VentCap_CF, TaxTypeEnum.T1, 2017, Description = "Fix yearly enum")]
         internal static KeywordResultList HealYearlyEnumToPrior(IBinaryRecord record, IImportContext context)
         {
             var recordList = new List<IBinaryRecord>();
@@ -838,11 +838,11 @@ namespace Modules.T1.Conversions
                 {
                     // Adds 14097 with value "9" only to groups whose 12461 header is 18 and which
                     // have no 14097 yet. This way the rate is present even when it is zero.
-                    return groupData.GroupHeader.IsKeyword(12461, GetField1, "18") && !groupData.FindKeyword(14097).Any();
+                    return groupData.GroupHeader.IsKeyword(T1VRDef.T_Slip, GetField1, "18") && !groupData.FindKeyword(T1VRDef.EIB_Rate).Any();
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), groupData, context))
             {
                 var source = TaxDataBuilder.G.Copy(groupData);
-                var e9 = new TaxDataBuilder.K(14097)
+                var e9 = new TaxDataBuilder.K(T1VRDef.EIB_Rate)
                 {
                     Field1 = "9",
                     Instance = context.NextAvailableInstance
@@ -865,11 +865,11 @@ namespace Modules.T1.Conversions
             var recordList = new List<ITaxDataItem>();
             if (DataHealer.CheckPreCondition(() =>
                 {
-                    return groupData.GroupHeader.IsKeyword(12461, GetField1, "21");
+                    return groupData.GroupHeader.IsKeyword(T1VRDef.T_Slip, GetField1, "21");
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), groupData, context))
             {
                 var s92H = TaxDataBuilder.G.Copy(groupData);
-                TaxDataBuilder s92_2017 = new TaxDataBuilder.G(groupData.GroupID, new TaxDataBuilder.K(12461)
+                TaxDataBuilder s92_2017 = new TaxDataBuilder.G(groupData.GroupID, new TaxDataBuilder.K(T1VRDef.T_Slip)
                 {
                     Field1 = "22",
                     Instance = context.NextAvailableInstance
@@ -881,7 +881,7 @@ namespace Modules.T1.Conversions
                 // Only 13537 entries with enum 10 or 11 move to the new G92 with header 22. The
                 // rest stay in the copied group. Either group is emitted only if it still has
                 // children, so an emptied group disappears.
-                var newKeywords = s92H.ExtractAllKeywords(13537, GetField2, "10", "11").ToList();
+                var newKeywords = s92H.ExtractAllKeywords(T1VRDef.RL10_CF, GetField2, "10", "11").ToList();
                 s92_2017.AddRange(newKeywords);
 
                 if (s92H.Children.Any())
@@ -937,7 +937,7 @@ namespace Modules.T1.Conversions
 
             if (DataHealer.CheckPreCondition(() =>
             {
-                return groupData.ContainsKeyword(13351, findEnum, "8");
+                return groupData.ContainsKeyword(T1VRDef.Elig_Room, findEnum, "8");
             })
             && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), groupData, context))
             {
@@ -947,14 +947,14 @@ namespace Modules.T1.Conversions
                 var sums = new List<string>();
                 // Extraction both returns the matches and removes them from the clone, so the old
                 // E8 and E22 entries are replaced by the single summed entry below.
-                sums.AddRange(groupClone.ExtractAllKeywords(13351, findEnum, "8").Select(findField1)); // this finds E8 and then clean them from groupClone
-                sums.AddRange(groupClone.ExtractAllKeywords(13351, findEnum, "22").Select(findField1));
+                sums.AddRange(groupClone.ExtractAllKeywords(T1VRDef.Elig_Room, findEnum, "8").Select(findField1)); // this finds E8 and then clean them from groupClone
+                sums.AddRange(groupClone.ExtractAllKeywords(T1VRDef.Elig_Room, findEnum, "22").Select(findField1));
                 var resultSum = sums.SumAsDecimals();
                
                 if (resultSum.HasValue)
                 {
                     // if sum, put sum to E22 of OLD Group                    
-                    groupClone.Add(new TaxDataBuilder.K(13351)
+                    groupClone.Add(new TaxDataBuilder.K(T1VRDef.Elig_Room)
                     { 
                         Field1 = resultSum.ConvertToString(),
                         Field2 = context.TaxYear == 2016 ? "22" : "3",
@@ -996,11 +996,11 @@ namespace Modules.T1.Conversions
             var resultSet = new List<ITaxDataItem>();
             var root = new TaxDataBuilder(groups);
             var g107E1 = TaxDataBuilder.G.CopyOrDefault(
-                  root.ExtractChildFirstOrDefault<IGroupData>(g => g.GroupHeader.IsKeyword(13404, GetField1, "1"))
+                  root.ExtractChildFirstOrDefault<IGroupData>(g => g.GroupHeader.IsKeyword(T1VRDef.RRSP, GetField1, "1"))
               );
 
             var g107E2 = TaxDataBuilder.G.CopyOrDefault(
-                  root.ExtractChildFirstOrDefault<IGroupData>(g => g.GroupHeader.IsKeyword(13404, GetField1, "2"))
+                  root.ExtractChildFirstOrDefault<IGroupData>(g => g.GroupHeader.IsKeyword(T1VRDef.RRSP, GetField1, "2"))
               );
 
             if (DataHealer.CheckPreCondition(() =>
@@ -1012,13 +1012,13 @@ namespace Modules.T1.Conversions
                 // The 13406 with enum 1 is pulled out of G107E1 here and is added back later at
                 // the marked point, either changed or unchanged. Without this step G107E1 would
                 // lose it.
-                var e2 = TaxDataBuilder.K.CopyOrDefault(g107E1?.ExtractKeywordFirstOrDefault(13406, GetField2, "1"));
+                var e2 = TaxDataBuilder.K.CopyOrDefault(g107E1?.ExtractKeywordFirstOrDefault(T1VRDef.Undeducted_Contr, GetField2, "1"));
 
                 if (g107E1 != null)
                 {
-                    if (g107E1.ContainsKeyword(13406, GetField2, "2"))
+                    if (g107E1.ContainsKeyword(T1VRDef.Undeducted_Contr, GetField2, "2"))
                     {
-                        g107E1.Add(new TaxDataBuilder.K(10121)
+                        g107E1.Add(new TaxDataBuilder.K(T1VRDef.Dummy_10121)
                         {
                             Field1 = "1",
                             Instance = context.NextAvailableInstance
@@ -1031,7 +1031,7 @@ namespace Modules.T1.Conversions
                     // Every 13406 with enum 1 or 2 is moved out of G107E2 and its amounts are
                     // added to G107E1's enum-1 amount. For example, an existing 300 plus 200 and
                     // 150 from G107E2 gives 650. Blank amounts add nothing.
-                    var e2s = g107E2.ExtractAllKeywords(13406, GetField2, "1", "2"); // find E2 from both search
+                    var e2s = g107E2.ExtractAllKeywords(T1VRDef.Undeducted_Contr, GetField2, "1", "2"); // find E2 from both search
                     if (e2s.Any()) // exist
                     {
                         var oldE2Value = 0m;
@@ -1039,7 +1039,7 @@ namespace Modules.T1.Conversions
                         {
                             // When G107E1 had no enum-1 keyword, the merged total starts from 0 in
                             // a new keyword.
-                            e2 = new TaxDataBuilder.K(13406)
+                            e2 = new TaxDataBuilder.K(T1VRDef.Undeducted_Contr)
                             {
                                 Field1 = "0",
                                 Field2 = "1",
@@ -1072,7 +1072,7 @@ namespace Modules.T1.Conversions
                     {
                         // G107E1 is created with its 13404 header only when there is an amount to
                         // carry and the group did not exist before.
-                        g107E1 = new TaxDataBuilder.G(107, new TaxDataBuilder.K(13404) { Field1 = "1", Instance = context.NextAvailableInstance })
+                        g107E1 = new TaxDataBuilder.G(107, new TaxDataBuilder.K(T1VRDef.RRSP) { Field1 = "1", Instance = context.NextAvailableInstance })
                         {
                             Instance = context.NextAvailableInstance
                         };
@@ -1109,7 +1109,7 @@ namespace Modules.T1.Conversions
                     // value of "2". The new 10121 is appended without checking whether one is
                     // already present.
                     return source.GetID.CompareIdentPart(PartKey.group, 1)
-                        && source.GetChildren.Any(k => k.GetID.CompareIdentPart(PartKey.key, 13406)
+                        && source.GetChildren.Any(k => k.GetID.CompareIdentPart(PartKey.key, T1VRDef.Undeducted_Contr)
                             && k.GetValues.Any(v => v.Type == ValType.NUMBER && v.Value == "2"));
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), source, context))
             {
@@ -1117,7 +1117,7 @@ namespace Modules.T1.Conversions
                 var newKeyword = new xData
                 {
                     ID = CommonPort.CopyIdentifier(
-                            IDT.FromSingle(IdentifierType.DataItem, PartType.part, PartKey.key, 10121)),
+                            IDT.FromSingle(IdentifierType.DataItem, PartType.part, PartKey.key, T1VRDef.Dummy_10121)),
                     Children = new List<xData>(),
                     IsRemoved = false,
                     Notes = new List<xNote>(),
@@ -1176,11 +1176,11 @@ namespace Modules.T1.Conversions
 
             if (DataHealer.CheckPreCondition(() =>
                 {
-                    return groupData.ContainsKeyword(14569);
+                    return groupData.ContainsKeyword(T1VRDef.QDrugInsurCF_m);
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), groupData, context))
             {
                 var source = TaxDataBuilder.G.Copy(groupData);
-                var e8ins = source.ExtractChildFirstOrDefault<IKeywordData>(x => x.KeywordID == 14569);
+                var e8ins = source.ExtractChildFirstOrDefault<IKeywordData>(x => x.KeywordID == T1VRDef.QDrugInsurCF_m);
 
                 if (e8ins != null)
                 {
@@ -1209,11 +1209,11 @@ namespace Modules.T1.Conversions
 
             if (DataHealer.CheckPreCondition(() =>
                 {
-                    return groupData.ContainsKeyword(15053);
+                    return groupData.ContainsKeyword(T1VRDef.Medical_m);
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), groupData, context))
             {
                 var source = TaxDataBuilder.G.Copy(groupData);
-                var e0s = source.ExtractAllKeywords(15053); // the keyword itself
+                var e0s = source.ExtractAllKeywords(T1VRDef.Medical_m); // the keyword itself
 
                 // As above, the emptied group is dropped. All 15053 keywords follow the group as
                 // standalone items.
@@ -1232,7 +1232,7 @@ namespace Modules.T1.Conversions
             return resultSet;
         }
 
-        [KeywordHealSpec(15053, TaxTypeEnum.T1, 2016, Description = "Assign keyword to page P15053*")]
+        [KeywordHealSpec(T1VRDef.Medical_m, TaxTypeEnum.T1, 2016, Description = "Assign keyword to page P15053*")]
         internal static IEnumerable<IStructureData> HealG145_AssignPage(IStructureData source, IImportContext context)
         {
             var resultSet = new List<IStructureData>();
@@ -1270,9 +1270,9 @@ namespace Modules.T1.Conversions
             // it.
             var resultSet = new List<ITaxDataItem>();
             resultSet.Add(groupData);
-            decimal? sum = groupData.FindKeyword(14991, GetField2, "20101", "20107").Select(GetField1).SumAsDecimals();
+            decimal? sum = groupData.FindKeyword(T1VRDef.Quebec_Amount, GetField2, "20101", "20107").Select(GetField1).SumAsDecimals();
             // Only positive 20105 amounts count. A negative or blank adjustment adds nothing.
-            decimal? qc_adjustment = groupData.FindKeyword(14991, GetField2, "20105").Select(GetField1).SumAsDecimals(x => x != null && x > 0);
+            decimal? qc_adjustment = groupData.FindKeyword(T1VRDef.Quebec_Amount, GetField2, "20105").Select(GetField1).SumAsDecimals(x => x != null && x > 0);
             // Summing nullable decimals skips nulls and gives 0 when every value is null, so the
             // check below depends on the total being greater than zero. For example, 20101 = 1000,
             // 20107 = 500 and 20105 = -200 give 1500.
@@ -1284,7 +1284,7 @@ namespace Modules.T1.Conversions
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), groupData, context))
             {
                 var group = new TaxDataBuilder.G(49,
-                     new TaxDataBuilder.K(12074)
+                     new TaxDataBuilder.K(T1VRDef.Income_Hist)
                      {
                          Field1 = (context.TaxYear - 1).ConvertToString(),
                          Instance = context.NextAvailableInstance
@@ -1293,7 +1293,7 @@ namespace Modules.T1.Conversions
                     Instance = context.NextAvailableInstance
                 };
 
-                var newKeyword = new TaxDataBuilder.K(16043)
+                var newKeyword = new TaxDataBuilder.K(T1VRDef.Work_Income_QC_h)
                 {
                     Field2 = "1", // P1 (shareable as the current year)
                     Field1 = wratrue.ConvertToString(),
@@ -1316,7 +1316,7 @@ namespace Modules.T1.Conversions
                 {
                     // The group is split only when 16505 occurs more than once. A single header
                     // leaves the group as it was.
-                    return groupData.FindKeyword(16505).MoreThan(1);
+                    return groupData.FindKeyword(T1VRDef.AFR_RRSP_YEAR_HIST).MoreThan(1);
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), groupData, context))
             {
                 var g308 = new TaxDataBuilder.G(groupData.GroupID)
@@ -1331,7 +1331,7 @@ namespace Modules.T1.Conversions
                     // first 16505 stay with it, because the first group is still empty when that
                     // 16505 arrives. For example, children [16505, a, 16505, b] give two groups,
                     // [16505, a] and [16505, b].
-                    if (g308.Children.Any() && kw != null && kw.KeywordID == 16505)
+                    if (g308.Children.Any() && kw != null && kw.KeywordID == T1VRDef.AFR_RRSP_YEAR_HIST)
                     {
                         resultSet.Add(g308);
                         g308 = new TaxDataBuilder.G(groupData.GroupID)
