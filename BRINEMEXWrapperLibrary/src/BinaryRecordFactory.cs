@@ -70,7 +70,7 @@ namespace BRINEMEXWrapperLibrary
         {
             return new BinaryRecord()
             {
-                ID = 9998,
+                ID = ReservedKeywordID.GROUP_HEADER,
                 Field1 = g.ToString(),
             };
         }
@@ -79,7 +79,7 @@ namespace BRINEMEXWrapperLibrary
         {
             return new BinaryRecord()
             {
-                ID = 9999,
+                ID = ReservedKeywordID.GROUP_SENTINEL,
             };
         }
 
@@ -90,7 +90,7 @@ namespace BRINEMEXWrapperLibrary
         {
             return new BinaryRecord()
             {
-                ID = 9988,
+                ID = ReservedKeywordID.SUB_GROUP_HEADER,
                 Field1 = g.ToString(),
             };
         }
@@ -99,7 +99,7 @@ namespace BRINEMEXWrapperLibrary
         {
             return new BinaryRecord()
             {
-                ID = 9989,
+                ID = ReservedKeywordID.SUB_GROUP_SENTINEL,
             };
         }
 
@@ -110,12 +110,12 @@ namespace BRINEMEXWrapperLibrary
             var list = new List<IBinaryRecord>();
             if (source != null && !source.IsRemoved)
             {
-                var e = source.ID.GetG();
+                var g = source.ID.GetG();
                 // A group without a G part, or without data, gives no records at all, not even a
                 // header and sentinel.
-                if (e != null && source.HasAnyData())
+                if (g != null && source.HasAnyData())
                 {
-                    list.Add(CreateGroupHeaderKeyword(e.Value));
+                    list.Add(CreateGroupHeaderKeyword(g.Value));
 
                     var builder = new BinaryRecordBuilder(this.KeywordDictionary, this.FieldFormatter, source.GetKeywordID());
                     builder.SetEnumValue(source.ID.GetE());
@@ -158,8 +158,8 @@ namespace BRINEMEXWrapperLibrary
             var list = new List<IBinaryRecord>();
             if (source != null && !source.IsRemoved)
             {
-                var e = source.ID.GetG();
-                if (e != null && source.HasAnyData())
+                var g = source.ID.GetG();
+                if (g != null && source.HasAnyData())
                 {
                     var builder = new BinaryRecordBuilder(this.KeywordDictionary, this.FieldFormatter, source.GetKeywordID());
                     builder.AddValues(source.GetValuesWithData());
@@ -168,7 +168,7 @@ namespace BRINEMEXWrapperLibrary
                     // where the header comes first.
                     list.Add(builder.GetRecord());
 
-                    list.Add(CreateSubGroupHeaderKeyword(e.Value));
+                    list.Add(CreateSubGroupHeaderKeyword(g.Value));
                     foreach (var child in source.Children.Where(x => !x.IsRemoved))
                     {
                         if (child.ID.HasPart(PartKey.F) == true)
@@ -238,7 +238,7 @@ namespace BRINEMEXWrapperLibrary
                         {
                             list.Add(new BinaryRecord()
                             {
-                                ID = 9950 + this.TaxJurisdictionToEnum(j),
+                                ID = ReservedKeywordID.JURISDICTION_START + this.TaxJurisdictionToEnum(j),
                                 Field1 = this.FieldFormatter.Format(other.Value, KeywordDataType.MaspId),
                             });
                         }
@@ -271,8 +271,8 @@ namespace BRINEMEXWrapperLibrary
             var empty = false;
             if (source != null)
             {
-                var small = (xVal)source.Values.FirstOrDefault(x => x.ID == 1);
-                var large = (xVal)source.Values.FirstOrDefault(x => x.ID == 2);
+                var small = source.Values.FirstOrDefault(x => x.ID == 1);
+                var large = source.Values.FirstOrDefault(x => x.ID == 2);
 
                 if (small != null && large != null)
                 {

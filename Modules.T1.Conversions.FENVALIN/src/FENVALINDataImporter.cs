@@ -61,7 +61,7 @@ namespace Modules.T1.Conversions.FENVALIN
         if (transform == null)
           throw new ConversionException(ConversionErrorCode.TaxYearMismatched, string.Format("{0} {1}", Name, TaxYear));
 
-        var sourceDocument = (provider as FENVALINFileProvider).Document;
+        var sourceDocument = fenvalinProvider.Document;
         var args = new XsltArgumentList();
         // The stylesheet parameters are unnamespaced. Page instances are numbered from 0, and the
         // language is passed as "En" or "Fr".
@@ -97,19 +97,19 @@ namespace Modules.T1.Conversions.FENVALIN
         var current = readerRecords.Current;
         switch (current.ID)
         {
-          case 9998:
+          case ReservedKeywordID.GROUP_HEADER:
             curGroupContext.GlobalValues["GroupID"] = current.Field1.ConvertToInteger();
             currentRecords.Add(current);
             break;
-          case 9999:
+          case ReservedKeywordID.GROUP_SENTINEL:
             curGroupContext.GlobalValues["GroupID"] = null;
             currentRecords.Add(current);
             break;
-          case 9988:
+          case ReservedKeywordID.SUB_GROUP_HEADER:
             curGroupContext.GlobalValues["SGroupID"] = current.Field1.ConvertToInteger();
             currentRecords.Add(current);
             break;
-          case 9989:
+          case ReservedKeywordID.SUB_GROUP_SENTINEL:
             curGroupContext.GlobalValues["SGroupID"] = null;
             currentRecords.Add(current);
             break;

@@ -83,7 +83,7 @@ namespace Modules.T2.Conversions.AFR
                         DateTime? date = val.ConvertToDateNull();
                         if (date.HasValue)
                             break;
-                        ((JToken)prop).Remove();
+                        prop.Remove();
                         break;
                     }
                     default:
@@ -102,9 +102,9 @@ namespace Modules.T2.Conversions.AFR
                 // A value naming a TaxJurisdiction member counts as a province; anything else is
                 // treated as a state. The match is case-sensitive here.
                 if (Enum.TryParse(val, out prov))
-                    ((JToken)prop.Parent)[provProp] = prop.Value;
+                    prop.Parent[provProp] = prop.Value;
                 else
-                    ((JToken)prop.Parent)[stateProp] = prop.Value;
+                    prop.Parent[stateProp] = prop.Value;
             }
             private static void SplitPostZipCode(JProperty prop, string postProp, string zipProp, IImportContext context)
             {
@@ -115,16 +115,16 @@ namespace Modules.T2.Conversions.AFR
                 // A code starting with a letter is taken as a postal code, for example "K1A 0B1";
                 // one starting with a digit, as a ZIP code.
                 if (char.IsLetter(val[0]))
-                    ((JToken)prop.Parent)[postProp] = prop.Value;
+                    prop.Parent[postProp] = prop.Value;
                 else
-                    ((JToken)prop.Parent)[zipProp] = prop.Value;
+                    prop.Parent[zipProp] = prop.Value;
             }
         }
         /// <summary>
         /// Runs only when Field1 holds a non-digit character; an all-digit value is already an
         /// option value and passes through untouched.
         /// </summary>
-        [KeywordHealSpec(20200, TaxTypeEnum.T2, 2017, Description = "Convert jur to enum")]
+        [KeywordHealSpec(T2VRDef.Province, TaxTypeEnum.T2, 2017, Description = "Convert jur to enum")]
         public static IEnumerable<IBinaryRecord> ConvertJurisdictionToE1(IBinaryRecord record, IImportContext context)
         {
             var output = new List<IBinaryRecord>();
@@ -192,7 +192,7 @@ namespace Modules.T2.Conversions.AFR
         /// <summary>
         /// Same pass-through rule as the jurisdiction healer, using enum set 192 for states.
         /// </summary>
-        [KeywordHealSpec(20203, TaxTypeEnum.T2, 2017, Description = "Convert state to enum")]
+        [KeywordHealSpec(T2VRDef.State, TaxTypeEnum.T2, 2017, Description = "Convert state to enum")]
         public static IEnumerable<IBinaryRecord> ConvertStateToE192(IBinaryRecord record, IImportContext context)
         {
             var output = new List<IBinaryRecord>();
