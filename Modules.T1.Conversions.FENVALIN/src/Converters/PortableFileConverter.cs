@@ -29,7 +29,8 @@ namespace Modules.T1.Conversions.FENVALIN.Converters
 
 		public bool CanConvertTo(Type destinationType, IConversionContext context)
 		{
-			return CanConvert(typeof(IFileProviderEx), destinationType, context);
+			return CanConvert(typeof(IStructureData), destinationType, context)
+				|| CanConvert(typeof(IEnumerable<IStructureData>), destinationType, context);
 		}
 
 		/// <summary>
