@@ -23,7 +23,7 @@ namespace Modules.T1.Conversions.FENVALIN.Extensions
                 {
                     //only add the ones that are missing or null
                     if (!context.GlobalValues.TryGetValue(setter.Key, out var param) || param == null)
-                        context.GlobalValues.Add(setter.Key, setter.Value);
+                        context.GlobalValues[setter.Key] = setter.Value;
                 }
             }
             return context; //allow the nexter on this...
