@@ -129,9 +129,13 @@ namespace Modules.T1.Conversions.FENVALIN
 						result = ((IImportFactory<IPartialImporter>)ImportFactory).GetImporter()?.Import(provider, importContext)
 							?? Enumerable.Empty<IStructureData>();
 					}
+					else if (TypeHelper.Matches<PortableFile>(destinationType))
+					{
+						result = Convert(provider, Null.As<PortableFile>(), context);
+					}
 					else
 					{
-						// Reached for PortableFile and any other destination. A null converter
+						// Reached for any other destination. A null converter
 						// from GetConverter is not guarded here.
 						var converter = GetConverter(sourceType, destinationType, context);
 						// Skipping this instance prevents endless recursion back into this method.
