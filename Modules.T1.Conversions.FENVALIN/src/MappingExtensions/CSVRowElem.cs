@@ -43,14 +43,15 @@ namespace Modules.T1.Conversions.FENVALIN.MappingExtensions
         public XObject Apply(XElement source, IMappingInterpreter mapper, MappingContext context)
         {
             var content = new StringBuilder();
+            var columnCount = 0;
             foreach (var obj in ApplyInternal(source, mapper, context))
             {
                 if (obj is XText xt)
                 {
                     // Unlike CSVElem, empty values are kept, so an empty column still gets its
-                    // comma. A leading empty column adds no comma, because the builder is still
-                    // empty at that point.
-                    if (content.Length > 0)
+                    // comma. A leading empty column also gets its comma, because columns are
+                    // counted rather than inferred from the builder length.
+                    if (columnCount++ > 0)
                     {
                         content.Append(ColumnSeparator);
                     }
