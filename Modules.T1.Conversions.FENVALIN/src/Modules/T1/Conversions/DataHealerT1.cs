@@ -215,7 +215,7 @@ namespace Modules.T1.Conversions
                 recordList.Add(BinaryRecordFactory.CreateSubGroupHeaderKeyword(273));
                 // The check is repeated on every peeked record. Every consecutive G273 record
                 // lands in the same subgroup, not one subgroup per record.
-                while (dictionary.GetKeyword(nextRecord.ID)?.Group?.GroupID == 273)
+                while (nextRecord != null && dictionary.GetKeyword(nextRecord.ID)?.Group?.GroupID == 273)
                 {
                     recordList.Add(nextRecord);
                     // When the reader cannot advance, the last record has already been added.
@@ -254,7 +254,7 @@ namespace Modules.T1.Conversions
             {
                 recordList.Add(reader.Current);
                 recordList.Add(BinaryRecordFactory.CreateSubGroupHeaderKeyword(270));
-                while (dictionary.GetKeyword(nextRecord.ID)?.Group?.GroupID == 270)
+                while (nextRecord != null && dictionary.GetKeyword(nextRecord.ID)?.Group?.GroupID == 270)
                 {
                     recordList.Add(nextRecord);
                     if (!reader.MoveToNextRecord())
@@ -290,7 +290,7 @@ namespace Modules.T1.Conversions
             {
                 recordList.Add(reader.Current);
                 recordList.Add(BinaryRecordFactory.CreateSubGroupHeaderKeyword(271));
-                while (dictionary.GetKeyword(nextRecord.ID)?.Group?.GroupID == 271)
+                while (nextRecord != null && dictionary.GetKeyword(nextRecord.ID)?.Group?.GroupID == 271)
                 {
                     recordList.Add(nextRecord);
                     if (!reader.MoveToNextRecord())
@@ -326,7 +326,7 @@ namespace Modules.T1.Conversions
             {
                 recordList.Add(reader.Current);
                 recordList.Add(BinaryRecordFactory.CreateSubGroupHeaderKeyword(312));
-                while (dictionary.GetKeyword(nextRecord.ID)?.Group?.GroupID == 312)
+                while (nextRecord != null && dictionary.GetKeyword(nextRecord.ID)?.Group?.GroupID == 312)
                 {
                     recordList.Add(nextRecord);
                     if (!reader.MoveToNextRecord())
