@@ -54,9 +54,14 @@ namespace Modules.T1.Conversions.FENVALIN.PInvoke
 				// The named semaphore is shared machine-wide, so only one native translation runs
 				// at a time across all processes.
 				Semaphore calcSem = PInvokeHelper.OpenGlobalSemaphore(DLLFileName);
+				bool acquired = false;
 				try
 				{
-					calcSem.WaitOne(PInvokeHelper.SemaphoreTimeout);
+					acquired = calcSem.WaitOne(PInvokeHelper.SemaphoreTimeout);
+					if (!acquired)
+					{
+						throw new TimeoutException("Timed out waiting for the translation semaphore.");
+					}
 					result = Web2DT_Xlat(
 						chLang,
 						nYearYYYY,
@@ -78,7 +83,10 @@ namespace Modules.T1.Conversions.FENVALIN.PInvoke
 				}
 				finally
 				{
-					calcSem.Release();
+					if (acquired)
+					{
+						calcSem.Release();
+					}
 				}
 			}
 
