@@ -43,9 +43,14 @@ namespace Modules.T1.Conversions.FENVALIN.PInvoke
 				// This takes the same machine-wide semaphore as the translation calls, so a probe
 				// cannot overlap a running translation.
 				Semaphore calcSem = PInvokeHelper.OpenGlobalSemaphore(dllName);
+				bool acquired = false;
 				try
 				{
-					calcSem.WaitOne(PInvokeHelper.SemaphoreTimeout);
+					acquired = calcSem.WaitOne(PInvokeHelper.SemaphoreTimeout);
+					if (!acquired)
+					{
+						throw new TimeoutException("Timed out waiting for the global semaphore.");
+					}
 					pDll = PInvokeHelper.NativeMethods.LoadLibrary(updateDllName);
 					// The last error is read immediately after the load, before any other call can
 					// overwrite it.
@@ -69,7 +74,10 @@ namespace Modules.T1.Conversions.FENVALIN.PInvoke
 					{
 						PInvokeHelper.NativeMethods.FreeLibrary(pDll);
 					}
-					calcSem.Release();
+					if (acquired)
+					{
+						calcSem.Release();
+					}
 				}
 			}
 			return result;
