@@ -89,8 +89,9 @@ namespace Modules.WinContext
                // Each pass puts another "$" before the extension until the name is unused. For
                // example, "x.ext.tmp" becomes "x$.ext.tmp", then "x$$.ext.tmp".
                while (File.Exists(ZipFileName)) {
-                  string modifier = "$" + defaultExt;
-                  ZipFileName = ZipFileName.Replace(defaultExt, modifier);
+                  string fileExt = fileName.Substring(fileName.Length - defaultExt.Length);
+                  string modifier = "$" + fileExt;
+                  ZipFileName = ZipFileName.Replace(fileExt, modifier);
                };
 
                FileHelper.CreateTemporaryFile(ZipFileName, fileName);
@@ -404,7 +405,10 @@ namespace Modules.WinContext
             else if (status != BrinemexErrorCodes.IncorrectPassword)
                status = BrinemexErrorCodes.FilingIsEmpty;
          }
-         catch (Exception) { }
+         catch (Exception) {
+            FilingXML = null;
+            status = BrinemexErrorCodes.FilingIsEmpty;
+         }
          finally {
             providerLock.ExitReadLock();
          }
@@ -480,6 +484,7 @@ namespace Modules.WinContext
                      // Same exclusive-handle release as the other rewrites; InitTempFile below
                      // reopens whatever ZipFileName names by then.
                      tmpStream.Dispose();
+                     Exception saveError = null;
                      using (ZipFile tmpFile = ZipFile.Read(ZipFileName)) {
                         setZip(tmpFile, userPassword);
                         if (tmpFile.ContainsEntry("brinemex.bin")) {
@@ -498,16 +503,20 @@ namespace Modules.WinContext
                               tempDirty = false;
                            }
                         }
-                        catch {
+                        catch (Exception ex) {
                            string newfn = FileHelper.CreateRecoveryFile(tmpFile, memory, userPassword, ZipFileName);
                            if (newfn != null) {
                               tmpFile.Dispose();
                               File.Delete(ZipFileName);
                               ZipFileName = newfn;
                            }
+                           else {
+                              saveError = ex;
+                           }
                         }
                      }
                      InitTempFile(ZipFileName);
+                     if (saveError != null) throw saveError;
                   }
                }
                finally {
@@ -743,7 +752,7 @@ namespace Modules.WinContext
                }
                InitTempFile(ZipFileName);
                // The cache is updated only after the archive save succeeds.
-               lstSnapShots.Add(snapshot);
+               if (lstSnapShots.Any()) lstSnapShots.Add(snapshot);
          }
          finally {
             if (!enteredWrite) providerLock.ExitWriteLock();
