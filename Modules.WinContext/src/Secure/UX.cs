@@ -14,7 +14,7 @@ namespace Modules.WinContext.Secure
             SecureString secureString = new SecureString();
 
             string strInfo = Gadget.GetUserInfo();
-            StringBuilder sbIce = new System.Text.StringBuilder();
+            StringBuilder sbIce = new System.Text.StringBuilder(400);
 
             Gadget.GetUserIce(sbIce);
 
@@ -88,7 +88,7 @@ namespace Modules.WinContext.Secure
 
         public static string Intract()
         {
-            var sbIce = new System.Text.StringBuilder();
+            var sbIce = new System.Text.StringBuilder(400);
 
             Gadget.GetUserIce(sbIce);
 
@@ -117,7 +117,7 @@ namespace Modules.WinContext.Secure
 
             SecureString retVal = new SecureString();
             string strCIN = new string(UniExtraxt(Gadget.GetCustInfoM(InStr)));
-            StringBuilder sbIce = new System.Text.StringBuilder();
+            StringBuilder sbIce = new System.Text.StringBuilder(400);
 
             Gadget.GetUserIce(sbIce);
 
@@ -142,7 +142,7 @@ namespace Modules.WinContext.Secure
             if (!string.IsNullOrWhiteSpace(InStr))
             {
                 string strCIN = new string(UniExtraxt(Gadget.GetCustInfoM(InStr)));
-                StringBuilder sbIce = new System.Text.StringBuilder();
+                StringBuilder sbIce = new System.Text.StringBuilder(400);
 
                 Gadget.GetUserIce(sbIce);
 
@@ -159,7 +159,7 @@ namespace Modules.WinContext.Secure
         public static string Retract(int val)
         {
             string strCIN = Gadget.GetCustInfoS(val);
-            StringBuilder sbIce = new System.Text.StringBuilder();
+            StringBuilder sbIce = new System.Text.StringBuilder(400);
 
             Gadget.GetUserIce(sbIce);
 
