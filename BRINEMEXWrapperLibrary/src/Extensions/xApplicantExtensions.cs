@@ -72,8 +72,11 @@ namespace BRINEMEXWrapperLibrary.Extensions
                 {
                     // Q01 Applicant
                     var plan = source.Plans.FirstOrDefault(x => !x.IsRemoved && x.PlanID == (byte)xPlanType.QueryB);
-                    BRINEMEX.IO.ConversionCore.TraceData(plan.Data, null);
-                    result = plan.GetKeywordRecords(taxContext);
+                    if (plan != null)
+                    {
+                        BRINEMEX.IO.ConversionCore.TraceData(plan.Data, null);
+                        result = plan.GetKeywordRecords(taxContext);
+                    }
                 }
                 return result ?? new IBinaryRecord[] { };
             }
