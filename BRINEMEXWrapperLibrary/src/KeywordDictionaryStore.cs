@@ -11,7 +11,7 @@ namespace BRINEMEXWrapperLibrary
 
     /// <summary>
     /// Process-wide cache of keyword dictionaries keyed by tax mode, year and language; the
-    /// dictionary is not locked, so concurrent first lookups can clash on Add.
+    /// dictionary is locked while a context is looked up and added.
     /// </summary>
     public class KeywordDictionaryStore
     {
@@ -24,6 +24,7 @@ namespace BRINEMEXWrapperLibrary
             var result = taxContext as IKeywordDictionary;
             if (result == null)
             {
+                lock (_Dictionaries)
                 if (!_Dictionaries.TryGetValue(taxContext, out result))
                 {
                     try
