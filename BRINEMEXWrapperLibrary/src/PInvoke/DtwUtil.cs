@@ -20,6 +20,7 @@ namespace BRINEMEXWrapperLibrary.PInvoke
                 EntryPoint = "?GetLanraNoInternalConfig@@YA_NPBDPA_N@Z",
                 CallingConvention = PInvokeHelper.PInvokeCallingConvention,
                 CharSet = PInvokeHelper.PInvokeCharSet)]
+            [return: MarshalAs(UnmanagedType.I1)]
             public static extern bool GetLanraNoInternalConfig([MarshalAs(UnmanagedType.LPArray)] char[] variableName,
                 ref bool value);
         }
