@@ -111,6 +111,7 @@ namespace BRINEMEX.Expression
                     // When no data matches, the children are built from an empty set so the
                     // recursion still produces the full tree.
                     var structure = StructureFactory.Create(null,key, this.CreateTestKeywords(key.Children, dataBase == null ? new IStructureData[0] : dataBase.GetChildren));
+                    if (dataBase != null)
                     foreach (var val in structure.Values)
                     { 
                         val.Object = dataBase.FindValue(val.ID, val.Type);
@@ -151,7 +152,7 @@ namespace BRINEMEX.Expression
                 // The indexer requires every page code to exist in the store's index; a missing
                 // code throws.
                 var tocIndex = this.store.TocIndex[pageCode];
-                var page = tocIndex.Pages.FirstOrDefault(q => q.Relevance.CheckApplicant(appType)).Page; 
+                var page = tocIndex.Pages.FirstOrDefault(q => q.Relevance.CheckApplicant(appType))?.Page; 
                 if (page != null)
                 {
                     var identNodes = tocIndex.Identifiers.Where(q => q.GetRelevance.CheckApplicant(appType));
@@ -173,7 +174,7 @@ namespace BRINEMEX.Expression
                             IEnumerable<IStructureItem> structs = null;
                             // The children's search scope depends on the item type: a page passes
                             // all data on, a section passes only the structures it referenced, and
-                            // a schedule passes null.
+                            // a schedule passes an empty set.
                             switch (item.Type)
                             {
                                 case TocType.Page:
@@ -183,6 +184,7 @@ namespace BRINEMEX.Expression
                                     structs = helper.Structures;
                                     break;
                                 case TocType.Schedule:
+                                    structs = Enumerable.Empty<IStructureItem>();
                                     break;
                             }
                             foreach (var link in CreateTestToc(item.Children, structs, build))
