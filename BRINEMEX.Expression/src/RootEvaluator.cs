@@ -285,6 +285,7 @@ namespace BRINEMEX.Expression
                             // New copies receive the subject's filter values through
                             // InsertKeywordExpression before the instance number is assigned.
                             targets = InsertKeywordExpression(context, helper, subject.GetPath, subject.GetFilter);
+                            if (targets == null) return null;
                             if (path != null)
                             {
                                 // Assign keyword position in chain
@@ -434,9 +435,9 @@ namespace BRINEMEX.Expression
                     }
                     if (target.GetInput == null)
                     {
-                        // The && short-circuits. Once any write has failed, later SetProperty
-                        // calls in the batch are skipped, although the loop keeps running.
-                        success = success && live.Link.SetProperty(target.GetProperty, setter.GetValue, triggered);
+                        // Each write is attempted even after an earlier one has failed; success
+                        // records whether every write in the batch succeeded.
+                        success = live.Link.SetProperty(target.GetProperty, setter.GetValue, triggered) && success;
                     }
                     else
                     {
@@ -448,7 +449,7 @@ namespace BRINEMEX.Expression
                             success = false;
                             continue;
                         }
-                        success = success && inst.Link.SetProperty(target.GetProperty, setter.GetValue, triggered);
+                        success = inst.Link.SetProperty(target.GetProperty, setter.GetValue, triggered) && success;
                     }
                 }
             }
@@ -798,7 +799,7 @@ namespace BRINEMEX.Expression
                 case ExpressionFunctions.SUBTRACT:
                     if (GetClosest(final) == ValType.Monetary)
                     {
-                        var onlyNull = true;
+                        var onlyNull = final[0].GetValue == null;
                         // SUBTRACT starts from the first value and takes away the rest, with null
                         // treated as zero. For example, {10, 3, null} gives 7. When the first
                         // value is null and every other value is null too, the result is null.
@@ -1870,6 +1871,7 @@ namespace BRINEMEX.Expression
                                 if (!keyword.Template)
                                 {
                                     var link = keyword.GetValBy(obj.GetInput);
+                                    if (link == null) continue;
                                     if (link.Link == null) new ValueHelper(keyword.Link, link, null);
                                     // A subscription is unique per property, helper, and
                                     // expression. This keeps repeated binding from adding
