@@ -706,7 +706,7 @@ namespace BRINEMEX.Expression
 					}
 				}
 			}
-			base.Cleanup(context);
+			base.CleanSubscribers(context);
 		}
 
 		/// <summary>
