@@ -445,7 +445,7 @@ namespace BRINEMEX.Expression
                         }
                         // The count is refreshed after removal so the remaining siblings show the
                         // new total.
-                        this.UpdateCountId(this.Item.ID);
+                        ((this.Parent as TocHelper) ?? this).UpdateCountId(this.Item.ID);
                         retVal = true;
                     }
                     catch
