@@ -73,7 +73,7 @@ namespace BRINEMEX.Expression
         {
             get
             {
-                return this.Link.Object;
+                return this.Link == null ? null : this.Link.Object;
             }
 
             set
