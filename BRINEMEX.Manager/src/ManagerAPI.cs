@@ -103,9 +103,11 @@ namespace BRINEMEX.Manager
 
         public void CancelPending(Guid filingID, short applicantID)
         {
-            // The applicantID argument is not written to the request, so cancellation applies at
-            // the scope GetRequest returns, not to a single applicant.
-            ManagerCore.CancelPending(GetRequest(filingID));
+            // The applicantID argument is written to the request, so cancellation applies to that
+            // applicant.
+            var request = GetRequest(filingID);
+            request.ApplicantID = applicantID;
+            ManagerCore.CancelPending(request);
         }
 
         public IEnumerable<ILinkItem> GetLinks(Guid filingID)
