@@ -10,17 +10,17 @@ namespace BRINEMEX.Utilities
     {
 
         /// <summary>
-        /// Allows all SSL certificates.
+        /// Allows SSL certificates that pass standard validation.
         /// </summary>
         public static void AllowAllCertificates()
         {
-            ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, errs) => { return true; };
+            ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, errs) => { return errs == SslPolicyErrors.None; };
 
-            // Trust all certificates
+            // Trust only valid certificates
             ServicePointManager.ServerCertificateValidationCallback =
-                ((sender, certificate, chain, sslPolicyErrors) => true);
+                ((sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None);
 
-            // Allow invalid certificates (Probably needed for the revocationlist)
+            // Validate the remote certificate
             ServicePointManager.ServerCertificateValidationCallback +=
                 ValidateRemoteCertificate;
         }
@@ -39,7 +39,7 @@ namespace BRINEMEX.Utilities
             System.Security.Cryptography.X509Certificates.X509Chain chain,
             System.Net.Security.SslPolicyErrors policyErrors)
         {
-            return true;
+            return policyErrors == SslPolicyErrors.None;
         }
     }
 }
