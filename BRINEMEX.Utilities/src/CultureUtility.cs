@@ -79,14 +79,17 @@ namespace BRINEMEX.Utilities
                 finally { lockCache.ExitReadLock(); }
 
                 // Between the read and write locks another thread may add the same language, so
-                // cache.Add can then throw on the duplicate key.
+                // the cache is checked again under the write lock.
                 if (info == null)
                 {
                     lockCache.EnterWriteLock();
                     try
                     {
-                        info = FromLanguage(language);
-                        cache.Add(language, info);
+                        if (!cache.TryGetValue(language, out info))
+                        {
+                            info = FromLanguage(language);
+                            cache.Add(language, info);
+                        }
                     }
                     finally { lockCache.ExitWriteLock(); }
                 }
