@@ -113,7 +113,7 @@ namespace BRINEMEX.Utilities
             {
                 if (kw.Link != null)
                 {
-                    if (kw.IsRelevant == false && HasAnyData(kw))
+                    if (kw.IsRelevant == false && kw.Template == false && (kw.Values.Where(q => q.Input != InputType.Hidden).Any(v => HasAnyData(v)) || kw.Children.Any(k => HasAnyData(k))))
                     {
                         kw.Link.SetProperty(ExpressionProperty.Clear, true);
                     }
