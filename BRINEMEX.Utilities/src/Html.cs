@@ -193,7 +193,7 @@ namespace BRINEMEX.Utilities
                 case "image":
                     {
                         string completeUrlHost;
-                        collection.Append("<div ");
+                        collection.Append("<img ");
                         foreach (var attr in attrib.Attributes())
                         {
                             switch (attr[0])
