@@ -33,7 +33,7 @@ public static class QueryParser
 		{
 			if( pair.Contains(sep) )
 			{
-				string[] split = pair.Split(sep);
+				string[] split = pair.Split(new[] { sep }, 2);
 				toReturn.Add(new KeyValuePair<string, string>(split[0], split[1]));
 			}
 		}
