@@ -139,7 +139,7 @@ public static class ResourceVarsParser
 		if( resObject != null )
 		{
 			x = new XElement(xmlResource, new XAttribute(attKey, resObject.Key));
-			foreach( var entry in resObject.Localized )
+			foreach( var entry in resObject.Localized.Where(e => e.Value != null) )
 			{
 				x.Add(new XElement(entry.Key.ToString()) { Value = entry.Value });
 			}
