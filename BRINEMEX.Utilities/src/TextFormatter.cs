@@ -161,6 +161,12 @@ namespace BRINEMEX.Utilities
 
                 while ((line = reader.ReadLine()) != null)
                 {
+                    if (line.Length == 0)
+                    {
+                        resultedText += Environment.NewLine;
+                        lineCounter++;
+                    }
+
                     while (line.Length > 0)
                     {
                         if (line.Length > maxWidth)
