@@ -26,6 +26,10 @@ namespace BRINEMEX.Utilities.Tools
                     {
                         equal = x == 0 || y == 0 || x == y;
                     }
+                    else
+                    {
+                        equal = x == y;
+                    }
                     break;
             }
 
