@@ -40,9 +40,9 @@ namespace BRINEMEX.Utilities.Tools
             string filePath,
             ResourceType resourceType = ResourceType.File)
         {
-            // Names are upper-cased, which makes them case-insensitive keys. Only the File type is
-            // Base64-encoded. Every other type is read as text using File.ReadAllText's default
-            // encoding detection.
+            // Names are upper-cased, which makes them case-insensitive keys. Only the File and
+            // XmlWord types are Base64-encoded. Every other type is read as text using
+            // File.ReadAllText's default encoding detection.
             if (!File.Exists(filePath))
             {
                 throw new FileNotFoundException(filePath);
@@ -53,7 +53,7 @@ namespace BRINEMEX.Utilities.Tools
                 Compressed = false,
                 Name = Path.GetFileName(filePath).ToUpperInvariant(),
                 Type = string.Format("{0}", resourceType),
-                Value = resourceType == ResourceType.File
+                Value = resourceType == ResourceType.File || resourceType == ResourceType.XmlWord
                     ? EncodeValue(File.ReadAllBytes(filePath), resourceType)
                     : File.ReadAllText(filePath)
             };
@@ -69,8 +69,8 @@ namespace BRINEMEX.Utilities.Tools
 
 
             // The bookmarks bracket the copy, presumably so the positions can be restored
-            // afterwards. The stream is always encoded as File and Base64, even when resourceType
-            // says otherwise. The given type is stored only in Type.
+            // afterwards. File and XmlWord streams are encoded as Base64, and other types are read
+            // as text.
             using (new StreamBookmark(stream))
             using (MemoryStream memStream = new MemoryStream())
             {
@@ -79,7 +79,9 @@ namespace BRINEMEX.Utilities.Tools
                     stream.CopyTo(memStream);
                 }
 
-                var value = EncodeValue(memStream.ToArray(), ResourceType.File);
+                var value = resourceType == ResourceType.File || resourceType == ResourceType.XmlWord
+                    ? EncodeValue(memStream.ToArray(), resourceType)
+                    : new StreamReader(new MemoryStream(memStream.ToArray())).ReadToEnd();
 
                 return new xResourceInstance
                 {
