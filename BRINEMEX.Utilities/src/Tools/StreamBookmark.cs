@@ -13,8 +13,8 @@ public class StreamBookmark
 	public StreamBookmark(Stream sourceStream, long? jumpTo = null)
 	{
 		UnderlyingStream = sourceStream;
-		SavedPosition = sourceStream != null ? sourceStream.Position : long.MinValue;
-		if( sourceStream != null && jumpTo.HasValue )
+		SavedPosition = sourceStream != null && sourceStream.CanSeek ? sourceStream.Position : long.MinValue;
+		if( sourceStream != null && sourceStream.CanSeek && jumpTo.HasValue )
 			sourceStream.Position = jumpTo.Value;
 	}
 	
