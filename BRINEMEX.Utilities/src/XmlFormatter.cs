@@ -433,11 +433,11 @@ namespace BRINEMEX.Utilities
             string result = input;
 
             string badCharacters = "#x((10?|[2-F])FFF[EF]|FDD[0-9A-F]|[19][0-9A-F]|7F|8[0-46-9A-F]|0?[1-8BCEF])";
-            Regex regCleanXml = new Regex(badCharacters);
+            Regex regCleanXml = new Regex("&" + badCharacters + ";");
             
             if (regCleanXml.IsMatch(result))
             {
-                result = regCleanXml.Replace(result, badCharacters);
+                result = regCleanXml.Replace(result, string.Empty);
             }
             return result;
 
