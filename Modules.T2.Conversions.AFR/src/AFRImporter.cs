@@ -400,6 +400,10 @@ namespace Modules.T2.Conversions.AFR
                 {
                     destination = Convert(source as IFileProviderEx, Null.As<string>(), context);
                 }
+                else if (TypeHelper.Matches<JObject>(destinationType))
+                {
+                    destination = Convert(source as IFileProviderEx, Null.As<JObject>(), context);
+                }
                 else
                 {
                     // Any other destination type for a file provider is refused; an unrecognised
