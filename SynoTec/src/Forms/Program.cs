@@ -80,6 +80,7 @@ namespace SynoTec.Forms
                     }
                     MessageBox.Show(text, titre, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
+                GC.KeepAlive(m);
             }
         }
     }
