@@ -55,9 +55,9 @@ namespace SynoTec.Importation
                 e.id += "..J1";
                 e.altj = true;
 
-                // An alternate is inserted only when the match is not the last entry; if it is
-                // last, or none matches, the element is not added at all.
-                if (index > -1 && index < c.list_info.Count - 1)
+                // An alternate is inserted right after the matched entry; if none matches, the
+                // element is not added at all.
+                if (index > -1)
                 {
                     c.list_info.Insert(index + 1, e);
                 }
