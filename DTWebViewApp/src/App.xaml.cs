@@ -16,9 +16,10 @@ namespace DTWebViewApp
             if(e.Args.Length > 0)
             {
                 var url = e.Args[0];
-                // A relative or malformed first argument makes this Uri constructor throw during
-                // startup.
-                ConfigValues.InitialUri = new Uri(url);
+                // A relative or malformed first argument is ignored and the default address is
+                // kept.
+                if (Uri.TryCreate(url, UriKind.Absolute, out var parsed))
+                    ConfigValues.InitialUri = parsed;
             }
         }
     }
