@@ -42,10 +42,10 @@ namespace Modules.T2.Conversions.NOA
 				switch (type)
 				{
 					case KeywordDataType.TT_MONEY:
-						// Works on the untrimmed value. Example: "1 234,5" becomes "1234.50": a
+						// Works on the trimmed value. Example: "1 234,5" becomes "1234.50": a
 						// trailing two-digit comma part turns decimal, thousands commas and spaces
 						// drop, and a single cents digit gets a zero.
-						result = Regex.Replace(Regex.Replace(Regex.Replace(Regex.Replace(value, ",(\\d{2})$", ".$1"), ",(\\d{3})", "$1"), "\\s(\\d{3})", "$1"), "\\.(?<cents>\\d)$", ".${cents}0");
+						result = Regex.Replace(Regex.Replace(Regex.Replace(Regex.Replace(clean, ",(\\d{2})$", ".$1"), ",(\\d{3})", "$1"), "\\s(\\d{3})", "$1"), "\\.(?<cents>\\d)$", ".${cents}0");
 						break;
 					case KeywordDataType.TT_DATE:
 						// An unparsable date is returned trimmed but unchanged.
