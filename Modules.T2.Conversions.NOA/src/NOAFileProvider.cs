@@ -145,12 +145,21 @@ namespace Modules.T2.Conversions.NOA
 
 					memoryStream.Position = 0;
 
-					// Reads with StreamReader's default detection, not the declared Windows-1252
-					// encoding.
-					using (var streamReader = new StreamReader(memoryStream))
+					// Reads as UTF-8, or as a byte-order mark says; bytes that are not valid UTF-8 are
+					// read with the declared Windows-1252 encoding.
+					string text;
+					try
 					{
-						document = Parse(streamReader.ReadToEnd());
+						using (var streamReader = new StreamReader(memoryStream, new System.Text.UTF8Encoding(false, true), true))
+						{
+							text = streamReader.ReadToEnd();
+						}
 					}
+					catch (System.Text.DecoderFallbackException)
+					{
+						text = System.Text.Encoding.GetEncoding(DefaultXmlEncodingName).GetString(memoryStream.ToArray());
+					}
+					document = Parse(text);
 				}
 			}
 
