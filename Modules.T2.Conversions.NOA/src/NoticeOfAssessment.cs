@@ -21,7 +21,7 @@ namespace Modules.T2.Conversions.NOA
 		/// <summary>
 		/// An empty string is stored as null so Content is never empty.
 		/// </summary>
-		protected NoticeOfAssessment(string content) => Content = !string.IsNullOrEmpty(content) ? content : null;
+		protected NoticeOfAssessment(string content) { Content = !string.IsNullOrEmpty(content) ? content : null; ContentEncoding = Encoding.UTF8; }
 		protected NoticeOfAssessment(byte[] content) : this(content, null) { }
 
 		protected NoticeOfAssessment(byte[] content, Encoding encoding)
