@@ -82,8 +82,8 @@ namespace BRINEMEX.Infrastructure.Comparers
                 }
             }
 
-            // Dereferences x and y without a null check whenever a tag comparer is set.
-            sum = PreReleaseComparer?.Compare(x.PreRelease, y.PreRelease) ?? 0;
+            // A null version reads as having no tag whenever a tag comparer is set.
+            sum = PreReleaseComparer?.Compare(x?.PreRelease, y?.PreRelease) ?? 0;
             return sum;
         }
 
