@@ -616,7 +616,7 @@ namespace BRINEMEX.Infrastructure
 			if (Double.IsPositiveInfinity(d) || d > (double)Decimal.MaxValue) return -1;
 			// Convert.ToDecimal rounds the double to at most 15 significant digits, so values very
 			// close together may compare as equal.
-			return Convert.ToDecimal(d).CompareTo(m);
+			return m.CompareTo(Convert.ToDecimal(d));
 		}
 
 		/// <summary>
@@ -627,7 +627,7 @@ namespace BRINEMEX.Infrastructure
 		/// <returns>Comparison result.</returns>
 		public static Int32 Compare(double d, decimal m)
 		{
-			return Compare(m, d);
+			return -Compare(m, d);
 		}
 		#endregion
 
