@@ -32,7 +32,7 @@ namespace BRINEMEX.Infrastructure.DDM
         /// <summary>
         /// Represents a system validation (hidden, unused, but makes stuff work)
         /// </summary>
-        protected class SystemValidation : IValidationProperty
+        private class SystemValidation : IValidationProperty
         {
             public SystemValidation(string descriptorID, ValueValidationType type, object value, string param = null)
             {
