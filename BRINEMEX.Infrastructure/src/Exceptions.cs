@@ -225,12 +225,20 @@ namespace BRINEMEX.Infrastructure
         }
 
         /// <summary>
-        /// Reads without taking the lock, unlike HasFiling.
+        /// Reads under the read lock, like HasFiling.
         /// </summary>
         public BRINEMEX.Infrastructure.Interfaces.IFiling GetFiling(Guid id)
         {
-            if (!filingDictionary.ContainsKey(id)) return null;
-            return filingDictionary[id];
+            try
+            {
+                lockSession.EnterReadLock();
+                if (!filingDictionary.ContainsKey(id)) return null;
+                return filingDictionary[id];
+            }
+            finally
+            {
+                if (lockSession.IsReadLockHeld) lockSession.ExitReadLock();
+            }
         }
 
         /// <summary>
