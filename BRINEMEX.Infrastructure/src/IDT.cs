@@ -374,9 +374,8 @@ namespace BRINEMEX.Infrastructure
             switch (part.Type)
             {
                 case PartType.String:
-                    // Casting the value to string throws InvalidCastException if a string part is
-                    // compared with a non-string value.
-                    return CompareString(part, (string)value);
+                    // A non-string value gives null here, so it does not match a string part.
+                    return CompareString(part, value as string);
                 case PartType.Integer:
                     return CompareInt(part, Convert.ToInt32(value));
                 default:
@@ -426,6 +425,9 @@ namespace BRINEMEX.Infrastructure
                 case IdentifierType.Result:
                     start = structure;
                     break;
+                case IdentifierType.Partial:
+                    start = partial;
+                    break;
                 case IdentifierType.Field:
                     if (id.Instance != null) //prepend instances to keys
                     {
@@ -460,10 +462,9 @@ namespace BRINEMEX.Infrastructure
                     case PartKey.Keyword:
                     case PartKey.Group:
                     case PartKey.Enum:
-                        // The first ID/keyword/group/enum part of a toc or global identifier is
-                        // written without its key; Parse reads an unkeyed first part as ID, so a
-                        // non-ID key in that position comes back as ID.
-                        if ((id.Type == IdentifierType.Toc || id.Type == IdentifierType.Global) && pcount == 1)
+                        // The first part of a toc or global identifier is written without its key
+                        // when it is an ID part; Parse reads an unkeyed first part as ID.
+                        if ((id.Type == IdentifierType.Toc || id.Type == IdentifierType.Global) && pcount == 1 && part.Key == PartKey.ID)
                             b.Append(Conversion.ConvertToString(part.Val));
                         else
                             b.Append(StringFromPartKey(part.Key) + _d1 + Conversion.ConvertToString(part.Val));
@@ -1024,8 +1025,8 @@ namespace BRINEMEX.Infrastructure
                     if (String.IsNullOrEmpty(item)) continue;
                     // A path item starting with '~' is only taken when its second character is '#'
                     // or '@'; a root path that starts any other way is ignored, and a
-                    // one-character item "~" throws on item[1].
-                    if (item[0] == root)
+                    // one-character item "~" is ignored.
+                    if (item[0] == root && item.Length > 1)
                     {
                         switch (item[1])
                         {
@@ -1123,6 +1124,8 @@ namespace BRINEMEX.Infrastructure
                     return _e;
                 case PartKey.ID:
                     return _id;
+                case PartKey.Type:
+                    return _t;
                 default:
                     return String.Empty;
             }
