@@ -256,10 +256,10 @@ namespace BRINEMEX.Infrastructure
                 return -1;
             }
 
-            // Two tags are compared by their first character only.
+            // Two tags are compared ordinally, character by character.
             if (PreRelease != null && other.PreRelease != null)
             {
-                if (PreRelease[0] > other.PreRelease[0])
+                if (string.CompareOrdinal(PreRelease, other.PreRelease) > 0)
                 {
                     return 1;
                 }
@@ -269,7 +269,7 @@ namespace BRINEMEX.Infrastructure
 
             if (other.PreRelease != null)
             {
-                if (PreRelease != null)
+                if (PreRelease == null)
                 {
                     return 1;
                 }
