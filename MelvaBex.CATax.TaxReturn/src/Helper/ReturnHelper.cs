@@ -201,14 +201,15 @@ namespace MelvaBex.CATax.TaxReturn.Helper
             {
                 throw new System.ArgumentException("pageId element must have exactly 3 characters");
             }
-            // Page is filled from the "pi" instance value. The instance is cast to ushort, so a
-            // negative value wraps around, for example -1 becomes 65535.
+            // Page is filled from the "pn" page number and Instance from the "pi" instance value.
+            // The page number is cast to ushort, so a negative value wraps around, for example -1
+            // becomes 65535.
             return new xTaxForm()
             {
                 Name = pageName,
                 ID = pageId,
-                Page = (ushort)pageInstance,
-                Instance = null,
+                Page = (ushort)pageNumber,
+                Instance = (short)pageInstance,
                 Orientation = orientation,
                 PageJurPrint = formJurPrint,
                 PageJurEFile = formJurEFile,
