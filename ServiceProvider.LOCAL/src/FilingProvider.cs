@@ -114,7 +114,18 @@ namespace ServiceProvider.LOCAL
             {
                 // Always removes and disposes this request's source, whether the wait completed,
                 // was cancelled or threw.
-                CancelCRATDD(request, sin);
+                lock (craPending)
+                {
+                    CancellationTokenSource registeredCts;
+                    if (craPending.TryGetValue(request.FilingID + "-" + sin, out registeredCts) && registeredCts == cts)
+                    {
+                        CancelCRATDD(request, sin);
+                    }
+                    else
+                    {
+                        cts.Dispose();
+                    }
+                }
             }
 
             return craXml;
