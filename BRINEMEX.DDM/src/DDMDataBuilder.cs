@@ -75,9 +75,9 @@ namespace BRINEMEX.DDM
             if (data != null)
             {
                 IEnumerable<IDDMData> notNull = data.Where(x => x != null);
-                // Max throws when every entry is null or the array is empty, because there is no
-                // mode to take.
-                newBuilder.EvaluationMode = notNull.Select(x => x.EvaluationMode).Max();
+                // When every entry is null or the array is empty, there is no mode to take, so the
+                // mode stays None.
+                newBuilder.EvaluationMode = notNull.Select(x => x.EvaluationMode).DefaultIfEmpty(DDMEvaluationMode.None).Max();
                 // All inputs are analyzed together in one pass before being added, so the analyzer
                 // sees the whole combined set.
                 foreach (IAnalyzedDiagnostic diag in analyzer.Analyze(notNull.SelectMany(x => x.Diagnostics)))
