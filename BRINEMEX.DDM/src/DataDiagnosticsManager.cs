@@ -577,6 +577,8 @@ namespace BRINEMEX.DDM
 				sw.Stop();
 				Func<string> msgFunc = () =>
 				{
+					if (rules == null)
+						return $"Ended compiling rules. Elapsed: '{sw.Elapsed}'.";
 					var rulesets	= rules.Elements.Where(x => x.Type == "ruleset");
 					var nCompiled	= rulesets.Count(x => x.IsCompiled);
 					var nRulesets	= rulesets.Count();
