@@ -53,12 +53,12 @@ namespace BRINEMEX.DDM.Evaluation
             }
         }
 
-        public override int CurrentPosition { get { return _Current; } }
+        public override int CurrentPosition { get { return _Current < _Nodes.Length ? _Current + 1 : _Nodes.Length; } }
 
         public override bool MoveNext()
         {
             // Stops advancing at Length, so after the end CurrentPosition equals Count and Current
-            // returns null. Position 0 is the first node.
+            // returns null. Position 1 is the first node.
             return _Current < _Nodes.Length && (++_Current) < _Nodes.Length;
         }
 
