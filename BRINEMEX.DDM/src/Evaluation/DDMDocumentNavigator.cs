@@ -323,11 +323,11 @@ namespace BRINEMEX.DDM.Evaluation
         {
             get
             {
-                // The double value is read from the decimal (currency) value, not the float value;
-                // an item holding only a float throws here.
-                var value = State.ValueAsCurrency;
+                // The double value is read from the float value, falling back to the decimal
+                // (currency) value.
+                var value = State.ValueAsFloat ?? (double?)State.ValueAsCurrency;
                 if (value.HasValue)
-                    return (double)value.Value;
+                    return value.Value;
                 else
                     throw new FormatException();
             }
