@@ -30,9 +30,8 @@ namespace BRINEMEX.DDM.Evaluation.Diagnostics
                 // Non-short-circuit & runs all three checks even after one fails.
                 if (!(_ValidateName(request.Context, currentApplicant?.Name) & _ValidateIdent(request.Context, currentApplicant?.Ident) & _ValidateDate(request.Context, currentApplicant?.Date)))
                 {
-                    // This line assumes an applicant was found; a null applicant reaching here
-                    // throws.
-                    addDiagnostic(new SimpleMessageDiagnostic(currentApplicant.ApplicantID, "DS004"));
+                    // When no applicant was found, the context's current applicant ID is reported.
+                    addDiagnostic(new SimpleMessageDiagnostic(currentApplicant?.ApplicantID ?? request.Context.CurrentApplicant, "DS004"));
                 }
             }
         }
