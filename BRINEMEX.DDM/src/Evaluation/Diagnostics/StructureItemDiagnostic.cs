@@ -259,10 +259,10 @@ namespace BRINEMEX.DDM.Evaluation.Diagnostics
 
             if (item != null && item.Values != null)
             {
-                // Each value gets one lazy location and one lazy HasData. This is a deferred
-                // query, so every enumeration creates new Lazy objects. field1 and field2 below
-                // hold their own instances, separate from the ones the foreach loop sees.
-                var values = item.Values.Select(x => new { x, location = new Lazy<ILocation>(() => DiagnosticLocationBuilder.BuildValueItemLocation(x)) }).Select(a => new { Object = a.x, Location = a.location, HasData = new Lazy<bool>(() => DataUtility.HasAnyData(a.x)) });
+                // Each value gets one lazy location and one lazy HasData. The query is
+                // materialized once, so field1 and field2 below share their instances with the
+                // foreach loop.
+                var values = item.Values.Select(x => new { x, location = new Lazy<ILocation>(() => DiagnosticLocationBuilder.BuildValueItemLocation(x)) }).Select(a => new { Object = a.x, Location = a.location, HasData = new Lazy<bool>(() => DataUtility.HasAnyData(a.x)) }).ToList();
                 var field1 = values.FirstOrDefault(x => x.Object.ID == _Field1ID);
                 var field2 = values.FirstOrDefault(x => x.Object.ID == _Field2ID);
 
@@ -913,7 +913,7 @@ namespace BRINEMEX.DDM.Evaluation.Diagnostics
 
             if (template != null)
             {
-                var counts = values.Where(x => x.Value > byte.MinValue).GroupBy(x => x.Value).Select(g => new { Option = g.Key, Count = g.Count(), Location = new Lazy<ILocation>(() => DiagnosticLocationBuilder.BuildValueItemLocation(g.Skip(1).FirstOrDefault() ?? g.FirstOrDefault() ?? template)) });
+                var counts = values.Where(x => x.Value > byte.MinValue).GroupBy(x => x.Value).Select(g => new { Option = g.Key, Count = g.Count(), Location = new Lazy<ILocation>(() => DiagnosticLocationBuilder.BuildValueItemLocation(g.Skip(1).FirstOrDefault() ?? g.FirstOrDefault() ?? template)) }).ToList();
                 if (counts.Any())
                 {
                     var exceptValidation = ValidateProperties.GetValidationProperty(template, ValueValidationType.Exclusive, context.RelevanceContext);
