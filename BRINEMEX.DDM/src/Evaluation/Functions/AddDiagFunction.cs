@@ -50,7 +50,7 @@ namespace BRINEMEX.DDM.Evaluation.Functions
 				// suffix does not parse, the id keeps the dash. A dash at position 0 is not
 				// treated as a suffix.
 				var j = (descId.LastIndexOf('-'));
-				if ((j > 0) && Enum.TryParse(descId.Substring(j + 1), out TaxJurisdiction jurisdiction))
+				if ((j > 0) && Enum.IsDefined(typeof(TaxJurisdiction), descId.Substring(j + 1)) && Enum.TryParse(descId.Substring(j + 1), out TaxJurisdiction jurisdiction))
 				{
 					diag.SetJurisdiction(jurisdiction);
 					descId = descId.Substring(0, j);
