@@ -36,8 +36,8 @@ namespace BRINEMEX.DDM.Evaluation.Functions.Domain
         internal static int? InvokeImpl(object arg)
         {
             // The sequence is sorted ascending, so this is the smallest ID; with no IDs,
-            // FirstOrDefault on int gives 0, not null.
-            return InvokeAllImpl(arg).FirstOrDefault();
+            // the result is null.
+            return InvokeAllImpl(arg).Cast<int?>().FirstOrDefault();
         }
 
         /// <summary>
