@@ -59,6 +59,8 @@ namespace BRINEMEX.DDM.Language {
 
                 CompiledValue = context.Compile(Value);
                 if (IsCompiled) {
+                    foreach (var element in Elements) { element.Compile(context); }
+
                     // The variable is registered only after its value compiles, so later siblings
                     // can refer to it and failed ones stay invisible.
                     context.AddVariable(this);
