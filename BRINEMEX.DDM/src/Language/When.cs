@@ -67,6 +67,10 @@ namespace BRINEMEX.DDM.Language {
                     // leak into the parent scope.
                     var newContext = context.Clone();
                     newContext.AddVariableCollection(_ExternalVariables);
+                    if (Expression != null) {
+                        CompiledExpression = newContext.Compile(Expression);
+                        result &= CompiledExpression != null;
+                    }
                     foreach (var element in Elements) {
                         element.Compile(newContext);
                         // The whole element counts as compiled only if every body element
