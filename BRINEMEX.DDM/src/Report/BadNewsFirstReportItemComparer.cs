@@ -36,12 +36,15 @@ namespace BRINEMEX.DDM.Report
             {
                 return y_before_x;
             }
-            // Templates always sort before other items, even when both x and y are templates.
+            // Templates always sort before other items; two templates are ordered like other items.
             if (x.Template)
             {
-                return x_before_y;
+                if (!y.Template)
+                {
+                    return x_before_y;
+                }
             }
-            if (y.Template)
+            else if (y.Template)
             {
                 return y_before_x;
             }
