@@ -87,7 +87,7 @@ namespace BRINEMEX.Portable
             {
                 ID = CopyIdentifier(s.GetID),
                 Items = CopyIdentifierNodes(s.GetItems),
-                Targets = CopyIdentifierPaths(s.GetTargets),
+                Targets = s.GetTargets == null ? new List<xIdentifierPath>() : CopyIdentifierPaths(s.GetTargets),
                 Relevance = null
             };
         }
