@@ -77,12 +77,19 @@ namespace BRINEMEX.Portable
 			return ret;
 		}
 		/// <summary>
-		/// Only Level and TimeStamp are carried over to the copy.
+		/// Level and TimeStamp are carried over to the copy, and Message, Description and Appendix
+		/// of a description message.
 		/// </summary>
 		public static xMessage CopyMessage(IMessageBase s) {
 			var ret = new xMessage();
 			ret.Level = s.Level;
 			ret.TimeStamp = s.TimeStamp;
+			var d = s as IMessageDescription;
+			if(d != null) {
+				ret.Message = d.Message;
+				ret.Description = d.Description;
+				ret.Appendix = d.Appendix;
+			}
 			return ret;
 		}
 		/// <summary>
