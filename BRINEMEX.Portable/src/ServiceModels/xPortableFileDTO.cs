@@ -16,8 +16,14 @@ namespace BRINEMEX.Portable.ServiceModels
         /// <summary>
         /// Defaults to UTF8
         /// </summary>
-        [DataMember]
+        [IgnoreDataMember]
         public System.Text.Encoding FileEncoding { get; set; } = System.Text.Encoding.UTF8;
+        [DataMember(Name = "FileEncoding")]
+        private string FileEncodingName
+        {
+            get { return FileEncoding?.WebName; }
+            set { FileEncoding = string.IsNullOrEmpty(value) ? System.Text.Encoding.UTF8 : System.Text.Encoding.GetEncoding(value); }
+        }
         /// <summary>
         /// Defaults to "application/octet-stream"
         /// </summary>
