@@ -138,7 +138,8 @@ namespace Modules.TX.Map.EFILE.Converters
 
         private void WriteJsonArrayImpl(JsonWriter writer, XElement element, JsonSerializer serializer, XmlNamespaceManager nsManager)
         {
-            WriteJsonPropertyName(writer, element);
+            if (!IsArray(element.Parent))
+                WriteJsonPropertyName(writer, element);
             // The Bookmark closes the array even if writing a child throws.
             using (Bookmark.Set(writer.WriteStartArray, writer.WriteEndArray))
             {
@@ -202,7 +203,7 @@ namespace Modules.TX.Map.EFILE.Converters
         {
             // A missing or unparsable Array attribute counts as false. Parsing ignores case, so
             // "True" also counts.
-            bool.TryParse(element.Attribute(arrayAttName)?.Value ?? string.Empty, out var value);
+            bool.TryParse(element?.Attribute(arrayAttName)?.Value ?? string.Empty, out var value);
             return value;
         }
     }
