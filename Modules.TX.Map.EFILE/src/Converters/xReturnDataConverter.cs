@@ -125,7 +125,29 @@ namespace Modules.TX.Map.EFILE.Converters
 							}
 						}
 					}
+					CleanFields(field.Children);
 				}
+			}
+		}
+
+		private static void CleanFields(IEnumerable<xField>? fields)
+		{
+			if (fields == null)
+			{
+				return;
+			}
+			foreach (var field in fields)
+			{
+				var value = field.Value as string;
+				if (field.Type == ValType.String && value != null)
+				{
+					var stopIndex = value.IndexOfAny(CharactersToDiscard);
+					if (stopIndex >= 0)
+					{
+						field.Value = value.Substring(0, stopIndex);
+					}
+				}
+				CleanFields(field.Children);
 			}
 		}
 
@@ -185,6 +207,7 @@ namespace Modules.TX.Map.EFILE.Converters
 										if (tagOrder <= order)
 										{
 											table = CopyFieldInfo(table);
+											table.Instance = (short)instGen.NextInstance;
 											// The copy goes right after the current table and i
 											// moves past it, so the outer loop does not visit the
 											// inserted copies.
@@ -204,6 +227,7 @@ namespace Modules.TX.Map.EFILE.Converters
 										if (table.Children.Any(f => f.ID == field.ID))
 										{
 											table = CopyFieldInfo(table);
+											table.Instance = (short)instGen.NextInstance;
 											xp.Fields.Insert(++i, table);
 										}
 
