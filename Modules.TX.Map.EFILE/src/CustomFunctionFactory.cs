@@ -28,7 +28,7 @@ namespace Modules.TX.Map.EFILE
             var instance = args.GetIntegerAt( 2 ) ?? 0;
             string paragraphs = context.GetExtensionObject<IPrintQueueParagraphData>( "IPrintQueueParagraphData" )?.GetParagraphData( source, index, instance );
             if( !string.IsNullOrEmpty( paragraphs ) )
-                result = paragraphs.StartsWith( "<", StringComparison.InvariantCulture ) ? "![CDATA[" + paragraphs + "]]" : paragraphs;
+                result = paragraphs.StartsWith( "<", StringComparison.InvariantCulture ) ? "<![CDATA[" + paragraphs + "]]>" : paragraphs;
             return result ?? string.Empty;
         }
     }
