@@ -27,7 +27,7 @@ namespace Modules.TX.Map.EFILE.Extensions
             string value = null;
             // Count can be above zero before MoveNext is called, so Current may not be the first
             // node yet.
-            if( nodes != null && nodes.Count > 0 ) {
+            if( nodes != null && nodes.Count > 0 && nodes.MoveNext() ) {
                 value = nodes.Current.Value;
             }
             return value;
