@@ -80,14 +80,26 @@ namespace BRINEMEX.Keywords.Binary
 
             if (value != null)
             {
-                // Unlike Format, no length check is made here, so input shorter than the expected
-                // form throws ArgumentOutOfRangeException.
+                // Unlike Format, the Date and telephone cases make no length check, so input shorter
+                // than the expected form throws ArgumentOutOfRangeException.
                 switch (type)
                 {
                     case KeywordDataType.Date:
                         // Reverses "yyyy-MM-dd" into "dd-MM-yyyy", e.g. "2020-12-24" becomes
                         // "24-12-2020".
                         retval = String.Format("{2}-{1}-{0}", value.Substring(0, 4).PadLeft(4, PAD_ZERO), value.Substring(5, 2).PadLeft(2, PAD_ZERO), value.Substring(8, 2).PadLeft(2, PAD_ZERO));
+                        break;
+
+                    case KeywordDataType.Day:
+                        // Reverses "0000-MM-dd" into "dd-MM", e.g. "0000-03-05" becomes "05-03".
+                        if (value.Length == 10 && Regex.IsMatch(value, @"^0000-\d{2}-\d{2}$"))
+                            retval = value.Substring(8, 2) + "-" + value.Substring(5, 2);
+                        break;
+
+                    case KeywordDataType.Period:
+                        // Reverses "yyyy-MM-00" into "MM-yyyy", e.g. "2021-03-00" becomes "03-2021".
+                        if (value.Length == 10 && Regex.IsMatch(value, @"^\d{4}-\d{2}-00$"))
+                            retval = value.Substring(5, 2) + "-" + value.Substring(0, 4);
                         break;
 
                     case KeywordDataType.TelephonNo2:
