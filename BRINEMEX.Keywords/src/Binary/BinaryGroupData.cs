@@ -190,7 +190,7 @@ namespace BRINEMEX.Keywords.Binary
 
                     records.Add(record);
 
-                } while (IsSame(currentPageCollection, currentPageInstance, nextPageCollection, nextPageInstance) && reader.MoveToNextRecord());
+                } while (nextPageCollection != int.MinValue && IsSame(currentPageCollection, currentPageInstance, nextPageCollection, nextPageInstance) && reader.MoveToNextRecord());
 
                 if (records.Count > 0)
                 {
@@ -210,7 +210,7 @@ namespace BRINEMEX.Keywords.Binary
                         {
                             // nextPageID is only set on the paths that set matchingKeywordID,
                             // except when the enum part fails to parse.
-                            records.Insert(1, new BinaryRecord(matchingKeywordID.Value, nextPageID.Value.ToString(), null, null, null));
+                            records.Insert(1, new BinaryRecord(matchingKeywordID.Value, nextPageID?.ToString(), null, null, null));
                         }
                     }
 
@@ -296,7 +296,7 @@ namespace BRINEMEX.Keywords.Binary
                             // A page marker directly before the sentinel is kept as a keyword; a
                             // marker for a sub-group of this group is skipped, any other ends the
                             // group.
-                            if (Reader.Peek().ID == 9999)
+                            if (Reader.Peek()?.ID == 9999)
                             {
                                 AddItem(BinaryKeywordData.Read(Reader));
                             }
@@ -322,7 +322,7 @@ namespace BRINEMEX.Keywords.Binary
                             var found = false;
                             var subGroupData = BinarySubGroupData.Read(Reader);
 
-                            if (subGroupData is ISubGroupData)
+                            if (subGroupData is ISubGroupData && group != null)
                             {
                                 var subGroups = group.Items
                                     .OfType<ISubGroupDefinition>()
@@ -370,14 +370,14 @@ namespace BRINEMEX.Keywords.Binary
                                 _TraceError(String.Format("Unexpected keyword record '{0}' in unclosed G{1}", Reader.Current, GroupID));
                                 return this;
                             }
-                            else if (group.Keywords.Any(k => k.KeywordID == Reader.Current.ID))
+                            else if (group != null && group.Keywords.Any(k => k.KeywordID == Reader.Current.ID))
                             {
                                 AddItem(BinaryKeywordData.Read(Reader));
                             }
                             else
                             {
                                 var kw = Reader.KeywordDictionary.GetKeyword(Reader.Current.ID);
-                                var sg = group.Items.OfType<ISubGroupDefinition>().FirstOrDefault(s =>
+                                var sg = group?.Items.OfType<ISubGroupDefinition>().FirstOrDefault(s =>
                                     s.GroupID == (kw?.Group?.GroupID ?? 0)
                                 );
                                 // A keyword belonging to a sub-group of this group opens a
