@@ -23,6 +23,7 @@ namespace BRINEMEX.Keywords.Binary
 		protected readonly ITaxDataFieldFormatter _Formatter = new BinaryFieldFormatter();
 		private IBinaryRecord _Current = null;
 		private IBinaryRecord _Peeked = null;
+		private Boolean _SignatureSkipped = false;
 		/// <summary>
 		/// Set when a dictionary keyword that is a subgroup branch is read; the next 0x2704 record
 		/// uses its subgroup.
@@ -56,9 +57,10 @@ namespace BRINEMEX.Keywords.Binary
 		}
 		public IBinaryRecord Peek()
 		{
-			// The signature is skipped only while no record is current.
-			if (_Current == null && SignatureLength > 0)
+			// The signature is skipped once, before the first record is read.
+			if (!_SignatureSkipped && SignatureLength > 0)
 			{
+				_SignatureSkipped = true;
 				Reader.ReadBytes(SignatureLength);
 			}
 			while (_Peeked == null && Reader != null && Reader.PeekChar() != BinaryHelper.EOF)
