@@ -141,6 +141,7 @@ namespace BRINEMEX.Keywords.Helpers {
 			readonly int _GroupHeaderID;
 			internal CFGroupData(IGroupData other, IKeywordDictionary dictionary) : base(other, dictionary) {
 				GroupID = other.GroupID;
+				EnumID = other.EnumID;
 				// Only the header's id is stored; if the header was filtered out, the GroupHeader
 				// property finds no match and returns null.
 				_GroupHeaderID = (!(other.GroupHeader is null)) ? other.GroupHeader.KeywordID : 0;
