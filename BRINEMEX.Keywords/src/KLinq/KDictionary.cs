@@ -648,6 +648,7 @@ namespace BRINEMEX.Keywords.KLinq
             catch (Exception)
             {
                 if (System.Diagnostics.Debugger.IsAttached) { System.Diagnostics.Debugger.Break(); }
+                throw;
             }
         }
 
