@@ -126,10 +126,12 @@ namespace BRINEMEX.Keywords.SDK
             // Stops when the stream ends. Only a product mismatch ends the read early, by
             // returning null.
             ITaxDataItem result = null;
+            bool advanced = false;
             while ((result == null) &&
                    (Reader != null) &&
-                   Reader.Read())
+                   (advanced || Reader.Read()))
             {
+                advanced = false;
                 if (Reader.NodeType == XmlNodeType.Element)
                 {
                     switch (Reader.LocalName)
@@ -143,6 +145,7 @@ namespace BRINEMEX.Keywords.SDK
                         case SDKName.YEAR:        
                             {
                                 string content = Reader.ReadElementContentAsString();
+                                advanced = true;
                                 // A year that differs only writes a trace and does not reject the
                                 // file. A year that does not parse is ignored without any trace.
                                 if (int.TryParse(content, out int year) &&
@@ -155,6 +158,7 @@ namespace BRINEMEX.Keywords.SDK
                             {
                                 bool isMatch = false;
                                 var content = Reader.ReadElementContentAsString();
+                                advanced = true;
                                 // The product must match both the regex and the active TaxMode, or
                                 // the whole read returns null and drops any children gathered so
                                 // far.
