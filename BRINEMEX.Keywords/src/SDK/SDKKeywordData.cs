@@ -86,7 +86,9 @@ namespace BRINEMEX.Keywords.SDK
         protected override IEnumerable<ITaxDataItem> ReadChildren()
         {
             if (Reader != null)
-                while (Reader.Read())
+                while (((Reader.NodeType == XmlNodeType.Element) &&
+                        ((Reader.LocalName == SDKName.VALUE) || (Reader.LocalName == SDKName.DESC))) ||
+                       Reader.Read())
                     if (Reader.NodeType == XmlNodeType.Element)
                         switch (Reader.LocalName)
                         {
