@@ -65,8 +65,8 @@ namespace BRINEMEX.Keywords.SDK
         }
 
         /// <summary>
-        /// The subtree is consumed so the parent reader can move past it, but the result is always
-        /// null, so the parent never adds a subgroup.
+        /// The subtree is consumed so the parent reader can move past it, and the parsed subgroup
+        /// is returned so the parent can add it.
         /// </summary>
         public override ITaxDataItem Read()
         {
@@ -76,7 +76,7 @@ namespace BRINEMEX.Keywords.SDK
                 AddRange(ReadChildren());
             }
                 
-            return null;
+            return this;
         }
 
         #endregion SDKBaseReader Abstract Member Implementations
