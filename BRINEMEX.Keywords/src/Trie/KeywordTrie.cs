@@ -77,7 +77,7 @@ namespace BRINEMEX.Keywords.Trie
                     {
                         string child_key = null;
                         // index can reach keywords.Length when a path is longer than the query.
-                        if (child.TryMatch(keywords[index], out child_key))
+                        if (index < keywords.Length && child.TryMatch(keywords[index], out child_key))
                         {
                             index++;
                             current = current.AddChild(child_key);
