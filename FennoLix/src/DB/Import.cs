@@ -11,8 +11,7 @@ namespace FennoLix.DB
 
         #region BD_IMPORT
         /// <summary>
-        /// Failures are swallowed and the SDK result text is dropped, so the caller learns nothing
-        /// of the outcome.
+        /// Failures are passed on to the caller; the SDK result text is dropped.
         /// </summary>
         public void Imports(DtMaxCom dtmax, string clientid, string file, string request, string info)
         {
@@ -23,6 +22,7 @@ namespace FennoLix.DB
             }
             catch (Exception)
             {
+                throw;
             }
         }
         #endregion
