@@ -163,12 +163,18 @@ namespace FennoLix.Forms
         {
             // Elevation through the "runas" verb works only with UseShellExecute set to true.
             // Registration needs administrator rights, so the user sees a UAC prompt.
-            Process process = Process.Start(new ProcessStartInfo(fileName, arguments)
+            Process process;
+            try
             {
-                Verb = "runas",
-                UseShellExecute = true,
-                CreateNoWindow = false
-            });
+                process = Process.Start(new ProcessStartInfo(fileName, arguments)
+                {
+                    Verb = "runas",
+                    UseShellExecute = true,
+                    CreateNoWindow = false
+                });
+            }
+            catch (Win32Exception)
+            { return; }
             // This blocks the UI thread until the registration process exits, so the message below
             // appears only after registration ends.
             process.WaitForExit();
