@@ -560,7 +560,7 @@ namespace FennoLix.Forms
                     if (nom.Length > 70)
                         nom = nom.Substring(0, 70);
 
-                    table_2[sheetindex].lblShare.Text = nom;
+                    sheet.lblShare.Text = nom;
                     table_2 = table_2.OrderBy(x => x.lblShare.Text).ToList();
                     // The sheet object carries the new label, so its index after sorting is found
                     // by that label.
