@@ -21,7 +21,7 @@ namespace FennoLix.Forms
             {
                 // A named mutex lets only one instance run; createdNew is false when another
                 // process already holds this name.
-                new System.Threading.Mutex(true, "FennoLix", out bool createdNew);
+                var mutex = new System.Threading.Mutex(true, "FennoLix", out bool createdNew);
                 if (!createdNew)
                 {
                     // The second instance warns in the requested language and returns before any
@@ -33,6 +33,7 @@ namespace FennoLix.Forms
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
                 Application.Run(new MainForm(str));
+                GC.KeepAlive(mutex);
             }
             catch (Exception)
             {
