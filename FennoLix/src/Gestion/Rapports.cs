@@ -33,9 +33,8 @@ namespace FennoLix.Gestion
                 // throws here.
                 DataGridViewRow otherrow1 = f1.s01.data.Rows[f1.s01.data.Rows.Count - 1];
 
-                // Unlike the table 3 description, this throws if the description cell value is
-                // null.
-                string description1 = otherrow1.Cells["description"].Value.ToString();
+                // Like the table 3 description, a null description cell value exports as empty.
+                string description1 = otherrow1.Cells["description"].Value?.ToString();
                 string shares1 = Getting.DoubleFromCell(otherrow1.Cells["shares"]).ToString("N4");
                 // The disposition date is always exported as 31/12, not read from the grid.
                 string date1 = "31/12";
