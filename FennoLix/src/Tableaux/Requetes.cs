@@ -3,6 +3,7 @@ using FennoLix.Tableaux.T4;
 using FennoLix.Tableaux.T2;
 using FennoLix.Utiles;
 using System;
+using System.Globalization;
 using System.Text;
 using System.Windows.Forms;
 
@@ -321,24 +322,24 @@ namespace FennoLix.Tableaux
 		        if (row.Cells["facevalue"].Value != null) // Valeur nominale
 		        {
 			        // The N2 format's group commas are removed, e.g. 1234.5 gives "1,234.50" and
-			        // then "1234.50"; under a culture that uses commas as decimals, the decimal
-			        // comma is removed too.
-			        string nominal = Getting.DoubleFromCell(row.Cells["facevalue"]).ToString("N2").Replace(",", "");
+			        // then "1234.50"; the invariant culture keeps the point as the decimal
+			        // separator.
+			        string nominal = Getting.DoubleFromCell(row.Cells["facevalue"]).ToString("N2", CultureInfo.InvariantCulture).Replace(",", "");
 			        response += kw_start + "13788" + kw_middl + nominal + kw_endin;
 		        }
 		        if (row.Cells["acb"].Value != null) // p.a.b
 		        {
-			        string pab = Getting.DoubleFromCell(row.Cells["acb"]).ToString("N2").Replace(",", "");
+			        string pab = Getting.DoubleFromCell(row.Cells["acb"]).ToString("N2", CultureInfo.InvariantCulture).Replace(",", "");
 			        response += kw_start + "13786" + kw_middl + pab + kw_endin;
 		        }
 		        if (row.Cells["proceed"].Value != null) // p.a.v
 		        {
-			        string pav = Getting.DoubleFromCell(row.Cells["proceed"]).ToString("N2").Replace(",", "");
+			        string pav = Getting.DoubleFromCell(row.Cells["proceed"]).ToString("N2", CultureInfo.InvariantCulture).Replace(",", "");
 			        response += kw_start + "13789" + kw_middl + pav + kw_endin;
 		        }
 		        if (row.Cells["gains"].Value != null) // gains
 		        {
-			        string gains = Getting.DoubleFromCell(row.Cells["gains"]).ToString("N2").Replace(",", "");
+			        string gains = Getting.DoubleFromCell(row.Cells["gains"]).ToString("N2", CultureInfo.InvariantCulture).Replace(",", "");
 			        response += kw_start + "13785" + kw_middl + gains + kw_endin;
 		        }
 		        if (row.Cells["dayshold"].Value != null) // jours de détention
@@ -358,7 +359,7 @@ namespace FennoLix.Tableaux
 	        string interest = string.Empty;
 	        if (row_interest.Cells["interest"].Value != null) // intérêts
 	        {
-		        interest = Getting.DoubleFromCell(row_interest.Cells["interest"]).ToString("N2").Replace(",", "");
+		        interest = Getting.DoubleFromCell(row_interest.Cells["interest"]).ToString("N2", CultureInfo.InvariantCulture).Replace(",", "");
 	        }
 
 	        // The interest line is always written, even when the interest amount is empty.
@@ -396,8 +397,8 @@ namespace FennoLix.Tableaux
 		        double fed = Getting.DoubleFromCell(row.Cells["fed_amount"]);
 		        double que = Getting.DoubleFromCell(row.Cells["que_amount"]);
 
-		        string fed_value = fed.ToString("N2").Replace(",", "");
-		        string que_value = que.ToString("N2").Replace(",", "");
+		        string fed_value = fed.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "");
+		        string que_value = que.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "");
 		        string text = (Getting.StringFromCell(row.Cells["retailer"]) + " " + Getting.StringFromCell(row.Cells["description"])).Trim();
 
 		        // Rows without a date are still exported, but without the insert attribute; rows
@@ -499,9 +500,8 @@ namespace FennoLix.Tableaux
 
                     if (date != string.Empty)
                     {
-                        // Only the end of the period is checked; a date before medical.du still
-                        // passes.
-                        if (Getting.Get_Date(date) <= medical.au)
+                        // The date must fall within medical.du..medical.au inclusive.
+                        if (Getting.Get_Date(date) >= medical.du && Getting.Get_Date(date) <= medical.au)
                         {
                             isValidDate = true;
                         }
@@ -511,12 +511,12 @@ namespace FennoLix.Tableaux
                     if (!export && canExport && isValidDate && isFamily)
                     {
                         string value = string.Empty;
-                        value += kw_start + "15053\"" + kw_middl + fed.ToString("N2").Replace(",", "") + " " + date + " " + text + kw_endin;
+                        value += kw_start + "15053\"" + kw_middl + fed.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "") + " " + date + " " + text + kw_endin;
                         if (fed != que)
                         {
                             // Unlike the other overloads, jur is not checked here, so jur 0 writes
                             // "15053..J0".
-                            value += string.Format(kw_start + "15053..J{0}\" " + kw_middl + que.ToString("N2").Replace(",", "") + kw_endin, jur.ToString());
+                            value += string.Format(kw_start + "15053..J{0}\" " + kw_middl + que.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "") + kw_endin, jur.ToString());
                         }
 
                         if (client.famille.Count == 1)
