@@ -335,6 +335,8 @@ namespace FennoLix.Tableaux.T2
         {
             if (isActive)
             {
+                data.CellBeginEdit -= Cell_Begin;
+                data.CellEndEdit -= Cell_End;
                 data.CellBeginEdit += Cell_Begin;
                 data.CellEndEdit += Cell_End;
             }
@@ -531,6 +533,8 @@ namespace FennoLix.Tableaux.T2
                 // row.
                 if (Getting.ConversionType(data.CurrentRow.Cells["type"]) != Const.TYPE.OPEN)
                 {
+                    if (Getting.ConversionType(data.CurrentRow.Cells["type"]) == Const.TYPE.CLOSING)
+                        hasCloseRow = false;
                     data.Rows.RemoveAt(data.CurrentRow.Index);
                 }
                 else
