@@ -262,6 +262,8 @@ namespace FennoLix.Tableaux.T2
             if (shares > sub_share)
             {
                 shares = 0;
+                proceed = 0;
+                expense = 0;
                 row.Cells["share"].ErrorText = f.pref.program_langue == "E" ? "Cannot sell more shares than you have." : "Impossible de vendre plus d'action que le total actuel.";
                 row.Cells["share"].Value = null;
             }
