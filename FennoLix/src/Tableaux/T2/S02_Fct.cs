@@ -112,7 +112,7 @@ namespace FennoLix.Tableaux.T2
 
             if (isInsert)
             {
-                if (index == 0)
+                if (index == 0 && data.Rows.Count > 0)
                 {
                     data.Rows.Insert(++index, new DataGridViewRow());
                 }
@@ -672,8 +672,8 @@ namespace FennoLix.Tableaux.T2
 
             for (int i = 0; i < data.Rows.Count; i++)
             {
-                // A date cell with a null value throws here. Only empty strings are skipped.
-                if (!string.IsNullOrEmpty(data.Rows[i].Cells["date"].Value.ToString()))
+                // A date cell with a null value or an empty string is skipped.
+                if (!string.IsNullOrEmpty(Convert.ToString(data.Rows[i].Cells["date"].Value)))
                 {
                     string date = Getting.DD_MM_YYYY(data.Rows[i].Cells["date"].Value.ToString(), f.pref.taxyear);
 
