@@ -374,7 +374,7 @@ namespace FennoLix.Tableaux.T4
             s.cboDate.Items.Clear();
             s.cboDate.Items.Add(string.Empty);
             foreach (Medical md in medical) s.cboDate.Items.Add(md.date_au);
-            s.cboDate.SelectedIndex = index;
+            s.cboDate.SelectedIndex = Math.Min(index, s.cboDate.Items.Count - 1);
         }
     }
 
