@@ -168,7 +168,7 @@ namespace FennoLix.Tableaux.T4
             if (isInsert)
             {
                 // An insert at the top lands below row 0, never above it.
-                if (index == 0)
+                if (index == 0 && data.Rows.Count > 0)
                 {
                     data.Rows.Insert((index = index + 1), new DataGridViewRow());
                 }
