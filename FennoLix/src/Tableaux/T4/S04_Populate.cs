@@ -42,8 +42,7 @@ namespace FennoLix.Tableaux.T4
     int rowToInsert = Find_Index(liste[j]);
     if (rowToInsert == -1 || rowToInsert >= s.data.Rows.Count)
     {
-     s.data.Rows.Add(new DataGridViewRow());
-     rowToInsert = s.data.Rows.Count - 1;
+     rowToInsert = s.data.Rows.Add(new DataGridViewRow());
     }
     else
     {
