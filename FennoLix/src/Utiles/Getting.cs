@@ -13,7 +13,7 @@ namespace FennoLix.Utiles
     {
         public static bool CheckboxFromCell(DataGridViewCheckBoxCell cell)
         {
-            if (cell.TrueValue == cell.Value)
+            if (Equals(cell.TrueValue ?? true, cell.Value))
                 return true;
             return false;
         }
@@ -34,7 +34,8 @@ namespace FennoLix.Utiles
         {
             if (val != null)
             {
-                double.TryParse(val, out double result);
+                if (!double.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out double result))
+                    double.TryParse(val, out result);
                 return result;
             }
             return 0;
@@ -249,8 +250,8 @@ namespace FennoLix.Utiles
                 val = newday + "-" + newmonth + "-" + curyear;
                 try
                 {
-                    DateTime dt = DateTime.ParseExact(val, "dd-mm-yyyy", CultureInfo.InvariantCulture);
-                    cell.Value = dt.ToString("dd-mm-yyyy");
+                    DateTime dt = DateTime.ParseExact(val, "dd-MM-yyyy", CultureInfo.InvariantCulture);
+                    cell.Value = dt.ToString("dd-MM-yyyy", CultureInfo.InvariantCulture);
                 }
                 catch (Exception)
                 {
@@ -271,7 +272,8 @@ namespace FennoLix.Utiles
             string[] formats;
             if (date.Length == 4 || date.Length == 5)
             {
-                date += taxyear.ToString();
+                int sep = date.IndexOfAny(new[] { '/', '-', '.' });
+                date += (sep >= 0 ? date[sep].ToString() : string.Empty) + taxyear.ToString();
                 formats = with_year;
             }
             else
