@@ -47,7 +47,7 @@ namespace FennoLix.Utiles
         }
         public static bool IsDateIsATaxyear(DataGridViewCell cell, int taxyear)
         {
-            if (cell.Value != null)
+            if (cell.Value != null && cell.Value.ToString() != string.Empty)
             {
                 DateTime dt = DateTime.ParseExact(cell.Value.ToString(), "dd-MM-yyyy", CultureInfo.InvariantCulture);
                 if (dt.Year == taxyear)
