@@ -110,15 +110,16 @@ namespace FennoLix.Xls
         {
             
             // Searching "*" backwards by columns from the first cell wraps round to the last
-            // column holding anything. On a blank sheet Find returns null, so reading Column
-            // throws.
-            return ws.Cells.Find("*", Missing.Value, Missing.Value, Missing.Value, Excel.XlSearchOrder.xlByColumns, Excel.XlSearchDirection.xlPrevious, false, Missing.Value, Missing.Value).Column;
+            // column holding anything. On a blank sheet Find returns null, which reads as zero.
+            Excel.Range last = ws.Cells.Find("*", Missing.Value, Missing.Value, Missing.Value, Excel.XlSearchOrder.xlByColumns, Excel.XlSearchDirection.xlPrevious, false, Missing.Value, Missing.Value);
+            return last == null ? 0 : last.Column;
         }
 
         internal int GetRowsUsed(Excel.Worksheet ws)
         {
-            // Same search by rows gives the last used row. A blank sheet makes this throw too.
-            return ws.Cells.Find("*", Missing.Value, Missing.Value, Missing.Value, Excel.XlSearchOrder.xlByRows, Excel.XlSearchDirection.xlPrevious, false, Missing.Value, Missing.Value).Row;
+            // Same search by rows gives the last used row. A blank sheet reads as zero too.
+            Excel.Range last = ws.Cells.Find("*", Missing.Value, Missing.Value, Missing.Value, Excel.XlSearchOrder.xlByRows, Excel.XlSearchDirection.xlPrevious, false, Missing.Value, Missing.Value);
+            return last == null ? 0 : last.Row;
         }
 
         internal string[] GetLineInformation(Excel.Worksheet ws, int col, int row)
