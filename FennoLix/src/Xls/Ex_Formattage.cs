@@ -342,7 +342,7 @@ namespace FennoLix.Xls {
             {
                 var range1 = ws.Range["A" + rowindex + ":" + Getting.CharFromExcelColumn(col_nbr) + rowindex];
                 range1.Borders.LineStyle = XlLineStyle.xlContinuous;
-                range1.Borders.Color = Color.Black;
+                range1.Borders.Color = ColorTranslator.ToOle(Color.Black);
             }
         }
         private void Set_Calcs(Worksheet ws, int table_id, int rowindex, string[] type_1, string[] type_2)
