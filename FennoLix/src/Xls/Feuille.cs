@@ -249,6 +249,7 @@ namespace FennoLix.Xls
                 // Any failure while reading closes Excel; rows already loaded into the application
                 // before the failure stay loaded.
                 app.Quit();
+                throw;
             }
         }
 
