@@ -205,10 +205,11 @@ namespace BRINEMEX.IO.Conversions.BRINEMEX
 					plan.Data = new List<xData>();
 				}
 
-				// The request is the applicant-level one without a PlanID, so each plan is filled
-				// from that same request.
+				// Each plan is filled from a request narrowed to its own PlanID.
+				var dataRequest = new DataRequest(request) { PlanID = plan.PlanID };
+
 				plan.Data.AddRange(
-					ImportPlanData(request, getData, context)
+					ImportPlanData(dataRequest, getData, context)
 				);
 
 				if (plan.Events == null)
