@@ -357,7 +357,7 @@ namespace BRINEMEX.IO.Conversions.DTExtract
                 var keywordData =
                     KeywordFactory.DeSerializeBinaryData(
                         context.TaxType
-                        , ConfigValues.Instance.TaxYear
+                        , context.TaxYear
                         , remainingData);
 
                 return DataPort.CopyDatas(keywordData.ToArray());
