@@ -84,9 +84,9 @@ namespace BRINEMEX.IO.DataIntegration
 		}
 
 		/// <summary>
-		/// Equality goes through the ordering, so it is true only when the set scores and both
-		/// indices are all equal.
+		/// Equality is true only when both indices are equal and each score is either unset on
+		/// both pairings or set to the same value on both.
 		/// </summary>
-		public bool Equals(ProbabilisticMatchPairing other) => CompareTo(other) == 0;
+		public bool Equals(ProbabilisticMatchPairing other) => _MatchProbability == other._MatchProbability && _PartialWeight == other._PartialWeight && lIndex == other.lIndex && rIndex == other.rIndex;
 	}
 }
