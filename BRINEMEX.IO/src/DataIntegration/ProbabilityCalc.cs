@@ -67,7 +67,7 @@ namespace BRINEMEX.IO.DataIntegration {
             double probability = DoubleZero;
             if (lcount > 0 && rcount > 0) {
                 int min = Math.Min(lcount, rcount);
-                int max = lcount * rcount;
+                double max = (double)lcount * rcount;
                 if (max > min) {
                     probability = SafeDivision(min, max);
                 }
