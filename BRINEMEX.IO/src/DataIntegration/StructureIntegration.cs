@@ -26,13 +26,13 @@ namespace BRINEMEX.IO.DataIntegration
 	/// </summary>
 	public static class StructureIntegration
 	{
+		public static readonly StringMatchingOptions StringMatchingOptions = StringMatchingOptions.IgnoreCase | StringMatchingOptions.IgnoreWhiteSpace | StringMatchingOptions.IgnorePunctuation;
 		/// <summary>
 		/// Keys and string values count as equal when they match under these options, which ignore
 		/// case, white space and punctuation. It is used both to group keys and to score string
 		/// values.
 		/// </summary>
 		public static readonly IEqualityComparer<string> FuzzyComparer = new LevenshteinDistanceEqualityComparer(StringMatchingOptions);
-		public static readonly StringMatchingOptions StringMatchingOptions = StringMatchingOptions.IgnoreCase | StringMatchingOptions.IgnoreWhiteSpace | StringMatchingOptions.IgnorePunctuation;
 
 		/// <summary>
 		/// One scored pairing of an existing item (Item1) with an imported item (Item2). ItemMatch
@@ -262,7 +262,7 @@ namespace BRINEMEX.IO.DataIntegration
 					// ties. IsRemoved on the import stops it from being used twice.
 					foreach (var best in matches.Where(x => x.Success).ToList().OrderByDescending(x => x.ItemMatch).ThenByDescending(x => x.ValueMatch))
 					{
-						if (!best.Item2.IsRemoved)
+						if (!best.Item2.IsRemoved && !results.Any(x => ReferenceEquals(x, best.Item1)))
 						{
 							if (best.Item2.ID.Instance.HasValue)
 							{
@@ -272,7 +272,7 @@ namespace BRINEMEX.IO.DataIntegration
 									best.Item2.ID.Instance = best.Item1.ID.Instance;
 									// Child results are appended to the existing children, not put
 									// in their place.
-									best.Item1.Children.AddRange(IntegrateBlend(best.Item1.Children, best.Item2.Children, integrationContext));
+									best.Item1.Children.AddRange(IntegrateBlend(best.Item1.Children, best.Item2.Children, integrationContext).Where(x => !best.Item1.Children.Any(y => ReferenceEquals(y, x))).ToList());
 									best.Item1.Values = IntegrateBlend(best.Item1.Values, best.Item2.Values, integrationContext).ToList();
 									results.Add(best.Item1);
 									best.Item2.IsRemoved = true;
@@ -529,7 +529,7 @@ namespace BRINEMEX.IO.DataIntegration
 					));
 					foreach (var best in matches.Where(x => x.Success).ToList().OrderByDescending(x => x.ItemMatch).ThenByDescending(x => x.ValueMatch))
 					{
-						if (!best.Item2.IsRemoved)
+						if (!best.Item2.IsRemoved && !processed.Contains(best.Item1))
 						{
 							if (best.Item2.ID.Instance.HasValue)
 							{
@@ -537,7 +537,7 @@ namespace BRINEMEX.IO.DataIntegration
 								{
 									// Brick Instance
 									best.Item2.ID.Instance = best.Item1.ID.Instance;
-									best.Item1.Children.AddRange(IntegrateBlend107(best.Item1.Children, best.Item2.Children, integrationContext));
+									best.Item1.Children.AddRange(IntegrateBlend107(best.Item1.Children, best.Item2.Children, integrationContext).Where(x => !best.Item1.Children.Any(y => ReferenceEquals(y, x))).ToList());
 									best.Item1.Values = IntegrateBlend(best.Item1.Values, best.Item2.Values, integrationContext).ToList();
 									results.Add(best.Item1);
 									processed.Add(best.Item1);
