@@ -19,8 +19,7 @@ namespace BRINEMEX.IO.Domain
   {
 
     /// <summary>
-    /// A filing built this way has no shared globals, so calling Cleanup on it dereferences a null
-    /// field.
+    /// A filing built this way has no shared globals.
     /// </summary>
     public Filing(System.Guid filingID, TaxTypeEnum taxType, short taxYear)
     {
@@ -254,8 +253,9 @@ namespace BRINEMEX.IO.Domain
       {
         List<IMessageBase> l = new List<IMessageBase>();
 
-        // This monitor lock is separate from lockMessages, so it does not exclude AddMessage.
-        lock (messages)
+        // Holding the write lock on lockMessages excludes AddMessage while draining.
+        lockMessages.EnterWriteLock();
+        try
         {
           IMessageBase m;
           foreach (int k in messages.Keys.ToList())
@@ -267,6 +267,10 @@ namespace BRINEMEX.IO.Domain
               messages.Remove(k);
             }
           }
+        }
+        finally
+        {
+          lockMessages.ExitWriteLock();
         }
         return l;
       }
@@ -355,7 +359,7 @@ namespace BRINEMEX.IO.Domain
       }
 
       // Checking IsValueCreated avoids loading the globals only to release them.
-      if (sharedGlobals.IsValueCreated)
+      if (sharedGlobals != null && sharedGlobals.IsValueCreated)
         foreach (IGlobalLive g in SharedGlobals)
         {
           IGlobalHelper h = g.Link;
