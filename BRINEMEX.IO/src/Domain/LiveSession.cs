@@ -250,11 +250,11 @@ namespace BRINEMEX.IO.Domain
                 // The amount is split between the two rows. With a replacement of 300 and a UCA of
                 // 500, replacement keeps 300 and unused gets 200. Zero or negative parts are
                 // stored as null.
-                var partReplace = Math.Min(replacement.C, uca.C);
+                var partReplace = Math.Min(replacement?.C ?? 0, uca.C);
                 var partUnused = Math.Max(uca.C - partReplace, 0);
                 
-                replacement.CVal.Value = (partReplace <= 0) ? null : partReplace.ConvertToString();
-                unused.CVal.Value = (partUnused <= 0) ? null : partUnused.ConvertToString();
+                if (replacement != null) replacement.CVal.Value = (partReplace <= 0) ? null : partReplace.ConvertToString();
+                if (unused != null) unused.CVal.Value = (partUnused <= 0) ? null : partUnused.ConvertToString();
                 return;
             }
 
@@ -460,6 +460,7 @@ namespace BRINEMEX.IO.Domain
                     newToc.Page = pageLink.Page;
 
                     //get new forms that overlap into the forms of other pages
+                    var sharedInst = GetHighestInst(data, idents);
                     foreach (var id in idents)
                     {
                         //check for the first instance of the required ident
@@ -468,7 +469,7 @@ namespace BRINEMEX.IO.Domain
                         {
                             // New forms for the page use one shared instance, the highest next one
                             // across its idents, so they line up with each other.
-                            var struc = data.DuplicateKeyword(match, IDT.FromCombineInstance(id, GetHighestInst(data, idents)));
+                            var struc = data.DuplicateKeyword(match, IDT.FromCombineInstance(id, sharedInst));
                             struc.Page = IDT.PrintVal(newToc.ID, PartKey.none);
                             newToc.Link.AddReference(struc);
                             newToc.Link.AddReference(match);
