@@ -79,9 +79,9 @@ namespace BRINEMEX.IO.Extensions
 				int structSize = Marshal.SizeOf(data);
 				byte[] buffer = new byte[structSize];
 				System.IntPtr ptrStruct = Marshal.AllocHGlobal(structSize);
-				// Passing true here releases any old contents at the new, uninitialized native
-				// block.
-				Marshal.StructureToPtr(data, ptrStruct, true);
+				// Passing false here, since the new, uninitialized native block holds no old
+				// contents to release.
+				Marshal.StructureToPtr(data, ptrStruct, false);
 				Marshal.Copy(ptrStruct, buffer, 0, structSize);
 				stream.Write(buffer, 0, structSize);
 				Marshal.FreeHGlobal(ptrStruct);
