@@ -69,15 +69,14 @@ namespace BRINEMEX.IO.Extensions
 		{
 			XElement retVal = null;
 			using (var ms = new MemoryStream())
-			using (TextWriter writer = new StreamWriter(ms))
+			using (TextWriter writer = new StreamWriter(ms, encoding ?? new UTF8Encoding(false)))
 			{
-				// StreamWriter defaults to UTF-8; decoding with another encoding can garble text
-				// that is not ASCII.
+				// The writer and the decoding below use the same encoding (UTF-8 by default).
 				var serializer = new XmlSerializer(typeof(T));
 				serializer.Serialize(writer, source);
 				// The buffer is read while the writer is still open; this relies on Serialize
 				// flushing the writer.
-				retVal = XElement.Parse((encoding ?? Encoding.UTF8).GetString(ms.ToArray()));
+				retVal = XElement.Parse(new StreamReader(new MemoryStream(ms.ToArray()), encoding ?? Encoding.UTF8).ReadToEnd());
 			}
 			return retVal;
 		}
