@@ -71,7 +71,7 @@ namespace BRINEMEX.IO.Mapping.DSL
                     case XPathResultType.NodeSet:
                         // A node set yields the value of its first element; attribute or text
                         // nodes in the set are skipped by the cast.
-                        eval = ((IEnumerable)source.XPathEvaluate(this.Expression.Expression, resolver)).Cast<XElement>().FirstOrDefault()?.Value;
+                        eval = ((IEnumerable)source.XPathEvaluate(this.Expression.Expression, resolver)).OfType<XElement>().FirstOrDefault()?.Value;
                         break;
                     default:
                         throw new NotImplementedException(string.Format("{0}", this.Expression.ReturnType));
