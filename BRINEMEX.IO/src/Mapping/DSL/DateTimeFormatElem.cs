@@ -13,7 +13,7 @@ namespace BRINEMEX.IO.Mapping.DSL
       var formatter = new DateTimeFormatElem
       {
         Name = MapHelper.GetMandatoryAttribute(element, MappingName.name),
-        Pattern = MapHelper.GetOptAttribute(element, MappingName.pattern),
+        Pattern = MapHelper.GetOptAttribute(element, MappingName.pattern) ?? "yyyy-MM-dd",
       };
 
       formatter.AppendCompiledNodes(element, compiler, context);
