@@ -35,7 +35,8 @@ namespace BRINEMEX.IO.Mapping.DSL
 
     public XElement Serialize()
     {
-      var e = new XElement(MappingName.decimal_format, new XAttribute(MappingName.name, Name));
+      var e = new XElement(MappingName.decimal_format);
+      if (Name != null) e.Add(new XAttribute(MappingName.name, Name));
       if (DecimalSeparator != null) e.Add(new XAttribute(MappingName.decimal_separator, DecimalSeparator));
       if (GroupingSeparator != null) e.Add(new XAttribute(MappingName.grouping_separator, GroupingSeparator));
       if (DecimalDigits != null) e.Add(new XAttribute(MappingName.decimal_digits, DecimalDigits));
