@@ -48,8 +48,8 @@ namespace BRINEMEX.IO.Mapping.DSL
       var e = new XElement(MappingName.include, new XAttribute(MappingName.name, Name));
       if (SourceOfApply)
       {
-        e.Add(new XAttribute(MappingName.select, Select));
-        e.Add(new XAttribute(MappingName.match, Match));
+        if (Select != null) { e.Add(new XAttribute(MappingName.select, Select)); }
+        if (Match != null) { e.Add(new XAttribute(MappingName.match, Match)); }
         if (this.Default != null)
         {
           e.Add(new XAttribute(MappingName.@default, this.Default));
