@@ -30,6 +30,7 @@ namespace BRINEMEX.IO.Mapping.DSL
         {
             var element = new XElement(MappingName.output_format);
             element.Add(this.CharacterEncodingFormatter?.Serialize());
+            element.Add(this.TrimFormatter?.Serialize());
             element.Add(this.TemplatedNodes);
             return element;
         }
