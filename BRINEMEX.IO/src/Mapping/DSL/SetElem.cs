@@ -37,9 +37,9 @@ namespace BRINEMEX.IO.Mapping.DSL
             var nextNodes = source.CreateNavigator().Select(SelectExpression);
             while (nextNodes.MoveNext())
             {
-                // A result that is not an element, such as text or an attribute, is parsed from
-                // its string value, and that parse throws unless the value is well-formed XML.
-                var el = nextNodes.Current.UnderlyingObject as XElement ?? XElement.Parse(nextNodes.Current.Value);
+                // A result that is not an element, such as text or an attribute, is returned as
+                // its underlying node, or as a text node holding its string value.
+                var el = nextNodes.Current.UnderlyingObject as XObject ?? new XText(nextNodes.Current.Value);
                 results.Add(el);
             }
 
