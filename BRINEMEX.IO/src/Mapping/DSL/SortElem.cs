@@ -99,7 +99,7 @@ namespace BRINEMEX.IO.Mapping.DSL
                         fragments.Add(xt1_x);
                         if (xt1_x is XElement)
                         {
-                            fragment_selects.Add(((xt1_x as XElement).Name).ToString());
+                            fragment_selects.Add(NameSelect((xt1_x as XElement).Name));
                         }
                     }
                 }
@@ -110,10 +110,10 @@ namespace BRINEMEX.IO.Mapping.DSL
                     if (transformation_x != null)
                     {
                         var xt1_x = transformation_x.Apply(source, mapper, context);
-                        fragments.Add(xt1_x);
+                        if (xt1_x != null) fragments.Add(xt1_x);
                         if (xt1_x is XElement)
                         {
-                            fragment_selects.Add(((xt1_x as XElement).Name).ToString());
+                            fragment_selects.Add(NameSelect((xt1_x as XElement).Name));
                         }
                     }
                 }
@@ -121,8 +121,8 @@ namespace BRINEMEX.IO.Mapping.DSL
 
             if (fragments.Any())
             {
-                // For fragments named "a" and "b" the expression is "a|b". Names are written in
-                // XName form, so namespaced names produce text that is not plain XPath.
+                // For fragments named "a" and "b" the expression is "a|b". Namespaced names are
+                // matched by local name and namespace URI predicates.
                 var sorted = XPathExpression.Compile(
                         string.Join("|", fragment_selects.ToArray()),
                         context);
@@ -153,6 +153,15 @@ namespace BRINEMEX.IO.Mapping.DSL
             }
 
             return out_nodes;
+        }
+
+        private static string NameSelect(XName name)
+        {
+            if (name.Namespace == XNamespace.None)
+            {
+                return name.LocalName;
+            }
+            return $"*[local-name()='{name.LocalName}' and namespace-uri()='{name.NamespaceName}']";
         }
     }
 }
