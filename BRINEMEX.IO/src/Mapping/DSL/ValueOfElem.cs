@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using BRINEMEX.Infrastructure;
@@ -23,11 +25,12 @@ namespace BRINEMEX.IO.Mapping.DSL
         public XObject Apply(XElement source, IMappingInterpreter mapper, MappingContext context)
         {            
             string value = null;
-            // For a node set, only the first selected element is used, and attributes or text
-            // nodes are not selected by this call.
+            // For a node set, only the first selected node is used, whether an element, an
+            // attribute or a text node.
             if (NodeExpression.ReturnType == XPathResultType.NodeSet)
             {
-                value = source.XPathSelectElement(NodeExpression.Expression, context)?.Value;
+                var first = ((IEnumerable)source.XPathEvaluate(NodeExpression.Expression, context)).Cast<object>().FirstOrDefault();
+                value = first is XAttribute attr ? attr.Value : first is XText text ? text.Value : (first as XElement)?.Value;
             }
             else
             {
