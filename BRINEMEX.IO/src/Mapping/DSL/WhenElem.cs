@@ -68,12 +68,32 @@ namespace BRINEMEX.IO.Mapping.DSL
                     passed = Convert.ToBoolean(source.XPathEvaluate(Test, context));
                     break;
                 case XPathResultType.NodeSet:
-                    // A node set passes only if its first element has non-whitespace text, so an
+                    // A node set passes only if its first node has non-whitespace text, so an
                     // empty element fails.
-                    passed = ! string.IsNullOrWhiteSpace(source.XPathSelectElement(Test, context)?.Value);
+                    passed = ! string.IsNullOrWhiteSpace(FirstNodeValue(source.XPathEvaluate(Test, context)));
                     break;
             }
             return passed;
+        }
+
+        private static string FirstNodeValue(object result)
+        {
+            if (result is System.Collections.IEnumerable nodes)
+            {
+                foreach (var node in nodes)
+                {
+                    switch (node)
+                    {
+                        case XElement e: return e.Value;
+                        case XAttribute a: return a.Value;
+                        case XText t: return t.Value;
+                        case XComment c: return c.Value;
+                        case XProcessingInstruction p: return p.Data;
+                        default: return null;
+                    }
+                }
+            }
+            return null;
         }
 
         public static WhenElem Compile(XObject source, IMappingCompiler compiler, MappingContext context)
