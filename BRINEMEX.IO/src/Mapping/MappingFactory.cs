@@ -86,7 +86,7 @@ namespace BRINEMEX.IO.Mapping
         {
             IMapping result = null;
             var key = _GetKey(source);
-            if (_RegisteredMethods.TryGetValue(key, out Func<XObject, IMappingCompiler, MappingContext, IMapping> value))
+            if (key != null && _RegisteredMethods.TryGetValue(key, out Func<XObject, IMappingCompiler, MappingContext, IMapping> value))
             {
                 result = value?.Invoke(source, compiler, context);
 			}
