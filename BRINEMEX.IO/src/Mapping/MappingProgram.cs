@@ -62,8 +62,11 @@ namespace BRINEMEX.IO.Mapping
         public MappingProgram AddStep(String mappingName, IMappingInterpreter mapper)
         {
             // mapping is accessed and a kind of interpretation is adopted
-            var step = new Step(_GetMapping(mappingName), mapper);
-            // Steps added this way have no schemas, type checks or custom context factory.
+            var step = new Step(_GetMapping(mappingName), mapper)
+            {
+                CreateContext = this.CreateContext
+            };
+            // Steps added this way have no schemas or type checks; they use this program's context factory.
             return AddStep(step);
         }
 
