@@ -102,7 +102,7 @@ namespace BRINEMEX.IO
         {
             if (source == null) throw new ArgumentNullException();
 
-            source.Children = this.Heal(source.Children, trackHeal);
+            source.Children = source.Children == null ? null : this.Heal(source.Children, trackHeal);
 
             var healed = new List<xData>() { source };
 
@@ -326,6 +326,12 @@ namespace BRINEMEX.IO
 
             result.Children = Merge(l.Children, r.Children, new[] { PartKey.Generation, PartKey.Class, PartKey.Entity }).ToList();
 
+            if (l.Values == null || r.Values == null)
+            {
+                result.Values = (l.Values ?? r.Values)?.ToList();
+                return result;
+            }
+
             var fromLeft_WithCounterparts = from lvalue in l.Values
                                             join rvalue in r.Values on lvalue.ID equals rvalue.ID into temp
                                             from last in temp.DefaultIfEmpty()
@@ -340,7 +346,7 @@ namespace BRINEMEX.IO
             // same value instances. An ID that both sides have appears once.
             var union = fromLeft_WithCounterparts.Union(fromRight_WithCounterparts);
 
-            result.Values = union.Select(x => (x.R?.Value == null) ? x.L : x.R).ToList();
+            result.Values = union.Select(x => (x.R?.Value == null && x.L != null) ? x.L : x.R).ToList();
 
             return result;
         }
