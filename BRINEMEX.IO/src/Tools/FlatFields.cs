@@ -7,8 +7,8 @@ using System.Text;
 namespace BRINEMEX.IO.Tools
 {
     /// <summary>
-    /// Maps numbered text lines to named fields; the slot count is the number of distinct non-blank
-    /// names, not the highest index.
+    /// Maps numbered text lines to named fields; the slot count is one more than the highest index
+    /// given to a non-blank name.
     /// </summary>
     public class FlatFields
     {
@@ -44,7 +44,7 @@ namespace BRINEMEX.IO.Tools
         {
             foreach (FieldMapping m in map)
             {
-                // Blank names are skipped and take no slot, yet later names keep their original
+                // Blank names are skipped, yet later names keep their original
                 // positions as indexes.
                 if (!String.IsNullOrWhiteSpace(m.Name))
                 {
@@ -53,9 +53,8 @@ namespace BRINEMEX.IO.Tools
                     this.IndexToNameMap[m.Index] = m.Name;
                 }
             }
-            // Sized by name count: with names at indexes 0 and 5 only, Data has length 2 and index
-            // 5 is dropped on read and write.
-            this.Data = new String[this.NameToIndexMap.Count];
+            // Sized by the highest index: with names at indexes 0 and 5 only, Data has length 6.
+            this.Data = new String[this.NameToIndexMap.Count == 0 ? 0 : Math.Max(0, this.NameToIndexMap.Values.Max() + 1)];
         }
 
         private readonly String[] Data;
