@@ -84,12 +84,12 @@ namespace BRINEMEX.IO.Tools
         }
 
         /// <summary>
-        /// Walks from the element up to the root; a prefix declared again further up replaces the
-        /// nearer binding in the manager.
+        /// Walks from the root down to the element; a prefix declared again nearer the element
+        /// replaces the outer binding in the manager.
         /// </summary>
         public NamespaceResolverBuilder AddAncestorsAndSelf(XElement source)
         {
-            for (var current = source; current != null; current = current.Parent)
+            foreach (var current in source?.AncestorsAndSelf().Reverse() ?? Enumerable.Empty<XElement>())
             {
                 Add(current);
             }
