@@ -76,12 +76,13 @@ namespace BRINEMEX.IO.Tools
                     //unreasonable if we get here (we have to be able to lock (WARN or ERR) this down to a specific place as a last resort)
                     return null;
                 }
+                var baseDir = (basePath.EndsWith(Path.DirectorySeparatorChar.ToString()) || basePath.EndsWith(Path.AltDirectorySeparatorChar.ToString())) ? basePath : basePath + Path.DirectorySeparatorChar;
 
                 if (Path.IsPathRooted(filePath))
                 {
                     var full = Path.GetFullPath(filePath);
                     // Rooted paths must resolve inside the base folder; comparison ignores case.
-                    if (!full.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
+                    if (!(full + Path.DirectorySeparatorChar).StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
                     {
                         return null;
                     }
@@ -91,7 +92,7 @@ namespace BRINEMEX.IO.Tools
                 // GetFullPath collapses any remaining relative segments before the containment
                 // check.
                 var abs = Path.GetFullPath(Path.Combine(basePath, filePath));
-                if (!abs.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
+                if (!(abs + Path.DirectorySeparatorChar).StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
                 {
                     return null;
                 }
