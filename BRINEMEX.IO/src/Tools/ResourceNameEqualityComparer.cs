@@ -37,9 +37,8 @@ namespace BRINEMEX.IO.Tools
 
         public override Int32 GetHashCode(String obj)
         {
-            // Hashes with String.GetHashCode, which is case-sensitive, while the default comparer
-            // ignores case; "A.xml" and "a.xml" compare equal but can hash differently.
-            return (NormalizeString(obj)?.GetHashCode() ?? 0);
+            // Hashes with the underlying comparer, so names that compare equal hash equally.
+            return obj == null ? 0 : UnderlyingEqualityComparer.GetHashCode(NormalizeString(obj));
         }
 
         public static IEqualityComparer<String> UnderlyingEqualityComparer
