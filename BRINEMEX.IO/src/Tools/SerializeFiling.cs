@@ -18,7 +18,7 @@ namespace BRINEMEX.IO.Tools
     public static class SerializeFiling
     {
         /// <summary>
-        /// Expects the Filing element as a child of source, not source itself.
+        /// Reads the Filing element given as source, or as a child of source.
         /// </summary>
         public static xFiling DeserializeFiling(XElement source)
         {
@@ -29,10 +29,10 @@ namespace BRINEMEX.IO.Tools
                 {
                     retVal = new xFiling();
 
-                    XElement filing = source.Element("Filing");
+                    XElement filing = source.Name == "Filing" ? source : source.Element("Filing");
 
-                    // Missing or malformed id, type or year throws; the error is only traced and a
-                    // partly filled object is returned.
+                    // Missing or malformed id, type or year throws; the error is only traced and
+                    // null is returned.
                     retVal.FilingID = Guid.Parse(filing.Attribute("id").Value);
                     retVal.TaxType = (TaxTypeEnum)Enum.Parse(typeof(TaxTypeEnum), filing.Attribute("type").Value);
                     retVal.TaxYear = Int16.Parse(filing.Attribute("year").Value);
@@ -51,6 +51,7 @@ namespace BRINEMEX.IO.Tools
                 catch (Exception ex)
                 {
                     WriteLine(ex.ToString());
+                    retVal = null;
                 }
 
 
@@ -63,9 +64,18 @@ namespace BRINEMEX.IO.Tools
             XElement retVal = null;
             if (source != null)
             {
-                // Writes only applicants and omits the id, type, year and dates that
-                // DeserializeFiling reads, and drops removed applicants.
-                retVal = new XElement("Filing", from a in source.Applicants where a.IsRemoved == false select Serialize(a));
+                // Writes the attributes that DeserializeFiling reads and the applicants, and
+                // drops removed applicants.
+                retVal = new XElement("Filing",
+                        new XAttribute("id", source.FilingID),
+                        new XAttribute("type", source.TaxType),
+                        new XAttribute("year", source.TaxYear),
+                        source.Version == null ? null : new XAttribute("version", source.Version),
+                        source.NextFilingID == null ? null : new XAttribute("next", source.NextFilingID),
+                        source.PrevFilingID == null ? null : new XAttribute("prev", source.PrevFilingID),
+                        new XAttribute("date", Conversion.ConvertToString(source.DateCreated)),
+                        new XAttribute("mfD", Conversion.ConvertToString(source.DateModified)),
+                        from a in source.Applicants where a.IsRemoved == false select Serialize(a));
             }
 
             return retVal;
@@ -77,7 +87,13 @@ namespace BRINEMEX.IO.Tools
             if (source != null)
             {
                 retVal = new XElement("Applicant",
+                        new XAttribute("global", source.GlobalID),
                         new XAttribute("id", source.ApplicantID),
+                        source.Name == null ? null : new XAttribute("name", source.Name),
+                        source.Ident == null ? null : new XAttribute("ident", source.Ident),
+                        source.Date == null ? null : new XAttribute("date", source.Date),
+                        new XAttribute("crD", Conversion.ConvertToString(source.DateCreated)),
+                        new XAttribute("mfD", Conversion.ConvertToString(source.DateModified)),
                         from p in source.Plans select Serialize(p));
             }
 
@@ -117,6 +133,7 @@ namespace BRINEMEX.IO.Tools
             {
                 retVal = new XElement("Plan",
                      new XAttribute("id", source.PlanID),
+                     new XAttribute("date", Conversion.ConvertToString(source.DateModified)),
                      Serialize(source.Data));
             }
 
