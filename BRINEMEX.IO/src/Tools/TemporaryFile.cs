@@ -32,7 +32,7 @@ namespace BRINEMEX.IO.Tools
             {
                 // Attributes are touched only on a real change, so setting the same value never
                 // needs the file to exist.
-                if (_ShouldPersist != value)
+                if (_ShouldPersist != value && File.Exists(FilePath))
                 {
                     var fileInfo = new FileInfo(FilePath);
                     if (value)
