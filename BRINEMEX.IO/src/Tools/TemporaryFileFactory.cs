@@ -28,10 +28,11 @@ namespace BRINEMEX.IO.Tools
         public string WriteToTemporaryFile(Stream stream, string extension = null)
         {
             var tempFile = TemporaryFile.WriteToTemporaryFile(stream, extension);
-            // WriteToTemporaryFile returns null on failure, so this line then throws
-            // NullReferenceException.
-            _TemporaryFiles.Enqueue(tempFile);
-            return tempFile.FilePath;
+            // WriteToTemporaryFile returns null on failure; then nothing is queued and null is
+            // returned.
+            if (tempFile != null)
+                _TemporaryFiles.Enqueue(tempFile);
+            return tempFile?.FilePath;
         }
 
         public void SetPersistence(string filePath, bool shouldPersist)
