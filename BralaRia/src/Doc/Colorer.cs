@@ -169,16 +169,20 @@ namespace BralaRia.Doc
                 }
             }
 
-            // Sorted by length and replaced longest first so that a short field like "%1" is not
-            // inserted inside a longer "%12" before that one is wrapped.
+            // Sorted by length and tried longest first at each position so that a short field like
+            // "%1" is not matched inside a longer "%12".
             refer_name = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(refer_name, x => x.Length));
 
             // Replace affects every occurrence, so a name listed twice gets wrapped twice.
             foreach (string tags in tags_name)
                 line = Replace_Both(line, tags, "\\cf6 ", "\\cf0 ");
 
-            for (int i = refer_name.Count - 1; i > -1; --i)
-                line = Replace_Both(line, refer_name[i], "\\cf3 ", "\\cf0 ");
+            if (refer_name.Count > 0)
+            {
+                refer_name.Reverse();
+                string pattern = string.Join("|", refer_name.ConvertAll(x => System.Text.RegularExpressions.Regex.Escape(x)).ToArray());
+                line = System.Text.RegularExpressions.Regex.Replace(line, pattern, m => "\\cf3 " + m.Value + "\\cf0 ");
+            }
 
             return line;
         }
