@@ -78,6 +78,7 @@ namespace BralaRia.Forms
             btnOk.Size = new System.Drawing.Size(174, 33);
             btnOk.TabIndex = 4;
             btnOk.Text = "Open";
+            btnOk.DialogResult = System.Windows.Forms.DialogResult.OK;
             btnOk.UseVisualStyleBackColor = true;
             // 
             // FOpen
