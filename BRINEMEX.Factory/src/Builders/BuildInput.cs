@@ -181,9 +181,9 @@ namespace BRINEMEX.Factory.Builders
                     break;
                 case InputType.Url:
                     Mask = "";
-                    // The pattern matches only a bare host name ending in one of the listed
-                    // domains, so the hint with its scheme prefix would itself fail it.
-                    Regex = "^[a-zA-Z0-9\\-\\.]+\\.(com|org|net|mil|edu|COM|ORG|NET|MIL|EDU)$";
+                    // The pattern matches a host name ending in one of the listed domains, with
+                    // an optional scheme prefix, port and path, so the hint itself passes it.
+                    Regex = "^(https?://)?[a-zA-Z0-9\\-\\.]+\\.(com|org|net|mil|edu|COM|ORG|NET|MIL|EDU)(:\\d+)?(/\\S*)?$";
                     Content = "http://www.example.com";
                     Width = 180;
                     break;
