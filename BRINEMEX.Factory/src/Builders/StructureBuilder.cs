@@ -160,7 +160,7 @@ namespace BRINEMEX.Factory.Builders
                 child = item;
             }
             // Records the child only when it hangs directly under the root.
-            if (this.Pointer == this.root)
+            if (this.Pointer == this.root && !this.appended.Any(q => IDT.CompareParts(q.ID, child.ID)))
             {
                 this.appended.Add(child);
             }
@@ -209,7 +209,8 @@ namespace BRINEMEX.Factory.Builders
                 var vals = new List<IValueLive>();
                 vals.AddRange(parent.Values as IEnumerable<IValueLive>);
                 vals.Add(value);
-                this.OpenStructure(parent.ID, parent.MaxOccurs, parent.Relevance, vals, parent.Expressions);
+                this.OpenStructure(parent.ID, parent.MaxOccurs, parent.Relevance, vals, parent.Expressions, parent.Rules);
+                this.CarryState(parent);
                 foreach (var child in parent.Children)
                 {
                     this.Pointer.AddChild(child);
@@ -231,7 +232,8 @@ namespace BRINEMEX.Factory.Builders
                 var vals = new List<IValueLive>();
                 vals.AddRange(parent.Values as IEnumerable<IValueLive>);
                 vals.Add(value);
-                this.OpenStructure(parent.ID, parent.MaxOccurs, parent.Relevance, vals, parent.Expressions);
+                this.OpenStructure(parent.ID, parent.MaxOccurs, parent.Relevance, vals, parent.Expressions, parent.Rules);
+                this.CarryState(parent);
                 foreach (var child in parent.Children)
                 {
                     this.Pointer.AddChild(child);
@@ -251,7 +253,8 @@ namespace BRINEMEX.Factory.Builders
                 var vals = new List<IValueLive>();
                 vals.AddRange(parent.Values as IEnumerable<IValueLive>);
                 vals.Add(val);
-                this.OpenStructure(parent.ID, parent.MaxOccurs, parent.Relevance, vals, parent.Expressions);
+                this.OpenStructure(parent.ID, parent.MaxOccurs, parent.Relevance, vals, parent.Expressions, parent.Rules);
+                this.CarryState(parent);
                 foreach (var child in parent.Children)
                 {
                     this.Pointer.AddChild(child);
@@ -280,11 +283,30 @@ namespace BRINEMEX.Factory.Builders
             var exprs = new List<IExpression>();
             exprs.AddRange(parent.Expressions);
             exprs.Add(expr);
-            this.OpenStructure(parent.ID, parent.MaxOccurs, parent.Relevance, parent.Values as IEnumerable<IValueLive>, exprs);
+            this.OpenStructure(parent.ID, parent.MaxOccurs, parent.Relevance, parent.Values as IEnumerable<IValueLive>, exprs, parent.Rules);
+            this.CarryState(parent);
             foreach (var child in parent.Children)
             {
                 this.Pointer.AddChild(child);
             }
+        }
+
+        private void CarryState(IStructureLive source)
+        {
+            var item = this.Pointer as StructureLive;
+            if (item == null)
+            {
+                return;
+            }
+            foreach (var link in source.TocLinks)
+            {
+                item.AddTocLink(link);
+            }
+            item.IsRelevant = source.IsRelevant;
+            item.IsRemoved = source.IsRemoved;
+            item.IsVisible = source.IsVisible;
+            item.Link = source.Link;
+            item.Page = source.Page;
         }
 
         public IEnumerable<IdentifierNode> GetNodes()
