@@ -151,7 +151,7 @@ namespace BRINEMEX.Factory.Builders
                 parent.AddChild(item);
                 child = item;
             }
-            if (parent == this.root)
+            if (parent == this.root && !this.appended.Contains(child))
             {
                 this.appended.Add(child);
             }
