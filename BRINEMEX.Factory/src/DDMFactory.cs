@@ -444,7 +444,7 @@ namespace BRINEMEX.Factory
             public const String ResolverIdentifier = "CalcResultsResolver";
             public String Identifier { get { return ResolverIdentifier; } }
 
-            private const String _CalcResultIDRegex = @"^[FED|QUE]_\d+$";
+            private const String _CalcResultIDRegex = @"^(FED|QUE)_\d+$";
 
             public IDDMVariable Resolve(String identifier, IDDMCompilationContext context)
             {
