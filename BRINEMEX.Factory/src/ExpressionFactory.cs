@@ -159,6 +159,8 @@ namespace BRINEMEX.Factory
                         }
                     }
                     predicates.Add(source.Substring(lastDelim).Trim());
+                    if (predicates.Count == 1 && TrimBrackets(predicates[0]) == predicates[0])
+                        break;
 
                     foreach (var p in predicates)
                     {
@@ -180,7 +182,7 @@ namespace BRINEMEX.Factory
                 {
                     source = source.Trim();
                     if (source[0] == '(' && source[source.Length - 1] == ')')
-                        source = source.Substring(1, source.Length - 2);
+                        source = TrimBrackets(source);
                     var elements = new List<string>();
                     var parenthesis = 0;
                     var parenthesisClosed = 0;
@@ -239,7 +241,9 @@ namespace BRINEMEX.Factory
 
             var s = source.Trim();
             // A leading symbol marks an object reference. Anything else is a literal value. Empty
-            // text after trimming throws IndexOutOfRangeException.
+            // text after trimming yields null.
+            if (s.Length == 0)
+                return null;
             switch (s[0])
             {
                 case '#': case '$': case '+': case '-': case '=': case '@': case '~':
@@ -481,6 +485,7 @@ namespace BRINEMEX.Factory
             // the last call is dropped.
             while (source.Contains('('))
             {
+                var before = source;
                 for (int i = 0; i < source.Length; i++)
                 {
                     var nc = idx;
@@ -600,7 +605,7 @@ namespace BRINEMEX.Factory
                 }
                 // Throws when the first scan closes no parenthesis group. This also applies when
                 // the input is unbalanced from the start.
-                if (initIf)
+                if (initIf || source == before)
                     throw new System.FormatException();
             }
             return ret;
