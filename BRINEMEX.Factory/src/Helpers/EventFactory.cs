@@ -70,7 +70,7 @@ namespace BRINEMEX.Factory.Helpers
             var p = ArraySeparator.ReturnArray(input.Param);
             var a = ArraySeparator.ReturnArray(input.Description);
             // Events with fewer than three param parts can't be rebuilt and yield null;
-            // ResultSummary adds that null to its results as is.
+            // ResultSummary leaves them out of its results.
             if (p.Length < 3) {
                 return null;
             }
@@ -146,7 +146,9 @@ namespace BRINEMEX.Factory.Helpers
             var _rslt = new FilingSummary();
             var _evts = events.Where(q => q.Type == EventType.filerResult).OrderByDescending(q => q.DateStamp);
             foreach (var evt in _evts) {
-                _rslt.results.Add(ResultEvent(evt));
+                var _res = ResultEvent(evt);
+                if (_res != null)
+                    _rslt.results.Add(_res);
             }
 
             _rslt.currentType = type;
