@@ -77,7 +77,7 @@ namespace BRINEMEX.Factory.Helpers
             foreach (var applicant in data.Applicants.Where(q => !q.IsRemoved)) {
                 applicant.GlobalID = newID.HasValue ? Guid.NewGuid() : applicant.GlobalID;
                 applicant.Name = "****";
-                applicant.Date = applicant.Date;
+                applicant.Date = null;
                 applicant.Ident = "****";
                 foreach (var plan in applicant.Plans.Where(q => !q.IsRemoved)) {
                     Anonymize(data.TaxType, data.TaxYear, applicant.ApplicantID, plan.Data);
