@@ -88,13 +88,15 @@ namespace BRINEMEX.Factory.Helpers
         private int? hash;
 
         /// <summary>
-        /// Equality compares hash codes only. Two events with different IDs or dates are equal when
-        /// type, status, jurisdiction and the service-name byte match.
+        /// Equality compares type, status, jurisdiction and service name. Two events with different
+        /// IDs or dates are equal when type, status, jurisdiction and the service name (ignoring case) match.
         /// </summary>
         public bool Equals(ProgressEvent other)
         {
-            var hc = CalculateHashCode(other);
-            return hc.Equals(GetHashCode());
+            if (other == null)
+                return false;
+            return Type == other.Type && Status == other.Status && Jurisdiction == other.Jurisdiction
+                && StringComparer.InvariantCultureIgnoreCase.Equals(ServiceName ?? string.Empty, other.ServiceName ?? string.Empty);
         }
 
         public static ProgressEvent AsProgressEvent(IEventData e)
@@ -162,9 +164,9 @@ namespace BRINEMEX.Factory.Helpers
 
         public override bool Equals(object obj)
         {
-            // Anything that is not an IEventData becomes null here, and wrapping null throws
-            // ArgumentNullException rather than returning false.
-            return Equals(AsProgressEvent(obj as IEventData));
+            // Anything that is not an IEventData becomes null here and is not equal.
+            var e = obj as IEventData;
+            return e != null && Equals(AsProgressEvent(e));
         }
     }
 }
