@@ -307,8 +307,9 @@ namespace BRINEMEX.Factory.Helpers
           catch
           {
             // ElementAt throws when the computed index runs past the end. That is only logged, and
-            // the language is still added with whatever current holds at that point.
+            // the language is added as null for this reference layout.
             Console.WriteLine("XIGL section layouts collection was shorter than expected for language: " + lang.ToString());
+            current = null;
           }
 
           inner.Add(lang, current);
@@ -398,12 +399,13 @@ namespace BRINEMEX.Factory.Helpers
         {
           AppendInput(build, source, inputs);
         }
-        else if(i.Type == InputType.Header)
+        else
         {
-          // The first header is already written as the label above, so only the second and later
-          // headers are emitted here as items.
-          headerCount++;
-          if (headerCount > 1)
+          // The first header is already written as the label above, so it is skipped here; later
+          // headers and other non-input items are emitted as items.
+          if (i.Type == InputType.Header)
+            headerCount++;
+          if (i.Type != InputType.Header || headerCount > 1)
           {
             if (i.Type != InputType.Spacer && i.Type != InputType.Clear && i.Type != InputType.Hide)
             {
@@ -432,9 +434,9 @@ namespace BRINEMEX.Factory.Helpers
       // Serialize the options into the body of the input
       var extra = "";
       if (item.Content != null)
-        extra += $"content=\"{item.Content}\" ";
+        extra += $"content=\"{source.FormatValue(item.Content)}\" ";
       if (item.Description != null)
-        extra += $"description=\"{item.Description}\" ";
+        extra += $"description=\"{source.FormatValue(item.Description)}\" ";
       if (item.Width != null)
         extra += $"width=\"{item.Width}\" ";
       if (item.Height != null)
