@@ -402,6 +402,7 @@ namespace BRINEMEX.Factory
                         {
                             var keyword = (int)kxKeyword;
                             var definition = keywordDefinitionById[keyword].FirstOrDefault();
+                            var matchedBefore = matched.Count;
 
                             //Matching values to keywords
                             foreach (var data in keywordDataById[keyword])
@@ -429,7 +430,7 @@ namespace BRINEMEX.Factory
                             }
 
                             //Matching Default True Tick boxes
-                            if (matched.Count == 0 && IsMatchDefaultTrueTick(source, definition))
+                            if (matched.Count == matchedBefore && IsMatchDefaultTrueTick(source, definition))
                             {
                                 var item = CreateFalseTick(source, definition);
                                 if (item != null) { yield return item; }
@@ -636,7 +637,7 @@ namespace BRINEMEX.Factory
                     var field1 = data.Field1;
                     // Swaps a leading "00-" for "01-" and a trailing "-00" for "-01". For example,
                     // "00-12-00" becomes "01-12-01".
-                    if (definition.TypeField1 == KeywordDataType.BRINEMEXHierarchy)
+                    if (definition.TypeField1 == KeywordDataType.BRINEMEXHierarchy && data.Field1 != null)
                     {
                         //Special case for the first flower box on the 2013 Fit4BAS company scope (FIN/ [QLD] [Industry Code])
                         field1 = Regex.Replace(data.Field1, "^00-", "01-");
@@ -780,7 +781,7 @@ namespace BRINEMEX.Factory
                 {
                     if (source.ID.HasPart(PartKey.EnumVal))
                     {
-                        var dataEnum = GetEnumValue(definition, data);
+                        var dataEnum = (definition == null) ? null : GetEnumValue(definition, data);
                         // When the structure item carries an enumeration value, the data must
                         // yield an equal enumeration. If the data has no readable enumeration, it
                         // never matches.
