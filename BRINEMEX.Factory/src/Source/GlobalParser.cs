@@ -55,7 +55,7 @@ namespace BRINEMEX.Factory.Source
                 x.Attribute(attType).StringValue().ValueEnum(),
                 ExpressionFactory.CreateExpression(x.Attribute(attID).StringValue(),
                 x.Element(xmlExpression).ElementValue(),
-                x.Attribute(attSubscribe).BooleanTrueValue()));
+                (x.Element(xmlExpression) != null ? x.Element(xmlExpression).Attribute(attSubscribe) : null).BooleanTrueValue()));
         }
 
         public static XElement SerializeGlobals(IEnumerable<IGlobalItem> collection)
