@@ -77,9 +77,9 @@ namespace BRINEMEX.Factory.Source.Internal
 			XmlFormatter.BooleanValue(x.Attribute(attShared)),
 			EnumFormatter.ValueEnum(XmlFormatter.StringValue(x.Attribute(attType))),
 			ExpressionFactory.CreateExpression(
-				XmlFormatter.StringValue(x.Attribute(attID)),
+				XmlFormatter.StringValue(x.Element(xmlExpression)?.Attribute(attID)),
 				XmlFormatter.ElementValue(x.Element(xmlExpression)), 
-				XmlFormatter.BooleanTrueValue(x.Attribute(attSubscribe)))
+				XmlFormatter.BooleanTrueValue(x.Element(xmlExpression)?.Attribute(attSubscribe)))
 			);
 	}
 }
