@@ -286,7 +286,7 @@ namespace BRINEMEX.Factory.Source.Internal
                 links.Add(ExpressionFactory.CreateExpression(
                     XmlFormatter.StringValue(x.Attribute(attIdentifier)), 
                     x.Value,
-                    XmlFormatter.BooleanTrueValue(x.Attribute(attSubscribe))));
+                    XmlFormatter.BooleanValue(x.Attribute(attSubscribe))));
             }
             return links;
         }
