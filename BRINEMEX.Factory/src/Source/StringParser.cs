@@ -87,6 +87,7 @@ namespace BRINEMEX.Factory.Source
 				{
 					cimg = str.IndexOf(">", idimg);
 					tagimg = 1;
+					if (cimg < 0) { cimg = str.Length - 1; }
 				}
 				String fragimg = str.Substring(idimg, cimg + tagimg - idimg);
 				if (!fragimg.EndsWith("</img>") && !fragimg.EndsWith("/>"))
@@ -104,7 +105,7 @@ namespace BRINEMEX.Factory.Source
 						if (attr.Name == "class")
 							nameimg = attr.Value.Replace("gif", "") + "Icon";
 						if (attr.Name == "img" || attr.Name == "src")
-							pathimg = attr.Value.Substring(attr.Value.LastIndexOf("/"));
+							pathimg = attr.Value.Substring(Math.Max(0, attr.Value.LastIndexOf("/")));
 					}
 
 					replimg = "{image";
@@ -129,6 +130,7 @@ namespace BRINEMEX.Factory.Source
 			{
 				int ida = str.IndexOf("<a");
 				int ca = str.IndexOf("</a>", ida);
+				if (ca < 0) { ca = str.Length - 4; }
 				String frag = str.Substring(ida, ca + 4 - ida);
 
 				// Single-quoted call arguments inside single-quoted attributes are switched to
@@ -197,7 +199,7 @@ namespace BRINEMEX.Factory.Source
 			}
 
 			// Substitute our markup character for {} bracketing:
-			str = str.Replace("<", "}");
+			str = str.Replace("<", "{");
 			str = str.Replace(">", "}");
 
 			return str;
