@@ -25,19 +25,20 @@ namespace BRINEMEX.Factory.Source.Vrgl
             {
                 throw new ArgumentNullException();
             }
-            // Reads the whole remaining input; element nodes carry no text of their own, so Value
-            // read here comes back empty rather than the element's content.
-            while ( xmlReader.Read() )
+            // Reads only the children of the current rule element and takes each child's text content.
+            Int32 ruleDepth = xmlReader.Depth;
+            Boolean isEmptyRule = xmlReader.IsEmptyElement;
+            while ( !isEmptyRule && xmlReader.Read() && xmlReader.Depth > ruleDepth )
             {
                 if ( xmlReader.NodeType == XmlNodeType.Element )
                 {
                     switch ( xmlReader.LocalName )
                     {
                         case "DiagID":
-                            this.DescriptorID = xmlReader.Value;
+                            this.DescriptorID = xmlReader.ReadString();
                             break;
                         case "Value":
-                            this.Value = xmlReader.Value;
+                            this.Value = xmlReader.ReadString();
                             break;
                     }
                 }
