@@ -155,13 +155,13 @@ namespace BRINEMEX.Factory.Source.Vrgl
                             case "DiagID":
                                 if ( validationType.HasValue )
                                 {
-                                    descriptorID = xmlReader.Value;
+                                    descriptorID = ReadElementText( xmlReader );
                                 }
                                 break;
                             case "Value":
                                 if ( validationType.HasValue )
                                 {
-                                    value = xmlReader.Value;
+                                    value = ReadElementText( xmlReader );
                                 }
                                 break;
                             default:
@@ -177,6 +177,18 @@ namespace BRINEMEX.Factory.Source.Vrgl
             if ( validationType.HasValue )
             {
                 this.AddValidation( validationType.Value, value, descriptorID );
+            }
+        }
+
+        /// <summary>
+        /// Reads the text content of the current element and leaves the reader on its end tag.
+        /// </summary>
+        private static String ReadElementText ( XmlReader xmlReader )
+        {
+            using ( XmlReader subtree = xmlReader.ReadSubtree() )
+            {
+                subtree.Read();
+                return subtree.ReadElementContentAsString();
             }
         }
 
