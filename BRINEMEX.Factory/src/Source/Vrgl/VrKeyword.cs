@@ -125,7 +125,7 @@ namespace BRINEMEX.Factory.Source.Vrgl
 					case KeywordDataType.Date: { field = new VrDateField(index) { Input = InputType.Day }; break; }
 					case KeywordDataType.RLC: { field = new VrStringField(index) { Input = InputType.Character }; break; }
 					case KeywordDataType.RLD: { field = new VrDateField(index) { Input = InputType.Day }; break; }
-					case KeywordDataType.RLN: { field = new VrDateField(index) { Input = InputType.Day }; break; }
+					case KeywordDataType.RLN: { field = new VrCurrencyField(index) { Input = InputType.Currency }; break; }
 					case KeywordDataType.E: { field = new VrEnumField(index) { Input = InputType.MenuList }; break; }
 					case KeywordDataType.L: { field = new VrFloatField(index) { Input = InputType.Float, MinValue= _ConvertToDouble(LowLimit), MaxValue = _ConvertToDouble(HighLimit) }; break; }
 					case KeywordDataType.N: { field = new VrIntegerField(index) { Input = InputType.Integer, MinValue = _ConvertToInt(LowLimit), MaxValue = _ConvertToInt(HighLimit) }; break; }
