@@ -48,8 +48,9 @@ namespace BRINEMEX.Factory
         /// <returns>An instance of ILibraryStore that has associated Keywords, Tables, and TOC. Structure is shallow referenced pointers.</returns>
         public static ILibraryStore GetStore(TaxTypeEnum type, Int16 year)
         {
-            { // lock-less lookup to prevent taking a lock when object already present
-                // Fast path without taking a lock: a hit in lookup means the store was already
+            lock (lockLibrary)
+            { // lookup under lockLibrary only, which guards both lookup and Library
+                // Fast path without taking lockLookup: a hit in lookup means the store was already
                 // added to Library under lockLibrary, so the search below finds it. The year is
                 // kept as the value, but only the key is ever read.
                 var hash = LibraryStore.GetHashCode(type, year);
@@ -261,10 +262,9 @@ namespace BRINEMEX.Factory
         /// <returns></returns>
         public static Boolean IsSupported(TaxTypeEnum type, Int16 year)
         {
-            // Reads lookup without a lock; a store that is still loading on another thread can be
-            // missed and then found by the file check.
+            // Reads lookup under lockLibrary, which waits for a store that another thread is loading.
             var hash = LibraryStore.GetHashCode(type, year);
-            if (lookup.ContainsKey(hash)) { return true; }
+            lock (lockLibrary) { if (lookup.ContainsKey(hash)) { return true; } }
             // True when the content archive exists under the root path, even if the file later
             // fails to load and gives a LibraryStoreNull.
             if (File.Exists(Path.Combine(ConfigValues.Instance.RootPath, ContentData.GetFileName(type, year)))) { return true; }
