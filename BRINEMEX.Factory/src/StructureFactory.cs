@@ -319,7 +319,7 @@ namespace BRINEMEX.Factory
                 if (update.GetIsRemoved)
                     return;
 
-                var keyword = CreateRaw(update.GetID, update.GetValues.Any());
+                var keyword = CreateRaw(update.GetID, update.GetValues != null && update.GetValues.Any());
 
                 parentContainer.BindKeyword(keyword);
 
@@ -701,6 +701,8 @@ namespace BRINEMEX.Factory
 						}
 					}
 
+					var mergedLeft = new HashSet<xData>(new LambdaEqualityComparer<xData>((x, y) => ReferenceEquals(x, y), x => RuntimeHelpers.GetHashCode(x)));
+
 					// The strongest matches are applied first, by item count and then by value
 					// count, so each imported item is consumed by its best left-hand partner and
 					// weaker pairings for it are skipped once it is flagged removed.
@@ -713,13 +715,14 @@ namespace BRINEMEX.Factory
 								// A non-negative instance here means this imported item already
 								// took a left-hand instance from an earlier, stronger match, so it
 								// is not merged again.
-								if ((Int32?)match.Item2.ID.Instance < 0)
+								if ((Int32?)match.Item2.ID.Instance < 0 && mergedLeft.Add(match.Item1))
 								{
 									match.Item2.ID.Instance = match.Item1.ID.Instance;
-									// The merged children are appended to the left-hand list
-									// rather than replacing it, so left-hand children stay
-									// alongside the blended result.
-									match.Item1.Children.AddRange(IntegrateBlend(match.Item1.Children, match.Item2.Children, integrationContext));
+									// Merged children not already in the left-hand list are
+									// appended rather than replacing it, so left-hand children
+									// stay alongside the blended result.
+									var blended = IntegrateBlend(match.Item1.Children, match.Item2.Children, integrationContext);
+									match.Item1.Children.AddRange(blended.Where(x => !match.Item1.Children.Any(y => ReferenceEquals(x, y))).ToList());
 									match.Item1.Values = IntegrateBlend(match.Item1.Values, match.Item2.Values, integrationContext).ToList();
 									data.Add(match.Item1);
 									match.Item2.IsRemoved = true;
@@ -960,7 +963,7 @@ namespace BRINEMEX.Factory
                                 if ((Int32?)match.Item2.ID.Instance < 0)
                                 {
                                     match.Item2.ID.Instance = match.Item1.ID.Instance;
-                                    match.Item1.Children.AddRange(IntegrateBlend107(match.Item1.Children, match.Item2.Children, integrationContext));
+                                    match.Item1.Children = IntegrateBlend107(match.Item1.Children, match.Item2.Children, integrationContext).OfType<xData>().ToList();
                                     match.Item1.Values = IntegrateBlend(match.Item1.Values, match.Item2.Values, integrationContext).ToList();
                                     data.Add(match.Item1);
                                         alreadyAdded.Add(match.Item1);
