@@ -120,7 +120,7 @@ namespace BRINEMEX.Factory.Wigl
                             case 'H':
                             {
                                 if(imod.FieldPairLabel!=null)
-                                  imod.AddContent(StringParser.CleanString(val.Substring(1)));
+                                  imod.AddContent(imod.FieldPairLabel);
                                 imod.FieldPairLabel=StringParser.CleanString(val.Substring(1));
 
                                 break;
