@@ -40,7 +40,8 @@ namespace Program.Tests.TaxReturn
 
             var form = taxReturn.TaxForms[0];
             Assert.Equal("T1 General", form.Name);
-            Assert.Equal((ushort)2, form.Page);
+            Assert.Equal((ushort)1, form.Page);
+            Assert.Equal((short)2, form.Instance);
             Assert.Equal(TaxFormOrientation.Landscape, form.Orientation);
             Assert.Equal(new[] { TaxFormJurisdiction.Federal, TaxFormJurisdiction.Quebec, TaxFormJurisdiction.Alberta },
                 new[] { form.PageJurPrint, form.PageJurEFile, form.PageJur });
