@@ -14,8 +14,8 @@ using BRINEMEX.Utilities;
 namespace Modules.T2.Conversions.AFR.Helpers
 {
     /// <summary>
-    /// Process-wide cache with one dictionary per tax mode, year and language; the plain Dictionary
-    /// has no locking.
+    /// Process-wide cache with one dictionary per tax mode, year and language; the dictionary is
+    /// locked while a context is looked up and added.
     /// </summary>
     internal static class KeywordDictionaryStore
     {
@@ -26,7 +26,9 @@ namespace Modules.T2.Conversions.AFR.Helpers
         {
             IKeywordDictionary dictionary = taxContext as IKeywordDictionary; // if we have a dictionary already, return it
             // A context that is itself a dictionary is returned without being cached.
-            if (dictionary == null && !_Dictionaries.TryGetValue(taxContext, out dictionary))  // if dictionary is in the store return it
+            if (dictionary == null)
+            lock (_Dictionaries)
+            if (!_Dictionaries.TryGetValue(taxContext, out dictionary))  // if dictionary is in the store return it
             {
                 var language = GetLanguage(taxContext);
                 try
