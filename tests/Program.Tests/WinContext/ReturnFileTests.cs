@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
@@ -35,6 +36,38 @@ namespace Program.Tests.WinContext
                 provider.SavePermanentFile();
             }
             return path;
+        }
+    }
+
+    [Collection("WinContext")]
+    public class ReturnFileOpenTests
+    {
+        [Fact]
+        public void AReturnWhoseExtensionDiffersInCaseOpensBesideALeftoverTempCopy()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ReturnFileTests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var saved = (ConfigValues.Instance.TaxType, ConfigValues.Instance.TaxYear, ConfigValues.Instance.TempPath);
+            try
+            {
+                string path = ReturnFileTests.WriteReturn(dir, Guid.NewGuid());
+                string upper = Path.ChangeExtension(path, Path.GetExtension(path).ToUpperInvariant());
+                File.Move(path, upper);
+                File.WriteAllText(upper + ".tmp", "");
+
+                var open = Task.Run(() =>
+                {
+                    using (var provider = new FileProvider(2024, upper, "24.1", 7, UX.Retract("secret")))
+                        return provider.LoadFile();
+                });
+                Assert.True(open.Wait(TimeSpan.FromSeconds(60)), "the open never ends");
+                Assert.Equal(BrinemexErrorCodes.OK, open.Result);
+            }
+            finally
+            {
+                (ConfigValues.Instance.TaxType, ConfigValues.Instance.TaxYear, ConfigValues.Instance.TempPath) = saved;
+                Directory.Delete(dir, true);
+            }
         }
     }
 }
