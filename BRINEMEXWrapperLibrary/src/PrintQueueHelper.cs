@@ -102,7 +102,32 @@ namespace BRINEMEXWrapperLibrary
                             }
                         }
                     }
+                    CleanFields(field.Children);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Same trimming for the child fields of tables, at every depth.
+        /// </summary>
+        private static void CleanFields(System.Collections.Generic.IEnumerable<xField> fields)
+        {
+            if (fields == null)
+            {
+                return;
+            }
+            foreach (var field in fields)
+            {
+                var value = field.Value as string;
+                if (field.Type == ValType.LongFormType && value != null)
+                {
+                    var index = value.IndexOfAny(CharactersToDiscard);
+                    if (index >= 0)
+                    {
+                        field.Value = value.Substring(0, index);
+                    }
+                }
+                CleanFields(field.Children);
             }
         }
     }
