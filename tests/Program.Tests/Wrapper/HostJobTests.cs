@@ -201,6 +201,12 @@ namespace Program.Tests.Wrapper
             Assert.Equal(queue, PrintQueuePort.ConvertToPrintQueue(back, TaxTypeEnum.T3));
             // Bytes that are no print queue are refused.
             Assert.ThrowsAny<ArgumentException>(() => PrintQueueHelper.GetReturnData(Encoding.ASCII.GetBytes("hello"), TaxTypeEnum.T3));
+
+            // A table row's text is cut at a control character, as a field's is.
+            var table = new xField { ID = 7, Code = CalcValueCode.Table_Start, Instance = 1, Children = new List<xField>() };
+            table.Children.Add(new xField { ID = 8, Type = ValType.LongFormType, Value = "row\u0001end" });
+            data.Pages.Single().Fields.Add(table);
+            Assert.Contains(">row<", PrintQueueHelper.GetReturnDataXml(data));
         }
     }
 }
