@@ -35,5 +35,19 @@ namespace Program.Tests.Infrastructure
             Assert.Throws<FormatException>(() => "Bogus".ValueEnum());
             Assert.Throws<NotImplementedException>(() => KeywordDataType.MarchingYear.InputLegacy());
         }
+
+        [Fact]
+        public void DecimalAndDoubleCompareInTheirOrder()
+        {
+            Assert.Equal(1, Conversion.Compare(10m, 5.0));
+            Assert.Equal(-1, Conversion.Compare(5.0, 10m));
+        }
+
+        [Fact]
+        public void StableVersionSortsAbovePreRelease()
+        {
+            Assert.True(new VersionNumber(1, 2, 3).CompareTo(new VersionNumber(1, 2, 3, "beta")) > 0);
+            Assert.True(new VersionNumber(1, 2, 3, "beta").CompareTo(new VersionNumber(1, 2, 3)) < 0);
+        }
     }
 }
