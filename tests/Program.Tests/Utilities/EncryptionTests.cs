@@ -1,4 +1,6 @@
 using System;
+using System.Xml.Linq;
+using BRINEMEX.Utilities;
 using BRINEMEX.Utilities.Tools;
 using Xunit;
 
@@ -19,6 +21,12 @@ namespace Program.Tests.Utilities
         public void PhraseShorterThanEightCharactersIsRefused()
         {
             Assert.Throws<FormatException>(() => Encryption.EncryptString("text", "short"));
+        }
+
+        [Fact]
+        public void CleanedXmlLosesOnlyItsBadCharacterReferences()
+        {
+            Assert.Equal("xyA", XElement.Parse(XmlFormatter.CleanXml("<a>x&#x1F;y&#x41;</a>")).Value);
         }
     }
 }
