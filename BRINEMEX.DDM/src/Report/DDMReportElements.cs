@@ -222,7 +222,9 @@ namespace BRINEMEX.DDM.Report
 
                             if (argText != null)
                             {
-                                var number = TryConvertToDecimal(argText);
+                                var number = language == LanguageEnum.French && decimal.TryParse(argText, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.GetCultureInfo("fr-CA"), out decimal frenchNumber)
+                                    ? frenchNumber
+                                    : TryConvertToDecimal(argText);
 
                                 if (number.HasValue)
                                 {
