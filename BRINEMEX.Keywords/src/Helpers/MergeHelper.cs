@@ -355,11 +355,11 @@ namespace BRINEMEX.Keywords.Helpers
                 {
                     base.Initialize(data);
 
-                    this.Instance = data.Instance;
+                    var instance = data.Instance;
                     // Instance is one more than the source instance, e.g. a source Instance of 0
                     // gives 1. A null source Instance stays null, and because the setter is
                     // write-once, a value already set on this node is kept.
-                    this.Instance = (this.Instance + 1);
+                    this.Instance = (instance + 1);
                 }
             }
         }
@@ -440,6 +440,10 @@ namespace BRINEMEX.Keywords.Helpers
                         Initialize(data);
                     }
                 }
+                else
+                {
+                    base.Merge(data);
+                }
             }
             protected override void Initialize(IGroupData data)
             {
@@ -447,8 +451,8 @@ namespace BRINEMEX.Keywords.Helpers
                 {
                     base.Initialize(data);
 
-                    this.Instance = data.Instance;
-                    this.Instance = (this.Instance + 1);
+                    var instance = data.Instance;
+                    this.Instance = (instance + 1);
                 }
             }
             internal RepeatableMergedSubGroupData Next
@@ -656,8 +660,8 @@ namespace BRINEMEX.Keywords.Helpers
                 {
                     base.Initialize(data);
 
-                    this.Instance = data.Instance;
-                    this.Instance = (this.Instance + 1);
+                    var instance = data.Instance;
+                    this.Instance = (instance + 1);
                 }
             }
         }
