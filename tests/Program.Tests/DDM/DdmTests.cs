@@ -95,6 +95,34 @@ namespace Program.Tests.DDM
         }
 
         [Fact]
+        public void AVarTakesTheValueOfItsRelevantWhenOverride()
+        {
+            // Box 22's limit is 1000, but 600 for applicant 2.
+            var rules = Compile(@"<DataRules><ruleset>
+  <var name=""limit"" value=""1000""><when rel=""$cc = 2"" value=""600""/></var>
+  <rule>
+    <ifCondition>amount(/A[@id=$cc]/S[@k='200']) &gt; $limit</ifCondition>
+    <thenAction>addDiag('RANGE')</thenAction>
+    <elseAction>addDiag('INRANGE')</elseAction>
+  </rule>
+</ruleset></DataRules>");
+            Assert.True(rules.IsCompiled);
+            Assert.Equal(new[] { "RANGE" }, Evaluate(rules, 1).Select(x => x.DescriptorId));
+            Assert.Equal(new[] { "INRANGE" }, Evaluate(rules, 2).Select(x => x.DescriptorId));
+        }
+
+        [Fact]
+        public void AFrenchAmountArgumentIsShownAtItsValue()
+        {
+            var descriptors = Ddm.ReadDescriptors(XmlReader.Create(new StringReader(
+                "<diagnosticDescriptors><diagnosticDescriptor ID='AMT' diagnosticType='Information'><title lang='fr'>Montant {0:N2}</title></diagnosticDescriptor></diagnosticDescriptors>"))).ToDictionary(x => x.ID);
+            var rules = Compile("<DataRules><ruleset><rule><ifCondition>true()</ifCondition><thenAction>addDiag('AMT', /A[@id=$cc]/S[@k='200'], '12,50')</thenAction></rule></ruleset></DataRules>");
+            var report = Ddm.GetReportBuilder(DDMReportType.Normalized, new DDMReportContext(TaxTypeEnum.T1, 2023, LanguageEnum.fr))
+                .SetDescriptorSelector(d => descriptors[d.DescriptorId]).AddDiagnostics(Evaluate(rules, 2)).Build();
+            Assert.Equal(new[] { "Montant 12,50" }, report.Diagnostics.Select(x => x.Title));
+        }
+
+        [Fact]
         public void MessageReportFilesEachApplicantsDiagnosticsUnderItsNameAndAnEmptyOneBlocksNothing()
         {
             var descriptors = Ddm.ReadDescriptors(XmlReader.Create(new StringReader(Descriptors))).ToDictionary(x => x.ID);
