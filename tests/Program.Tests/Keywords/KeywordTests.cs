@@ -1,11 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Keywords;
 using BRINEMEX.Keywords.Binary;
 using BRINEMEX.Keywords.Dictionary;
 using BRINEMEX.Keywords.KLinq;
+using BRINEMEX.Keywords.SDK;
 using BRINEMEX.Keywords.TXT;
 using BRINEMEX.Keywords.Trie;
 using Xunit;
@@ -95,6 +97,17 @@ namespace Program.Tests.Keywords
             Assert.Equal(("2 45.00", null), (record.Field1, record.Field2));
 
             Assert.Throws<OverflowException>(() => BinaryRecordWriter.Write(new MemoryStream(), new[] { BinaryRecordFactory.BuildRecord(70000, "1") }));
+        }
+
+        [Fact]
+        public void AnSdkExportWithoutLineBreaksKeepsItsProductCheckAndDescriptions()
+        {
+            var xml = "<SDK><YEAR>2023</YEAR><PRODUCT>DTMaxT1</PRODUCT><KEYWORDS><KW id=\"100\"><VALUE>1234.50</VALUE><DESC>Employer</DESC></KW></KEYWORDS></SDK>";
+            var keyword = SDKBaseReader.Read(Dictionary, XmlReader.Create(new StringReader(xml))).Children.OfType<IKeywordData>().Single();
+            Assert.Equal((100, "1234.50", "Employer"), (keyword.KeywordID, keyword.Field1, keyword.Field2));
+
+            // An export of another product is refused.
+            Assert.Null(SDKBaseReader.Read(Dictionary, XmlReader.Create(new StringReader(xml.Replace("DTMaxT1", "DTMaxT2")))));
         }
 
         [Fact]
