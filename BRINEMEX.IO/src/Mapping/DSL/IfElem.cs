@@ -78,7 +78,7 @@ namespace BRINEMEX.IO.Mapping.DSL
     protected bool RunTest(XElement source, MappingContext context)
     {
       var res = false;
-      // A boolean result is converted directly. A node set tests true only if its first element
+      // A boolean result is converted directly. A node set tests true only if its first node
       // has non-blank text. Number and string results always test false.
       switch (TestExpression.ReturnType)
       {
@@ -86,7 +86,8 @@ namespace BRINEMEX.IO.Mapping.DSL
           res = Convert.ToBoolean(source.XPathEvaluate(Test, context));
           break;
         case XPathResultType.NodeSet:
-          res = !string.IsNullOrWhiteSpace(source.XPathSelectElement(Test, context)?.Value);
+          var first = ((System.Collections.IEnumerable)source.XPathEvaluate(Test, context)).Cast<object>().FirstOrDefault();
+          res = !string.IsNullOrWhiteSpace(first is XAttribute attr ? attr.Value : first is XText text ? text.Value : (first as XElement)?.Value);
           break;
         default:
           break;
