@@ -43,6 +43,19 @@ namespace Program.Tests.IO
         }
 
         [Fact]
+        public void AttributeIsTestedAndReadByValueOf()
+        {
+            var ids = XElement.Parse(
+                $"<Clients {Map} map:name='ids'><Client><map:if map:test='Person/@id'><Id><map:value-of>Person/@id</map:value-of></Id></map:if></Client></Clients>");
+            var compiler = MappingCore.NewDefaultMappingCompiler();
+            compiler.Compile(ids);
+
+            var result = MappingProgram.StartFrom(compiler).AddUpStep("ids").Transform(XElement.Parse("<People><Person id='7'/></People>"));
+
+            Assert.Equal("<Clients><Client><Id>7</Id></Client></Clients>", result.ToString(SaveOptions.DisableFormatting));
+        }
+
+        [Fact]
         public void MappingTheSchemaRefusesIsNotCompiled()
         {
             // Diagnostic.xsd: a diag needs its descriptor ID.
