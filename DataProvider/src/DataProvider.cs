@@ -85,13 +85,16 @@ namespace DataProvider
       /// </summary>
       public IFileProvider GetFileProvider(Guid filing)
       {
-         if (!fileHandlers.ContainsKey(filing))
+         lock (lockHandlers)
          {
-            ExceptionReporter.ReportException(ExceptionSeverity.Critical, new Exception("FileProvider not loaded: " + filing), true);
-            return null;
-         }
+            if (!fileHandlers.ContainsKey(filing))
+            {
+               ExceptionReporter.ReportException(ExceptionSeverity.Critical, new Exception("FileProvider not loaded: " + filing), true);
+               return null;
+            }
 
-         return fileHandlers[filing];
+            return fileHandlers[filing];
+         }
       }
 
       /// <summary>
@@ -100,7 +103,10 @@ namespace DataProvider
       /// </summary>
       public IFileProvider GetIndexedProvider(int i)
       {
-         return fileHandlers.Values.ElementAtOrDefault(i);
+         lock (lockHandlers)
+         {
+            return fileHandlers.Values.ElementAtOrDefault(i);
+         }
       }
 
       public void PersistAllProviders()
