@@ -220,11 +220,10 @@ namespace FennoLix.Forms
                     catch (System.Exception)
                     {
                     }
-                    if (familyinfo != string.Empty)
+                    if ((familyinfo != string.Empty) && (familyinfo.ToUpper().IndexOf("<CLIENT") > -1))
                     {
-                        // IndexOf("<CLIENT") is -1 when the text has no client element, and
-                        // Substring(-1) throws; unlike GetClientById this call sits outside the
-                        // try, so the exception leaves the name loop.
+                        // IndexOf("<CLIENT") is -1 when the text has no client element, so such
+                        // a file is skipped by the condition above before Substring runs.
                         string clients = familyinfo.Substring(familyinfo.ToUpper().IndexOf("<CLIENT"));
                         string[] separator = new string[] { "<CLIENT" };
                         // Each split piece holds one client's attributes and tags, e.g. "<CLIENT
