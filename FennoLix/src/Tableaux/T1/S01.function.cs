@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Drawing;
 using System.Windows.Forms;
 using FennoLix.Forms;
@@ -122,9 +123,9 @@ namespace FennoLix.Tableaux.T1
             for (int i1 = 0; i1 < liste.Count; i1++)
             {
                 var fields = liste[i1].ToList();
-                // A row is treated as a total row when any cell contains "total", "sum" or "som"
-                // in any case, so such rows get no grid row of their own.
-                if (fields.FindIndex(x => x.ToLower().Contains("total") || x.ToLower().Contains("sum") || x.ToLower().Contains("som")) == -1)
+                // A row is treated as a total row when any cell contains the whole word "total",
+                // "sum" or "som" in any case, so such rows get no grid row of their own.
+                if (fields.FindIndex(x => Regex.IsMatch(x, @"\b(total|sum|som)\b", RegexOptions.IgnoreCase)) == -1)
                 {
                     // Each call inserts at s.current_row, which was just set to 0, so new rows go
                     // on top and the grid ends with exactly one row per non-total entry.
@@ -139,7 +140,7 @@ namespace FennoLix.Tableaux.T1
                 // Filling stops at the first total-like entry, so entries after it are never
                 // copied. Entry i2 maps to grid row i2, which holds only while total-like entries
                 // come last.
-                if (fields.FindIndex(x => x.ToLower().Contains("total") || x.ToLower().Contains("sum") || x.ToLower().Contains("som")) != -1) { break; }
+                if (fields.FindIndex(x => Regex.IsMatch(x, @"\b(total|sum|som)\b", RegexOptions.IgnoreCase)) != -1) { break; }
                 for (int j = 0; j < fields.Count; j++)
                 {
                     // Cell j takes field j, so an entry must have no more fields than the grid has
