@@ -34,8 +34,8 @@ namespace Program.Tests.FennoLix
             Assert.Equal("100.0000", rows[5].Cells["share"].Value);
             Assert.Equal("22.50", rows[5].Cells["average"].Value);
             Ventes v = s.Get_Vente();
-            Assert.Equal(235, v.gain, 2); // the refused sale keeps its proceeds
-            Assert.Equal(1010, v.proceed, 2);
+            Assert.Equal(225, v.gain, 2); // the refused sale counts no proceeds
+            Assert.Equal(1000, v.proceed, 2);
         }
 
         [Fact]

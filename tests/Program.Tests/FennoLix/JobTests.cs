@@ -23,11 +23,13 @@ namespace Program.Tests.FennoLix
             Assert.Contains("déjà ouvert", Ui.Messages.Last());
         }
 
-        [Fact] // With the no-match mistake
+        [Fact] // With the no-match mistake and a family file with no client
         public void LogInThenSearchBySinIdAndNameAndLoad()
         {
             MainForm f = Ui.Start();
-            Ui.Login(f, Ui.DataFolder());
+            string data = Ui.DataFolder();
+            File.WriteAllText(data + "T1/2025/family-1007.xml", "<FAMILY>\n</FAMILY>");
+            Ui.Login(f, data);
             Assert.True(f.requete.connexion_active);
             Ui.Search(f, "046-454-286");
             Assert.Equal("1001", f.fsearch.dataClient.Rows[0].Cells[0].Value);
@@ -90,6 +92,8 @@ namespace Program.Tests.FennoLix
             Assert.Equal(new[] { "ABC", "XYZ" }, f.table_2.Select(t => t.lblShare.Text));
             Ui.Run(() => f.Sheet_2_Rename(f.table_2[0]), name("BCE"));
             Assert.Equal(new[] { "BCE", "XYZ" }, f.comb_T02.Items.Cast<string>());
+            Ui.Run(() => f.Sheet_2_Rename(f.table_2[1]), name("XYA")); // not the current sheet
+            Assert.Equal(new[] { "BCE", "XYA" }, f.comb_T02.Items.Cast<string>());
             Ui.Run(() => f.Sheet_2_Delete(f.table_2[1]), DialogResult.Yes);
             Assert.Equal("BCE", f.table_2.Single().lblShare.Text);
         }
