@@ -47,6 +47,11 @@ namespace Program.Tests.SynoTec
             Assert.Equal(3, c.list_info.Count);
             Excepts.ExeptionCaseO_OptionRJ(c, E("15633", "5500"));
             Assert.Equal(new[] { "15633", "15633..J1", "15634", "13913" }, c.list_info.Select(e => e.id));
+
+            // -- box O when the read-only entry is the last of the list
+            c = C("Roy", "1", E("13913", "1"), E("15633", "3000"));
+            Excepts.ExeptionCaseO_OptionRJ(c, E("15633", "5000"));
+            Assert.Equal(new[] { "13913", "15633", "15633..J1" }, c.list_info.Select(e => e.id));
         }
 
         [Fact]
