@@ -29,6 +29,14 @@ namespace Program.Tests.BralaRia
         }
 
         [Fact]
+        public void Fields_whose_number_starts_another_are_coloured_once()
+        {
+            var colorer = typeof(Fcts).Assembly.GetType("BralaRia.Doc.Colorer");
+            var rtf = (string)colorer.GetMethod("Color_Document").Invoke(null, new object[] { "%1 and %12", "Arial" });
+            Assert.EndsWith("\\cf3 %1\\cf0  and \\cf3 %12\\cf0 \\cf0\\par ", rtf);
+        }
+
+        [Fact]
         public void Tagged_template_sections_a_new_letter_starts_with_the_header_only()
         {
             var m = new Modele("x", "%*ANSI header\n%*@END\n%*@BASIC One\ntext one\n%*@END\n%*@ADVANCED Two\ntext two\n%*@END\n", true);
