@@ -65,7 +65,7 @@ namespace BRINEMEX.Factory
             lock (lockLookup)
             {
                 // Checked again under lockLookup because another thread may have finished loading
-                // this pair between the unlocked check and taking the lock.
+                // this pair between the first check and taking the lock.
                 var hash = LibraryStore.GetHashCode(type, year);
                 if (lookup.ContainsKey(hash))
                 {
@@ -86,7 +86,7 @@ namespace BRINEMEX.Factory
                         // folder.
                         if (store is LibraryStore) DDMFactory.LoadDDMContent((LibraryStore)store, null);
                         Library.Add(store);
-                        // Added to lookup only after Library.Add, so a lock-less reader that sees
+                        // Added to lookup only after Library.Add, so a reader that sees
                         // the hash can already find the store in Library.
                         lookup.Add(hash, year);
                         return store;

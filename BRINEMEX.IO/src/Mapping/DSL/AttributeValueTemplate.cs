@@ -70,7 +70,7 @@ namespace BRINEMEX.IO.Mapping.DSL
                         break;
                     case XPathResultType.NodeSet:
                         // A node set yields the value of its first element; attribute or text
-                        // nodes in the set are skipped by the cast.
+                        // nodes in the set are skipped by OfType.
                         eval = ((IEnumerable)source.XPathEvaluate(this.Expression.Expression, resolver)).OfType<XElement>().FirstOrDefault()?.Value;
                         break;
                     default:

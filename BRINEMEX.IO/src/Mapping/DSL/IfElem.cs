@@ -86,8 +86,7 @@ namespace BRINEMEX.IO.Mapping.DSL
           res = Convert.ToBoolean(source.XPathEvaluate(Test, context));
           break;
         case XPathResultType.NodeSet:
-          var first = ((System.Collections.IEnumerable)source.XPathEvaluate(Test, context)).Cast<object>().FirstOrDefault();
-          res = !string.IsNullOrWhiteSpace(first is XAttribute attr ? attr.Value : first is XText text ? text.Value : (first as XElement)?.Value);
+          res = !string.IsNullOrWhiteSpace(WhenElem.FirstNodeValue(source.XPathEvaluate(Test, context)));
           break;
         default:
           break;

@@ -1,5 +1,3 @@
-using System.Collections;
-using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using BRINEMEX.Infrastructure;
@@ -8,7 +6,7 @@ using BRINEMEX.Infrastructure.Interfaces.Misc;
 namespace BRINEMEX.IO.Mapping.DSL 
 {
     /// <summary>
-    /// Outputs the text of an XPath result: the first selected element's value, or a scalar
+    /// Outputs the text of an XPath result: the first selected node's value, or a scalar
     /// converted to a string.
     /// </summary>
     public class ValueOfElem : IMappingTransformation
@@ -29,8 +27,7 @@ namespace BRINEMEX.IO.Mapping.DSL
             // attribute or a text node.
             if (NodeExpression.ReturnType == XPathResultType.NodeSet)
             {
-                var first = ((IEnumerable)source.XPathEvaluate(NodeExpression.Expression, context)).Cast<object>().FirstOrDefault();
-                value = first is XAttribute attr ? attr.Value : first is XText text ? text.Value : (first as XElement)?.Value;
+                value = WhenElem.FirstNodeValue(source.XPathEvaluate(NodeExpression.Expression, context));
             }
             else
             {

@@ -76,7 +76,7 @@ namespace BRINEMEX.IO.Mapping.DSL
             return passed;
         }
 
-        private static string FirstNodeValue(object result)
+        internal static string FirstNodeValue(object result)
         {
             if (result is System.Collections.IEnumerable nodes)
             {
