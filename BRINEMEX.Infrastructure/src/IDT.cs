@@ -678,7 +678,6 @@ namespace BRINEMEX.Infrastructure
         {
             IdentifierType it = IdentifierType.Structure;
             int pointer = 0;
-            char fd;
 
             // str must be non-null and non-empty; an empty string throws on this index before the
             // null-return check below is reached.
@@ -744,8 +743,7 @@ namespace BRINEMEX.Infrastructure
                 //Otherwise, the first character is the designator, or the first item is assumed keyword or id.
                 else if (it == IdentifierType.Structure || (it == IdentifierType.Toc && count > 1))
                 {
-                    fd = s[0];
-                    sub = fd.ToString();
+                    sub = s[0].ToString();
                     s2 = s.Substring(1);
                 }
                 //If it's a field, and the string is a single character, it is an enum type.

@@ -61,8 +61,7 @@ namespace BRINEMEX.Infrastructure
         {
             if (!append) Clean(key);
             if (str == null) return;
-            var part = new StringPart(key, str);
-            list.Add(part);
+            list.Add(new StringPart(key, str));
         }
 
         public void AddPart(PartKey key, int? i)
@@ -73,8 +72,7 @@ namespace BRINEMEX.Infrastructure
 
             Clean(key);
             if (i == null) return;
-            var part = new IntPart(key, (int)i);
-            list.Add(part);
+            list.Add(new IntPart(key, (int)i));
         }
 
         public void AddInstance(short? i)
