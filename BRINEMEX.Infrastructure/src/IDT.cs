@@ -755,8 +755,8 @@ namespace BRINEMEX.Infrastructure
                     // the instance, so a numeric type code cannot be read here.
                     if (count == 1 && it == IdentifierType.Field)
                     {
-                        byte typebyte;
-                        if (byte.TryParse(s2, out typebyte))
+                        byte instanceNumber;
+                        if (byte.TryParse(s2, out instanceNumber))
                         {
                             sub = _i;
                         }
@@ -823,23 +823,23 @@ namespace BRINEMEX.Infrastructure
                 keyword = items[0];
                 foreach (string item in items.Skip(1))
                 {
-                    string vv = item.Trim();
+                    string trimmed = item.Trim();
                     // Items shorter than two characters have no value after the key letter and are
                     // ignored; F and H items are accepted and discarded.
-                    if (vv.Length < 2) continue;
-                    switch (vv[0])
+                    if (trimmed.Length < 2) continue;
+                    switch (trimmed[0])
                     {
                         case 'F' : case 'f':
                         case 'H' : case 'h':
                             break;
                         case 'G' : case 'g':
-                            group = int.Parse(vv.Substring(1));
+                            group = int.Parse(trimmed.Substring(1));
                             break;
                         case 'E' : case 'e':
-                            enumer = int.Parse(vv.Substring(1));
+                            enumer = int.Parse(trimmed.Substring(1));
                             break;
                         case 'I' : case 'i':
-                            inst = int.Parse(vv.Substring(1));
+                            inst = int.Parse(trimmed.Substring(1));
                             break;
                         default:
                             break;

@@ -72,19 +72,19 @@ namespace BRINEMEX.Infrastructure.Comparers
         {
             var intComparer = Comparer<int>.Default;
 
-            var sum = 0;
+            var result = 0;
             for (var i = 0; i < SignificantPositions; i++)
             {
-                sum = intComparer.Compare(Parts[i](x), Parts[i](y));
-                if (sum != equal)
+                result = intComparer.Compare(Parts[i](x), Parts[i](y));
+                if (result != equal)
                 {
-                    return sum;
+                    return result;
                 }
             }
 
             // A null version reads as having no tag whenever a tag comparer is set.
-            sum = PreReleaseComparer?.Compare(x?.PreRelease, y?.PreRelease) ?? 0;
-            return sum;
+            result = PreReleaseComparer?.Compare(x?.PreRelease, y?.PreRelease) ?? 0;
+            return result;
         }
 
         public bool Equals(VersionNumber x, VersionNumber y)

@@ -257,14 +257,14 @@ namespace BRINEMEX.Infrastructure.Enums
             // Depends on InputType numbers being grouped in bands of ten, for example 25 gives
             // Integer and 0 gives NA. Any value of 60 or more gives String. Convert.ToByte throws
             // OverflowException for values above 255.
-            var verifier = Convert.ToByte(input);
-            if (verifier == 0) return ValType.NA;
-            if (verifier < 10) return ValType.Boolean;
-            if (verifier < 20) return ValType.Currency;
-            if (verifier < 30) return ValType.Integer;
-            if (verifier < 40) return ValType.Float;
-            if (verifier < 50) return ValType.Date;
-            if (verifier < 60) return ValType.Enum;
+            var number = Convert.ToByte(input);
+            if (number == 0) return ValType.NA;
+            if (number < 10) return ValType.Boolean;
+            if (number < 20) return ValType.Currency;
+            if (number < 30) return ValType.Integer;
+            if (number < 40) return ValType.Float;
+            if (number < 50) return ValType.Date;
+            if (number < 60) return ValType.Enum;
             return ValType.String;
         }
 
