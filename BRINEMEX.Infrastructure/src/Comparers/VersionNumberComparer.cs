@@ -83,7 +83,7 @@ namespace BRINEMEX.Infrastructure.Comparers
             }
 
             // A null version reads as having no tag whenever a tag comparer is set.
-            result = PreReleaseComparer?.Compare(x?.PreRelease, y?.PreRelease) ?? 0;
+            result = PreReleaseComparer?.Compare(x?.PreRelease, y?.PreRelease) ?? equal;
             return result;
         }
 

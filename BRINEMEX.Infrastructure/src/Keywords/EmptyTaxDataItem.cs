@@ -19,7 +19,7 @@ namespace BRINEMEX.Infrastructure.Keywords
         private static readonly ITaxDataItem _Empty = new EmptyTaxDataItem();
         public static ITaxDataItem Empty => _Empty;
         
-        public Char Type => 'X';
+        public Char Type => TaxItemType.Undefined;
         public Int32? Instance => null;
 
         public IEnumerable<ITaxDataItem> Children => Enumerable.Empty<ITaxDataItem>();
