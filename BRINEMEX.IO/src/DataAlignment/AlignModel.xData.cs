@@ -440,8 +440,7 @@ namespace BRINEMEX.IO.DataAlignment
         if (data == null)
           return false;
 
-        var val = data.Values.Any(v => v.Type == ValType.Enum);
-        return val;
+        return data.Values.Any(v => v.Type == ValType.Enum);
       }
 
       return false;

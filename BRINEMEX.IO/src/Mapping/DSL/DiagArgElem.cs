@@ -25,8 +25,7 @@ namespace BRINEMEX.IO.Mapping.DSL
 
     public XElement Serialize()
     {
-      var e = new XElement(MappingName.Diagnostics.arg, TemplatedNodes);
-      return e;
+      return new XElement(MappingName.Diagnostics.arg, TemplatedNodes);
     }
     
     /// <summary>

@@ -31,8 +31,7 @@ namespace BRINEMEX.IO.Mapping.DSL
 
         public XElement Serialize()
         {
-            var element = new XElement(MappingName.otherwise, this.TemplatedNodes);
-            return element;
+            return new XElement(MappingName.otherwise, this.TemplatedNodes);
         }
 
         public IEnumerable<XObject> Apply(XElement source, IMappingInterpreter mapper, MappingContext context)

@@ -43,8 +43,7 @@ namespace BRINEMEX.IO.Mapping.DSL
 
         public XElement Serialize()
         {
-            var container = new XElement(MappingName.pre_format, new XAttribute(MappingName.with_param, this.ParamName), this.TemplatedNodes);
-            return container;
+            return new XElement(MappingName.pre_format, new XAttribute(MappingName.with_param, this.ParamName), this.TemplatedNodes);
         }
 
         public XObject Apply(XElement source, IMappingInterpreter mapper, MappingContext context)
