@@ -249,7 +249,7 @@ namespace BRINEMEX.Expression
                                 // comparison treats a null on both sides as equal, so an
                                 // unparsable path matches keywords that also have no readable
                                 // instance.
-                                targets = targets.Where(q => !q.Static && ((q as IStructureLive).Values.FirstOrDefault(x => x.Type == ValType.Object) is IValueLive && (ushort?)Conversion.ConvertToUShort(((q as IStructureLive).Values.FirstOrDefault(x => x.Type == ValType.Object) as IValueLive).Object) == (int?)inst));
+                                targets = targets.Where(q => !q.Static && ((q as IStructureLive).Values.FirstOrDefault(x => x.Type == ValType.Object) is IValueLive && Conversion.ConvertToUShort(((q as IStructureLive).Values.FirstOrDefault(x => x.Type == ValType.Object) as IValueLive).Object) == (int?)inst));
                             }
                             // SetValue returns a Bool value reporting whether every target was
                             // written. An empty target set counts as success.
@@ -277,7 +277,7 @@ namespace BRINEMEX.Expression
                                 var dex = txt[0];
                                 var inst = Conversion.ConvertToUShort(txt.Substring(1));
 
-                                targets = targets.Where(q => !q.Static && ((q as IStructureLive).Values.FirstOrDefault(x => x.Type == ValType.Object) is IValueLive && (ushort?)Conversion.ConvertToUShort(((q as IStructureLive).Values.FirstOrDefault(x => x.Type == ValType.Object) as IValueLive).Object) == (int?)inst));
+                                targets = targets.Where(q => !q.Static && ((q as IStructureLive).Values.FirstOrDefault(x => x.Type == ValType.Object) is IValueLive && Conversion.ConvertToUShort(((q as IStructureLive).Values.FirstOrDefault(x => x.Type == ValType.Object) as IValueLive).Object) == (int?)inst));
                             }
                         }
                         else
@@ -314,7 +314,7 @@ namespace BRINEMEX.Expression
                                 }
                                 // Running the same instance filter after assignment keeps only the
                                 // copies that now carry the requested number.
-                                targets = targets.Where(q => !q.Static && ((q as IStructureLive).Values.FirstOrDefault(x => x.Type == ValType.Object) is IValueLive && (ushort?)Conversion.ConvertToUShort(((q as IStructureLive).Values.FirstOrDefault(x => x.Type == ValType.Object) as IValueLive).Object) == (int?)inst));
+                                targets = targets.Where(q => !q.Static && ((q as IStructureLive).Values.FirstOrDefault(x => x.Type == ValType.Object) is IValueLive && Conversion.ConvertToUShort(((q as IStructureLive).Values.FirstOrDefault(x => x.Type == ValType.Object) as IValueLive).Object) == (int?)inst));
                             }
                         }
                         UpdateKeywords(targets, subject, setter, triggered);
