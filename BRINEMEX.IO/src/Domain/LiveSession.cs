@@ -215,11 +215,11 @@ namespace BRINEMEX.IO.Domain
             // An item that is not an xData arrives as null and is left untouched.
             if (source == null) return;
 
-            var _t = source.Children.FirstOrDefault(e => IDT.CompareIdentPart(e.ID, PartKey.typeItem, (int)StructureKey.UCAUsed_G73));
-            var _u = _t?.Values.FirstOrDefault(f => f.Type == ValType.eval)?.Value;
+            var ucaUsedItem = source.Children.FirstOrDefault(e => IDT.CompareIdentPart(e.ID, PartKey.typeItem, (int)StructureKey.UCAUsed_G73));
+            var ucaUsedValue = ucaUsedItem?.Values.FirstOrDefault(f => f.Type == ValType.eval)?.Value;
 
             // A missing or unreadable UCAUsed value counts as 0, meaning the UCA was not used.
-            var UsedUCA = (_u.ConvertToInteger() ?? 0) == 1;
+            var UsedUCA = (ucaUsedValue.ConvertToInteger() ?? 0) == 1;
 
             // Get Allowances
             var ucaAllowances =
