@@ -1,7 +1,7 @@
 using System;
 using BRINEMEX.Keywords;
 using BRINEMEX.Keywords.Dictionary;
-using Fast = System.Linq.Enumerable;
+using System.Linq;
 using System.Collections.Generic;
 using BRINEMEX.Factory.Objects;
 using BRINEMEX.Infrastructure;
@@ -37,13 +37,13 @@ namespace BRINEMEX.Factory
 
             // Builds an empty keyword dictionary for every language except Unknown, each with its
             // own context for this type and year.
-            var map = Fast.Select
+            var map = Enumerable.Select
             (
-                Fast.Select
+                Enumerable.Select
                 (
-                    Fast.Where
+                    Enumerable.Where
                     (
-                        Fast.Distinct(Fast.OfType<LanguageEnum>(Enum.GetValues(typeof(LanguageEnum)))), 
+                        Enumerable.Distinct(Enumerable.OfType<LanguageEnum>(Enum.GetValues(typeof(LanguageEnum)))), 
                         language => language != LanguageEnum.Unknown
                     ),
                     
@@ -53,15 +53,15 @@ namespace BRINEMEX.Factory
                 a => new { a, dictionary = KeywordDictionaryNull.GetNullInstance(a.context) }
             );
 
-            var dicts = Fast.Select(map, a => a.dictionary);
+            var dicts = Enumerable.Select(map, a => a.dictionary);
 
             // English is used for the combined dictionary's context.
             KeywordDictionary = new GlobalKeywordDictionary(dicts, TaxContext.Create(type, year, LanguageEnum.English));
         }
 
         public IEnumerable<U.IGlobalItem> AllGlobals => _AllGlobals;
-        public IEnumerable<IStructureItem> AllStructure { get; } = Fast.Empty<IStructureItem>();
-        public IEnumerable<ITocItem> AllToc { get; } = Fast.Empty<ITocItem>();
+        public IEnumerable<IStructureItem> AllStructure { get; } = Enumerable.Empty<IStructureItem>();
+        public IEnumerable<ITocItem> AllToc { get; } = Enumerable.Empty<ITocItem>();
         /// <summary>
         /// DataRules and DiagnosticAnalyzer stay null in this store, unlike the collections.
         /// </summary>
@@ -69,12 +69,12 @@ namespace BRINEMEX.Factory
         public IDiagnosticAnalyzer DiagnosticAnalyzer { get; }
         public IDictionary<string, IDiagnosticDescriptor> DiagnosticDescriptors { get; } = new Dictionary<string, IDiagnosticDescriptor>();
         public IGlobalKeywordDictionary KeywordDictionary { get; private set; }
-        public IEnumerable<IHelpStored> HelpObjects { get; } = Fast.Empty<IHelpStored>();
+        public IEnumerable<IHelpStored> HelpObjects { get; } = Enumerable.Empty<IHelpStored>();
         public IDictionary<string, IPageIndex> PageIndex { get; } = new Dictionary<string, IPageIndex>();
         public IDictionary<string, ITocIndex> ReversePageLookup { get; } = new Dictionary<string, ITocIndex>();
         public IDictionary<string, IExpressionRuleSet> RuleSets { get; } = new Dictionary<string, IExpressionRuleSet>();
-        public IEnumerable<Identifier> SensitiveKeywords { get; } = Fast.Empty<Identifier>();
-        public IEnumerable<ITaxService> ServiceObjects { get; } = Fast.Empty<ITaxService>();
+        public IEnumerable<Identifier> SensitiveKeywords { get; } = Enumerable.Empty<Identifier>();
+        public IEnumerable<ITaxService> ServiceObjects { get; } = Enumerable.Empty<ITaxService>();
         public TaxTypeEnum TaxType { get; private set; }
         public short TaxYear { get; private set; }
         public IDictionary<string, ITocIndex> TocIndex { get; } = new Dictionary<string, ITocIndex>();
