@@ -1559,7 +1559,7 @@ namespace BRINEMEX.Manager
 		private static bool WriteProgressKeyword(IDataRequest request, DateTime? stamp, int enumID)
 		{
 			var manager = ManagerCore.GetManager(request);
-			var groupDefinition = ((IKeywordDictionary)StoreFactory.GetStore(request.TaxType, request.TaxYear).KeywordDictionary).Groups.FirstOrDefault(x => x.GroupHeader.KeywordID == ReservedKeywordID.PROGRESS);
+			var groupDefinition = StoreFactory.GetStore(request.TaxType, request.TaxYear).KeywordDictionary.Groups.FirstOrDefault(x => x.GroupHeader.KeywordID == ReservedKeywordID.PROGRESS);
 			if (groupDefinition != null)
 			{
 				var data0 = new TaxDataBuilder(
@@ -1734,7 +1734,7 @@ namespace BRINEMEX.Manager
 							var builder = new IdentBuilder(IdentifierType.Keyword);
 							builder.AddPart(PartKey.SpecialIndex, keyword);
 							var kwID = builder.Complete();
-							var item = ((IBaseHelper)match.Link).FindKeywords(q => q.IsRelevant && IDT.CompareTemplate(q.ID, kwID, false))
+							var item = match.Link.FindKeywords(q => q.IsRelevant && IDT.CompareTemplate(q.ID, kwID, false))
 								.FirstOrDefault(q => !q.Template) as IStructureLive;
 							var path = item != null ? item.Link.GetStructurePath() : null;
 							if (path != null) { fieldPath = IDT.PrintPath(path); }
