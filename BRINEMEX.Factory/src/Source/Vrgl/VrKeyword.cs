@@ -286,7 +286,7 @@ namespace BRINEMEX.Factory.Source.Vrgl
 		{
 			#region Applying 
 
-			bool flag = false;
+			bool inAElement = false;
 			if(xmlReader != null)
 			{
 				while(xmlReader.Read())
@@ -295,9 +295,9 @@ namespace BRINEMEX.Factory.Source.Vrgl
 					{
 						// Only text directly inside an A element is read; the flag is cleared on
 						// any end element so text after a nested element is not taken.
-						case XmlNodeType.Element:  { flag = xmlReader.LocalName == VrStructure.Name.A; break; }
-						case XmlNodeType.EndElement: { flag = false; break; }
-						case XmlNodeType.Text: { if(flag == true) { ApplyApplicantRelevance(xmlReader.Value); } break; }
+						case XmlNodeType.Element:  { inAElement = xmlReader.LocalName == VrStructure.Name.A; break; }
+						case XmlNodeType.EndElement: { inAElement = false; break; }
+						case XmlNodeType.Text: { if(inAElement == true) { ApplyApplicantRelevance(xmlReader.Value); } break; }
 					}
 				}
 			}
