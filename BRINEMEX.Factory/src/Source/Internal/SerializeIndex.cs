@@ -532,17 +532,17 @@ namespace BRINEMEX.Factory.Source.Internal
         #region "Identifiers"
         private static IEnumerable<IdentifierNode> DeserializeIdentifierNodes(XElement collection)
         {
-            var obj = new List<IdentifierNode>();
-            if (collection == null) return obj;
+            var nodes = new List<IdentifierNode>();
+            if (collection == null) return nodes;
             foreach (var e in collection.Elements(xmlIdentifier))
             {
-                obj.Add(new IdentNode(
+                nodes.Add(new IdentNode(
                     IDT.Parse(e.Attribute(attIdentifier).Value),
                     DeserializeIdentifierNodes(e),
                     null,
                     DeserializeIdentifierPaths(e)));
             }
-            return obj;
+            return nodes;
         }
 
         private static IEnumerable<IdentifierPath> DeserializeIdentifierPaths(XElement item)
@@ -553,12 +553,12 @@ namespace BRINEMEX.Factory.Source.Internal
             var paths = item.Elements(xmlPath);
             if (!paths.Any()) return null;
 
-            var obj = new List<IdentifierPath>();
+            var result = new List<IdentifierPath>();
             foreach (var e in paths)
             {
-                obj.Add(IDT.ParsePath(e.Value));
+                result.Add(IDT.ParsePath(e.Value));
             }
-            return obj;
+            return result;
         }
         #endregion
 
