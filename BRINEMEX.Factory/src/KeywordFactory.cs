@@ -29,7 +29,7 @@ namespace BRINEMEX.Factory
     {
         private static readonly TraceSource _TraceSource = new TraceSource("KeywordFactory");
         private static readonly TraceSource _TraceSourceIO = new TraceSource("BRINEMEX.IO");
-        private const int _PageHintKeywordID = 9990;
+        private const int _PageHintKeywordID = ReservedKeywordID.CURSPOR_POSITION;
         private const string _ZeroString = "0";
 
 		/// <summary>

@@ -603,7 +603,7 @@ namespace BRINEMEX.Factory.Source.Vrgl
             // -- Toc + Pages by Section --
 
             // Get the identifier of the structure that holds all QC structures.
-            var gateHelper = IDT.FromSingle(IdentifierType.Structure, PartType.Field, PartKey.Field, 9901);
+            var gateHelper = IDT.FromSingle(IdentifierType.Structure, PartType.Field, PartKey.Field, ReservedKeywordID.GATE_COMMAND);
             // Identifier nodes for field 9901 are computed here, but only the structure passed in
             // is used for the pages.
             var gate = StructureBuilder.CreateIdentifierNodes(structure.Where(q => q.ID.Compare(gateHelper))).ToList();
