@@ -312,11 +312,11 @@ namespace MelvaBex.CATax.TaxReturn
                             // from the markup with an empty page list.
                             if (pageFormInfoLen > 0)
                             {
-                                byte[] src1 = new byte[pageFormInfoLen];
-                                System.Runtime.InteropServices.Marshal.Copy(pageFormInfo, src1, 0, pageFormInfoLen);
+                                byte[] markupBytes = new byte[pageFormInfoLen];
+                                System.Runtime.InteropServices.Marshal.Copy(pageFormInfo, markupBytes, 0, pageFormInfoLen);
                                 // The native side returns single-byte text, so the bytes are
                                 // decoded with code page 1252 and not with the default encoding.
-                                string str1 = System.Text.Encoding.GetEncoding(1252).GetString(src1, 0, pageFormInfoLen);
+                                string markupText = System.Text.Encoding.GetEncoding(1252).GetString(markupBytes, 0, pageFormInfoLen);
                                 int fromIdx = 0;
                                 // Page markup is split on the closing tag of the markup type that
                                 // was requested. XAML pages end at "</Canvas>" and SVG pages end
@@ -325,7 +325,7 @@ namespace MelvaBex.CATax.TaxReturn
                                 string breakStr = XAMLMarkup ? breakStrXAML : breakStrSVG;
                                 while (true)
                                 {
-                                    int toIdx = str1.IndexOf(breakStr, fromIdx);
+                                    int toIdx = markupText.IndexOf(breakStr, fromIdx);
                                     // The search stops when no further closing tag is found. Each
                                     // piece runs from the end of the previous tag through the end
                                     // of the next one, so text after the last closing tag is
@@ -339,18 +339,18 @@ namespace MelvaBex.CATax.TaxReturn
                                     // piece keeps its own closing tag. The next search then starts
                                     // right after it.
                                     toIdx += breakStr.Length;
-                                    var valueToAdd = str1.Substring(fromIdx, toIdx - fromIdx);
+                                    var valueToAdd = markupText.Substring(fromIdx, toIdx - fromIdx);
                                     valueToAdd = valueToAdd.Trim();
                                     pageInfos.Add(valueToAdd);
                                     fromIdx = toIdx;
                                 }
                             }
 
-                            var src2 = new byte[SVGBufferLen];
-                            System.Runtime.InteropServices.Marshal.Copy(SVGBuffer, src2, 0, SVGBufferLen);
-                            var str2 = System.Text.Encoding.GetEncoding(1252).GetString(src2, 0, SVGBufferLen);
+                            var formInfoBytes = new byte[SVGBufferLen];
+                            System.Runtime.InteropServices.Marshal.Copy(SVGBuffer, formInfoBytes, 0, SVGBufferLen);
+                            var formInfoText = System.Text.Encoding.GetEncoding(1252).GetString(formInfoBytes, 0, SVGBufferLen);
 
-                            return MelvaBex.CATax.TaxReturn.Helper.ReturnHelper.BuildTaxReturn(request, str2, pageInfos);
+                            return MelvaBex.CATax.TaxReturn.Helper.ReturnHelper.BuildTaxReturn(request, formInfoText, pageInfos);
                         }
 
                     default:
@@ -778,30 +778,30 @@ namespace MelvaBex.CATax.TaxReturn
                 if (pageFormInfoLen == 0 || SVGBufferLen == 0)
                     return null;
 
-                byte[] src1 = new byte[pageFormInfoLen];
-                System.Runtime.InteropServices.Marshal.Copy(pageFormInfo, src1, 0, pageFormInfoLen);
-                string str1 = System.Text.Encoding.GetEncoding(1252).GetString(src1, 0, pageFormInfoLen);
+                byte[] markupBytes = new byte[pageFormInfoLen];
+                System.Runtime.InteropServices.Marshal.Copy(pageFormInfo, markupBytes, 0, pageFormInfoLen);
+                string markupText = System.Text.Encoding.GetEncoding(1252).GetString(markupBytes, 0, pageFormInfoLen);
                 int fromIdx = 0;
                 // Blank forms are always split as SVG, since no XAML option exists on this path.
                 string breakStr = breakStrSVG;
                 List<string> pageInfos = new List<string>();
                 while (true)
                 {
-                    int toIdx = str1.IndexOf(breakStr, fromIdx);
+                    int toIdx = markupText.IndexOf(breakStr, fromIdx);
                     if (toIdx <= 0)
                         break;
                     toIdx += breakStr.Length;
-                    var valueToAdd = str1.Substring(fromIdx, toIdx - fromIdx);
+                    var valueToAdd = markupText.Substring(fromIdx, toIdx - fromIdx);
                     valueToAdd = valueToAdd.Trim();
                     pageInfos.Add(valueToAdd);
                     fromIdx = toIdx;
                 }
 
-                var src2 = new byte[SVGBufferLen];
-                System.Runtime.InteropServices.Marshal.Copy(SVGBuffer, src2, 0, SVGBufferLen);
-                var str2 = System.Text.Encoding.GetEncoding(1252).GetString(src2, 0, SVGBufferLen);
+                var formInfoBytes = new byte[SVGBufferLen];
+                System.Runtime.InteropServices.Marshal.Copy(SVGBuffer, formInfoBytes, 0, SVGBufferLen);
+                var formInfoText = System.Text.Encoding.GetEncoding(1252).GetString(formInfoBytes, 0, SVGBufferLen);
 
-                return MelvaBex.CATax.TaxReturn.Helper.ReturnHelper.BuildTaxReturn(request, str2, pageInfos);
+                return MelvaBex.CATax.TaxReturn.Helper.ReturnHelper.BuildTaxReturn(request, formInfoText, pageInfos);
             }
             finally
             {
@@ -852,10 +852,10 @@ namespace MelvaBex.CATax.TaxReturn
                 if (ret != 0)
                     throw new ArgumentException(ret.ToString());
 
-                var src1 = new byte[outputBufferLen];
-                System.Runtime.InteropServices.Marshal.Copy(outputBuffer, src1, 0, outputBufferLen);
-                var str1 = System.Text.Encoding.GetEncoding(1252).GetString(src1, 0, outputBufferLen);
-                return str1;
+                var outputBytes = new byte[outputBufferLen];
+                System.Runtime.InteropServices.Marshal.Copy(outputBuffer, outputBytes, 0, outputBufferLen);
+                var outputText = System.Text.Encoding.GetEncoding(1252).GetString(outputBytes, 0, outputBufferLen);
+                return outputText;
             }
             finally
             {
