@@ -854,8 +854,7 @@ namespace MelvaBex.CATax.TaxReturn
 
                 var outputBytes = new byte[outputBufferLen];
                 System.Runtime.InteropServices.Marshal.Copy(outputBuffer, outputBytes, 0, outputBufferLen);
-                var outputText = System.Text.Encoding.GetEncoding(1252).GetString(outputBytes, 0, outputBufferLen);
-                return outputText;
+                return System.Text.Encoding.GetEncoding(1252).GetString(outputBytes, 0, outputBufferLen);
             }
             finally
             {
