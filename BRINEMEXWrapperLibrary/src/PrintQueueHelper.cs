@@ -17,8 +17,7 @@ namespace BRINEMEXWrapperLibrary
         public static xReturnData GetReturnData(byte[] printQueue, TaxTypeEnum taxType)
         {
             // The pages are read as well as the header globals.
-            var returnData = PrintQueuePort.ConvertToCalcData(printQueue, taxType, hasTaxReturn: true);
-            return returnData;
+            return PrintQueuePort.ConvertToCalcData(printQueue, taxType, hasTaxReturn: true);
         }
 
         /// <summary>

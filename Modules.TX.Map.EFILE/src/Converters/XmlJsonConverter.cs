@@ -23,8 +23,7 @@ namespace Modules.TX.Map.EFILE.Converters
 	{
 		public bool CanConvert(Type sourceType, Type destinationType, IConversionContext? context)
 		{
-			var canConvert = this.ImplementsConversion(sourceType, destinationType);
-			return canConvert;
+			return this.ImplementsConversion(sourceType, destinationType);
 		}
 
 		/// <summary>

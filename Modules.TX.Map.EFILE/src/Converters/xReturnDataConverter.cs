@@ -41,8 +41,7 @@ namespace Modules.TX.Map.EFILE.Converters
 
 		public bool CanConvert(Type sourceType, Type destinationType, IConversionContext? context)
 		{
-			var canConvert = this.ImplementsConversion(sourceType, destinationType);
-			return canConvert;
+			return this.ImplementsConversion(sourceType, destinationType);
 		}
 
 		public object? Convert(Type sourceType, object? source, Type destinationType, IConversionContext? context)
