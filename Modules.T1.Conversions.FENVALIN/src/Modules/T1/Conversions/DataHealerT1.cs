@@ -1276,11 +1276,11 @@ namespace Modules.T1.Conversions
             // Summing nullable decimals skips nulls and gives 0 when every value is null, so the
             // check below depends on the total being greater than zero. For example, 20101 = 1000,
             // 20107 = 500 and 20105 = -200 give 1500.
-            var wratrue = new decimal?[] { sum, qc_adjustment }.Sum();
+            var quebecWorkIncome = new decimal?[] { sum, qc_adjustment }.Sum();
 
             if (DataHealer.CheckPreCondition(() =>
                 {
-                    return wratrue != null && wratrue > 0;
+                    return quebecWorkIncome != null && quebecWorkIncome > 0;
                 }) && DataHealer.VerifySpec(MethodBase.GetCurrentMethod(), groupData, context))
             {
                 var group = new TaxDataBuilder.G(49,
@@ -1296,7 +1296,7 @@ namespace Modules.T1.Conversions
                 var newKeyword = new TaxDataBuilder.K(T1VRDef.Work_Income_QC_h)
                 {
                     Field2 = "1", // P1 (shareable as the current year)
-                    Field1 = wratrue.ConvertToString(),
+                    Field1 = quebecWorkIncome.ConvertToString(),
                     Instance = context.NextAvailableInstance
                 };
 
