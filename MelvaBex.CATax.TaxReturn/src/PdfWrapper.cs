@@ -170,7 +170,7 @@ namespace MelvaBex.CATax.TaxReturn
             , ref IntPtr pageFormInfo
             , [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U4)] ref Int32 pageFormInfoLen
             , ref IntPtr SVGBuffer
-            , [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U4)] ref Int32 PDFBufferLen);
+            , [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U4)] ref Int32 SVGBufferLen);
 
         /// <summary>
         /// This expands an e-file buffer into text. The output buffer is allocated natively and
@@ -293,7 +293,7 @@ namespace MelvaBex.CATax.TaxReturn
             {
                 // The index filter is always null with length 0 here, so every page is rendered.
                 ret = GetSVGPages(printQueue, printQueue.Length, fedBarCode, fedBarCode.Length, paragraphBuffer, null, 0,
-                   XAMLMarkup, Online, ShowColors, QuebecProduction, DemoWatermark, ImageEmbed, IsOnvio, EmptyMarkupPrint, EmptyMarkupScreen, request.TaxYear, (int)request.TaxType, (int)request.Language, resourcePath, svgImgPath, agentName, ref SVGBuffer, ref SVGBufferLen, ref pageFormInfo, ref pageFormInfoLen, letterFileName_E, letterFileName_F);
+                   XAMLMarkup, Online, ShowColors, QuebecProduction, DemoWatermark, ImageEmbed, IsOnvio, EmptyMarkupPrint, EmptyMarkupScreen, request.TaxYear, (int)request.TaxType, (int)request.Language, resourcePath, svgImgPath, agentName, ref pageFormInfo, ref pageFormInfoLen, ref SVGBuffer, ref SVGBufferLen, letterFileName_E, letterFileName_F);
 
                 switch (ret)
                 {
@@ -302,21 +302,21 @@ namespace MelvaBex.CATax.TaxReturn
                     case 0:     // success
                     case 7:
                         {
-                            // Zero-length page markup is reported as no return rather than as an
+                            // Zero-length page form info is reported as no return rather than as an
                             // error.
-                            if (SVGBufferLen == 0)
+                            if (pageFormInfoLen == 0)
                                 return null;
 
                             List<string> pageInfos = new List<string>();
-                            // Page form info is optional. When it is empty, the return is built
-                            // from the markup with an empty page list.
-                            if (pageFormInfoLen > 0)
+                            // Page markup is optional. When it is empty, the return is built
+                            // from the form info with an empty page list.
+                            if (SVGBufferLen > 0)
                             {
-                                byte[] markupBytes = new byte[pageFormInfoLen];
-                                System.Runtime.InteropServices.Marshal.Copy(pageFormInfo, markupBytes, 0, pageFormInfoLen);
+                                byte[] markupBytes = new byte[SVGBufferLen];
+                                System.Runtime.InteropServices.Marshal.Copy(SVGBuffer, markupBytes, 0, SVGBufferLen);
                                 // The native side returns single-byte text, so the bytes are
                                 // decoded with code page 1252 and not with the default encoding.
-                                string markupText = System.Text.Encoding.GetEncoding(1252).GetString(markupBytes, 0, pageFormInfoLen);
+                                string markupText = System.Text.Encoding.GetEncoding(1252).GetString(markupBytes, 0, SVGBufferLen);
                                 int fromIdx = 0;
                                 // Page markup is split on the closing tag of the markup type that
                                 // was requested. XAML pages end at "</Canvas>" and SVG pages end
@@ -346,9 +346,9 @@ namespace MelvaBex.CATax.TaxReturn
                                 }
                             }
 
-                            var formInfoBytes = new byte[SVGBufferLen];
-                            System.Runtime.InteropServices.Marshal.Copy(SVGBuffer, formInfoBytes, 0, SVGBufferLen);
-                            var formInfoText = System.Text.Encoding.GetEncoding(1252).GetString(formInfoBytes, 0, SVGBufferLen);
+                            var formInfoBytes = new byte[pageFormInfoLen];
+                            System.Runtime.InteropServices.Marshal.Copy(pageFormInfo, formInfoBytes, 0, pageFormInfoLen);
+                            var formInfoText = System.Text.Encoding.GetEncoding(1252).GetString(formInfoBytes, 0, pageFormInfoLen);
 
                             return MelvaBex.CATax.TaxReturn.Helper.ReturnHelper.BuildTaxReturn(request, formInfoText, pageInfos);
                         }
@@ -768,7 +768,7 @@ namespace MelvaBex.CATax.TaxReturn
 
             try
             {
-                ret = GetBlankForm(formId, QuebecDest, true, request.TaxYear, (int)request.TaxType, (int)request.Language, resourcePath, svgImgPath, ref SVGBuffer, ref SVGBufferLen, ref pageFormInfo, ref pageFormInfoLen);
+                ret = GetBlankForm(formId, QuebecDest, true, request.TaxYear, (int)request.TaxType, (int)request.Language, resourcePath, svgImgPath, ref pageFormInfo, ref pageFormInfoLen, ref SVGBuffer, ref SVGBufferLen);
 
                 // Only code 0 counts as success here, unlike the page and PDF paths.
                 if (ret != 0)
@@ -778,9 +778,9 @@ namespace MelvaBex.CATax.TaxReturn
                 if (pageFormInfoLen == 0 || SVGBufferLen == 0)
                     return null;
 
-                byte[] markupBytes = new byte[pageFormInfoLen];
-                System.Runtime.InteropServices.Marshal.Copy(pageFormInfo, markupBytes, 0, pageFormInfoLen);
-                string markupText = System.Text.Encoding.GetEncoding(1252).GetString(markupBytes, 0, pageFormInfoLen);
+                byte[] markupBytes = new byte[SVGBufferLen];
+                System.Runtime.InteropServices.Marshal.Copy(SVGBuffer, markupBytes, 0, SVGBufferLen);
+                string markupText = System.Text.Encoding.GetEncoding(1252).GetString(markupBytes, 0, SVGBufferLen);
                 int fromIdx = 0;
                 // Blank forms are always split as SVG, since no XAML option exists on this path.
                 string breakStr = breakStrSVG;
@@ -797,9 +797,9 @@ namespace MelvaBex.CATax.TaxReturn
                     fromIdx = toIdx;
                 }
 
-                var formInfoBytes = new byte[SVGBufferLen];
-                System.Runtime.InteropServices.Marshal.Copy(SVGBuffer, formInfoBytes, 0, SVGBufferLen);
-                var formInfoText = System.Text.Encoding.GetEncoding(1252).GetString(formInfoBytes, 0, SVGBufferLen);
+                var formInfoBytes = new byte[pageFormInfoLen];
+                System.Runtime.InteropServices.Marshal.Copy(pageFormInfo, formInfoBytes, 0, pageFormInfoLen);
+                var formInfoText = System.Text.Encoding.GetEncoding(1252).GetString(formInfoBytes, 0, pageFormInfoLen);
 
                 return MelvaBex.CATax.TaxReturn.Helper.ReturnHelper.BuildTaxReturn(request, formInfoText, pageInfos);
             }
