@@ -90,9 +90,9 @@ namespace FennoLix.Forms
             this.btnReset = new System.Windows.Forms.Button();
             this.btnEnd = new System.Windows.Forms.Button();
             this.btnStart = new System.Windows.Forms.Button();
-            this.label5 = new System.Windows.Forms.Label();
+            this.lblSec = new System.Windows.Forms.Label();
             this.txtSec = new System.Windows.Forms.TextBox();
-            this.label4 = new System.Windows.Forms.Label();
+            this.lblMin = new System.Windows.Forms.Label();
             this.lblHeure = new System.Windows.Forms.Label();
             this.txtMin = new System.Windows.Forms.TextBox();
             this.txtHour = new System.Windows.Forms.TextBox();
@@ -112,7 +112,7 @@ namespace FennoLix.Forms
             this.lblLast = new System.Windows.Forms.Label();
             this.lblId = new System.Windows.Forms.Label();
             this.txtClientId = new System.Windows.Forms.TextBox();
-            this.label1 = new System.Windows.Forms.Label();
+            this.lblSeparator = new System.Windows.Forms.Label();
             this.timer = new System.Windows.Forms.Timer(this.components);
             this.menu1.SuspendLayout();
             this.menu2.SuspendLayout();
@@ -760,9 +760,9 @@ namespace FennoLix.Forms
             this.Split.Panel1.Controls.Add(this.btnReset);
             this.Split.Panel1.Controls.Add(this.btnEnd);
             this.Split.Panel1.Controls.Add(this.btnStart);
-            this.Split.Panel1.Controls.Add(this.label5);
+            this.Split.Panel1.Controls.Add(this.lblSec);
             this.Split.Panel1.Controls.Add(this.txtSec);
-            this.Split.Panel1.Controls.Add(this.label4);
+            this.Split.Panel1.Controls.Add(this.lblMin);
             this.Split.Panel1.Controls.Add(this.lblHeure);
             this.Split.Panel1.Controls.Add(this.txtMin);
             this.Split.Panel1.Controls.Add(this.txtHour);
@@ -788,7 +788,7 @@ namespace FennoLix.Forms
             // Split.Panel2
             // 
             this.Split.Panel2.BackColor = System.Drawing.SystemColors.Control;
-            this.Split.Panel2.Controls.Add(this.label1);
+            this.Split.Panel2.Controls.Add(this.lblSeparator);
             this.Split.Size = new System.Drawing.Size(1480, 606);
             this.Split.SplitterDistance = 162;
             this.Split.TabIndex = 259;
@@ -825,15 +825,15 @@ namespace FennoLix.Forms
             this.btnStart.UseVisualStyleBackColor = true;
             this.btnStart.Click += new System.EventHandler(this.Btn_Start_Click);
             // 
-            // label5
+            // lblSec
             // 
-            this.label5.AutoSize = true;
-            this.label5.Font = new System.Drawing.Font("Segoe UI", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.label5.Location = new System.Drawing.Point(691, 79);
-            this.label5.Name = "label5";
-            this.label5.Size = new System.Drawing.Size(34, 23);
-            this.label5.TabIndex = 279;
-            this.label5.Text = "sec";
+            this.lblSec.AutoSize = true;
+            this.lblSec.Font = new System.Drawing.Font("Segoe UI", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lblSec.Location = new System.Drawing.Point(691, 79);
+            this.lblSec.Name = "lblSec";
+            this.lblSec.Size = new System.Drawing.Size(34, 23);
+            this.lblSec.TabIndex = 279;
+            this.lblSec.Text = "sec";
             // 
             // txtSec
             // 
@@ -853,15 +853,15 @@ namespace FennoLix.Forms
             this.txtSec.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
             this.txtSec.WordWrap = false;
             // 
-            // label4
+            // lblMin
             // 
-            this.label4.AutoSize = true;
-            this.label4.Font = new System.Drawing.Font("Segoe UI", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.label4.Location = new System.Drawing.Point(645, 79);
-            this.label4.Name = "label4";
-            this.label4.Size = new System.Drawing.Size(41, 23);
-            this.label4.TabIndex = 277;
-            this.label4.Text = "min";
+            this.lblMin.AutoSize = true;
+            this.lblMin.Font = new System.Drawing.Font("Segoe UI", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lblMin.Location = new System.Drawing.Point(645, 79);
+            this.lblMin.Name = "lblMin";
+            this.lblMin.Size = new System.Drawing.Size(41, 23);
+            this.lblMin.TabIndex = 277;
+            this.lblMin.Text = "min";
             // 
             // lblHeure
             // 
@@ -1108,15 +1108,15 @@ namespace FennoLix.Forms
             this.txtClientId.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
             this.txtClientId.WordWrap = false;
             // 
-            // label1
+            // lblSeparator
             // 
-            this.label1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            this.lblSeparator.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.label1.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-            this.label1.Location = new System.Drawing.Point(10, 5);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(1460, 2);
-            this.label1.TabIndex = 211;
+            this.lblSeparator.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
+            this.lblSeparator.Location = new System.Drawing.Point(10, 5);
+            this.lblSeparator.Name = "lblSeparator";
+            this.lblSeparator.Size = new System.Drawing.Size(1460, 2);
+            this.lblSeparator.TabIndex = 211;
             // 
             // timer
             // 
@@ -1217,7 +1217,7 @@ namespace FennoLix.Forms
         public System.Windows.Forms.TextBox txtClientId;
         private System.Windows.Forms.Button btnUpDown;
         public System.Windows.Forms.Label lblTaxYear;
-        public System.Windows.Forms.Label label1;
+        public System.Windows.Forms.Label lblSeparator;
         public System.Windows.Forms.ToolStripButton butn_T02;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator10;
         public System.Windows.Forms.ToolStripButton butn_fopen2;
@@ -1245,14 +1245,14 @@ namespace FennoLix.Forms
         public System.Windows.Forms.TextBox txtClientRelation;
         public System.Windows.Forms.Label lblStatus;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator14;
-        public System.Windows.Forms.Label label4;
+        public System.Windows.Forms.Label lblMin;
         public System.Windows.Forms.Label lblHeure;
         public System.Windows.Forms.TextBox txtMin;
         public System.Windows.Forms.TextBox txtHour;
         public System.Windows.Forms.Label lblWorkTime;
         public System.Windows.Forms.Button btnEnd;
         public System.Windows.Forms.Button btnStart;
-        public System.Windows.Forms.Label label5;
+        public System.Windows.Forms.Label lblSec;
         public System.Windows.Forms.TextBox txtSec;
         private System.Windows.Forms.Timer timer;
         public System.Windows.Forms.Button btnReset;

@@ -517,10 +517,10 @@ namespace FennoLix.Tableaux.T3
             this.btnAddnote = new System.Windows.Forms.Button();
             this.btnAddBill = new System.Windows.Forms.Button();
             this.pDoc = new System.Drawing.Printing.PrintDocument();
-            this.label1 = new System.Windows.Forms.Label();
-            this.label2 = new System.Windows.Forms.Label();
+            this.lblBillShortcut = new System.Windows.Forms.Label();
+            this.lblNoteShortcut = new System.Windows.Forms.Label();
             this.btnRecalc = new System.Windows.Forms.Button();
-            this.label3 = new System.Windows.Forms.Label();
+            this.lblRecalcShortcut = new System.Windows.Forms.Label();
             ((System.ComponentModel.ISupportInitialize)(this.data)).BeginInit();
             this.SuspendLayout();
             // 
@@ -684,27 +684,27 @@ namespace FennoLix.Tableaux.T3
             // 
             this.pDoc.DocumentName = "Table 01";
             // 
-            // label1
+            // lblBillShortcut
             // 
-            this.label1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
-            this.label1.AutoSize = true;
-            this.label1.Font = new System.Drawing.Font("Segoe UI", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.label1.Location = new System.Drawing.Point(23, 176);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(51, 13);
-            this.label1.TabIndex = 200;
-            this.label1.Text = "(Ctrl + 1)";
+            this.lblBillShortcut.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.lblBillShortcut.AutoSize = true;
+            this.lblBillShortcut.Font = new System.Drawing.Font("Segoe UI", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lblBillShortcut.Location = new System.Drawing.Point(23, 176);
+            this.lblBillShortcut.Name = "lblBillShortcut";
+            this.lblBillShortcut.Size = new System.Drawing.Size(51, 13);
+            this.lblBillShortcut.TabIndex = 200;
+            this.lblBillShortcut.Text = "(Ctrl + 1)";
             // 
-            // label2
+            // lblNoteShortcut
             // 
-            this.label2.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
-            this.label2.AutoSize = true;
-            this.label2.Font = new System.Drawing.Font("Segoe UI", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.label2.Location = new System.Drawing.Point(23, 218);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(51, 13);
-            this.label2.TabIndex = 201;
-            this.label2.Text = "(Ctrl + 2)";
+            this.lblNoteShortcut.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.lblNoteShortcut.AutoSize = true;
+            this.lblNoteShortcut.Font = new System.Drawing.Font("Segoe UI", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lblNoteShortcut.Location = new System.Drawing.Point(23, 218);
+            this.lblNoteShortcut.Name = "lblNoteShortcut";
+            this.lblNoteShortcut.Size = new System.Drawing.Size(51, 13);
+            this.lblNoteShortcut.TabIndex = 201;
+            this.lblNoteShortcut.Text = "(Ctrl + 2)";
             // 
             // btnRecalc
             // 
@@ -717,25 +717,25 @@ namespace FennoLix.Tableaux.T3
             this.btnRecalc.Text = "Calc";
             this.btnRecalc.UseVisualStyleBackColor = true;
             // 
-            // label3
+            // lblRecalcShortcut
             // 
-            this.label3.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
-            this.label3.AutoSize = true;
-            this.label3.Font = new System.Drawing.Font("Segoe UI", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.label3.Location = new System.Drawing.Point(23, 260);
-            this.label3.Name = "label3";
-            this.label3.Size = new System.Drawing.Size(52, 13);
-            this.label3.TabIndex = 203;
-            this.label3.Text = "(Ctrl + R)";
+            this.lblRecalcShortcut.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.lblRecalcShortcut.AutoSize = true;
+            this.lblRecalcShortcut.Font = new System.Drawing.Font("Segoe UI", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lblRecalcShortcut.Location = new System.Drawing.Point(23, 260);
+            this.lblRecalcShortcut.Name = "lblRecalcShortcut";
+            this.lblRecalcShortcut.Size = new System.Drawing.Size(52, 13);
+            this.lblRecalcShortcut.TabIndex = 203;
+            this.lblRecalcShortcut.Text = "(Ctrl + R)";
             // 
             // S03
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.Controls.Add(this.label3);
+            this.Controls.Add(this.lblRecalcShortcut);
             this.Controls.Add(this.btnRecalc);
-            this.Controls.Add(this.label2);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.lblNoteShortcut);
+            this.Controls.Add(this.lblBillShortcut);
             this.Controls.Add(this.btnAddBill);
             this.Controls.Add(this.btnAddnote);
             this.Controls.Add(this.data);
@@ -754,8 +754,8 @@ namespace FennoLix.Tableaux.T3
         internal Button btnAddnote;
         internal Button btnAddBill;
         private System.Drawing.Printing.PrintDocument pDoc;
-        private System.Windows.Forms.Label label1;
-        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label lblBillShortcut;
+        private System.Windows.Forms.Label lblNoteShortcut;
         public System.Windows.Forms.Button btnRecalc;
         private System.Windows.Forms.DataGridViewTextBoxColumn Column1;
         private System.Windows.Forms.DataGridViewTextBoxColumn Column2;
@@ -769,6 +769,6 @@ namespace FennoLix.Tableaux.T3
         private System.Windows.Forms.DataGridViewTextBoxColumn Column10;
         private System.Windows.Forms.DataGridViewTextBoxColumn Column11;
         private System.Windows.Forms.DataGridViewTextBoxColumn Column12;
-        private System.Windows.Forms.Label label3;
+        private System.Windows.Forms.Label lblRecalcShortcut;
     }
 }
