@@ -74,15 +74,15 @@ namespace BralaRia.Forms
             this.lblSample = new System.Windows.Forms.Label();
             this.btnPrevious = new System.Windows.Forms.Button();
             this.btnNext = new System.Windows.Forms.Button();
-            this.rtb2 = new System.Windows.Forms.WebBrowser();
+            this.webPreview = new System.Windows.Forms.WebBrowser();
             this.lblSelection = new System.Windows.Forms.Label();
             this.lblFile = new System.Windows.Forms.Label();
             this.lblTaxYear = new System.Windows.Forms.Label();
             this.lblProduct = new System.Windows.Forms.Label();
             this.tabTree = new System.Windows.Forms.TabControl();
-            this.tabPage2 = new System.Windows.Forms.TabPage();
+            this.tabPageSections = new System.Windows.Forms.TabPage();
             this.treeSection = new System.Windows.Forms.TreeView();
-            this.tabPage1 = new System.Windows.Forms.TabPage();
+            this.tabPageVariables = new System.Windows.Forms.TabPage();
             this.pSearchVar = new System.Windows.Forms.Panel();
             this.btnVarNext = new System.Windows.Forms.Button();
             this.btnVarFind = new System.Windows.Forms.Button();
@@ -96,7 +96,7 @@ namespace BralaRia.Forms
             this.btnAdvanced = new System.Windows.Forms.Button();
             this.splitSearch = new System.Windows.Forms.SplitContainer();
             this.splitText = new System.Windows.Forms.SplitContainer();
-            this.panel1 = new System.Windows.Forms.Panel();
+            this.pSelection = new System.Windows.Forms.Panel();
             this.pText = new System.Windows.Forms.Panel();
             this.treeSearch = new System.Windows.Forms.TreeView();
             this.pSearch = new System.Windows.Forms.Panel();
@@ -108,8 +108,8 @@ namespace BralaRia.Forms
             this.tabPagePreview.SuspendLayout();
             this.pSample.SuspendLayout();
             this.tabTree.SuspendLayout();
-            this.tabPage2.SuspendLayout();
-            this.tabPage1.SuspendLayout();
+            this.tabPageSections.SuspendLayout();
+            this.tabPageVariables.SuspendLayout();
             this.pSearchVar.SuspendLayout();
             this.pInfo.SuspendLayout();
             this.pTop.SuspendLayout();
@@ -121,7 +121,7 @@ namespace BralaRia.Forms
             this.splitText.Panel1.SuspendLayout();
             this.splitText.Panel2.SuspendLayout();
             this.splitText.SuspendLayout();
-            this.panel1.SuspendLayout();
+            this.pSelection.SuspendLayout();
             this.pText.SuspendLayout();
             this.pSearch.SuspendLayout();
             this.SuspendLayout();
@@ -483,7 +483,7 @@ namespace BralaRia.Forms
             // tabPagePreview
             // 
             this.tabPagePreview.Controls.Add(this.pSample);
-            this.tabPagePreview.Controls.Add(this.rtb2);
+            this.tabPagePreview.Controls.Add(this.webPreview);
             this.tabPagePreview.Location = new System.Drawing.Point(4, 4);
             this.tabPagePreview.Name = "tabPagePreview";
             this.tabPagePreview.Padding = new System.Windows.Forms.Padding(3);
@@ -546,16 +546,16 @@ namespace BralaRia.Forms
             this.btnNext.UseVisualStyleBackColor = true;
             this.btnNext.Click += new System.EventHandler(this.btnNext_Click);
             // 
-            // rtb2
+            // webPreview
             // 
-            this.rtb2.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+            this.webPreview.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.rtb2.Location = new System.Drawing.Point(-9, 25);
-            this.rtb2.Name = "rtb2";
-            this.rtb2.Size = new System.Drawing.Size(799, 226);
-            this.rtb2.TabIndex = 0;
-            this.rtb2.VisibleChanged += new System.EventHandler(this.rtb2_VisibleChanged);
+            this.webPreview.Location = new System.Drawing.Point(-9, 25);
+            this.webPreview.Name = "webPreview";
+            this.webPreview.Size = new System.Drawing.Size(799, 226);
+            this.webPreview.TabIndex = 0;
+            this.webPreview.VisibleChanged += new System.EventHandler(this.webPreview_VisibleChanged);
             // 
             // lblSelection
             // 
@@ -604,26 +604,26 @@ namespace BralaRia.Forms
             // tabTree
             // 
             this.tabTree.Alignment = System.Windows.Forms.TabAlignment.Bottom;
-            this.tabTree.Controls.Add(this.tabPage2);
-            this.tabTree.Controls.Add(this.tabPage1);
+            this.tabTree.Controls.Add(this.tabPageSections);
+            this.tabTree.Controls.Add(this.tabPageVariables);
             this.tabTree.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tabTree.Location = new System.Drawing.Point(0, 0);
             this.tabTree.Name = "tabTree";
             this.tabTree.SelectedIndex = 0;
             this.tabTree.Size = new System.Drawing.Size(328, 320);
             this.tabTree.TabIndex = 11;
-            this.tabTree.Selecting += new System.Windows.Forms.TabControlCancelEventHandler(this.tabControl1_Selecting);
+            this.tabTree.Selecting += new System.Windows.Forms.TabControlCancelEventHandler(this.tabTree_Selecting);
             // 
-            // tabPage2
+            // tabPageSections
             // 
-            this.tabPage2.Controls.Add(this.treeSection);
-            this.tabPage2.Location = new System.Drawing.Point(4, 4);
-            this.tabPage2.Name = "tabPage2";
-            this.tabPage2.Padding = new System.Windows.Forms.Padding(3);
-            this.tabPage2.Size = new System.Drawing.Size(320, 284);
-            this.tabPage2.TabIndex = 1;
-            this.tabPage2.Text = "Sections";
-            this.tabPage2.UseVisualStyleBackColor = true;
+            this.tabPageSections.Controls.Add(this.treeSection);
+            this.tabPageSections.Location = new System.Drawing.Point(4, 4);
+            this.tabPageSections.Name = "tabPageSections";
+            this.tabPageSections.Padding = new System.Windows.Forms.Padding(3);
+            this.tabPageSections.Size = new System.Drawing.Size(320, 284);
+            this.tabPageSections.TabIndex = 1;
+            this.tabPageSections.Text = "Sections";
+            this.tabPageSections.UseVisualStyleBackColor = true;
             // 
             // treeSection
             // 
@@ -640,17 +640,17 @@ namespace BralaRia.Forms
             this.treeSection.AfterCheck += new System.Windows.Forms.TreeViewEventHandler(this.Tree_Section_After_Check);
             this.treeSection.NodeMouseClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this.Tree_Selection_Mouse_Click);
             // 
-            // tabPage1
+            // tabPageVariables
             // 
-            this.tabPage1.Controls.Add(this.pSearchVar);
-            this.tabPage1.Controls.Add(this.treeVariable);
-            this.tabPage1.Location = new System.Drawing.Point(4, 4);
-            this.tabPage1.Name = "tabPage1";
-            this.tabPage1.Padding = new System.Windows.Forms.Padding(3);
-            this.tabPage1.Size = new System.Drawing.Size(320, 284);
-            this.tabPage1.TabIndex = 0;
-            this.tabPage1.Text = "Variables";
-            this.tabPage1.UseVisualStyleBackColor = true;
+            this.tabPageVariables.Controls.Add(this.pSearchVar);
+            this.tabPageVariables.Controls.Add(this.treeVariable);
+            this.tabPageVariables.Location = new System.Drawing.Point(4, 4);
+            this.tabPageVariables.Name = "tabPageVariables";
+            this.tabPageVariables.Padding = new System.Windows.Forms.Padding(3);
+            this.tabPageVariables.Size = new System.Drawing.Size(320, 284);
+            this.tabPageVariables.TabIndex = 0;
+            this.tabPageVariables.Text = "Variables";
+            this.tabPageVariables.UseVisualStyleBackColor = true;
             // 
             // pSearchVar
             // 
@@ -800,7 +800,7 @@ namespace BralaRia.Forms
             // 
             // splitText.Panel1
             // 
-            this.splitText.Panel1.Controls.Add(this.panel1);
+            this.splitText.Panel1.Controls.Add(this.pSelection);
             this.splitText.Panel1.Controls.Add(this.tabTree);
             // 
             // splitText.Panel2
@@ -811,15 +811,15 @@ namespace BralaRia.Forms
             this.splitText.SplitterDistance = 328;
             this.splitText.TabIndex = 0;
             // 
-            // panel1
+            // pSelection
             // 
-            this.panel1.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(192)))), ((int)(((byte)(64)))), ((int)(((byte)(0)))));
-            this.panel1.Controls.Add(this.lblSelection);
-            this.panel1.Dock = System.Windows.Forms.DockStyle.Top;
-            this.panel1.Location = new System.Drawing.Point(0, 0);
-            this.panel1.Name = "panel1";
-            this.panel1.Size = new System.Drawing.Size(328, 29);
-            this.panel1.TabIndex = 22;
+            this.pSelection.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(192)))), ((int)(((byte)(64)))), ((int)(((byte)(0)))));
+            this.pSelection.Controls.Add(this.lblSelection);
+            this.pSelection.Dock = System.Windows.Forms.DockStyle.Top;
+            this.pSelection.Location = new System.Drawing.Point(0, 0);
+            this.pSelection.Name = "pSelection";
+            this.pSelection.Size = new System.Drawing.Size(328, 29);
+            this.pSelection.TabIndex = 22;
             // 
             // pText
             // 
@@ -901,8 +901,8 @@ namespace BralaRia.Forms
             this.pSample.ResumeLayout(false);
             this.pSample.PerformLayout();
             this.tabTree.ResumeLayout(false);
-            this.tabPage2.ResumeLayout(false);
-            this.tabPage1.ResumeLayout(false);
+            this.tabPageSections.ResumeLayout(false);
+            this.tabPageVariables.ResumeLayout(false);
             this.pSearchVar.ResumeLayout(false);
             this.pSearchVar.PerformLayout();
             this.pInfo.ResumeLayout(false);
@@ -917,8 +917,8 @@ namespace BralaRia.Forms
             this.splitText.Panel2.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.splitText)).EndInit();
             this.splitText.ResumeLayout(false);
-            this.panel1.ResumeLayout(false);
-            this.panel1.PerformLayout();
+            this.pSelection.ResumeLayout(false);
+            this.pSelection.PerformLayout();
             this.pText.ResumeLayout(false);
             this.pText.PerformLayout();
             this.pSearch.ResumeLayout(false);
@@ -941,7 +941,7 @@ namespace BralaRia.Forms
         private System.Windows.Forms.ToolStripMenuItem mOptions;
         private System.Windows.Forms.ToolStripMenuItem mLangue;
         private System.Windows.Forms.ToolStripMenuItem mAide;
-        private System.Windows.Forms.WebBrowser rtb2;
+        private System.Windows.Forms.WebBrowser webPreview;
         private System.Windows.Forms.ToolStripMenuItem mNewE;
         private System.Windows.Forms.ToolStripMenuItem mOpen;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator2;
@@ -958,8 +958,8 @@ namespace BralaRia.Forms
         private System.Windows.Forms.Label lblProduct;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator3;
         private System.Windows.Forms.TabControl tabTree;
-        private System.Windows.Forms.TabPage tabPage2;
-        private System.Windows.Forms.TabPage tabPage1;
+        private System.Windows.Forms.TabPage tabPageSections;
+        private System.Windows.Forms.TabPage tabPageVariables;
         private System.Windows.Forms.TreeView treeSection;
         private System.Windows.Forms.Label status_msg;
         private System.Windows.Forms.ToolStripMenuItem mTemplate;
@@ -988,7 +988,7 @@ namespace BralaRia.Forms
         private System.Windows.Forms.Label lblSearch;
         private System.Windows.Forms.SplitContainer splitText;
         private System.Windows.Forms.Panel pText;
-        private System.Windows.Forms.Panel panel1;
+        private System.Windows.Forms.Panel pSelection;
         private System.Windows.Forms.Button btnSearchClose;
         public System.Windows.Forms.RichTextBox rtb1;
         public System.Windows.Forms.TreeView treeSearch;

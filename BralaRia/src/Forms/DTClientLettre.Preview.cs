@@ -11,7 +11,7 @@ namespace BralaRia.Forms
     {
         /// <summary>
         /// Renders the letter being edited for the chosen sample into HTML pages in the temporary
-        /// folder, listed in lpreviewPage for rtb2. False when there is no letter.
+        /// folder, listed in lpreviewPage for webPreview. False when there is no letter.
         /// </summary>
         private bool GenerateClientLetter()
         {

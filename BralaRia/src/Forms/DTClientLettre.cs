@@ -1153,7 +1153,7 @@ namespace BralaRia.Forms
         #region PreviwRich_Box
 
         /// <summary> Refreshing the preview </summary>
-        private void rtb2_VisibleChanged(object sender, EventArgs e)
+        private void webPreview_VisibleChanged(object sender, EventArgs e)
         {
             using (new WaitCursor())
             {
@@ -1166,7 +1166,7 @@ namespace BralaRia.Forms
                 {
                     // The preview starts on the first generated page. When generation fails, the
                     // old page stays.
-                    rtb2.Navigate(lpreviewPage.First());
+                    webPreview.Navigate(lpreviewPage.First());
                 }
             }
         }
@@ -1233,14 +1233,14 @@ namespace BralaRia.Forms
         }
 
         /// <summary> Verify the mode of the right panel </summary>
-        private void tabControl1_Selecting(object sender, TabControlCancelEventArgs e)
+        private void tabTree_Selecting(object sender, TabControlCancelEventArgs e)
         {
             // In tabTree, index 1 is the Variables page, because Sections is added first.
             // Variables are blocked while the right side shows the preview.
             if (tabRtf.SelectedIndex == 1 && e.TabPageIndex == 1)
             {
-                if (CtlVariables.Global.PROG_LANGUE == "e") { status_msg.Text = "Variables are only available in Edit mode"; tabPage1.ToolTipText = "Tab disabled in Preview mode"; }
-                else { status_msg.Text = "Les variables ne sont disponibles qu'en mode Édition."; tabPage1.ToolTipText = "L'onglet est désactivé en mode Aperçu."; }
+                if (CtlVariables.Global.PROG_LANGUE == "e") { status_msg.Text = "Variables are only available in Edit mode"; tabPageVariables.ToolTipText = "Tab disabled in Preview mode"; }
+                else { status_msg.Text = "Les variables ne sont disponibles qu'en mode Édition."; tabPageVariables.ToolTipText = "L'onglet est désactivé en mode Aperçu."; }
                 treeVariable.BackColor = SystemColors.GrayText;
                 tabTree.ShowToolTips = true;
             }
@@ -1337,9 +1337,9 @@ namespace BralaRia.Forms
         /// <summary> Navigating throw sample for the preview </summary>
         private void btnPrevious_Click(object sender, EventArgs e)
         {
-            if (rtb2.Url != null) //Not null page
+            if (webPreview.Url != null) //Not null page
             {
-                string source = rtb2.Url.LocalPath;
+                string source = webPreview.Url.LocalPath;
                 // The current page is found by its local path. A page not in the list gives -1, so
                 // Next goes to the first page, and Previous does nothing.
                 int i = lpreviewPage.IndexOf(source);
@@ -1347,7 +1347,7 @@ namespace BralaRia.Forms
                 // Previous stops at the first page and Next stops at the last. Neither wraps.
                 if (i >= 0 && lpreviewPage.Count() - 1 >= i)
                 {
-                    rtb2.Navigate(lpreviewPage.ElementAt(i));
+                    webPreview.Navigate(lpreviewPage.ElementAt(i));
                 }
             }
         }
@@ -1355,14 +1355,14 @@ namespace BralaRia.Forms
         /// <summary> Navigating throw sample for the preview </summary>
         private void btnNext_Click(object sender, EventArgs e)
         {
-            if (rtb2.Url != null) //Not null page
+            if (webPreview.Url != null) //Not null page
             {
-                string source = rtb2.Url.LocalPath;
+                string source = webPreview.Url.LocalPath;
                 int i = lpreviewPage.IndexOf(source);
                 i = i + 1;
                 if (lpreviewPage.Count() - 1 >= i)
                 {
-                    rtb2.Navigate(lpreviewPage.ElementAt(i));
+                    webPreview.Navigate(lpreviewPage.ElementAt(i));
                 }
             }
         }
@@ -1375,7 +1375,7 @@ namespace BralaRia.Forms
                 // Samples regenerate only while the preview tab is showing.
                 if (tabRtf.SelectedIndex == 1 && GenerateClientLetter())
                 {
-                    rtb2.Navigate(lpreviewPage.First());
+                    webPreview.Navigate(lpreviewPage.First());
                 }
             }
         }
