@@ -80,10 +80,10 @@ namespace SynoTec.Forms
             this.lstInfo = new System.Windows.Forms.ListBox();
             this.btnQuit = new System.Windows.Forms.Button();
             this.data = new System.Windows.Forms.DataGridView();
-            this.col0 = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            this.col1 = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            this.col2 = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            this.col3 = new System.Windows.Forms.DataGridViewTextBoxColumn();
+            this.colNumber = new System.Windows.Forms.DataGridViewTextBoxColumn();
+            this.colSin = new System.Windows.Forms.DataGridViewTextBoxColumn();
+            this.colFirstName = new System.Windows.Forms.DataGridViewTextBoxColumn();
+            this.colLastName = new System.Windows.Forms.DataGridViewTextBoxColumn();
             ((System.ComponentModel.ISupportInitialize)(this.data)).BeginInit();
             this.SuspendLayout();
             // 
@@ -551,7 +551,7 @@ namespace SynoTec.Forms
             this.data.AllowUserToDeleteRows = false;
             this.data.BackgroundColor = System.Drawing.SystemColors.Window;
             this.data.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
-            this.data.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] { this.col0, this.col1, this.col2, this.col3 });
+            this.data.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] { this.colNumber, this.colSin, this.colFirstName, this.colLastName });
             this.data.Location = new System.Drawing.Point(390, 62);
             this.data.MultiSelect = false;
             this.data.Name = "data";
@@ -562,37 +562,37 @@ namespace SynoTec.Forms
             this.data.TabIndex = 24;
             this.data.SelectionChanged += new System.EventHandler(this.Data_SelectionChanged);
             // 
-            // col0
+            // colNumber
             // 
-            this.col0.HeaderText = "#";
-            this.col0.Name = "col0";
-            this.col0.ReadOnly = true;
-            this.col0.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
-            this.col0.Width = 40;
+            this.colNumber.HeaderText = "#";
+            this.colNumber.Name = "colNumber";
+            this.colNumber.ReadOnly = true;
+            this.colNumber.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
+            this.colNumber.Width = 40;
             // 
-            // col1
+            // colSin
             // 
-            this.col1.HeaderText = "";
-            this.col1.Name = "col1";
-            this.col1.ReadOnly = true;
-            this.col1.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
-            this.col1.Width = 110;
+            this.colSin.HeaderText = "";
+            this.colSin.Name = "colSin";
+            this.colSin.ReadOnly = true;
+            this.colSin.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
+            this.colSin.Width = 110;
             // 
-            // col2
+            // colFirstName
             // 
-            this.col2.HeaderText = "";
-            this.col2.Name = "col2";
-            this.col2.ReadOnly = true;
-            this.col2.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
-            this.col2.Width = 110;
+            this.colFirstName.HeaderText = "";
+            this.colFirstName.Name = "colFirstName";
+            this.colFirstName.ReadOnly = true;
+            this.colFirstName.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
+            this.colFirstName.Width = 110;
             // 
-            // col3
+            // colLastName
             // 
-            this.col3.HeaderText = "";
-            this.col3.Name = "col3";
-            this.col3.ReadOnly = true;
-            this.col3.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
-            this.col3.Width = 137;
+            this.colLastName.HeaderText = "";
+            this.colLastName.Name = "colLastName";
+            this.colLastName.ReadOnly = true;
+            this.colLastName.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
+            this.colLastName.Width = 137;
             // 
             // MainForm
             // 
@@ -733,9 +733,9 @@ namespace SynoTec.Forms
         public System.Windows.Forms.ListBox lstInfo;
         public System.Windows.Forms.Button btnQuit;
         public System.Windows.Forms.DataGridView data;
-        private System.Windows.Forms.DataGridViewTextBoxColumn col0;
-        private System.Windows.Forms.DataGridViewTextBoxColumn col1;
-        private System.Windows.Forms.DataGridViewTextBoxColumn col2;
-        private System.Windows.Forms.DataGridViewTextBoxColumn col3;
+        private System.Windows.Forms.DataGridViewTextBoxColumn colNumber;
+        private System.Windows.Forms.DataGridViewTextBoxColumn colSin;
+        private System.Windows.Forms.DataGridViewTextBoxColumn colFirstName;
+        private System.Windows.Forms.DataGridViewTextBoxColumn colLastName;
     }
 }
