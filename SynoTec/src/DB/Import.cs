@@ -53,19 +53,19 @@ namespace SynoTec.DB
             string errors = string.Empty;
             if (response != string.Empty)
             {
-                string s1 = "<IMPORT_RESPONSE>";
-                string s2 = "</IMPORT_RESPONSE>";
-                if (response.Contains(s1))
+                string openTag = "<IMPORT_RESPONSE>";
+                string closeTag = "</IMPORT_RESPONSE>";
+                if (response.Contains(openTag))
                 {
                     // Keeps everything after the opening tag; if the tag is missing, errors stays
                     // empty.
-                    errors = response.Substring(response.IndexOf(s1) + s1.Length);
+                    errors = response.Substring(response.IndexOf(openTag) + openTag.Length);
                 }
-                if (errors != string.Empty && errors.Contains(s2))
+                if (errors != string.Empty && errors.Contains(closeTag))
                 {
                     // Cuts at the closing tag and trims, e.g. "<IMPORT_RESPONSE> x
                     // </IMPORT_RESPONSE>" gives "x".
-                    errors = errors.Remove(errors.IndexOf(s2)).Trim();
+                    errors = errors.Remove(errors.IndexOf(closeTag)).Trim();
                 }
             }
             return errors;
