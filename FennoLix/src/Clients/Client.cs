@@ -144,8 +144,8 @@ namespace FennoLix.Clients
             DataSet ds = new DataSet("S01");
 
             DataTable dt = new DataTable { TableName = "row" };
-            foreach (string s2 in s.colnames)
-                dt.Columns.Add(s2);
+            foreach (string name in s.colnames)
+                dt.Columns.Add(name);
 
             for (int i = 0; i < s.data.RowCount; i++)
             {
@@ -153,8 +153,8 @@ namespace FennoLix.Clients
                 if (!row.IsNewRow)
                 {
                     DataRow dr = dt.NewRow();
-                    foreach (string s2 in s.colnames)
-                        dr[s2] = row.Cells[s2].Value;
+                    foreach (string name in s.colnames)
+                        dr[name] = row.Cells[name].Value;
                     dt.Rows.Add(dr);
                 }
             }
@@ -179,8 +179,8 @@ namespace FennoLix.Clients
                     DataRow dr = dt.NewRow();
                     for (int j = 0; j < s.data.Columns.Count; j++)
                     {
-                        string s2 = s.data.Columns[j].Name;
-                        dr[s2] = row.Cells[s2].Value;
+                        string name = s.data.Columns[j].Name;
+                        dr[name] = row.Cells[name].Value;
                     }
                     dt.Rows.Add(dr);
                 }
@@ -194,8 +194,8 @@ namespace FennoLix.Clients
             DataSet ds = new DataSet("S03");
 
             DataTable dt = new DataTable { TableName = "row" };
-            foreach (string s2 in s.colnames)
-                dt.Columns.Add(s2);
+            foreach (string name in s.colnames)
+                dt.Columns.Add(name);
 
             for (int i = 0; i < s.data.RowCount; i++)
             {
@@ -203,19 +203,19 @@ namespace FennoLix.Clients
                 if (!row.IsNewRow)
                 {
                     DataRow dr = dt.NewRow();
-                    foreach (string s2 in s.colnames)
+                    foreach (string name in s.colnames)
                     {
                         // On the last grid row the "leap" value is saved empty; every other row
                         // keeps it.
                         if (i == s.data.RowCount - 1)
                         {
-                            if (s2 != "leap")
-                                dr[s2] = row.Cells[s2].Value;
+                            if (name != "leap")
+                                dr[name] = row.Cells[name].Value;
                             else
-                                dr[s2] = string.Empty;
+                                dr[name] = string.Empty;
                         }
                         else
-                            dr[s2] = row.Cells[s2].Value;
+                            dr[name] = row.Cells[name].Value;
                     }
                     dt.Rows.Add(dr);
                 }
@@ -242,8 +242,8 @@ namespace FennoLix.Clients
                     DataRow dr = dt.NewRow();
                     for (int j = 0; j < s.data.Columns.Count; j++)
                     {
-                        string s2 = s.data.Columns[j].Name;
-                        dr[s2] = row.Cells[s2].Value;
+                        string name = s.data.Columns[j].Name;
+                        dr[name] = row.Cells[name].Value;
                     }
                     dt.Rows.Add(dr);
                 }
