@@ -10,6 +10,7 @@ using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Library;
+using BRINEMEX.Infrastructure.Keywords;
 
 
 using BRINEMEX.Utilities.Tools;
@@ -39,7 +40,7 @@ namespace BRINEMEX.Factory.Wigl
         /// <summary>
         /// Keyword ID to use the ugly gate at the start of every client/spouse logic structure.
         /// </summary>
-        private const int gateKWID = 9901;
+        private const int gateKWID = ReservedKeywordID.GATE_COMMAND;
 
         /// <summary>
         /// Dictionary to help track information related to pages until they can be completely built.
