@@ -235,25 +235,24 @@ namespace BRINEMEX.Keywords.Binary
         }
 
         /// <summary>
-        /// Compares by collection when the current page has one, otherwise by instance; with
-        /// neither, every page counts as the same. Argument names are swapped against the callers,
-        /// which pass collection first.
+        /// Compares by instance when the current page has one, otherwise by collection; with
+        /// neither, every page counts as the same.
         /// </summary>
-        private static bool IsSame(int? pageInstance, int? pageCollection, int? nextPageInstance, int? nextPageCollection)
+        private static bool IsSame(int? pageCollection, int? pageInstance, int? nextPageCollection, int? nextPageInstance)
         {
-            if (pageCollection.HasValue)
-            {
-                if (nextPageCollection.HasValue)
-                {
-                    return (pageCollection == nextPageCollection);
-                }
-                return false;
-            }
-            else if (pageInstance.HasValue)
+            if (pageInstance.HasValue)
             {
                 if (nextPageInstance.HasValue)
                 {
                     return (pageInstance == nextPageInstance);
+                }
+                return false;
+            }
+            else if (pageCollection.HasValue)
+            {
+                if (nextPageCollection.HasValue)
+                {
+                    return (pageCollection == nextPageCollection);
                 }
                 return false;
             }
