@@ -253,7 +253,7 @@ namespace BRINEMEX.DDM.Evaluation.Functions
                     // kinds adds to both totals.
                     decimal? currencyTotal = null;
                     double? floatTotal = null;
-                    int? longTotal = null;
+                    int? integerTotal = null;
 
                     var items = it.OfType<IDDMDocumentNavigator>();
 
@@ -279,7 +279,7 @@ namespace BRINEMEX.DDM.Evaluation.Functions
                             DataDiagnosticsManager.Trace.Adding(l, item.GetCurrentLocation());
                             // This integer sum is unchecked, so a very large total can wrap
                             // around.
-                            longTotal = longTotal.HasValue ? longTotal.Value + l.Value : l.Value;
+                            integerTotal = integerTotal.HasValue ? integerTotal.Value + l.Value : l.Value;
                         }
                     }
 
@@ -291,9 +291,9 @@ namespace BRINEMEX.DDM.Evaluation.Functions
                     {
                         d = Convert.ToDouble(floatTotal.Value);
                     }
-                    else if (longTotal.HasValue)
+                    else if (integerTotal.HasValue)
                     {
-                        d = Convert.ToDouble(longTotal.Value);
+                        d = Convert.ToDouble(integerTotal.Value);
                     }
                     else
                     {
