@@ -119,9 +119,9 @@ namespace BRINEMEX.Keywords.Binary
             string result = null;
             if (initialString != null)
             {
-                var i = initialString.Split(new Char[] { sep }, 2);
-                remainder = i.Length > 1 ? i[1] : null;
-                result = i[0];
+                var parts = initialString.Split(new Char[] { sep }, 2);
+                remainder = parts.Length > 1 ? parts[1] : null;
+                result = parts[0];
             }
             else
             {
@@ -135,9 +135,9 @@ namespace BRINEMEX.Keywords.Binary
             string result = null;
             if (initialString != null)
             {
-                var i = initialString.Split(new String[] { sep }, 2, (StringSplitOptions.None));
-                remainder = i.Length > 1 ? i[1] : null;
-                result = i[0];
+                var parts = initialString.Split(new String[] { sep }, 2, (StringSplitOptions.None));
+                remainder = parts.Length > 1 ? parts[1] : null;
+                result = parts[0];
             }
             else
             {

@@ -369,7 +369,7 @@ namespace BRINEMEX.Keywords.KLinq
         /// string may be split appropriately.</returns>
         public static String StringJurMask(Int32 singleJurMask)
         {
-            var sb = "J";
+            var result = "J";
             var div = 1;
             for (var j = 0; j < KDictionary.MaskBitNumber; j++)
             {
@@ -379,14 +379,14 @@ namespace BRINEMEX.Keywords.KLinq
                 var mask = div << j;
                 if ((singleJurMask & mask) > 0)
                 {
-                    sb += "1";
+                    result += "1";
                 }
                 else
                 {
-                    sb += "0";
+                    result += "0";
                 }
             }
-            return sb;
+            return result;
         }
 
         internal IEnumerable<Infrastructure.Enums.TaxJurisdiction> GetJurisdictionSet(Byte? jurisdictionSet)
@@ -502,21 +502,21 @@ namespace BRINEMEX.Keywords.KLinq
                 // Skip 2-byte "nb_question" variables
                 sysFile.Position += (2 * kwSectionHeader.nLines);
 
-                var idu = sysFile.ReadBytes(kwSectionHeader.nLines * 19);
+                var idBytes = sysFile.ReadBytes(kwSectionHeader.nLines * 19);
 
                 // Each record in the id block is a fixed 19 characters with trailing NULs trimmed,
                 // so ids[n] is the name for keyword record n. The block holds nLines records, so
                 // ids and m_kws share one index.
-                var ids = Binary.BinaryHelper.LegacyVREncoding.GetString(idu).SplitFixedLength(19).Select(x => x.TrimEnd('\0')).ToArray();
+                var ids = Binary.BinaryHelper.LegacyVREncoding.GetString(idBytes).SplitFixedLength(19).Select(x => x.TrimEnd('\0')).ToArray();
 
                 // grp_dom_i
                 var tempBuffer = sysFile.ReadBytes(2);
                 // The count is little-endian and is built from two bytes by hand.
                 int sected_subgrp = tempBuffer[0] | tempBuffer[1] << 8;
-                var response = new Internals.SubGroupDomainItem[sected_subgrp];
+                var subGroupDomains = new Internals.SubGroupDomainItem[sected_subgrp];
                 for (int grp_idx = 0; grp_idx < sected_subgrp; grp_idx++)
                 {
-                    response[grp_idx] = sysFile.ReadStructure<Internals.SubGroupDomainItem>();
+                    subGroupDomains[grp_idx] = sysFile.ReadStructure<Internals.SubGroupDomainItem>();
                 }
 
                 // Q_died1
@@ -562,7 +562,7 @@ namespace BRINEMEX.Keywords.KLinq
 
                 // Create the subgroups using internal data (not yet in the dictionary, so we can't use GetKeyword)
 
-                foreach (var subGroup in response)
+                foreach (var subGroup in subGroupDomains)
                 {
                     // SubGroupKwIs and BranchKwIs are raw record indices. The keyword objects do
                     // not exist yet at this point, so these look up m_kws directly instead of
