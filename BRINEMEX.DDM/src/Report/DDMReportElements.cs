@@ -448,9 +448,9 @@ namespace BRINEMEX.DDM.Report
         {
             // Groups the non-template items by the same key that AddDiagnostic uses for Templates,
             // so each template lines up with the items cloned from it.
-            var templates = _ReportItems.Where(x => !x.Template).ToLookup(x => FilingErrorTemplateReportItem.GenerateHashCode(x));
+            var itemsByTemplate = _ReportItems.Where(x => !x.Template).ToLookup(x => FilingErrorTemplateReportItem.GenerateHashCode(x));
 
-            if (templates.Any())
+            if (itemsByTemplate.Any())
             {
                 foreach (var applicantTemplates in Templates.GroupBy(x=>x.Value.ApplicantID).OrderBy(x=>x.Key))
                 {
@@ -470,7 +470,7 @@ namespace BRINEMEX.DDM.Report
                         // Indexing an ILookup with a key it does not hold gives an empty sequence,
                         // not an exception. The Any check below then skips templates that have no
                         // items.
-                        var result = templates[keyValuePair.Key];
+                        var result = itemsByTemplate[keyValuePair.Key];
 
                         if (result.Any())
                         {
