@@ -20,7 +20,7 @@ namespace BRINEMEX.Keywords.Binary
                 throw new InvalidOperationException();
 
             // IDs 9951 to 9969 map to enum IDs 1 to 19. For example, 9953 gives 3.
-            this.EnumID = reader.Current.ID-9950;
+            this.EnumID = reader.Current.ID-ReservedKeywordID.JURISDICTION_START;
 
             // Non-individual tax modes shift the enum ID up by one, so 9953 becomes 4.
             if (reader.KeywordDictionary.TaxMode != Infrastructure.Enums.TaxTypeEnum.Individual)
@@ -34,7 +34,7 @@ namespace BRINEMEX.Keywords.Binary
         public static bool IsAltJ(int ID)
         {
             // Both ends are exclusive, so 9950 and 9970 are not alt-J records.
-            return ID > 9950 && ID < 9970;
+            return ID > ReservedKeywordID.JURISDICTION_START && ID < ReservedKeywordID.JURISDICTION_END;
         }
 
         internal static ITaxDataItem Read(IBinaryRecordReader reader)

@@ -138,18 +138,18 @@ namespace BRINEMEX.Keywords.Binary
                 {
                     // A group or subgroup header recurses into its own reader, which consumes
                     // records up to its sentinel before this loop continues.
-                    case 9998:
+                    case ReservedKeywordID.GROUP_HEADER:
                         AddItem(BinaryGroupData.Read(Reader));
                         break;
 
-                    case 9988:
+                    case ReservedKeywordID.SUB_GROUP_HEADER:
                         AddItem(BinarySubGroupData.Read(Reader));
                         break;
 
                     // Both sentinel IDs end this level and return to the caller, which resumes
                     // reading after the sentinel.
-                    case 9999:
-                    case 9989:
+                    case ReservedKeywordID.GROUP_SENTINEL:
+                    case ReservedKeywordID.SUB_GROUP_SENTINEL:
                         return this;
 
                     case 9990:

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using BRINEMEX.Infrastructure.Keywords;
 
 
 #endregion
@@ -91,12 +92,12 @@ namespace BRINEMEX.Keywords.Binary
                         // and end marker anyway.
                         if (_Records.Any() || !ifChildren)
                         {
-                                result.Add(Factory.BuildRecord(9998, GroupID));
+                                result.Add(Factory.BuildRecord(ReservedKeywordID.GROUP_HEADER, GroupID));
                                 // The optional header record goes straight after 9998 and before
                                 // the body; when absent, the null is skipped.
                                 result.Add(GroupHeaderBuilder?.Build());
                                 result.AddRange(_Records);
-                                result.Add(Factory.BuildRecord(9999, null));
+                                result.Add(Factory.BuildRecord(ReservedKeywordID.GROUP_SENTINEL, null));
                         }
                         return result;
                 }

@@ -99,7 +99,7 @@ namespace BRINEMEX.Keywords.Binary
                         }
                     }
                     break;
-                case 9998:
+                case ReservedKeywordID.GROUP_HEADER:
                     result = (new BinaryGroupData(reader)).Read();
                     break;
             }
@@ -178,7 +178,7 @@ namespace BRINEMEX.Keywords.Binary
                                 nextPageID = record.Field1.ConvertToInteger();
                             }
                             continue;
-                        case 9999:
+                        case ReservedKeywordID.GROUP_SENTINEL:
                             records.Add(record);
                             reader.MoveToNextRecord();
                             // A group sentinel ends the page; the MinValue markers make IsSame
@@ -198,13 +198,13 @@ namespace BRINEMEX.Keywords.Binary
                     // records are added so Read sees a complete group.
                     if (matchingKeywordID.HasValue)
                     {
-                        if (records.First().ID != 9998)
+                        if (records.First().ID != ReservedKeywordID.GROUP_HEADER)
                         {
-                            records.Insert(0, new BinaryRecord(9998, groupID.Value.ToString(), null, null, null));
+                            records.Insert(0, new BinaryRecord(ReservedKeywordID.GROUP_HEADER, groupID.Value.ToString(), null, null, null));
                         }
-                        if (records.Last().ID != 9999)
+                        if (records.Last().ID != ReservedKeywordID.GROUP_SENTINEL)
                         {
-                            records.Add(new BinaryRecord(9999, null, null, null, null));
+                            records.Add(new BinaryRecord(ReservedKeywordID.GROUP_SENTINEL, null, null, null, null));
                         }
                         if (records.Skip(1).First().ID != matchingKeywordID.Value)
                         {
@@ -214,7 +214,7 @@ namespace BRINEMEX.Keywords.Binary
                         }
                     }
 
-                    var trailerIndex = records.FindIndex(x => x.ID == 9999);
+                    var trailerIndex = records.FindIndex(x => x.ID == ReservedKeywordID.GROUP_SENTINEL);
                     if (trailerIndex >= 0)
                     {
                         // The page marker is kept inside the group, just before the sentinel, so
@@ -284,18 +284,18 @@ namespace BRINEMEX.Keywords.Binary
                 {
                     switch (Reader.Current.ID)
                     {
-                        case 9998:
+                        case ReservedKeywordID.GROUP_HEADER:
                             _TraceError(String.Format("Unexpected record '{0}' in unclosed G{1}", Reader.Current, GroupID));
                             return this;
 
-                        case 9999:
+                        case ReservedKeywordID.GROUP_SENTINEL:
                             return this;
 
                         case 9990:
                             // A page marker directly before the sentinel is kept as a keyword; a
                             // marker for a sub-group of this group is skipped, any other ends the
                             // group.
-                            if (Reader.Peek()?.ID == 9999)
+                            if (Reader.Peek()?.ID == ReservedKeywordID.GROUP_SENTINEL)
                             {
                                 AddItem(BinaryKeywordData.Read(Reader));
                             }
@@ -317,7 +317,7 @@ namespace BRINEMEX.Keywords.Binary
                                 }
                             }
                             return this;
-                        case 9988:
+                        case ReservedKeywordID.SUB_GROUP_HEADER:
                             var found = false;
                             var subGroupData = BinarySubGroupData.Read(Reader);
 
@@ -358,7 +358,7 @@ namespace BRINEMEX.Keywords.Binary
                                 AddItem(subGroupData);
                             }
                             break;
-                        case 9989:
+                        case ReservedKeywordID.SUB_GROUP_SENTINEL:
                             _TraceError(String.Format("Unexpected record '{0}' in unclosed G{1} - Skipping", Reader.Current, GroupID));
                             // ignore errors
                             break;
@@ -407,7 +407,7 @@ namespace BRINEMEX.Keywords.Binary
                                     AddItem(BinarySubGroupData.Read(rr));
                                     // If the sub-group read consumed up to the group sentinel,
                                     // this group is complete as well.
-                                    if (rr.Current?.ID == 9999)
+                                    if (rr.Current?.ID == ReservedKeywordID.GROUP_SENTINEL)
                                     {
                                         return this;
                                     }

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using BRINEMEX.Infrastructure.Enums;
+using BRINEMEX.Infrastructure.Keywords;
 
 namespace BRINEMEX.Keywords.Binary
 {
@@ -48,9 +49,9 @@ namespace BRINEMEX.Keywords.Binary
             switch (type)
             {
                 case 'G':
-                    return 9998;
+                    return ReservedKeywordID.GROUP_HEADER;
                 case 'S':
-                    return 9988;
+                    return ReservedKeywordID.SUB_GROUP_HEADER;
                 default:
                     throw new InvalidOperationException();
             }
@@ -61,9 +62,9 @@ namespace BRINEMEX.Keywords.Binary
             switch (type)
             {
                 case 'G':
-                    return 9999;
+                    return ReservedKeywordID.GROUP_SENTINEL;
                 case 'S':
-                    return 9989;
+                    return ReservedKeywordID.SUB_GROUP_SENTINEL;
                 default:
                     throw new InvalidOperationException();
             }
@@ -75,8 +76,8 @@ namespace BRINEMEX.Keywords.Binary
         /// </summary>
         public static int AltJToBinaryKeyword(int enumID)
         {
-            var result = enumID + 9950;
-            if (result > 9970)
+            var result = enumID + ReservedKeywordID.JURISDICTION_START;
+            if (result > ReservedKeywordID.JURISDICTION_END)
             {
                 throw new InvalidOperationException();
             }
@@ -93,14 +94,14 @@ namespace BRINEMEX.Keywords.Binary
             {
                 switch (keywordID)
                 {
-                    case 9988:
-                    case 9989:
+                    case ReservedKeywordID.SUB_GROUP_HEADER:
+                    case ReservedKeywordID.SUB_GROUP_SENTINEL:
                         return 'S';
-                    case 9998:
-                    case 9999:
+                    case ReservedKeywordID.GROUP_HEADER:
+                    case ReservedKeywordID.GROUP_SENTINEL:
                         return 'G';
                     default:
-                        if (keywordID >= 9950 && keywordID <= 9970)
+                        if (keywordID >= ReservedKeywordID.JURISDICTION_START && keywordID <= ReservedKeywordID.JURISDICTION_END)
                         {
                             return 'J';
                         }

@@ -42,10 +42,10 @@ namespace BRINEMEX.Keywords.Binary
                         {
                                 switch (ID)
                                 {
-                                        case 9988:
-                                        case 9989:
-                                        case 9998:
-                                        case 9999:
+                                        case ReservedKeywordID.SUB_GROUP_HEADER:
+                                        case ReservedKeywordID.SUB_GROUP_SENTINEL:
+                                        case ReservedKeywordID.GROUP_HEADER:
+                                        case ReservedKeywordID.GROUP_SENTINEL:
                                                 // Framing records need no value and are always kept.
                                                 return this;
 

@@ -37,19 +37,19 @@ namespace BRINEMEX.Keywords.Binary
                 /// Group header, 9998, carries the group number in Field1; CreateGroupSentinel's
                 /// 9999 closes the group.
                 /// </summary>
-                public static IBinaryRecord CreateGroupHeaderKeyword(int g) { return new BinaryRecord { ID = 9998, Field1 = g.ToString() }; }
+                public static IBinaryRecord CreateGroupHeaderKeyword(int g) { return new BinaryRecord { ID = ReservedKeywordID.GROUP_HEADER, Field1 = g.ToString() }; }
 
-                public static IBinaryRecord CreateGroupSentinel() { return new BinaryRecord { ID = 9999 }; }
+                public static IBinaryRecord CreateGroupSentinel() { return new BinaryRecord { ID = ReservedKeywordID.GROUP_SENTINEL }; }
 
                 /// <summary>
                 /// Subgroup header 9988 and end marker 9989 follow the same header-then-sentinel
                 /// pattern as groups.
                 /// </summary>
-                public static IBinaryRecord CreateSubGroupHeaderKeyword(int g) { return new BinaryRecord { ID = 9988, Field1 = g.ToString() }; }
+                public static IBinaryRecord CreateSubGroupHeaderKeyword(int g) { return new BinaryRecord { ID = ReservedKeywordID.SUB_GROUP_HEADER, Field1 = g.ToString() }; }
 
-                public static IBinaryRecord CreateSubGroupSentienl() { return new BinaryRecord { ID = 9989 }; }
+                public static IBinaryRecord CreateSubGroupSentienl() { return new BinaryRecord { ID = ReservedKeywordID.SUB_GROUP_SENTINEL }; }
 
-                public static IBinaryRecord CreateJurisdictionSentinel() { return new BinaryRecord { ID = 9970 }; }
+                public static IBinaryRecord CreateJurisdictionSentinel() { return new BinaryRecord { ID = ReservedKeywordID.JURISDICTION_END }; }
 
                 public static IBinaryRecord BuildRecord(int id, string field1, string field2 = null, string otherText = null, string note = null)
                 {

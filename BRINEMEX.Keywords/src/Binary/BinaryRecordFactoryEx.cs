@@ -47,7 +47,7 @@ namespace BRINEMEX.Keywords.Binary
                                 int val = KeywordDictionary.FromJurisdiction(jurisdiction);
                                 // The record ID is offset from 9950 by the dictionary's
                                 // jurisdiction value, e.g. 3 gives 9953.
-                                result = BuildRecord(9950 + val, value);
+                                result = BuildRecord(ReservedKeywordID.JURISDICTION_START + val, value);
                         }
                         return result;
                 }

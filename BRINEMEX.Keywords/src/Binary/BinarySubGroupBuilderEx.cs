@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using BRINEMEX.Infrastructure.Keywords;
 
 #endregion
 
@@ -66,9 +67,9 @@ namespace BRINEMEX.Keywords.Binary
                                 // framing.
                                 if (_Records.Any())
                                 {
-                                        result.Add(Factory.BuildRecord(9988, SubGroupID));
+                                        result.Add(Factory.BuildRecord(ReservedKeywordID.SUB_GROUP_HEADER, SubGroupID));
                                         result.AddRange(_Records);
-                                        result.Add(Factory.BuildRecord(9989, null));
+                                        result.Add(Factory.BuildRecord(ReservedKeywordID.SUB_GROUP_SENTINEL, null));
                                 }
                         }
                         return result;

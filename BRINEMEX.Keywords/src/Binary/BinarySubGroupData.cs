@@ -30,11 +30,11 @@ namespace BRINEMEX.Keywords.Binary
 				{
 					switch (Reader.Current.ID)
 					{
-						case 9988:
-						case 9998:
-						case 9999:
+						case ReservedKeywordID.SUB_GROUP_HEADER:
+						case ReservedKeywordID.GROUP_HEADER:
+						case ReservedKeywordID.GROUP_SENTINEL:
 							break;
-						case 9989:
+						case ReservedKeywordID.SUB_GROUP_SENTINEL:
 							return this;
 						default:
 							if (!BinaryKeywordData.IsValidKeywordID(Reader.Current.ID) || BinaryAltJData.IsAltJ(Reader.Current.ID))

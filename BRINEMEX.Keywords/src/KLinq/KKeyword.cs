@@ -389,8 +389,8 @@ namespace BRINEMEX.Keywords.KLinq
         throw new ArgumentException();
 
       // Values 9951-9969 are shifted down by 9950, so 9953 is looked up as code 3.
-      if ( enumValue > 9950 && enumValue < 9970 )
-        enumValue -= 9950;
+      if ( enumValue > ReservedKeywordID.JURISDICTION_START && enumValue < ReservedKeywordID.JURISDICTION_END )
+        enumValue -= ReservedKeywordID.JURISDICTION_START;
 
       IDictionary<byte, TaxJurisdiction> jurs;
       TaxJurisdiction jur;
