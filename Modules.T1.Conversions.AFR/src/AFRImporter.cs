@@ -135,19 +135,19 @@ namespace Modules.T1.Conversions.AFR
                     // 9998 and 9999 open and close a group; 9988 and 9989 do the same for a
                     // subgroup. The marker records are kept so later stages still see the
                     // boundaries.
-                    case 9998:
+                    case ReservedKeywordID.GROUP_HEADER:
                         result.GlobalValues["GroupID"] = Conversion.ConvertToInteger(unhealed.Field1);
                         healedRecords.Add(unhealed);
                         break;
-                    case 9999:
+                    case ReservedKeywordID.GROUP_SENTINEL:
                         result.GlobalValues["GroupID"] = null;
                         healedRecords.Add(unhealed);
                         break;
-                    case 9988:
+                    case ReservedKeywordID.SUB_GROUP_HEADER:
                         result.GlobalValues["SGroupID"] = Conversion.ConvertToInteger(unhealed.Field1);
                         healedRecords.Add(unhealed);
                         break;
-                    case 9989:
+                    case ReservedKeywordID.SUB_GROUP_SENTINEL:
                         result.GlobalValues["SGroupID"] = null;
                         healedRecords.Add(unhealed);
                         break;
