@@ -1358,7 +1358,7 @@ namespace BRINEMEX.Expression
                 foreach (IStructureLive k in NavigateKeywords(context, helper, builder.Complete()).Where(q => !q.Static))
                 {
                     if (k.Link == null) continue;
-                    parents.Add(k.Link as IStructureHelper);
+                    parents.Add(k.Link);
                 }
             }
             else

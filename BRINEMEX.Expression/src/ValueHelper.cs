@@ -118,7 +118,7 @@ namespace BRINEMEX.Expression
                     result = ExpressionFactory.CreateValue(ValType.Boolean, this.Link.IsEnabled);
                     break;
                 case ExpressionProperty.Required:
-                    result = ExpressionFactory.CreateValue(ValType.String, ((IValueItem)this.Link).Required);
+                    result = ExpressionFactory.CreateValue(ValType.String, this.Link.Required);
                     break;
                 case ExpressionProperty.Pattern:
                     // A pattern exists only for string fields. Any other ValType leaves the result
