@@ -857,8 +857,7 @@ namespace BRINEMEX.Expression
                             int? datemin = null;
                             if (t1 != null && t2 != null)
                             {
-                                var t = t1.Value.Subtract(t2.Value);
-                                datemin = t.Days;
+                                datemin = t1.Value.Subtract(t2.Value).Days;
                             }
                             value = ExpressionFactory.CreateValue(ValType.Integer, datemin);
                             break;

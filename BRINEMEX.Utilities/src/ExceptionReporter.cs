@@ -18,8 +18,7 @@ namespace BRINEMEX.Utilities
 
         public static void ReportException(int level, Exception exc, bool suppress = false)
         {
-            string e = LookupExceptionCode(exc);
-            string msg = "Exception: " + e + " - " + exc.Message;
+            string msg = "Exception: " + LookupExceptionCode(exc) + " - " + exc.Message;
 
             if (OutputTo == null)
                 Console.WriteLine(msg);

@@ -47,8 +47,7 @@ namespace BRINEMEX.Utilities
         {
             if (String.IsNullOrEmpty(str)) { return; } //ignore empty
             int wrapped = 0;
-            var c = str.Elements();
-            foreach (var t in c)
+            foreach (var t in str.Elements())
             {
                 var type = t[0]; var attrib = t[1]; var inner = t[2];
                 switch (type)
