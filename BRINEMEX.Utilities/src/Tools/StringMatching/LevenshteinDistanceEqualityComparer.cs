@@ -95,10 +95,10 @@ public class LevenshteinDistanceEqualityComparer
 		int edit_distance = _CalculateEditDistanceImpl(normal_x, normal_y);
 		if( edit_distance == 0 ) return true;
 		// compare against a good distance threshold
-		int _x = (normal_x ?? string.Empty).Length;
-		int _y = (normal_y ?? string.Empty).Length;
+		int x_length = (normal_x ?? string.Empty).Length;
+		int y_length = (normal_y ?? string.Empty).Length;
 		float nearZero = (float)-1e-45;
-		float d = (Math.Max(_x, _y) + ZeroF);
+		float d = (Math.Max(x_length, y_length) + ZeroF);
 		if( d > nearZero && d < Single.Epsilon ) d = Single.Epsilon;
 		float dist = edit_distance / d;
 		return (dist <= _Threshold);
