@@ -857,8 +857,7 @@ namespace BRINEMEX.Expression
                             int? datemin = null;
                             if (t1 != null && t2 != null)
                             {
-                                var t = t1.Value.Subtract(t2.Value);
-                                datemin = t.Days;
+                                datemin = t1.Value.Subtract(t2.Value).Days;
                             }
                             value = ExpressionFactory.CreateValue(ValType.Integer, datemin);
                             break;
@@ -1358,7 +1357,7 @@ namespace BRINEMEX.Expression
                 foreach (IStructureLive k in NavigateKeywords(context, helper, builder.Complete()).Where(q => !q.Static))
                 {
                     if (k.Link == null) continue;
-                    parents.Add(k.Link as IStructureHelper);
+                    parents.Add(k.Link);
                 }
             }
             else
