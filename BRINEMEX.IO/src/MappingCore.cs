@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Schema;
-using Versioning = System.Reflection;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Extensions;
 using BRINEMEX.Infrastructure.Interfaces;
@@ -13,7 +12,6 @@ using BRINEMEX.Infrastructure.Interfaces.Providers;
 using BRINEMEX.IO.Mapping;
 using BRINEMEX.Utilities;
 using BRINEMEX.Utilities.Tools;
-using Util = BRINEMEX.Utilities.Tools;
 
 namespace BRINEMEX.IO
 {
