@@ -15,8 +15,6 @@ using BRINEMEX.Utilities;
 using BRINEMEX.Utilities.Tools;
 using BRINEMEX.Utilities.Tools.StringMatching;
 
-using ConvertTo = BRINEMEX.Infrastructure.Conversion;
-
 namespace BRINEMEX.IO.DataIntegration
 {
 	/// <summary>
@@ -70,7 +68,7 @@ namespace BRINEMEX.IO.DataIntegration
 			{
 				if (integrationContext.SelectionOnly)
 				{
-					return ConvertTo.ConvertToBooleanNull(FindValue(GetDescendantsAndSelfBreadthFirst(x), y => IDT.CompareIdentPart(y.ID, PartKey.Property, 9925), y => y.ID == 50)).GetValueOrDefault();
+					return Conversion.ConvertToBooleanNull(FindValue(GetDescendantsAndSelfBreadthFirst(x), y => IDT.CompareIdentPart(y.ID, PartKey.Property, 9925), y => y.ID == 50)).GetValueOrDefault();
 				}
 
 				return DataUtility.HasAnyData(x);
@@ -101,8 +99,8 @@ namespace BRINEMEX.IO.DataIntegration
 					if (parts.Length > 0)
 					{
 						// Partial structure matching
-						var lhsGroups = lhs.ToLookup(x => ConvertTo.ConvertToInteger(IDT.GetVal(x.ID, parts[0])));
-						var rhsGroups = rhs.ToLookup(x => ConvertTo.ConvertToInteger(IDT.GetVal(x.ID, parts[0])));
+						var lhsGroups = lhs.ToLookup(x => Conversion.ConvertToInteger(IDT.GetVal(x.ID, parts[0])));
+						var rhsGroups = rhs.ToLookup(x => Conversion.ConvertToInteger(IDT.GetVal(x.ID, parts[0])));
 
 						foreach (var item in lhsGroups)
 						{
@@ -145,7 +143,7 @@ namespace BRINEMEX.IO.DataIntegration
 					// Select Match Integration Process
 					Func<IEnumerable<IStructureItem>, IEnumerable<IStructureItem>, IDataIntegrationContext, IEnumerable<IStructureData>> process = IntegrateReplace;
 					Func<IStructureItem, string> getkey = GetPrimaryKey;
-					int? namespaceID = ConvertTo.ConvertToInteger(IDT.GetVal(lhs.First().ID, PartKey.Namespace));
+					int? namespaceID = Conversion.ConvertToInteger(IDT.GetVal(lhs.First().ID, PartKey.Namespace));
 
 					// Blending, rather than replacing, applies once any successful integration
 					// event other than the current one has already happened.
@@ -594,11 +592,11 @@ namespace BRINEMEX.IO.DataIntegration
 			{
 				// For namespace 54, a pair must also have fuzzy-equal string values on the first
 				// property 15479 found breadth first.
-				if (ConvertTo.ConvertToInteger(IDT.GetVal(item1.ID, PartKey.Namespace)) == 54
-					&& ConvertTo.ConvertToInteger(IDT.GetVal(item2.ID, PartKey.Namespace)) == 54)
+				if (Conversion.ConvertToInteger(IDT.GetVal(item1.ID, PartKey.Namespace)) == 54
+					&& Conversion.ConvertToInteger(IDT.GetVal(item2.ID, PartKey.Namespace)) == 54)
 				{
-					var id1 = ConvertTo.ConvertToString(FindValue(GetDescendantsAndSelfBreadthFirst((IStructureData)item1), x => IDT.CompareIdentPart(x.GetID, PartKey.Property, 15479), x => x.Type == ValType.String));
-					var id2 = ConvertTo.ConvertToString(FindValue(GetDescendantsAndSelfBreadthFirst((IStructureData)item2), x => IDT.CompareIdentPart(x.GetID, PartKey.Property, 15479), x => x.Type == ValType.String));
+					var id1 = Conversion.ConvertToString(FindValue(GetDescendantsAndSelfBreadthFirst((IStructureData)item1), x => IDT.CompareIdentPart(x.GetID, PartKey.Property, 15479), x => x.Type == ValType.String));
+					var id2 = Conversion.ConvertToString(FindValue(GetDescendantsAndSelfBreadthFirst((IStructureData)item2), x => IDT.CompareIdentPart(x.GetID, PartKey.Property, 15479), x => x.Type == ValType.String));
 					results.Success = FuzzyComparer.Equals(id1, id2);
 				}
 			}
@@ -629,7 +627,7 @@ namespace BRINEMEX.IO.DataIntegration
 								{
 									if (val.Type == ValueValidationType.Identity)
 									{
-										if (ConvertTo.ConvertToInteger(val.Value) == 1)
+										if (Conversion.ConvertToInteger(val.Value) == 1)
 										{
 											results = value.ObjectString;
 										}
@@ -676,7 +674,7 @@ namespace BRINEMEX.IO.DataIntegration
 								{
 									if (val.Type == ValueValidationType.Identity)
 									{
-										if (ConvertTo.ConvertToInteger(val.Value) == 1)
+										if (Conversion.ConvertToInteger(val.Value) == 1)
 										{
 											results = value.ObjectString;
 										}
@@ -705,7 +703,7 @@ namespace BRINEMEX.IO.DataIntegration
 											{
 												if (val.Type == ValueValidationType.Identity)
 												{
-													if (ConvertTo.ConvertToInteger(val.Value) == 1)
+													if (Conversion.ConvertToInteger(val.Value) == 1)
 													{
 														results = value.ObjectString;
 													}
@@ -752,13 +750,13 @@ namespace BRINEMEX.IO.DataIntegration
 					// Reads the first value 60 of a property 9925 child. For namespace 92, form
 					// 30, this is the state ID. For form 31, a null or 111 selects the state copy
 					// page.
-					ushort? _stateID = ConvertTo.ConvertToUShort(FindValue((IEnumerable<IStructureData>)item.Children, x => IDT.CompareIdentPart(x.GetID, PartKey.Property, 9925), x => x.ID == 60));
+					ushort? _stateID = Conversion.ConvertToUShort(FindValue((IEnumerable<IStructureData>)item.Children, x => IDT.CompareIdentPart(x.GetID, PartKey.Property, 9925), x => x.ID == 60));
 
-					switch (ConvertTo.ConvertToInteger(IDT.GetVal(item.ID, PartKey.Namespace)))
+					switch (Conversion.ConvertToInteger(IDT.GetVal(item.ID, PartKey.Namespace)))
 					{
 						case 1:
 						{
-							ushort? isCombined = ConvertTo.ConvertToUShort(FindValue(item.GetChildren, x => IDT.CompareIdentPart(x.GetID, PartKey.Property, 12469), null));
+							ushort? isCombined = Conversion.ConvertToUShort(FindValue(item.GetChildren, x => IDT.CompareIdentPart(x.GetID, PartKey.Property, 12469), null));
 							bool isCommit
 								= isCombined == 1
 								|| integrationContext.CurrentIntegrationEvent == EventType.Update_Period_Commit_Only;
@@ -768,8 +766,8 @@ namespace BRINEMEX.IO.DataIntegration
 							xData basisCost2 = item.Children.FirstOrDefault(x => !x.IsRemoved && IDT.CompareIdentPart(x.ID, PartKey.Property, 13096));
 							xVal basisCostValue = basisCost?.Values.FirstOrDefault(x => x.Type == ValType.Number && x.ID <= 2);
 							xVal basisCostValue2 = basisCost2?.Values.FirstOrDefault(x => x.Type == ValType.Number && x.ID <= 2);
-							decimal? basisCostValueValue = basisCostValue == null ? null : ConvertTo.ConvertToDecimal(basisCostValue.Value);
-							decimal? basisCostValueValue2 = basisCostValue2 == null ? null : ConvertTo.ConvertToDecimal(basisCostValue2.Value);
+							decimal? basisCostValueValue = basisCostValue == null ? null : Conversion.ConvertToDecimal(basisCostValue.Value);
+							decimal? basisCostValueValue2 = basisCostValue2 == null ? null : Conversion.ConvertToDecimal(basisCostValue2.Value);
 							bool isAnyBasisCost = basisCostValueValue.HasValue && basisCostValueValue.Value > 0;
 
 							// When both cost entries are present, a zero entry is dropped in favor
@@ -832,7 +830,7 @@ namespace BRINEMEX.IO.DataIntegration
 						break;
 						case 92:
 						{
-							ushort _form = ConvertTo.ConvertToUShort(IDT.GetVal(item.ID, PartKey.Instance)) ?? 0;
+							ushort _form = Conversion.ConvertToUShort(IDT.GetVal(item.ID, PartKey.Instance)) ?? 0;
 
 							switch (_form)
 							{
@@ -846,21 +844,21 @@ namespace BRINEMEX.IO.DataIntegration
 									// only the switch, so the loop continues.
 									foreach (var child in item.Children)
 									{
-										switch (ConvertTo.ConvertToInteger(IDT.GetVal(child.GetID, PartKey.Property)))
+										switch (Conversion.ConvertToInteger(IDT.GetVal(child.GetID, PartKey.Property)))
 										{
 											case 13202:
 											case 13203:
 											case 13209:
 												{
 													xVal number = child.Values.FirstOrDefault(x => x.Type == ValType.Number);
-													decimal? value = number == null ? null : ConvertTo.ConvertToDecimal(number.Value);
+													decimal? value = number == null ? null : Conversion.ConvertToDecimal(number.Value);
 													if (value.HasValue && value.Value != 0)
 													{
 														break;
 													}
 
 													xVal adjust = child.Values.FirstOrDefault(x => x.Type == ValType.Integer);
-													ushort? isAdjust = adjust == null ? null : ConvertTo.ConvertToUShort(adjust.Value);
+													ushort? isAdjust = adjust == null ? null : Conversion.ConvertToUShort(adjust.Value);
 													child.IsRemoved = !isAdjust.HasValue || isAdjust.Value == 0;
 												}
 												break;
@@ -868,7 +866,7 @@ namespace BRINEMEX.IO.DataIntegration
 											case 13204:
 											case 15647:
 												{
-													decimal? value = ConvertTo.ConvertToDecimal(child.Values.FirstOrDefault(x => x.Type == ValType.Number && !DataUtility.IsAltJ(x.ID))?.Value);
+													decimal? value = Conversion.ConvertToDecimal(child.Values.FirstOrDefault(x => x.Type == ValType.Number && !DataUtility.IsAltJ(x.ID))?.Value);
 													if (value == null || value.GetValueOrDefault() == 0)
 													{
 														child.IsRemoved = true;
@@ -904,7 +902,7 @@ namespace BRINEMEX.IO.DataIntegration
 
 										if (IDT.CompareIdentPart(cumulative?.ID, PartKey.Property, 14482))
 										{
-											cumulative.Values.FirstOrDefault(v => v.Type == ValType.Integer).Value = ConvertTo.ConvertToString(_stateID.GetValueOrDefault(2));
+											cumulative.Values.FirstOrDefault(v => v.Type == ValType.Integer).Value = Conversion.ConvertToString(_stateID.GetValueOrDefault(2));
 										}
 									}
 									else /* pre 2017 */
@@ -963,7 +961,7 @@ namespace BRINEMEX.IO.DataIntegration
 							xIdentifierPart namespaceInstance = item.ID.Parts.FirstOrDefault(x => x.Key == PartKey.Instance);
 							if (namespaceInstance != null)
 							{
-								ushort? id = ConvertTo.ConvertToUShort(namespaceInstance.Val);
+								ushort? id = Conversion.ConvertToUShort(namespaceInstance.Val);
 								if (id == 1)
 								{
 									// Removing MAIL_POA(value.Id=54) for the decedents
@@ -973,7 +971,7 @@ namespace BRINEMEX.IO.DataIntegration
 									// its 9925/60 flag is 1, with a missing flag read as 2. It is
 									// removed from the original, and every other child is removed
 									// from the copy.
-									if (toAdd.Any(x => ConvertTo.ConvertToInteger(FindValue((IEnumerable<IStructureData>)x.Children, y => IDT.CompareIdentPart(y.GetID, PartKey.Property, 9925), y => y.ID == 60)).GetValueOrDefault(2) == 1))
+									if (toAdd.Any(x => Conversion.ConvertToInteger(FindValue((IEnumerable<IStructureData>)x.Children, y => IDT.CompareIdentPart(y.GetID, PartKey.Property, 9925), y => y.ID == 60)).GetValueOrDefault(2) == 1))
 									{
 										template = DataPort.CopyData((IStructureData)item);
 
@@ -981,7 +979,7 @@ namespace BRINEMEX.IO.DataIntegration
 
 										foreach (xData child in toAdd)
 										{
-											if (ConvertTo.ConvertToInteger(FindValue((IEnumerable<IStructureData>)child.Children, x => IDT.CompareIdentPart(x.GetID, PartKey.Property, 9925), x => x.ID == 60)).GetValueOrDefault(2) == 1)
+											if (Conversion.ConvertToInteger(FindValue((IEnumerable<IStructureData>)child.Children, x => IDT.CompareIdentPart(x.GetID, PartKey.Property, 9925), x => x.ID == 60)).GetValueOrDefault(2) == 1)
 											{
 												// Remove from Decedent
 												child.IsRemoved = true;
@@ -992,7 +990,7 @@ namespace BRINEMEX.IO.DataIntegration
 										{
 											if (IDT.CompareIdentPart(child.ID, PartKey.Namespace, 54))
 											{
-												if (ConvertTo.ConvertToInteger(FindValue((IEnumerable<IStructureData>)child.Children, x => IDT.CompareIdentPart(x.GetID, PartKey.Property, 9925), x => x.ID == 60)).GetValueOrDefault(2) != 1)
+												if (Conversion.ConvertToInteger(FindValue((IEnumerable<IStructureData>)child.Children, x => IDT.CompareIdentPart(x.GetID, PartKey.Property, 9925), x => x.ID == 60)).GetValueOrDefault(2) != 1)
 												{
 													// Remove from MAL
 													child.IsRemoved = true;
@@ -1069,7 +1067,7 @@ namespace BRINEMEX.IO.DataIntegration
 			{
 				foreach (var item in items.OfType<xData>())
 				{
-					switch (ConvertTo.ConvertToInteger(IDT.GetVal(item.ID, PartKey.Property)))
+					switch (Conversion.ConvertToInteger(IDT.GetVal(item.ID, PartKey.Property)))
 					{
 						case 9925:
 							item.IsRemoved = true;
