@@ -350,9 +350,7 @@ namespace BRINEMEX.IO
         {
             // Unlike the provider lookups, this name match is case-sensitive. It throws if a
             // registered importer has a null Name.
-            var importer = PartialImporters.Value.FirstOrDefault(i => i.Name.Equals(sourceName, StringComparison.InvariantCulture));
-
-            return importer;
+            return PartialImporters.Value.FirstOrDefault(i => i.Name.Equals(sourceName, StringComparison.InvariantCulture));
         }
 
         /// <summary>

@@ -211,9 +211,7 @@ namespace BRINEMEX.IO.DataAlignment
       if (promoted.KeyLevel <= 0)
         return promoted;
 
-      IMatchScore retValue = new FailedMatchScore(promoted);
-
-      return retValue;
+      return new FailedMatchScore(promoted);
     }
 
     protected IMatchScore InnerScore { get; }

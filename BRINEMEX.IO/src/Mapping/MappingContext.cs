@@ -223,9 +223,7 @@ namespace BRINEMEX.IO.Mapping
             var replacement = GetStringValue(args[2]);
 
             // Throws if the pattern is not a valid regular expression.
-            var result = Regex.Replace(value, pattern, replacement);
-
-            return result;
+            return Regex.Replace(value, pattern, replacement);
         }
 
         private static object RegexMatchImpl(MappingContext context, object[] args)
@@ -240,9 +238,7 @@ namespace BRINEMEX.IO.Mapping
             var pattern = GetStringValue(args[1]);
             // Flags follow XPath-style letters, so "is" gives IgnoreCase plus Singleline.
             var flags = args.Length > 2 ? ParseRegexOptions(GetStringValue(args[2])) : RegexOptions.None;
-            var result = Regex.IsMatch(value, pattern, flags);
-
-            return result;
+            return Regex.IsMatch(value, pattern, flags);
         }
 
         /// <summary>

@@ -72,9 +72,7 @@ namespace BRINEMEX.IO.Conversions.BRINEMEX
 				TaxYear = TaxYear
 			};
 
-			var applicant = GetData.GetApplicant( getReq );
-
-			return applicant;
+			return GetData.GetApplicant( getReq );
 		}
 
 		/// <summary>
@@ -92,9 +90,7 @@ namespace BRINEMEX.IO.Conversions.BRINEMEX
 
 			// A null from the inner provider becomes an empty sequence; single-item lookups still
 			// pass null through.
-			var applicants = GetData.GetApplicants( getReq ) ?? Enumerable.Empty<IApplicantData>();
-
-			return applicants;
+			return GetData.GetApplicants( getReq ) ?? Enumerable.Empty<IApplicantData>();
 		}
 
 		/// <summary>
@@ -110,9 +106,7 @@ namespace BRINEMEX.IO.Conversions.BRINEMEX
 				TaxYear = TaxYear
 			};
 
-			var events = GetData.GetEvents( getReq ) ?? Enumerable.Empty<IEventData>();
-
-			return events;
+			return GetData.GetEvents( getReq ) ?? Enumerable.Empty<IEventData>();
 		}
 
 		/// <summary>
@@ -128,9 +122,7 @@ namespace BRINEMEX.IO.Conversions.BRINEMEX
 				TaxYear = TaxYear
 			};
 
-			var filing = GetData.GetFiling( getReq );
-
-			return filing;
+			return GetData.GetFiling( getReq );
 		}
 
 		/// <summary>
@@ -146,9 +138,7 @@ namespace BRINEMEX.IO.Conversions.BRINEMEX
 				TaxYear = TaxYear
 			};
 
-			var plan = GetData.GetPlan( getReq );
-
-			return plan;
+			return GetData.GetPlan( getReq );
 		}
 
 		/// <summary>
@@ -164,9 +154,7 @@ namespace BRINEMEX.IO.Conversions.BRINEMEX
 				TaxYear = TaxYear
 			};
 
-			var cells = GetData.GetPlanData( getReq ) ?? Enumerable.Empty<IStructureData>();
-
-			return cells;
+			return GetData.GetPlanData( getReq ) ?? Enumerable.Empty<IStructureData>();
 		}
 
 		/// <summary>
@@ -182,9 +170,7 @@ namespace BRINEMEX.IO.Conversions.BRINEMEX
 				TaxYear = TaxYear
 			};
 
-			var plans = GetData.GetPlans( getReq ) ?? Enumerable.Empty<IPlanData>();
-
-			return plans;
+			return GetData.GetPlans( getReq ) ?? Enumerable.Empty<IPlanData>();
 		}
 
 		/// <summary>
@@ -200,9 +186,7 @@ namespace BRINEMEX.IO.Conversions.BRINEMEX
 				TaxYear = TaxYear
 			};
 
-			var snapshot = GetData.GetSnapshot( getReq, snapshotID );
-
-			return snapshot;
+			return GetData.GetSnapshot( getReq, snapshotID );
 		}
 
 		/// <summary>
@@ -218,9 +202,7 @@ namespace BRINEMEX.IO.Conversions.BRINEMEX
 				TaxYear = TaxYear
 			};
 
-			var snapshots = GetData.GetSnapshots( getReq ) ?? Enumerable.Empty<ISnapshotData>();
-
-			return snapshots;
+			return GetData.GetSnapshots( getReq ) ?? Enumerable.Empty<ISnapshotData>();
 		}
 
 		#endregion

@@ -45,14 +45,13 @@ namespace BRINEMEX.IO.Mapping.DSL
 
     public XElement Serialize()
     {
-      var e = new XElement(MappingName.Diagnostics.diag,
+      return new XElement(MappingName.Diagnostics.diag,
         MapHelper.SerializeMandatoryAttribute(MappingName.Diagnostics.ID, DescriptorId),
         Applicant?.Serialize(),
         Jurisdiction?.Serialize(),
         from a in Arguments
         select a.Serialize()
       );
-      return e;
     }
     
     public void Apply(XElement source, IMappingInterpreter mapper, MappingContext context)
