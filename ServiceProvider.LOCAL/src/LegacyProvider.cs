@@ -161,9 +161,7 @@ namespace ServiceProvider.LOCAL
                 return null;
 
             // ToArray runs the converter now, while the call is still inside this method.
-            IStructureData[] structuresFromTdd = ConvWrapperLibrary.TddConverter.ConvertWiglToStructureData(request.TaxType, request.TaxYear, request.ApplicantID, wiglBuffer).ToArray();
-
-            return structuresFromTdd;
+            return ConvWrapperLibrary.TddConverter.ConvertWiglToStructureData(request.TaxType, request.TaxYear, request.ApplicantID, wiglBuffer).ToArray();
         }
 
         /// <summary>
@@ -181,9 +179,7 @@ namespace ServiceProvider.LOCAL
             if (string.IsNullOrEmpty(wiglBuffer))
                 return null;
 
-            IStructureData[] structuresFromTdd = ConvWrapperLibrary.TddConverter.ConvertWiglToStructureData(request.TaxType, request.TaxYear, request.ApplicantID, wiglBuffer).ToArray();
-
-            return structuresFromTdd;
+            return ConvWrapperLibrary.TddConverter.ConvertWiglToStructureData(request.TaxType, request.TaxYear, request.ApplicantID, wiglBuffer).ToArray();
         }
 
         /// <summary>
