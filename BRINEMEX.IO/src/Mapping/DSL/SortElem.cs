@@ -94,12 +94,12 @@ namespace BRINEMEX.IO.Mapping.DSL
                 var projection_x = t as IMappingProjection;
                 if (projection_x != null)
                 {
-                    foreach (var xt1_x in projection_x.Apply(source, mapper, context))
+                    foreach (var fragment in projection_x.Apply(source, mapper, context))
                     {
-                        fragments.Add(xt1_x);
-                        if (xt1_x is XElement)
+                        fragments.Add(fragment);
+                        if (fragment is XElement)
                         {
-                            fragment_selects.Add(NameSelect((xt1_x as XElement).Name));
+                            fragment_selects.Add(NameSelect((fragment as XElement).Name));
                         }
                     }
                 }
@@ -109,11 +109,11 @@ namespace BRINEMEX.IO.Mapping.DSL
                     var transformation_x = t as IMappingTransformation;
                     if (transformation_x != null)
                     {
-                        var xt1_x = transformation_x.Apply(source, mapper, context);
-                        if (xt1_x != null) fragments.Add(xt1_x);
-                        if (xt1_x is XElement)
+                        var fragment = transformation_x.Apply(source, mapper, context);
+                        if (fragment != null) fragments.Add(fragment);
+                        if (fragment is XElement)
                         {
-                            fragment_selects.Add(NameSelect((xt1_x as XElement).Name));
+                            fragment_selects.Add(NameSelect((fragment as XElement).Name));
                         }
                     }
                 }
