@@ -1447,18 +1447,18 @@ namespace BRINEMEX.Manager
 				if (eData.Type == EventType.CalcBestScenario)
 				{
 					var upEvents = new HashSet<ProgressEvent>();
-					foreach (var svc in manager.GetEvents(request).Where(x => x.Status == EventStatus.Active))
+					foreach (var activeEvent in manager.GetEvents(request).Where(x => x.Status == EventStatus.Active))
 					{
-						upEvents.Add(ProgressEvent.AsProgressEvent(svc));
+						upEvents.Add(ProgressEvent.AsProgressEvent(activeEvent));
 					}
 					
-					var svc2 = ProgressEvent.AsProgressEvent(eData);
+					var progressEvent = ProgressEvent.AsProgressEvent(eData);
 					// Add is false when an equal event already exists among the active events,
 					// which picks the repeat branch.
-					var added = upEvents.Add(svc2);
+					var added = upEvents.Add(progressEvent);
 					if (added)
 					{
-						switch (svc2.Jurisdiction)
+						switch (progressEvent.Jurisdiction)
 						{
 							case FilingService.TRA:
 								{
@@ -1473,21 +1473,21 @@ namespace BRINEMEX.Manager
 							case FilingService.CRA:
 								{
 									// T1 forms
-									if (string.IsNullOrEmpty(svc2.ServiceName) || (
-										svc2.ServiceName == "T1General") || (
-										svc2.ServiceName == "T2General"))
+									if (string.IsNullOrEmpty(progressEvent.ServiceName) || (
+										progressEvent.ServiceName == "T1General") || (
+										progressEvent.ServiceName == "T2General"))
 									{
 										enumID = 8;
 										break;
 									}
 									// T1013
-									else if (svc2.ServiceName == "T1013")
+									else if (progressEvent.ServiceName == "T1013")
 									{
 										enumID = 33;
 										break;
 									}
 									// T1135
-									else if (svc2.ServiceName == "T1135")
+									else if (progressEvent.ServiceName == "T1135")
 									{
 										enumID = 40;
 										break;
@@ -1507,22 +1507,22 @@ namespace BRINEMEX.Manager
 					}
 					else
 					{
-						switch (svc2.Jurisdiction)
+						switch (progressEvent.Jurisdiction)
 						{
 							case FilingService.CRA:
 								{
-									if (svc2.ServiceName == "T1135")
+									if (progressEvent.ServiceName == "T1135")
 									{
 										enumID = 42;
 										break;
 									}
-									else if (string.IsNullOrEmpty(svc2.ServiceName) || svc2.ServiceName == "T1General")
+									else if (string.IsNullOrEmpty(progressEvent.ServiceName) || progressEvent.ServiceName == "T1General")
 									{
 										enumID = 8;
 										break;
 									}
 									// T1013
-									else if (svc2.ServiceName == "T1013")
+									else if (progressEvent.ServiceName == "T1013")
 									{
 										enumID = 33;
 										break;
@@ -1532,7 +1532,7 @@ namespace BRINEMEX.Manager
 								}
 							case FilingService.MRQ:
 								{
-									if (string.IsNullOrEmpty(svc2.ServiceName) || svc2.ServiceName == "TP1General")
+									if (string.IsNullOrEmpty(progressEvent.ServiceName) || progressEvent.ServiceName == "TP1General")
 									{
 										enumID = 20;
 
