@@ -1562,7 +1562,7 @@ namespace BRINEMEX.Manager
 			var groupDefinition = StoreFactory.GetStore(request.TaxType, request.TaxYear).KeywordDictionary.Groups.FirstOrDefault(x => x.GroupHeader.KeywordID == ReservedKeywordID.PROGRESS);
 			if (groupDefinition != null)
 			{
-				var data0 = new TaxDataBuilder(
+				var taxData = new TaxDataBuilder(
 					new TaxDataBuilder.G(groupDefinition.GroupID,
 						new TaxDataBuilder.K(groupDefinition.GroupHeader.KeywordID)
 						{
@@ -1572,9 +1572,9 @@ namespace BRINEMEX.Manager
 					{
 						EnumID = enumID
 					});
-				var data1 = KeywordFactory.DeSerializeTaxData(request.TaxType, request.TaxYear, data0)
+				var structures = KeywordFactory.DeSerializeTaxData(request.TaxType, request.TaxYear, taxData)
 					.Where(x => IDT.CompareIdentPart(x.GetID, PartKey.Special, groupDefinition.GroupID)).ToList();
-				manager.UpdateData(request, data1);
+				manager.UpdateData(request, structures);
 				return true;
 			}
 			return false;
