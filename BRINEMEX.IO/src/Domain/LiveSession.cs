@@ -300,15 +300,15 @@ namespace BRINEMEX.IO.Domain
             // are returned inside a copy of the set's first structure that has children. This lets
             // callers see the same nesting as the form.
             var helper = root.GetTocItem(page) as ITocLive;
-            var helper1 = helper.Link;
+            var tocHelper = helper.Link;
 
-            var tocChild = helper1.GetTocSet();
+            var tocChild = tocHelper.GetTocSet();
             if (tocChild != null)
             {
                 if (helper.Type != TocType.FormSet)
                 {
                     var wrapper = StructureFactory.CopyToLive(tocChild.Structures.First(q => q.Children.Any()));
-                    foreach (var data in helper1.Structures)
+                    foreach (var data in tocHelper.Structures)
                     {
                         wrapper.AddChild(data);
                     }
@@ -317,7 +317,7 @@ namespace BRINEMEX.IO.Domain
                 
             }
 
-            return helper1.Structures;
+            return tocHelper.Structures;
         }
 
         public string GetPageName(IdentifierPath page)
