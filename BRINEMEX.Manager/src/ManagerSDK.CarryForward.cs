@@ -6,8 +6,9 @@ using BRINEMEX.Infrastructure.Interfaces.Providers;
 namespace BRINEMEX.Manager
 {
     /// <summary>
-    /// The carry-forward half of <see cref="ManagerSDK"/>: the legacy provider (014's
-    /// LegacyProvider) reads the old return and hands back the new year's filing.
+    /// The carry-forward half of <see cref="ManagerSDK"/>: the legacy provider
+    /// (ServiceProvider.LOCAL's LegacyProvider) reads the old return and hands back the new
+    /// year's filing.
     /// </summary>
     public partial class ManagerSDK
     {

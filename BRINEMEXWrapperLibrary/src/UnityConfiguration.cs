@@ -42,8 +42,9 @@ namespace BRINEMEXWrapperLibrary
             // directory.
             unity.RegisterInstance<ILibraryProvider>(new SimpleLibraryProvider(exeDir));
 
-            // What 005's managers resolve: texts (017), the local calc/return/filing/legacy
-            // providers (014) and the desktop's security, settings and subscriptions (002).
+            // What the managers resolve: texts (BRINEMEX.Resources), the local
+            // calc/return/filing/legacy providers (ServiceProvider.LOCAL) and the desktop's
+            // security, settings and subscriptions (Modules.WinContext).
             unity.RegisterInstance<IResourceProvider>(new BRINEMEX.Resources.ResourceProvider());
             unity.RegisterSingleton<ICalcProvider, ServiceProvider.LOCAL.CalcProvider>();
             unity.RegisterSingleton<IReturnProvider, ServiceProvider.LOCAL.ReturnProvider>();
@@ -54,7 +55,7 @@ namespace BRINEMEXWrapperLibrary
             unity.RegisterSingleton<ISecurityProvider, SecurityProvider>();
             unity.RegisterSingleton<ISettingsProvider, SettingsProvider>();
             unity.RegisterSingleton<ISubscriptionProvider, SubscriptionProvider>();
-            // 005's session managers take the event and result managers of the tax type's name
+            // The session managers take the event and result managers of the tax type's name
             // (ManagerSDK's own, unnamed ones).
             IEventManager events = new BRINEMEX.Manager.EventManager();
             IResultManager results = new BRINEMEX.Manager.ResultManager();

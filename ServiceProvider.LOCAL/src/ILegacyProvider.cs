@@ -4,8 +4,8 @@ namespace BRINEMEX.Infrastructure.Interfaces.Providers
 {
     /// <summary>
     /// Carries a legacy (flat or TurboTax) return of the previous year forward into filing data;
-    /// no current provider interface holds this job. Implemented by 014's LegacyProvider, called by
-    /// 005's ManagerSDK.
+    /// no current provider interface holds this job. Implemented by LegacyProvider, called by
+    /// ManagerSDK.
     /// </summary>
     public interface ILegacyProvider
     {

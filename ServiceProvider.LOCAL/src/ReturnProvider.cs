@@ -26,7 +26,7 @@ namespace ServiceProvider.LOCAL
         private const int timeout = 60000; // time in milliseconds for timeout
 
         /// <summary>
-        /// The three renderings are 013's PdfWrapper, each under the same timeout.
+        /// The three renderings are PdfWrapper's, each under the same timeout.
         /// </summary>
         public ITaxReturn RenderReturn(IDataRequest request, IReturnData data, IEnumerable<ReturnOptions> options)
             => Render(() => PdfWrapper.GetTaxReturn(request, data, options));

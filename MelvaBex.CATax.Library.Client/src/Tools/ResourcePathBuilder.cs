@@ -9,8 +9,8 @@ namespace BRINEMEX.Utilities.Tools
     /// Names a library resource as a path, so that it can stand where a file name is expected:
     /// "library://{TaxType}/{TaxYear}[/{Version}]/{Name}[;{Name}...]", e.g.
     /// "library://T1/2024/dt1w1_24.dtE" or "library://T1/2024/1.2/a.xml;b.xml". Written from the
-    /// calls of 025 (VirtualFileManager, ILibraryProviderExtensions); anything without the scheme
-    /// is a disk path.
+    /// calls of the library client (VirtualFileManager, ILibraryProviderExtensions); anything
+    /// without the scheme is a disk path.
     /// </summary>
     public class ResourcePathBuilder
     {
