@@ -6,9 +6,7 @@ using BRINEMEX.Infrastructure.Extensions;
 using IKeywordDef = BRINEMEX.Infrastructure.Keywords.IKeywordDefinition;
 using raw_enum = BRINEMEX.Keywords.KLinq.Internals.enumSet_raw;
 using raw_item = BRINEMEX.Keywords.KLinq.Internals.enumItemStruct_raw;
-using raw_kw = BRINEMEX.Keywords.KLinq.Internals.KWDICT_raw;
 using sf = BRINEMEX.Keywords.KLinq.Internals.CSysFile;
-using TaxJurisdiction = BRINEMEX.Infrastructure.Enums.TaxJurisdiction;
 using TaxTypeEnum = BRINEMEX.Infrastructure.Enums.TaxTypeEnum;
 using TaxYear = BRINEMEX.Infrastructure.TaxYear;
 
