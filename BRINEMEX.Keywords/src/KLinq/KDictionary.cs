@@ -4,9 +4,6 @@ using System.Linq;
 using BRINEMEX.Infrastructure.Extensions;
 
 using IKeywordDef = BRINEMEX.Infrastructure.Keywords.IKeywordDefinition;
-using raw_enum = BRINEMEX.Keywords.KLinq.Internals.enumSet_raw;
-using raw_item = BRINEMEX.Keywords.KLinq.Internals.enumItemStruct_raw;
-using sf = BRINEMEX.Keywords.KLinq.Internals.CSysFile;
 using TaxTypeEnum = BRINEMEX.Infrastructure.Enums.TaxTypeEnum;
 using TaxYear = BRINEMEX.Infrastructure.TaxYear;
 
@@ -310,7 +307,7 @@ namespace BRINEMEX.Keywords.KLinq
             return GetEnumSetByID(enumSetID, null, null, null);
         }
 
-        protected Infrastructure.Keywords.IEnumSetDefinition GetEnumSetByID(Int32 enumSetID, IEnumerable<raw_enum> enumSetRaws, IEnumerable<raw_item> enumItemRaws, Func<raw_item, String> textFinder)
+        protected Infrastructure.Keywords.IEnumSetDefinition GetEnumSetByID(Int32 enumSetID, IEnumerable<Internals.enumSet_raw> enumSetRaws, IEnumerable<Internals.enumItemStruct_raw> enumItemRaws, Func<Internals.enumItemStruct_raw, String> textFinder)
         {
             Infrastructure.Keywords.IEnumSetDefinition result = null;
             if (enumSetID > 0)
@@ -442,7 +439,7 @@ namespace BRINEMEX.Keywords.KLinq
             this._YearMask = 0x80 >> offset;
         }
 
-        private void _ReadKeywordSection(sf sysFile)
+        private void _ReadKeywordSection(Internals.CSysFile sysFile)
         {
             if (sysFile == null) { throw new ArgumentNullException(); }
 
@@ -573,9 +570,9 @@ namespace BRINEMEX.Keywords.KLinq
                     }
                 }
 
-                using (var secSup = new sf(sysFile))
+                using (var secSup = new Internals.CSysFile(sysFile))
                 {
-                    Func<raw_item, String> TextFinder = x =>
+                    Func<Internals.enumItemStruct_raw, String> TextFinder = x =>
                     {
                         // Text entries are stored on 16-byte boundaries within the text section.
                         // StringLen includes a terminator, so one byte less is read.
@@ -698,7 +695,7 @@ namespace BRINEMEX.Keywords.KLinq
             return true;
         }
 
-        private void _ReadSections(sf sysFile)
+        private void _ReadSections(Internals.CSysFile sysFile)
         {
             if (sysFile != null)
             {
