@@ -121,11 +121,10 @@ namespace BRINEMEX.DDM
                     builder.AddDiagnostic(diag);
                 }
 
-                // Applicant IDs are narrowed to short, because that is the index type used by the
-                // flag arrays.
+                // Applicant IDs are already short, the index type used by the flag arrays.
                 foreach (IReturnData taxReturn in calcData.GetReturnData)
                 {
-                    builder.SetTaxReturnFlag((short)taxReturn.ApplicantID, taxReturn.HasTaxReturn);
+                    builder.SetTaxReturnFlag(taxReturn.ApplicantID, taxReturn.HasTaxReturn);
                 }
             }
             return builder.Build();

@@ -846,7 +846,7 @@ namespace BRINEMEX.DDM.Evaluation
                 {
                     return (from x in Document.GetValues(item)
                             where x.ID == 1 || x.ID == 2
-                            select (INavigatorState)ValueItemNavigatorState.Create(this, x, x.ID - 1 + _Data.Length)).ToArray();
+                            select ValueItemNavigatorState.Create(this, x, x.ID - 1 + _Data.Length)).ToArray();
                 });
 
                 _Attributes = attributes.ToArray();

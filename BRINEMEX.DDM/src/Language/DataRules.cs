@@ -262,7 +262,7 @@ namespace BRINEMEX.DDM.Language
 			// Merges only when the other builder is also DataRules with an equal tax context;
 			// otherwise this is returned unchanged. Merged var elements are refused if this
 			// instance already ends with a non-var element.
-			if (other is DataRules datarules && TaxContext.Equals((ITaxContext)this, other as ITaxContext))
+			if (other is DataRules datarules && TaxContext.Equals(this, other as ITaxContext))
 				this.AddRange(datarules.Elements);
 
 			return this;
