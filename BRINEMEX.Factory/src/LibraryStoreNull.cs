@@ -9,7 +9,6 @@ using BRINEMEX.Infrastructure.DDM;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Keywords;
-using U = BRINEMEX.Infrastructure.Interfaces;
 
 namespace BRINEMEX.Factory
 {
@@ -23,7 +22,7 @@ namespace BRINEMEX.Factory
         LibraryStoreNull()
         {
             // A single global is kept so the globals list is never empty.
-            _AllGlobals = new U.IGlobalItem[] { new GlobalItem("cc", "1", true, ValType.String, null) };
+            _AllGlobals = new IGlobalItem[] { new GlobalItem("cc", "1", true, ValType.String, null) };
         }
 
         /// <summary>
@@ -59,7 +58,7 @@ namespace BRINEMEX.Factory
             KeywordDictionary = new GlobalKeywordDictionary(dicts, TaxContext.Create(type, year, LanguageEnum.English));
         }
 
-        public IEnumerable<U.IGlobalItem> AllGlobals => _AllGlobals;
+        public IEnumerable<IGlobalItem> AllGlobals => _AllGlobals;
         public IEnumerable<IStructureItem> AllStructure { get; } = Enumerable.Empty<IStructureItem>();
         public IEnumerable<ITocItem> AllToc { get; } = Enumerable.Empty<ITocItem>();
         /// <summary>
