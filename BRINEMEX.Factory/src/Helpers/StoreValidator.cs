@@ -5,7 +5,6 @@ using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Utilities;
-using Verifier = BRINEMEX.Utilities.ExceptionReporter;
 namespace BRINEMEX.Factory.Helpers
 {
     public static class StoreValidator
@@ -29,11 +28,11 @@ namespace BRINEMEX.Factory.Helpers
         /// </summary>
         private static void On_Exception(string message, int level)
         {
-            Verifier.ReportException(level, new Exception(message), false);
+            ExceptionReporter.ReportException(level, new Exception(message), false);
         }
         private static void On_Warning(string message, int level)
         {
-            Verifier.ReportException(level, new Exception(message), true);
+            ExceptionReporter.ReportException(level, new Exception(message), true);
         }
         public static void ValidateGlobals(IEnumerable<IGlobalItem> globals)
         {
