@@ -13,8 +13,6 @@ using BRINEMEX.Utilities;
 using BRINEMEX.Utilities.Tools;
 using BRINEMEX.Utilities.Tools.StringMatching;
 
-using DateTime = System.DateTime;
-using Decimal = System.Decimal;
 using ValidationType = BRINEMEX.Infrastructure.Enums.ValueValidationType;
 
 namespace BRINEMEX.Factory
