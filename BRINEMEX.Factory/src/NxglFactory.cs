@@ -20,8 +20,6 @@ namespace BRINEMEX.Factory
    using BRINEMEX.Utilities;
    using BRINEMEX.Utilities.Tools;
 
-   using Identifier = Infrastructure.Interfaces.Identifier;
-
 
    public class NxglFactory : ITaxContext, ILibraryStoreFactory
    {
