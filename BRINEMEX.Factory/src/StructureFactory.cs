@@ -13,8 +13,6 @@ using BRINEMEX.Utilities;
 using BRINEMEX.Utilities.Tools;
 using BRINEMEX.Utilities.Tools.StringMatching;
 
-using ValidationType = BRINEMEX.Infrastructure.Enums.ValueValidationType;
-
 namespace BRINEMEX.Factory
 {
     /// <summary>
@@ -261,7 +259,7 @@ namespace BRINEMEX.Factory
             }
         }
 
-        public static IEnumerable<IValidationProperty> PropertyCollection(params ValidationType[] types)
+        public static IEnumerable<IValidationProperty> PropertyCollection(params ValueValidationType[] types)
         {
             var props = new List<IValidationProperty>();
 
@@ -1052,7 +1050,7 @@ namespace BRINEMEX.Factory
                     {
                         foreach (var xProp in xVal.Validation)
                         {
-                            if (xProp.Type == ValidationType.IsPrimaryKey)
+                            if (xProp.Type == ValueValidationType.IsPrimaryKey)
                             {
                                 if (1 == Conversion.ConvertToInteger(xProp.Value))
                                 {
@@ -1097,7 +1095,7 @@ namespace BRINEMEX.Factory
                     {
                         foreach (var xProp in xVal.Validation)
                         {
-                            if (xProp.Type == ValidationType.IsPrimaryKey)
+                            if (xProp.Type == ValueValidationType.IsPrimaryKey)
                             {
                                 if (1 == Conversion.ConvertToInteger(xProp.Value))
                                 {
@@ -1122,7 +1120,7 @@ namespace BRINEMEX.Factory
                             {
                                 foreach (var xProp in xVal.Validation)
                                 {
-                                    if (xProp.Type == ValidationType.IsPrimaryKey)
+                                    if (xProp.Type == ValueValidationType.IsPrimaryKey)
                                     {
                                         if (1 == Conversion.ConvertToInteger(xProp.Value))
                                         {
