@@ -6,6 +6,7 @@ using BRINEMEX.Factory.Objects;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
+using BRINEMEX.Infrastructure.Keywords;
 using BRINEMEX.Portable;
 using BRINEMEX.Portable.Common;
 using BRINEMEX.Portable.Data;
@@ -273,7 +274,7 @@ namespace BRINEMEX.Factory
         {
             if (update != null)
                 foreach (IStructureData item in update)
-                    RecurseUpdate(dataHelper, item, IDT.CompareIdentPart(item.GetID, PartKey.Key, 9905));
+                    RecurseUpdate(dataHelper, item, IDT.CompareIdentPart(item.GetID, PartKey.Key, ReservedKeywordID.NOTES_GROUP));
         }
 
         /// <summary>
