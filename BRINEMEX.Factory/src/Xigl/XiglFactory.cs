@@ -334,7 +334,7 @@ namespace BRINEMEX.Factory.Xigl
         {
         }
 
-        private int o = 0;
+        private int repeatablePageCount = 0;
         private ValidationEventHandler XmlEventHandler = new ValidationEventHandler(ValidationCallBack);
 
         /// <summary>
@@ -406,7 +406,7 @@ namespace BRINEMEX.Factory.Xigl
                         short? occurs = nodeOccurs.ContainsKey(pageID) ? nodeOccurs[pageID] : default(short?);
                         if (occurs.HasValue)
                         {
-                            o += 1;
+                            repeatablePageCount += 1;
                         }
                         throw new NotImplementedException("Legacy XIGL parser only works in DEBUG");
 
