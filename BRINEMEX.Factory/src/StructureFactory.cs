@@ -6,16 +6,13 @@ using BRINEMEX.Factory.Objects;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
+using BRINEMEX.Infrastructure.Keywords;
 using BRINEMEX.Portable;
 using BRINEMEX.Portable.Common;
 using BRINEMEX.Portable.Data;
 using BRINEMEX.Utilities;
 using BRINEMEX.Utilities.Tools;
 using BRINEMEX.Utilities.Tools.StringMatching;
-
-using DateTime = System.DateTime;
-using Decimal = System.Decimal;
-using ValidationType = BRINEMEX.Infrastructure.Enums.ValueValidationType;
 
 namespace BRINEMEX.Factory
 {
@@ -263,7 +260,7 @@ namespace BRINEMEX.Factory
             }
         }
 
-        public static IEnumerable<IValidationProperty> PropertyCollection(params ValidationType[] types)
+        public static IEnumerable<IValidationProperty> PropertyCollection(params ValueValidationType[] types)
         {
             var props = new List<IValidationProperty>();
 
@@ -277,7 +274,7 @@ namespace BRINEMEX.Factory
         {
             if (update != null)
                 foreach (IStructureData item in update)
-                    RecurseUpdate(dataHelper, item, IDT.CompareIdentPart(item.GetID, PartKey.Key, 9905));
+                    RecurseUpdate(dataHelper, item, IDT.CompareIdentPart(item.GetID, PartKey.Key, ReservedKeywordID.NOTES_GROUP));
         }
 
         /// <summary>
@@ -1054,7 +1051,7 @@ namespace BRINEMEX.Factory
                     {
                         foreach (var xProp in xVal.Validation)
                         {
-                            if (xProp.Type == ValidationType.IsPrimaryKey)
+                            if (xProp.Type == ValueValidationType.IsPrimaryKey)
                             {
                                 if (1 == Conversion.ConvertToInteger(xProp.Value))
                                 {
@@ -1099,7 +1096,7 @@ namespace BRINEMEX.Factory
                     {
                         foreach (var xProp in xVal.Validation)
                         {
-                            if (xProp.Type == ValidationType.IsPrimaryKey)
+                            if (xProp.Type == ValueValidationType.IsPrimaryKey)
                             {
                                 if (1 == Conversion.ConvertToInteger(xProp.Value))
                                 {
@@ -1124,7 +1121,7 @@ namespace BRINEMEX.Factory
                             {
                                 foreach (var xProp in xVal.Validation)
                                 {
-                                    if (xProp.Type == ValidationType.IsPrimaryKey)
+                                    if (xProp.Type == ValueValidationType.IsPrimaryKey)
                                     {
                                         if (1 == Conversion.ConvertToInteger(xProp.Value))
                                         {
