@@ -151,7 +151,7 @@ namespace Modules.T1.Conversions.AFR
                         result.GlobalValues["SGroupID"] = null;
                         healedRecords.Add(unhealed);
                         break;
-                    case 9990:
+                    case ReservedKeywordID.CURSPOR_POSITION:
                         // This helper may read further records from the reader, so it takes the
                         // reader rather than the current record.
                         healedRecords.AddRange(DataHealerT1.IgnorePageIfEmpty(reader, result));
