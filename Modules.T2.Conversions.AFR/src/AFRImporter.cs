@@ -442,7 +442,7 @@ namespace Modules.T2.Conversions.AFR
                     try
                     {
                         // Selection runs on the healed fields, not the raw transform output.
-                        var fields = (JToken)Convert(source, Null.As<JObject>(), context);
+                        var fields = Convert(source, Null.As<JObject>(), context);
                         // Returns null when the path matches nothing; a path that matches several
                         // tokens throws, and that is rethrown as a parsing error.
                         temp = fields?.SelectToken(path)?.ToString();

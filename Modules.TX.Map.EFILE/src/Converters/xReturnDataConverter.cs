@@ -293,7 +293,7 @@ namespace Modules.TX.Map.EFILE.Converters
 		private static short? MaxNullables(short? x, short? y)
 		{
 			return x.HasValue ?
-				(y.HasValue ? (short)Math.Max(x.Value, y.Value) : x.Value)
+				(y.HasValue ? Math.Max(x.Value, y.Value) : x.Value)
 				: (y ?? null);
 		}
 	}
