@@ -116,8 +116,7 @@ namespace Modules.T2.Conversions.AFR
                             var yearEnd = GetDocumentYearEnd(data);
                             if (yearEnd != null)
                             {
-                                var yE = yearEnd.Value.Year;
-                                Debug.Assert(yE == year.Value, "Year spec conflict");
+                                Debug.Assert(yearEnd.Value.Year == year.Value, "Year spec conflict");
                             }
 
                             // Falls back to UTF-8 when the XML declaration names no encoding.
