@@ -260,7 +260,7 @@ namespace Modules.WinContext
                using (ZipFile newzip = new ZipFile()) {
                   // DotNetZip reads an AddEntry stream only when Save runs, so every copied entry
                   // is kept here and disposed only after newzip.Save.
-                  List<MemoryStream> lstStreameno = new List<MemoryStream>();
+                  List<MemoryStream> copiedStreams = new List<MemoryStream>();
 
                   setZip(newzip, newpassword);
 
@@ -276,7 +276,7 @@ namespace Modules.WinContext
                      foreach (ZipEntry zEntry in oldzip.Entries) {
                         using (Stream inStream = zEntry.OpenReader()) {
                            MemoryStream outStream = new MemoryStream();
-                           lstStreameno.Add(outStream);
+                           copiedStreams.Add(outStream);
                            inStream.CopyTo(outStream);
                            outStream.Seek(0, SeekOrigin.Begin);
                            newzip.AddEntry(zEntry.FileName, outStream);
@@ -284,7 +284,7 @@ namespace Modules.WinContext
                      }
                   }
                   newzip.Save(ZipFileName);
-                  foreach (var s in lstStreameno) s.Dispose();
+                  foreach (var s in copiedStreams) s.Dispose();
                }
                // A blank or whitespace password leaves the archive unprotected, so nothing is
                // stored to be applied later.
@@ -302,7 +302,7 @@ namespace Modules.WinContext
          providerLock.EnterWriteLock();
          try {
             using (ZipFile newzip = new ZipFile()) {
-               List<MemoryStream> lstStreameno = new List<MemoryStream>();
+               List<MemoryStream> copiedStreams = new List<MemoryStream>();
 
                setZip(newzip, userPassword);
 
@@ -317,7 +317,7 @@ namespace Modules.WinContext
                   foreach (ZipEntry zEntry in oldzip.Entries) {
                      using (Stream inStream = zEntry.OpenReader()) {
                         MemoryStream outStream = new MemoryStream();
-                        lstStreameno.Add(outStream);
+                        copiedStreams.Add(outStream);
                         inStream.CopyTo(outStream);
                         outStream.Seek(0, SeekOrigin.Begin);
                         newzip.AddEntry(zEntry.FileName, outStream);
@@ -325,7 +325,7 @@ namespace Modules.WinContext
                   }
                }
                newzip.Save(ZipFileName);
-               foreach (var s in lstStreameno) s.Dispose();
+               foreach (var s in copiedStreams) s.Dispose();
             }
             // Cleared after the rewrite: from now on the archive is read with the current options
             // and no user password.
