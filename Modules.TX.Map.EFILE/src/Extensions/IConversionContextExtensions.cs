@@ -16,8 +16,8 @@ namespace Modules.TX.Map.EFILE.Extensions {
                 object tt = context[ "TaxType" ];
                 if( tt is TaxTypeEnum ) {
                     taxType = (TaxTypeEnum)tt;
-                } else if( tt is string tts && Enum.TryParse<TaxTypeEnum>( tts, true, out var ns ) ) {
-                    taxType = ns;
+                } else if( tt is string tts && Enum.TryParse<TaxTypeEnum>( tts, true, out var parsedTaxType ) ) {
+                    taxType = parsedTaxType;
                 } else if( tt is int ti ) {
                     taxType = (TaxTypeEnum)( (byte)ti );
                 }
