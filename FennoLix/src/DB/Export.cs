@@ -30,15 +30,15 @@ namespace FennoLix.DB
         /// </summary>
         public string GetFamilyFile(DtMaxCom dtmax, string clientid)
         {
-            string b = string.Empty;
+            string filename = string.Empty;
             try
             {
-                dtmax.DtSdk_GetFamilyFilenameForClientID(clientid, ref b);
+                dtmax.DtSdk_GetFamilyFilenameForClientID(clientid, ref filename);
             }
             catch (Exception)
             {
             }
-            return b;
+            return filename;
         }
         /// <summary>
         /// Returns the family XML later split by Client.GetFamilyMember; it is empty when the call
