@@ -204,37 +204,37 @@ namespace FennoLix.Tableaux.T1
             // The share count is summed as entered, with no currency conversion.
             share += Getting.DoubleFromCell(row.Cells[3]);
 
-            double a = Getting.DoubleFromCell(row.Cells[4]);
-            double b = Getting.DoubleFromCell(row.Cells[5]);
+            double proceeds = Getting.DoubleFromCell(row.Cells[4]);
+            double proceedsRate = Getting.DoubleFromCell(row.Cells[5]);
             // A rate of zero or less means the amount is already in Canadian dollars. For example,
             // 1,000 at a rate of 1.35 gives 1,350.00, and with no rate it stays 1,000.
-            double c = b > 0 ? a * b : a;
-            pro_us += a;
-            pro_ca += c;
-            row.Cells[6].Value = c == 0 ? null : c.ToString("N2");
+            double proceedsCa = proceedsRate > 0 ? proceeds * proceedsRate : proceeds;
+            pro_us += proceeds;
+            pro_ca += proceedsCa;
+            row.Cells[6].Value = proceedsCa == 0 ? null : proceedsCa.ToString("N2");
 
-            double d = Getting.DoubleFromCell(row.Cells[7]);
-            double e = Getting.DoubleFromCell(row.Cells[8]);
-            double f = e > 0 ? d * e : d;
-            acb_us += d;
-            acb_ca += f;
-            row.Cells[9].Value = f == 0 ? null : f.ToString("N2");
+            double acb = Getting.DoubleFromCell(row.Cells[7]);
+            double acbRate = Getting.DoubleFromCell(row.Cells[8]);
+            double acbCa = acbRate > 0 ? acb * acbRate : acb;
+            acb_us += acb;
+            acb_ca += acbCa;
+            row.Cells[9].Value = acbCa == 0 ? null : acbCa.ToString("N2");
 
-            double g = Getting.DoubleFromCell(row.Cells[10]);
-            double h = Getting.DoubleFromCell(row.Cells[11]);
-            double i = h > 0 ? g * h : g;
-            exp_us += g;
-            exp_ca += i;
-            row.Cells[12].Value = i == 0 ? null : i.ToString("N2");
+            double expenses = Getting.DoubleFromCell(row.Cells[10]);
+            double expensesRate = Getting.DoubleFromCell(row.Cells[11]);
+            double expensesCa = expensesRate > 0 ? expenses * expensesRate : expenses;
+            exp_us += expenses;
+            exp_ca += expensesCa;
+            row.Cells[12].Value = expensesCa == 0 ? null : expensesCa.ToString("N2");
 
             // Gain is proceeds minus cost base minus expenses. It is worked out both in the
             // entered currency and in Canadian dollars, each from its own converted figures.
-            double x = a - d - g;
-            double y = c - f - i;
-            tot_us += x;
-            tot_ca += y;
-            row.Cells[13].Value = x == 0 ? null : x.ToString("N2");
-            row.Cells[14].Value = y == 0 ? null : y.ToString("N2");
+            double gain = proceeds - acb - expenses;
+            double gainCa = proceedsCa - acbCa - expensesCa;
+            tot_us += gain;
+            tot_ca += gainCa;
+            row.Cells[13].Value = gain == 0 ? null : gain.ToString("N2");
+            row.Cells[14].Value = gainCa == 0 ? null : gainCa.ToString("N2");
         }
     }
 }
