@@ -123,10 +123,10 @@ namespace FennoLix.Tableaux.T3
   }
   public void Resizing()
   {
-   int x = f.Split.Panel2.Size.Width / 2;
-   int y = s.tabletitle.Width / 2;
-   int l = s.tabletitle.Location.Y;
-   s.tabletitle.Location = new Point(x - y, l);
+   int f_half = f.Split.Panel2.Size.Width / 2;
+   int s_half = s.tabletitle.Width / 2;
+   int y_title = s.tabletitle.Location.Y;
+   s.tabletitle.Location = new Point(f_half - s_half, y_title);
   }
   public bool Data_Not_Empty()
   {
