@@ -190,10 +190,10 @@ namespace FennoLix.Gestion
             }
             if (canContinue)
             {
-                Client tpc = Ouvrir.Open_Client(f.pref);
-                if (tpc != null)
+                Client opened = Ouvrir.Open_Client(f.pref);
+                if (opened != null)
                 {
-                    f.client = tpc;
+                    f.client = opened;
                     f.fct.Client_Open_File(true);
                 }
             }
@@ -215,13 +215,13 @@ namespace FennoLix.Gestion
             }
             if (canContinue)
             {
-                Client tpc = Ouvrir.Open_Report(f.pref);
-                if (tpc != null)
+                Client opened = Ouvrir.Open_Report(f.pref);
+                if (opened != null)
                 {
-                    tpc.filename = string.Empty;
-                    tpc.fullpath = string.Empty;
-                    tpc.date = new DateTime();
-                    f.client = tpc;
+                    opened.filename = string.Empty;
+                    opened.fullpath = string.Empty;
+                    opened.date = new DateTime();
+                    f.client = opened;
                     // Passing false fills the sheets from report data and keeps the form marked as
                     // changed.
                     f.fct.Client_Open_File(false);
