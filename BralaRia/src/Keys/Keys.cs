@@ -476,26 +476,26 @@ namespace BralaRia.Keys
                     string title = string.Empty;
                     string look = string.Empty;
                     paragraph += "%*@END";
-                    var taby = paragraph.Split('\n');
+                    var lines = paragraph.Split('\n');
                     if (paragraph.Contains("@BASIC"))
                     {
                         index = 1;
                         // Array.Find returns null when the tag appears only across a line break.
                         // The Replace calls would then throw, which means each tag must sit within
                         // one line.
-                        look = Array.Find(taby, (x) => x.Contains("@BASIC")).Replace("\r", "");
+                        look = Array.Find(lines, (x) => x.Contains("@BASIC")).Replace("\r", "");
                         title = look.Replace("%*@BASIC", string.Empty).Trim();
                     }
                     else if (paragraph.Contains("@INTERMEDIATE"))
                     {
                         index = 2;
-                        look = Array.Find(taby, (x) => x.Contains("@INTERMEDIATE")).Replace("\r", "");
+                        look = Array.Find(lines, (x) => x.Contains("@INTERMEDIATE")).Replace("\r", "");
                         title = look.Replace("%*@INTERMEDIATE", string.Empty).Trim();
                     }
                     else if (paragraph.Contains("@ADVANCED"))
                     {
                         index = 3;
-                        look = Array.Find(taby, (x) => x.Contains("@ADVANCED")).Replace("\r", "");
+                        look = Array.Find(lines, (x) => x.Contains("@ADVANCED")).Replace("\r", "");
                         title = look.Replace("%*@ADVANCED", string.Empty).Trim();
                     }
                     // A piece with no level tag keeps the previous piece's level, because index is
