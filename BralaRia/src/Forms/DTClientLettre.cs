@@ -305,9 +305,9 @@ namespace BralaRia.Forms
         /// <summary> Populate Templates menu </summary>
         private void Populate_Menus_Templates()
         {
-            string ty = Calculs.Get_Year_Last_Two_Digits(lblTaxYear.Text);
-            string ext1 = "." + ty + "e"; //find .18e
-            string ext2 = "." + ty + "f"; //find .18f
+            string yy = Calculs.Get_Year_Last_Two_Digits(lblTaxYear.Text);
+            string ext1 = "." + yy + "e"; //find .18e
+            string ext2 = "." + yy + "f"; //find .18f
             // Only files whose names end in ".{yy}e" or ".{yy}f" for the chosen tax year are kept.
             // The search covers all subfolders of the template path.
             string[] dirs = Array.FindAll(Directory.GetFiles(Static.CtlVariables.FilesAndPath.Template_Path, "*.*", System.IO.SearchOption.AllDirectories), x => x.EndsWith(ext1) || x.EndsWith(ext2));
