@@ -452,8 +452,8 @@ namespace BralaRia.Forms
         {
             this.Text = "Find in file";
 
-            p1.Text = "Find";
-            p2.Text = "Replace";
+            tabPageFind.Text = "Find";
+            tabPageReplace.Text = "Replace";
 
             lblFind1.Text = "Find what :";
             lblFind2.Text = "Find what :";
@@ -509,8 +509,8 @@ namespace BralaRia.Forms
         {
             this.Text = "Rechercher dans le fichier courant";
 
-            p1.Text = "Rechercher";
-            p2.Text = "Remplacer";
+            tabPageFind.Text = "Rechercher";
+            tabPageReplace.Text = "Remplacer";
 
             lblFind1.Text = "Recherche :";
             lblFind2.Text = "Recherche :";
@@ -929,8 +929,8 @@ namespace BralaRia.Forms
         private IContainer components;
         private Panel pBottom;
         private Label lblInfo;
-        private TabPage p1;
-        private TabPage p2;
+        private TabPage tabPageFind;
+        private TabPage tabPageReplace;
         private Label lblFind1;
         private ComboBox cboFind1;
         private CheckBox chkWord_1;
@@ -971,7 +971,7 @@ namespace BralaRia.Forms
             this.pBottom = new Panel();
             this.lblInfo = new Label();
             this.tab = new TabControl();
-            this.p1 = new TabPage();
+            this.tabPageFind = new TabPage();
             this.box = new GroupBox();
             this.radioDn1 = new RadioButton();
             this.radioUp1 = new RadioButton();
@@ -983,7 +983,7 @@ namespace BralaRia.Forms
             this.chkWord_1 = new CheckBox();
             this.cboFind1 = new ComboBox();
             this.lblFind1 = new Label();
-            this.p2 = new TabPage();
+            this.tabPageReplace = new TabPage();
             this.cboRepl2 = new ComboBox();
             this.lblReplace2 = new Label();
             this.btn_Rep_Cur_2 = new Button();
@@ -999,9 +999,9 @@ namespace BralaRia.Forms
             this.lblFind2 = new Label();
             this.pBottom.SuspendLayout();
             this.tab.SuspendLayout();
-            this.p1.SuspendLayout();
+            this.tabPageFind.SuspendLayout();
             this.box.SuspendLayout();
-            this.p2.SuspendLayout();
+            this.tabPageReplace.SuspendLayout();
             this.box2.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -1028,8 +1028,8 @@ namespace BralaRia.Forms
             // 
             // tab
             // 
-            this.tab.Controls.Add(this.p1);
-            this.tab.Controls.Add(this.p2);
+            this.tab.Controls.Add(this.tabPageFind);
+            this.tab.Controls.Add(this.tabPageReplace);
             this.tab.Dock = DockStyle.Fill;
             this.tab.Location = new Point(0, 0);
             this.tab.Name = "tab";
@@ -1038,24 +1038,24 @@ namespace BralaRia.Forms
             this.tab.TabIndex = 1;
             this.tab.SelectedIndexChanged += this.Tab_Changed;
             // 
-            // p1
+            // tabPageFind
             // 
-            this.p1.Controls.Add(this.box);
-            this.p1.Controls.Add(this.btn_Close_1);
-            this.p1.Controls.Add(this.btn_Find_Current_1);
-            this.p1.Controls.Add(this.btn_Count_1);
-            this.p1.Controls.Add(this.btn_Find_1);
-            this.p1.Controls.Add(this.chkCase_1);
-            this.p1.Controls.Add(this.chkWord_1);
-            this.p1.Controls.Add(this.cboFind1);
-            this.p1.Controls.Add(this.lblFind1);
-            this.p1.Location = new Point(4, 29);
-            this.p1.Name = "p1";
-            this.p1.Padding = new Padding(3);
-            this.p1.Size = new Size(491, 259);
-            this.p1.TabIndex = 0;
-            this.p1.Text = "Find";
-            this.p1.UseVisualStyleBackColor = true;
+            this.tabPageFind.Controls.Add(this.box);
+            this.tabPageFind.Controls.Add(this.btn_Close_1);
+            this.tabPageFind.Controls.Add(this.btn_Find_Current_1);
+            this.tabPageFind.Controls.Add(this.btn_Count_1);
+            this.tabPageFind.Controls.Add(this.btn_Find_1);
+            this.tabPageFind.Controls.Add(this.chkCase_1);
+            this.tabPageFind.Controls.Add(this.chkWord_1);
+            this.tabPageFind.Controls.Add(this.cboFind1);
+            this.tabPageFind.Controls.Add(this.lblFind1);
+            this.tabPageFind.Location = new Point(4, 29);
+            this.tabPageFind.Name = "tabPageFind";
+            this.tabPageFind.Padding = new Padding(3);
+            this.tabPageFind.Size = new Size(491, 259);
+            this.tabPageFind.TabIndex = 0;
+            this.tabPageFind.Text = "Find";
+            this.tabPageFind.UseVisualStyleBackColor = true;
             // 
             // box
             // 
@@ -1171,26 +1171,26 @@ namespace BralaRia.Forms
             this.lblFind1.TabIndex = 0;
             this.lblFind1.Text = "Recherche : ";
             // 
-            // p2
+            // tabPageReplace
             // 
-            this.p2.Controls.Add(this.cboRepl2);
-            this.p2.Controls.Add(this.lblReplace2);
-            this.p2.Controls.Add(this.btn_Rep_Cur_2);
-            this.p2.Controls.Add(this.btn_Replace_2);
-            this.p2.Controls.Add(this.btn_Close_2);
-            this.p2.Controls.Add(this.btn_Find_2);
-            this.p2.Controls.Add(this.box2);
-            this.p2.Controls.Add(this.chkCase_2);
-            this.p2.Controls.Add(this.chkWord_2);
-            this.p2.Controls.Add(this.cboFind2);
-            this.p2.Controls.Add(this.lblFind2);
-            this.p2.Location = new Point(4, 29);
-            this.p2.Name = "p2";
-            this.p2.Padding = new Padding(3);
-            this.p2.Size = new Size(491, 259);
-            this.p2.TabIndex = 1;
-            this.p2.Text = "Replace";
-            this.p2.UseVisualStyleBackColor = true;
+            this.tabPageReplace.Controls.Add(this.cboRepl2);
+            this.tabPageReplace.Controls.Add(this.lblReplace2);
+            this.tabPageReplace.Controls.Add(this.btn_Rep_Cur_2);
+            this.tabPageReplace.Controls.Add(this.btn_Replace_2);
+            this.tabPageReplace.Controls.Add(this.btn_Close_2);
+            this.tabPageReplace.Controls.Add(this.btn_Find_2);
+            this.tabPageReplace.Controls.Add(this.box2);
+            this.tabPageReplace.Controls.Add(this.chkCase_2);
+            this.tabPageReplace.Controls.Add(this.chkWord_2);
+            this.tabPageReplace.Controls.Add(this.cboFind2);
+            this.tabPageReplace.Controls.Add(this.lblFind2);
+            this.tabPageReplace.Location = new Point(4, 29);
+            this.tabPageReplace.Name = "tabPageReplace";
+            this.tabPageReplace.Padding = new Padding(3);
+            this.tabPageReplace.Size = new Size(491, 259);
+            this.tabPageReplace.TabIndex = 1;
+            this.tabPageReplace.Text = "Replace";
+            this.tabPageReplace.UseVisualStyleBackColor = true;
             // 
             // cboRepl2
             // 
@@ -1341,12 +1341,12 @@ namespace BralaRia.Forms
             this.pBottom.ResumeLayout(false);
             this.pBottom.PerformLayout();
             this.tab.ResumeLayout(false);
-            this.p1.ResumeLayout(false);
-            this.p1.PerformLayout();
+            this.tabPageFind.ResumeLayout(false);
+            this.tabPageFind.PerformLayout();
             this.box.ResumeLayout(false);
             this.box.PerformLayout();
-            this.p2.ResumeLayout(false);
-            this.p2.PerformLayout();
+            this.tabPageReplace.ResumeLayout(false);
+            this.tabPageReplace.PerformLayout();
             this.box2.ResumeLayout(false);
             this.box2.PerformLayout();
             this.ResumeLayout(false);
