@@ -28,7 +28,7 @@ namespace FennoLix.Utiles
             {
                 string filename = dialog.FileName;
                 FileStream fs = new FileStream(filename, FileMode.Open);
-                BinaryFormatter bf = new BinaryFormatter();
+                BinaryFormatter bf = new BinaryFormatter { Binder = new Client_Binder() };
                 try
                 {
                     client = (Client)bf.Deserialize(fs);
@@ -62,7 +62,7 @@ namespace FennoLix.Utiles
             {
                 string filename = dialog.FileName;
                 FileStream fs = new FileStream(filename, FileMode.Open);
-                BinaryFormatter bf = new BinaryFormatter();
+                BinaryFormatter bf = new BinaryFormatter { Binder = new Client_Binder() };
                 try
                 {
                     client = (Client)bf.Deserialize(fs);

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using FennoLix.Forms;
 using FennoLix.Utiles;
@@ -153,6 +155,24 @@ namespace Program.Tests.FennoLix
             Ui.Type(f.s01.data, 0, "proc_us", "700");
             Ui.Run(() => f.menu_Open.PerformClick(), DialogResult.Yes, dir + "client_2019.dttk");
             Assert.Equal("700.00", f.s01.data.Rows[1].Cells["proc_ca"].Value);
+        }
+
+        [Fact] // A file holding another type than a saved client
+        public void OpenRefusesAFileOfAnotherType()
+        {
+            MainForm f = Ui.Start();
+            string file = Ui.TempFolder("files") + "other_2019.dttk";
+            using (FileStream fs = File.Create(file)) { new BinaryFormatter().Serialize(fs, new Other()); }
+            Ui.Run(() => f.menu_Open.PerformClick(), file, DialogResult.OK);
+            Assert.Contains("cannot open the file", Ui.Messages.Last());
+            Assert.False(Other.Built);
+        }
+
+        [Serializable]
+        public class Other
+        {
+            internal static bool Built;
+            [OnDeserialized] private void Done(StreamingContext context) { Built = true; }
         }
 
         [Fact] // A ledger with a day past 12, an undated sale and a Closing row
