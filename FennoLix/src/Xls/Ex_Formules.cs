@@ -74,8 +74,9 @@ namespace FennoLix.Xls
             string interest = string.Format("F{0}*H{0}/100*I{0}/IF(OR(J{0}=\"Yes\",J{0}=\"Oui\"), 366, 365)", rowindex);
             string gains = string.Format("G{0}-K{0}-F{0}", rowindex);
 
-            // Overwrites the caller's first type with an empty string; the array is shared, so
-            // later calls and Total_T2, which writes types[0], see the blank entry.
+            // The first type is left out of the list as an empty entry, on a copy, so the
+            // caller's shared array keeps it.
+            types = (string[])types.Clone();
             types[0] = System.String.Empty;
             Set_Combobox(ws, rowindex, 4, types);
             Set_Combobox(ws, rowindex, 10, response);

@@ -263,6 +263,7 @@ namespace Program.Tests.FennoLix
             Assert.Equal("Jean", t4.Cells[3, 2].Value);
             Assert.Equal(new DateTime(2025, 3, 20), t4.Cells[3, 3].Value);
             Assert.Equal(new DateTime(2025, 6, 15), t3.Cells[3, 2].Value);
+            Assert.Equal("Bond", f.s03.types[0]); // the table's own types stay as they were
         }
 
         [Fact] // Table 3 imported from Excel
