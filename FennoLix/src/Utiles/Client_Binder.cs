@@ -13,8 +13,9 @@ namespace FennoLix.Utiles
     /// </summary>
     public sealed class Client_Binder : SerializationBinder
     {
-        // System.Version is written by each DataSet along with its schema and rows.
-        static readonly Type[] types = { typeof(Client), typeof(Famille), typeof(List<DataSet>), typeof(List<string>), typeof(List<Famille>), typeof(DataSet), typeof(Version) };
+        // System.Version (Mono) or the two format enums (.NET Framework) are written by each
+        // DataSet along with its schema and rows.
+        static readonly Type[] types = { typeof(Client), typeof(Famille), typeof(List<DataSet>), typeof(List<string>), typeof(List<Famille>), typeof(DataSet), typeof(Version), typeof(SerializationFormat), typeof(SchemaSerializationMode) };
 
         public override Type BindToType(string assemblyName, string typeName)
         {
