@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using FennoLix.Forms;
 using FennoLix.Utiles;
@@ -155,6 +157,24 @@ namespace Program.Tests.FennoLix
             Assert.Equal("700.00", f.s01.data.Rows[1].Cells["proc_ca"].Value);
         }
 
+        [Fact] // A file holding another type than a saved client
+        public void OpenRefusesAFileOfAnotherType()
+        {
+            MainForm f = Ui.Start();
+            string file = Ui.TempFolder("files") + "other_2019.dttk";
+            using (FileStream fs = File.Create(file)) { new BinaryFormatter().Serialize(fs, new Other()); }
+            Ui.Run(() => f.menu_Open.PerformClick(), file, DialogResult.OK);
+            Assert.Contains("cannot open the file", Ui.Messages.Last());
+            Assert.False(Other.Built);
+        }
+
+        [Serializable]
+        public class Other
+        {
+            internal static bool Built;
+            [OnDeserialized] private void Done(StreamingContext context) { Built = true; }
+        }
+
         [Fact] // A ledger with a day past 12, an undated sale and a Closing row
         public void ASavedLedgerOpensAsItWasSaved()
         {
@@ -243,6 +263,7 @@ namespace Program.Tests.FennoLix
             Assert.Equal("Jean", t4.Cells[3, 2].Value);
             Assert.Equal(new DateTime(2025, 3, 20), t4.Cells[3, 3].Value);
             Assert.Equal(new DateTime(2025, 6, 15), t3.Cells[3, 2].Value);
+            Assert.Equal("Bond", f.s03.types[0]); // the table's own types stay as they were
         }
 
         [Fact] // Table 3 imported from Excel
