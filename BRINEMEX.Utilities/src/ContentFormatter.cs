@@ -58,9 +58,13 @@ namespace BRINEMEX.Utilities
             {
                 sb.Append(input.Substring(p, pos - p));
 
-                // Assumes every '{' has a later '}'. If one is missing, end is -1 and the
-                // Substring throws.
+                // A '{' with no later '}' is no token: the text from it on is copied as it is.
                 end = input.IndexOf('}', pos);
+                if (end < 0)
+                {
+                    p = pos;
+                    break;
+                }
                 // value keeps both braces so it matches the brace-wrapped constants in the switch.
                 value = input.Substring(pos, end - pos + 1);
 
@@ -172,7 +176,12 @@ namespace BRINEMEX.Utilities
                 sb.Append(input.Substring(p, pos - p));
 
                 end = input.IndexOf('}', pos);
-                // Like SubstituteValuesStatic, this throws if a "{$" has no closing brace.
+                // Like SubstituteValuesStatic, a "{$" with no closing brace is copied as it is.
+                if (end < 0)
+                {
+                    p = pos;
+                    break;
+                }
                 value = input.Substring(pos, end - pos + 1);
 
                 if (value[1] == '$')

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using BRINEMEX.Utilities;
 using BRINEMEX.Utilities.Tools;
@@ -27,6 +28,15 @@ namespace Program.Tests.Utilities
         public void CleanedXmlLosesOnlyItsBadCharacterReferences()
         {
             Assert.Equal("xyA", XElement.Parse(XmlFormatter.CleanXml("<a>x&#x1F;y&#x41;</a>")).Value);
+        }
+
+        [Fact]
+        public async Task ABraceThatIsNeverClosedIsKeptAsText()
+        {
+            var text = Task.Run(() => ContentFormatter.SubstituteValuesStatic("{yyyy"));
+            Assert.Same(text, await Task.WhenAny(text, Task.Delay(10000)));
+            Assert.Equal("{yyyy", await text);
+            Assert.Equal("Rate {$rate", ContentFormatter.SubstituteGlobalValues("Rate {$rate", null));
         }
     }
 }
