@@ -13,7 +13,8 @@ namespace BRINEMEX.Keywords.Binary
 {
         /// <summary>
         /// Builds one record, formatting each field by the types the dictionary gives for the
-        /// keyword; without a dictionary entry Field1 is a Number and Field2 is always dropped.
+        /// keyword; without a dictionary entry Field1 is a Number and Field2 is dropped, but for the
+        /// static Build, which takes both as Numbers.
         /// </summary>
         public class BinaryRecordBuilder
         {
@@ -36,10 +37,10 @@ namespace BRINEMEX.Keywords.Binary
                 }
 
                 /// <summary>
-                /// Used only by the static Build, so no dictionary applies: Field1 is formatted as
-                /// a Number, and the second value is discarded because TypeField2 stays null.
+                /// Used only by the static Build, so no dictionary applies: both fields are
+                /// formatted as a Number.
                 /// </summary>
-                private BinaryRecordBuilder() : this(0) { }
+                private BinaryRecordBuilder() : this(0) { TypeField2 = KeywordDataType.Number; }
 
                 public static IBinaryRecord Build(int id, object field1, object field2 = null, string other = null, string note = null)
                 {

@@ -100,6 +100,13 @@ namespace Program.Tests.Keywords
         }
 
         [Fact]
+        public void TheStaticBuildKeepsBothFields()
+        {
+            var record = BinaryRecordBuilder.Build(300, "2", "45.00", "Yukon");
+            Assert.Equal(("2", "45.00", "Yukon"), (record.Field1, record.Field2, record.OtherText));
+        }
+
+        [Fact]
         public void AnSdkExportWithoutLineBreaksKeepsItsProductCheckAndDescriptions()
         {
             var xml = "<SDK><YEAR>2023</YEAR><PRODUCT>DTMaxT1</PRODUCT><KEYWORDS><KW id=\"100\"><VALUE>1234.50</VALUE><DESC>Employer</DESC></KW></KEYWORDS></SDK>";
