@@ -46,6 +46,11 @@ namespace Modules.T1.Conversions.FENVALIN
 
 		private readonly StreamReader _BaseStreamReader;
 		private readonly Stack<XmlReader> _Readers = new Stack<XmlReader>();
+		/// <summary>
+		/// Set when a payload reader is dropped: the outer reader already stands on the node after
+		/// the wrapper, so the next Read checks that node without reading on.
+		/// </summary>
+		private bool _Popped;
 
 		private XmlReader Current => _Readers.Peek();
 		public override int AttributeCount => Current.AttributeCount;
@@ -79,11 +84,12 @@ namespace Modules.T1.Conversions.FENVALIN
 
 		public override bool Read()
 		{
-			if (Current.Read())
+			if (_Popped || Current.Read())
 			{
+				_Popped = false;
 				// ReadElementContentAsString moves the outer reader past the wrapper's end tag, so
-				// the wrapper element itself is never exposed.
-				if (this.NodeType == XmlNodeType.Element && this.LocalName == "XmlDonneesFiscales")
+				// the wrapper element itself is never exposed; the node it lands on may be another.
+				while (this.NodeType == XmlNodeType.Element && this.LocalName == "XmlDonneesFiscales")
 				{
 					try
 					{
@@ -119,7 +125,8 @@ namespace Modules.T1.Conversions.FENVALIN
 				{
 					reader.Dispose();
 				}
-				return true;
+				_Popped = true;
+				return Read();
 			}
 			return false;
 		}

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml;
+using System.Xml.Linq;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
@@ -71,6 +73,16 @@ namespace Program.Tests.ConversionModules
             Assert.Equal(new[] { "9925 True", "9995 503 Service indisponible" }, records.Select(r => $"{r.ID} {r.Field1} {r.Field2}".Trim()));
             // Text without its code is no reply.
             Assert.Null(Parse("[TDFT1]", "Service indisponible"));
+        }
+
+        [Fact]
+        public void FenvalinPayloadsSideBySideAreEachExpanded()
+        {
+            var create = typeof(Modules.T1.Conversions.FENVALIN.FENVALINFileProvider).Assembly
+                .GetType("Modules.T1.Conversions.FENVALIN.FENVALINXmlReader").GetMethod("CreateFENVALINReader", new[] { typeof(Stream), typeof(Func<string, string>) });
+            var xml = "<R><XmlDonneesFiscales/><XmlDonneesFiscales>&lt;A&gt;1&lt;/A&gt;</XmlDonneesFiscales><XmlDonneesFiscales>&lt;B&gt;2&lt;/B&gt;</XmlDonneesFiscales></R>";
+            using (var reader = (XmlReader)create.Invoke(null, new object[] { new MemoryStream(Encoding.UTF8.GetBytes(xml)), null }))
+                Assert.Equal("<R><A>1</A><B>2</B></R>", XElement.Load(reader).ToString(SaveOptions.DisableFormatting));
         }
 
         [Fact]
