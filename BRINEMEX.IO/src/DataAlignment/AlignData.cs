@@ -90,9 +90,9 @@ namespace BRINEMEX.IO.DataAlignment {
       private static Boolean CanBeAligned(IStructureItem l, xData r) {
          // A template item with no instance can align with any record. One with an instance needs
          // the record's instance to be negative, meaning it has not been claimed yet; a null
-         // record instance here throws.
+         // record instance is not.
          if( l.ID.Instance.HasValue )
-            return (r.ID.Instance.Value < 0);
+            return (r.ID.Instance < 0);
          return true;
       }
 
