@@ -48,12 +48,11 @@ namespace BRINEMEX.IO.Tools
             PortableFile file = null;
             if (!String.IsNullOrWhiteSpace(fileName) && content != null)
             {
-                using (StreamReader reader = new StreamReader(content))
+                using (MemoryStream bytes = new MemoryStream())
                 {
-                    // Reads the stream as text and re-encodes it as UTF-8, so binary content does
-                    // not survive unchanged.
-                    String streamAsText = reader.ReadToEnd();
-                    String streamContent = Convert.ToBase64String(Encoding.UTF8.GetBytes(streamAsText));
+                    // The bytes are kept as they are, as CreateFromFile keeps them.
+                    content.CopyTo(bytes);
+                    String streamContent = Convert.ToBase64String(bytes.ToArray());
 
                     file = new PortableFile()
                     {

@@ -1,6 +1,8 @@
+using System.IO;
 using System.Xml.Linq;
 using BRINEMEX.IO;
 using BRINEMEX.IO.Mapping;
+using BRINEMEX.IO.Tools;
 using Xunit;
 
 namespace Program.Tests.IO
@@ -63,6 +65,14 @@ namespace Program.Tests.IO
 
             var e = Assert.Throws<MappingException>(() => MappingCore.NewDefaultMappingCompiler().Compile(bad));
             Assert.Contains("ID", e.Message);
+        }
+
+        [Fact]
+        public void PortableFileKeepsTheBytesOfAStream()
+        {
+            var png = new byte[] { 0x89, 0x50, 0x4E, 0x47, 0xFF, 0x00 };
+
+            Assert.Equal(png, PortableFile.CreateFromStream("logo.png", new MemoryStream(png)).GetDecodedBytes());
         }
     }
 }
