@@ -1,7 +1,9 @@
 using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 using BRINEMEX.IO;
 using BRINEMEX.IO.Mapping;
+using BRINEMEX.IO.Mapping.DSL;
 using BRINEMEX.IO.Tools;
 using Xunit;
 
@@ -65,6 +67,14 @@ namespace Program.Tests.IO
 
             var e = Assert.Throws<MappingException>(() => MappingCore.NewDefaultMappingCompiler().Compile(bad));
             Assert.Contains("ID", e.Message);
+        }
+
+        [Fact]
+        public void DecimalFormatReadsAFrenchDecimalComma()
+        {
+            var values = new[] { "1234,56", "12,5", "1,234.56", "1,234", "1 234,56" }.Select(DecimalFormatElem.TryConvertToDecimal);
+
+            Assert.Equal(new decimal?[] { 1234.56m, 12.5m, 1234.56m, 1234m, 1234.56m }, values);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Xml.Linq;
 using BRINEMEX.Infrastructure;
 using System.Globalization;
+using System.Text.RegularExpressions;
 
 namespace BRINEMEX.IO.Mapping.DSL
 {
@@ -100,9 +101,10 @@ namespace BRINEMEX.IO.Mapping.DSL
           try
           {
             decimal n;
-            // British format is tried first, then French. A string valid in both is read the
-            // British way: "1,5" becomes 15, not 1.5.
-            if (decimal.TryParse(source, NumberStyles.Number, _enCulture, out n))
+            // British format is tried first, then French. The British way takes only commas that
+            // group three digits, so "1,5" and "1234,56" go on to French, while a string valid in
+            // both is read the British way: "1,234" becomes 1234, not 1.234.
+            if (!Regex.IsMatch(source, @",(?!\d{3}(?!\d))") && decimal.TryParse(source, NumberStyles.Number, _enCulture, out n))
             {
               result = n;
             }
