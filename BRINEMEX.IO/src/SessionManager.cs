@@ -109,8 +109,8 @@ namespace BRINEMEX.IO
                 var result = this.events.OnOpenFiling(request, this, filing, out message);
                 if (result.HasValue && result == false)
                 {
-                    ((ICleanable)filing).Cleanup();
-                    session.RemoveFiling(filing.FilingID);
+                    ((ICleanable)filing)?.Cleanup();
+                    session.RemoveFiling(request.FilingID);
                     throw new FilingClosedException(message);
                 }
 			}

@@ -3,9 +3,12 @@ using System.Linq;
 using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
+using BRINEMEX.IO;
 using BRINEMEX.IO.Domain;
+using BRINEMEX.Manager;
 using BRINEMEX.Portable;
 using BRINEMEX.Portable.Data;
+using Modules.WinContext;
 using Program.Tests.Factory;
 using Xunit;
 
@@ -37,6 +40,25 @@ namespace Program.Tests.IO
 
             Assert.False(live.RemovePage(page.Link.GetTocPath()));
             Assert.Single(live.GetToc(LanguageEnum.en));
+        }
+
+        /// <summary>A host's events that veto every filing opened.</summary>
+        class Veto : EventManager, IEventManager
+        {
+            public new bool? OnOpenFiling(IDataRequest request, ISessionManager session, IFiling filing, out string message)
+            {
+                message = "closed";
+                return false;
+            }
+        }
+
+        [Fact]
+        public void VetoedFilingAbsentFromStorageIsReportedClosed()
+        {
+            var manager = new SessionManager(new SessionProvider(), new DataProvider.DataProvider(), new SecurityProvider(), null, new Veto(), null, null);
+
+            var e = Assert.Throws<FilingClosedException>(() => manager.GetFiling(new DataRequest(System.Guid.Empty, System.Guid.NewGuid())));
+            Assert.Equal("closed", e.Message);
         }
     }
 }
