@@ -142,8 +142,8 @@ namespace BRINEMEX.IO.Conversions
         /// </summary>
         protected virtual IEnumerable<IStructureData> ConvertTaxData(ITaxDataItem taxData, IImportContext context)
         {
-            // Exceptions from deserialization propagate here, unlike the catch-all in the tax data
-            // importer.
+            // Exceptions from deserialization propagate here as they are; the tax data importer
+            // wraps them in a conversion error.
             return KeywordFactory.DeSerializeTaxData(context.TaxType, context.TaxYear, taxData);
         }
 

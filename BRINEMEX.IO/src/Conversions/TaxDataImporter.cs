@@ -101,8 +101,8 @@ namespace BRINEMEX.IO.Conversions
         /// </summary>
         protected virtual IEnumerable<IStructureData> ConvertTaxData(ITaxDataItem taxData, IImportContext context)
         {
-            // Any deserialization failure is traced and turns into an empty or partial result
-            // instead of an exception.
+            // Any deserialization failure is traced and raised as a conversion error, as the other
+            // importers raise it.
             var data = new List<IStructureData>();
             try
             {
@@ -111,6 +111,7 @@ namespace BRINEMEX.IO.Conversions
             catch (Exception ex)
             {
                 ConversionCore.TraceVerboseMessage(ex.ToString());
+                throw new ConversionException(ConversionErrorCode.GeneralException, ex);
             }
             return data;
         }
