@@ -1,6 +1,10 @@
+using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 using BRINEMEX.IO;
 using BRINEMEX.IO.Mapping;
+using BRINEMEX.IO.Mapping.DSL;
+using BRINEMEX.IO.Tools;
 using Xunit;
 
 namespace Program.Tests.IO
@@ -63,6 +67,22 @@ namespace Program.Tests.IO
 
             var e = Assert.Throws<MappingException>(() => MappingCore.NewDefaultMappingCompiler().Compile(bad));
             Assert.Contains("ID", e.Message);
+        }
+
+        [Fact]
+        public void DecimalFormatReadsAFrenchDecimalComma()
+        {
+            var values = new[] { "1234,56", "12,5", "1,234.56", "1,234", "1 234,56" }.Select(DecimalFormatElem.TryConvertToDecimal);
+
+            Assert.Equal(new decimal?[] { 1234.56m, 12.5m, 1234.56m, 1234m, 1234.56m }, values);
+        }
+
+        [Fact]
+        public void PortableFileKeepsTheBytesOfAStream()
+        {
+            var png = new byte[] { 0x89, 0x50, 0x4E, 0x47, 0xFF, 0x00 };
+
+            Assert.Equal(png, PortableFile.CreateFromStream("logo.png", new MemoryStream(png)).GetDecodedBytes());
         }
     }
 }
