@@ -28,9 +28,12 @@ namespace BRINEMEXWrapperLibrary
                             formatted = dt.ToString("dd-MM-yyyy");
                         break;
                     case KeywordDataType.Postal:
-                        // This needs at least six characters or Substring throws. Characters after
-                        // the sixth are dropped, e.g. "A1B2C3X" becomes "A1B 2C3".
-                        formatted = String.Format("{0} {1}", value.Substring(0, 3), value.Substring(3, 3));
+                        // Spaces are taken out first, so "A1B2C3" and "A1B 2C3" both become
+                        // "A1B 2C3". Fewer than six characters pass through unchanged; characters
+                        // after the sixth are dropped, e.g. "A1B2C3X" becomes "A1B 2C3".
+                        var postal = value.Replace(" ", String.Empty);
+                        if (postal.Length >= 6)
+                            formatted = String.Format("{0} {1}", postal.Substring(0, 3), postal.Substring(3, 3));
                         break;
                     case KeywordDataType.SIN:
                         {

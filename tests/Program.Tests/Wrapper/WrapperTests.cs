@@ -7,6 +7,7 @@ using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
+using BRINEMEX.Infrastructure.Keywords;
 using BRINEMEX.IO;
 using BRINEMEXWrapperLibrary;
 using BRINEMEXWrapperLibrary.Configuration;
@@ -99,6 +100,16 @@ namespace Program.Tests.Wrapper
             {
                 File.Delete(versionFile);
             }
+        }
+
+        [Fact]
+        public void PostalCodeIsSpacedOnceWhateverItsSpacing()
+        {
+            var formatter = (ITaxDataFieldFormatter)Activator.CreateInstance(typeof(NOA).Assembly.GetType("BRINEMEXWrapperLibrary.RetroTaxFieldFormatter"), true);
+
+            Assert.Equal("K1A 0B1", formatter.Format("K1A0B1", KeywordDataType.Postal));
+            Assert.Equal("K1A 0B1", formatter.Format("K1A 0B1", KeywordDataType.Postal));
+            Assert.Equal("K1A", formatter.Format("K1A", KeywordDataType.Postal));
         }
     }
 }
