@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BRINEMEX.Factory.Helpers;
 using BRINEMEX.Factory.Source;
+using BRINEMEX.Factory.Source.Nxgl;
 using BRINEMEX.Infrastructure.Enums;
 using BRINEMEX.Portable.Domain;
 using BRINEMEX.Portable.Online;
@@ -41,6 +42,12 @@ namespace Program.Tests.Factory
         public void ListTagsBecomeBracedMarkup()
         {
             Assert.Equal("{ul}{li}One{/li}{/ul}", StringParser.CleanString("<ul><li>One</li></ul>"));
+        }
+
+        [Fact]
+        public void ArticleBlocksKeepTheirClosingMarkup()
+        {
+            Assert.Equal("{head}Title{/head}{para}One{/para}", ArticleFactory.FormatForXigl("<header>Title</header><p>One</p>"));
         }
     }
 }

@@ -173,18 +173,19 @@ namespace BRINEMEX.Factory.Source.Nxgl
 				next = input.IndexOf('>', pos);
 				if (next >= 0)
 				{
-					// Trim('/') lets opening, closing and self-closing tags map the same, while
-					// the replacement drops the slash, so "</p>" becomes "{para}" just like "<p>".
+					// Trim('/') lets opening, closing and self-closing tags map the same; a
+					// closing tag keeps its slash, so "</p>" becomes "{/para}" after "<p>"'s "{para}".
 					item = input.Substring(pos + 1, next - pos - 1);
+					var close = item.StartsWith("/") ? "/" : "";
 					switch (item.Trim('/'))
 					{
-						case "header": item = "head"; break;
-						case "footer": item = "para"; break;
-						case "ul": item = "list"; break;
+						case "header": item = close + "head"; break;
+						case "footer": item = close + "para"; break;
+						case "ul": item = close + "list"; break;
 						// "li" becomes the empty token "{}".
 						case "li": item = ""; break;
-						case "p": item = "para"; break;
-						case "a": item = "link"; break;
+						case "p": item = close + "para"; break;
+						case "a": item = close + "link"; break;
 						case "section":
 						case "b":
 						case "i":
