@@ -320,15 +320,14 @@ namespace BRINEMEX.Factory.Helpers
 
                         // pos1 > 0, not >= 0, so a marker at the very start of the summary is
                         // ignored. For "Wages [FED12]", pos1 is 6, pos2 is 12, and the box text is
-                        // Substring(10, 1), "1"; the length drops the character just before the
-                        // closing bracket.
+                        // Substring(10, 2), "12", everything up to the closing bracket.
                         int pos1 = definition.Help.Summary.IndexOf("[FED");
                         if (pos1 > 0)
                         {
                             int pos2 = definition.Help.Summary.IndexOf(']', pos1);
                             // If no closing bracket follows, pos2 is -1 and the negative length
                             // makes Substring throw.
-                            var fed = definition.Help.Summary.Substring(pos1 + 4, (pos2 - pos1) - 5);
+                            var fed = definition.Help.Summary.Substring(pos1 + 4, (pos2 - pos1) - 4);
                             builder.AddBox(fed, "BoxFED");
                         }
 
@@ -336,9 +335,9 @@ namespace BRINEMEX.Factory.Helpers
                         if (pos1 > 0)
                         {
                             int pos2 = definition.Help.Summary.IndexOf('>', pos1);
-                            // Same rule as the bracket marker: for "Tax <Q7x>", pos1 is 4 and the
-                            // box text is "7".
-                            var qc = definition.Help.Summary.Substring(pos1 + 2, (pos2 - pos1) - 3);
+                            // Same rule as the bracket marker: for "Tax <Q12>", pos1 is 4 and the
+                            // box text is "12".
+                            var qc = definition.Help.Summary.Substring(pos1 + 2, (pos2 - pos1) - 2);
                             builder.AddBox(qc, "BoxQC");
                         }
                     }
