@@ -141,12 +141,15 @@ namespace MelvaBex.CATax.Library.Client.Virtualization
                 _Lock.EnterWriteLock();
                 try
                 {
-                    var adjustedCount = Math.Min(srcBuf.Length, count);
-                    using (var stream = _UnderlyingFile.CreateViewStream(offset, adjustedCount, MemoryMappedFileAccess.Write))
+                    // As Stream.Write: count bytes from srcBuf at offset go to Position, which
+                    // advances past them; Length only grows.
+                    var adjustedCount = Math.Min(srcBuf.Length - offset, count);
+                    using (var stream = _UnderlyingFile.CreateViewStream(Position, adjustedCount, MemoryMappedFileAccess.Write))
                     {
-                        var adjustedOffset = 0;
-                        stream.Write(srcBuf, adjustedOffset, adjustedCount);
+                        stream.Write(srcBuf, offset, adjustedCount);
                         countWritten = adjustedCount;
+                        Position += countWritten;
+                        Length = Math.Max(Length, Position);
                     }
                 }
                 finally

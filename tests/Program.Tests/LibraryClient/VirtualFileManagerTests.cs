@@ -73,5 +73,22 @@ namespace Program.Tests.LibraryClient
             Assert.Throws<InvalidOperationException>(() => files.Open(path, ReadOnly, (int)stdio.ShFlags.SH_DENYRW));
             Assert.Throws<FileNotFoundException>(() => files.Open(path + ".missing", ReadOnly, DenyNone));
         }
+
+        /// <summary>
+        /// A write through the stream takes its bytes from the buffer's offset and puts them at
+        /// the stream's position.
+        /// </summary>
+        [Fact]
+        public void AStreamWriteLandsAtItsPosition()
+        {
+            using (var stream = VirtualFileManager.Instance.OpenFile(LocalFile("0123456789")).OpenStream())
+            {
+                stream.Position = 2;
+                stream.Write(Encoding.ASCII.GetBytes("xAB"), 1, 2);
+                Assert.Equal(4, stream.Position);
+                stream.Position = 0;
+                Assert.Equal("01AB456789", new StreamReader(stream).ReadToEnd());
+            }
+        }
     }
 }
