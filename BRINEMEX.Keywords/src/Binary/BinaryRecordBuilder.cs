@@ -13,8 +13,8 @@ namespace BRINEMEX.Keywords.Binary
 {
         /// <summary>
         /// Builds one record, formatting each field by the types the dictionary gives for the
-        /// keyword; without a dictionary entry Field1 is a Number and Field2 is dropped, but for the
-        /// static Build, which takes both as Numbers.
+        /// keyword; without a dictionary entry Field1 is a Number and Field2 is dropped, except in the
+        /// static Build, which formats both as Numbers.
         /// </summary>
         public class BinaryRecordBuilder
         {

@@ -33,10 +33,10 @@ namespace Program.Tests.DDM
         public void Cleanup() { }
     }
 
-    /// <summary>A keyword of the return ("#K*id") holding one amount (value 1).</summary>
+    /// <summary>A keyword of the return ("#K*id", of an instance if given) holding one amount (value 1).</summary>
     internal sealed class Item : IStructureItem
     {
-        public Item(int keyword, decimal? amount) { ID = IDT.Parse("#K*" + keyword); Values = new IValueItem[] { new Amount(amount) }; }
+        public Item(int keyword, decimal? amount, short? instance = null) { ID = IDT.Parse("#K*" + keyword, instance); Values = new IValueItem[] { new Amount(amount) }; }
         public Identifier ID { get; }
         public IEnumerable<IStructureItem> Children => Enumerable.Empty<IStructureItem>();
         public IEnumerable<IValueItem> Values { get; }

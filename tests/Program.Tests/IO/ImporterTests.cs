@@ -41,31 +41,13 @@ namespace Program.Tests.IO
             Assert.Equal(new[] { "plan 1", "plan 2" }, plans.Select(p => p.Data.Single().Values[0].Value));
         }
 
-        /// <summary>Keyword 30 of the template, with the given instance.</summary>
-        class Keyword : IStructureItem
-        {
-            public Keyword(short? instance) { ID = IDT.Parse("#K*30", instance); }
-            public Identifier ID { get; }
-            public IEnumerable<IStructureItem> Children => new IStructureItem[0];
-            public IEnumerable<IValueItem> Values => new IValueItem[0];
-            public IEnumerable<IExpression> Expressions => new IExpression[0];
-            public IEnumerable<IValidationProperty> Rules => new IValidationProperty[0];
-            public bool Template => false;
-            public bool IsRelevant => true;
-            public short? MaxOccurs => null;
-            public IRelevance Relevance => EmptyRLC.Instance;
-            public bool Static => false;
-            public bool FilterSelf(IRelevanceContext context) => true;
-            public IEnumerable<IStructureItem> FilteredChildren(IRelevanceContext context) => Children;
-        }
-
         [Fact]
         public void RecordWithoutInstanceIsSkippedByTheAlignment()
         {
             var records = new List<xData> { Shared.Record("#K*30", "a"), Shared.Record("#K*30", "b") };
             records[1].ID.Instance = 3;
 
-            var aligned = AlignData.Align(new[] { new Keyword(1) }, records).Cast<xData>();
+            var aligned = AlignData.Align(new[] { new Program.Tests.DDM.Item(30, null, 1) }, records).Cast<xData>();
 
             Assert.Equal(new short?[] { null, 1 }, aligned.Select(x => x.ID.Instance));
         }

@@ -93,7 +93,9 @@ namespace Program.Tests.Manager
         {
             configuration.Dispose();
             ConfigValues.Instance.TempPath = saved;
-            Directory.Delete(Dir, true);
+            // A file the library still writes at that moment can make the delete fail; the folder is
+            // then left in the system's temporary folder.
+            try { Directory.Delete(Dir, true); } catch (IOException) { }
         }
 
         /// <summary>The applicant's name, keyword 101, as the host's interview enters it.</summary>
