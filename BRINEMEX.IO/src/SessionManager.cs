@@ -838,7 +838,7 @@ namespace BRINEMEX.IO
 			catch (Exception ex)
 			{
 				// Only a missing plan or an invalid operation leads to creating the plan; any
-				// other exception is swallowed and the method still returns true.
+				// other exception is raised to the caller.
 				if (ex is InvalidOperationException || (ex is KnownException known && known.Code == ExceptionCodes.InvalidPlanNotFound.Code))
 				{
                     var plan = new global::BRINEMEX.IO.Domain.Plan(request.ApplicantID, request.PlanID);
@@ -851,6 +851,8 @@ namespace BRINEMEX.IO
                     // calls.
                     applicant.AddPlan(plan);
                 }
+				else
+					throw;
 			}
 			#endregion
 

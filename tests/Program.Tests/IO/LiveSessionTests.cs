@@ -60,5 +60,14 @@ namespace Program.Tests.IO
             var e = Assert.Throws<FilingClosedException>(() => manager.GetFiling(new DataRequest(System.Guid.Empty, System.Guid.NewGuid())));
             Assert.Equal("closed", e.Message);
         }
+
+        [Fact]
+        public void FailedInitializationOfAPlanIsRaised()
+        {
+            var manager = new SessionManager(new SessionProvider(), new DataProvider.DataProvider(), new SecurityProvider(), null, new EventManager(), null, null);
+
+            var e = Assert.Throws<KnownException>(() => manager.InitializePlan(new DataRequest(System.Guid.Empty, System.Guid.NewGuid()), new IStructureData[0]));
+            Assert.Equal(ExceptionCodes.FilingNotFound.Code, e.Code);
+        }
     }
 }
