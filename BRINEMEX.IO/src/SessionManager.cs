@@ -591,11 +591,12 @@ namespace BRINEMEX.IO
 					}));
 
                 string message = null;
-                // Unlike GetFiling, a veto here leaves the plan and its lazy session in memory
-                // before throwing.
+                // Unlike GetFiling, a veto here leaves the plan in memory; its lazy session is
+                // dropped before throwing, so the next call asks the event again.
                 var result = this.events.OnOpenPlan(request, this, plan, out message);
                 if (result.HasValue && result == false)
                 {
+                    plan.SetLiveSession(null);
                     throw new FilingClosedException(message);
                 }
             }

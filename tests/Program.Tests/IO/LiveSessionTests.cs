@@ -61,6 +61,32 @@ namespace Program.Tests.IO
             Assert.Equal("closed", e.Message);
         }
 
+        /// <summary>A host's events that veto every plan opened.</summary>
+        class PlanVeto : EventManager, IEventManager
+        {
+            public new bool? OnOpenPlan(IDataRequest request, ISessionManager session, IPlan plan, out string message)
+            {
+                message = "closed";
+                return false;
+            }
+        }
+
+        [Fact]
+        public void VetoedPlanStaysClosedWhenAskedAgain()
+        {
+            var sessions = new SessionProvider();
+            var manager = new SessionManager(sessions, new DataProvider.DataProvider(), new SecurityProvider(), null, new PlanVeto(), null, null);
+            var request = new DataRequest(System.Guid.Empty, System.Guid.NewGuid()) { ApplicantID = 1, PlanID = 1 };
+            var filing = new Filing(request.FilingID, TaxTypeEnum.T1, 2024);
+            var plan = new Plan(1, 1);
+            plan.SetEvents(new IEventData[0]);
+            filing.AddApplicant(new Applicant(1, plan));
+            sessions.Current.StoreFiling(filing);
+
+            Assert.Throws<FilingClosedException>(() => manager.GetPlan(request));
+            Assert.Throws<FilingClosedException>(() => manager.GetPlan(request));
+        }
+
         [Fact]
         public void FailedInitializationOfAPlanIsRaised()
         {
