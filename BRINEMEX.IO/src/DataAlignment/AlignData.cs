@@ -37,7 +37,7 @@ namespace BRINEMEX.IO.DataAlignment {
 
          try {
             var alhs = lhs.ToArray();
-            var arhs = SetupForAlignment(rhs).ToArray();
+            var arhs = SetupForAlignment(DataPort.CopyDatas(rhs)).ToArray();
 
             retVal = AlignImpl(alhs, arhs);
          }
@@ -48,8 +48,7 @@ namespace BRINEMEX.IO.DataAlignment {
             MySW.Stop();
          }
 
-         // When the input is not a List<xData>, the instances are written to a copy, so the caller
-         // must use the returned sequence.
+         // The instances are written to a copy, so the caller must use the returned sequence.
          return retVal ?? rhs;
       }
 

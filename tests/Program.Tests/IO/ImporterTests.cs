@@ -51,5 +51,19 @@ namespace Program.Tests.IO
 
             Assert.Equal(new short?[] { null, 1 }, aligned.Select(x => x.ID.Instance));
         }
+
+        [Fact]
+        public void FailedAlignmentLeavesTheRecordsUnchanged()
+        {
+            // A leaf whose Children is null, as DataPort.CopyDatas leaves it, fails the alignment.
+            var records = new List<xData> { Shared.Record("#K*30", "a") };
+            records[0].ID.Instance = 3;
+            records[0].Children = null;
+
+            var aligned = AlignData.Align(new[] { new Program.Tests.DDM.Item(30, null, 1) }, records);
+
+            Assert.Same(records, aligned);
+            Assert.Equal((short?)3, records[0].ID.Instance);
+        }
     }
 }
