@@ -22,14 +22,15 @@ namespace BRINEMEX.IO.DataIntegration {
         public const double DoubleTwo = 2.0;
 
         /// <summary>
-        /// Both m and u must lie in 0..1. For example, m 0.9 and u 0.01 give a factor of 90.
+        /// m must lie in 0..1 and u above 0 up to 1, since a u of zero would make the factor
+        /// infinite. For example, m 0.9 and u 0.01 give a factor of 90.
         /// </summary>
         public static double CalculateBayesFactor(double m, double u) {
             if (m > DoubleOne || m < DoubleZero) {
                 throw new ArgumentOutOfRangeException(nameof(m), $"{nameof(m)} must be between 0.0 and 1.0");
             }
-            if (u > DoubleOne || u < DoubleZero) {
-                throw new ArgumentOutOfRangeException(nameof(u), $"{nameof(u)} must be between 0.0 and 1.0");
+            if (u > DoubleOne || u <= DoubleZero) {
+                throw new ArgumentOutOfRangeException(nameof(u), $"{nameof(u)} must be above 0.0 and at most 1.0");
             }
             return SafeDivision(m, u);
         }

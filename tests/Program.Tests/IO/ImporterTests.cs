@@ -6,6 +6,7 @@ using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
 using BRINEMEX.IO.Conversions.BRINEMEX;
 using BRINEMEX.IO.DataAlignment;
+using BRINEMEX.IO.DataIntegration;
 using BRINEMEX.Portable.Data;
 using BRINEMEX.Portable.Domain;
 using Xunit;
@@ -64,6 +65,13 @@ namespace Program.Tests.IO
 
             Assert.Same(records, aligned);
             Assert.Equal((short?)3, records[0].ID.Instance);
+        }
+
+        [Fact]
+        public void BayesFactorRefusesAChanceAgreementOfZero()
+        {
+            Assert.Equal(90, ProbabilityCalc.CalculateBayesFactor(0.9, 0.01), 9);
+            Assert.Throws<ArgumentOutOfRangeException>(() => ProbabilityCalc.CalculateBayesFactor(0.5, 0));
         }
     }
 }
