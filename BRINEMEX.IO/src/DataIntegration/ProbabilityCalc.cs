@@ -280,7 +280,7 @@ namespace BRINEMEX.IO.DataIntegration {
         }
 
         internal static double CalculateSimilarity(double distance, double x, double y) {
-            return DoubleOne - SafeDivision(distance, Math.Max(x, y));
+            return DoubleOne - SafeDivision(distance, Math.Max(Math.Abs(x), Math.Abs(y)));
         }
 
         internal static double? EstimateOneInProbability(decimal? min, decimal? max) {

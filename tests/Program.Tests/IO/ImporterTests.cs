@@ -73,5 +73,14 @@ namespace Program.Tests.IO
             Assert.Equal(90, ProbabilityCalc.CalculateBayesFactor(0.9, 0.01), 9);
             Assert.Throws<ArgumentOutOfRangeException>(() => ProbabilityCalc.CalculateBayesFactor(0.5, 0));
         }
+
+        [Fact]
+        public void NegativeNumbersFarApartAreNotSimilar()
+        {
+            var similarity = typeof(ProbabilityCalc).GetMethod("CalculateSimilarity", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+
+            Assert.Equal(0.01, (double)similarity.Invoke(null, new object[] { 99.0, -100.0, -1.0 }), 9);
+            Assert.Equal(0.01, (double)similarity.Invoke(null, new object[] { 99.0, 100.0, 1.0 }), 9);
+        }
     }
 }
