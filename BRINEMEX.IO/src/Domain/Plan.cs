@@ -261,9 +261,18 @@ namespace BRINEMEX.IO.Domain
 		public bool SetSpecialGroup(IStructureItem item, Func<IEnumerable<IStructureItem>> generate)
 		{
 			// Only leaf items that belong to the live data can be given generated children.
-			// Reading LiveData here throws if no session is set.
+			// Reading LiveData here throws if no session is set; the read lock keeps Sync and
+			// Cleanup from dropping it during the check.
 			if (item.Children.Any()) return false;
-			if (!LiveData.GetData().Any(q => q == item)) return false;
+			LockData.EnterReadLock();
+			try
+			{
+				if (!LiveData.GetData().Any(q => q == item)) return false;
+			}
+			finally
+			{
+				LockData.ExitReadLock();
+			}
 
 			// The generator runs outside the lock; an empty result still returns true and adds
 			// nothing.
