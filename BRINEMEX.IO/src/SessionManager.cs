@@ -591,11 +591,12 @@ namespace BRINEMEX.IO
 					}));
 
                 string message = null;
-                // Unlike GetFiling, a veto here leaves the plan and its lazy session in memory
-                // before throwing.
+                // Unlike GetFiling, a veto here leaves the plan in memory; its lazy session is
+                // dropped before throwing, so the next call asks the event again.
                 var result = this.events.OnOpenPlan(request, this, plan, out message);
                 if (result.HasValue && result == false)
                 {
+                    plan.SetLiveSession(null);
                     throw new FilingClosedException(message);
                 }
             }
@@ -838,7 +839,7 @@ namespace BRINEMEX.IO
 			catch (Exception ex)
 			{
 				// Only a missing plan or an invalid operation leads to creating the plan; any
-				// other exception is swallowed and the method still returns true.
+				// other exception is raised to the caller.
 				if (ex is InvalidOperationException || (ex is KnownException known && known.Code == ExceptionCodes.InvalidPlanNotFound.Code))
 				{
                     var plan = new global::BRINEMEX.IO.Domain.Plan(request.ApplicantID, request.PlanID);
@@ -851,6 +852,8 @@ namespace BRINEMEX.IO
                     // calls.
                     applicant.AddPlan(plan);
                 }
+				else
+					throw;
 			}
 			#endregion
 

@@ -6,6 +6,7 @@ using BRINEMEX.Infrastructure.Interfaces;
 using BRINEMEX.Infrastructure.Interfaces.Providers;
 using BRINEMEX.IO.Conversions.BRINEMEX;
 using BRINEMEX.IO.DataAlignment;
+using BRINEMEX.IO.DataIntegration;
 using BRINEMEX.Portable.Data;
 using BRINEMEX.Portable.Domain;
 using Xunit;
@@ -50,6 +51,36 @@ namespace Program.Tests.IO
             var aligned = AlignData.Align(new[] { new Program.Tests.DDM.Item(30, null, 1) }, records).Cast<xData>();
 
             Assert.Equal(new short?[] { null, 1 }, aligned.Select(x => x.ID.Instance));
+        }
+
+        [Fact]
+        public void FailedAlignmentLeavesTheRecordsUnchanged()
+        {
+            // A leaf whose Children is null, as DataPort.CopyDatas leaves it, fails the alignment.
+            var records = new List<xData> { Shared.Record("#K*30", "a") };
+            records[0].ID.Instance = 3;
+            records[0].Children = null;
+
+            var aligned = AlignData.Align(new[] { new Program.Tests.DDM.Item(30, null, 1) }, records);
+
+            Assert.Same(records, aligned);
+            Assert.Equal((short?)3, records[0].ID.Instance);
+        }
+
+        [Fact]
+        public void BayesFactorRefusesAChanceAgreementOfZero()
+        {
+            Assert.Equal(90, ProbabilityCalc.CalculateBayesFactor(0.9, 0.01), 9);
+            Assert.Throws<ArgumentOutOfRangeException>(() => ProbabilityCalc.CalculateBayesFactor(0.5, 0));
+        }
+
+        [Fact]
+        public void NegativeNumbersFarApartAreNotSimilar()
+        {
+            var similarity = typeof(ProbabilityCalc).GetMethod("CalculateSimilarity", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+
+            Assert.Equal(0.01, (double)similarity.Invoke(null, new object[] { 99.0, -100.0, -1.0 }), 9);
+            Assert.Equal(0.01, (double)similarity.Invoke(null, new object[] { 99.0, 100.0, 1.0 }), 9);
         }
     }
 }
