@@ -50,11 +50,13 @@ namespace MelvaBex.CATax.Library.Client.Virtualization
             try
             {
                 // Never maps past Length. With Length 100, Position 96 and an 8-byte buffer, the
-                // view is 4 bytes.
+                // view is 4 bytes. Nothing left reads nothing: a zero-length view would be the
+                // rest of the mapping.
                 var count = Math.Min(dstBuf.Length, Length - Position);
+                if (count <= 0) return 0;
                 using (var view = _UnderlyingFile.CreateViewAccessor(Position, count, MemoryMappedFileAccess.Read))
                 {
-                    bytesRead = view.ReadArray(0, dstBuf, 0, dstBuf.Length);
+                    bytesRead = view.ReadArray(0, dstBuf, 0, (int)count);
                 }
                 // Position advances only by the bytes actually read.
                 if (bytesRead > 0) Position += bytesRead;

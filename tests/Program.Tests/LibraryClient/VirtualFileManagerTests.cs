@@ -90,5 +90,21 @@ namespace Program.Tests.LibraryClient
                 Assert.Equal("01AB456789", new StreamReader(stream).ReadToEnd());
             }
         }
+
+        /// <summary>
+        /// A read stops at Length: the bytes past it are not returned and Position stays there.
+        /// </summary>
+        [Fact]
+        public void AReadStopsAtTheFilesLength()
+        {
+            var file = VirtualFileManager.Instance.OpenFile(LocalFile("0123456789"));
+            file.Length = 6;
+            file.Position = 4;
+            Assert.Equal("45\0\0", Encoding.ASCII.GetString(file.ReadBytes(4)));
+            Assert.Equal(6, file.Position);
+            Assert.Equal(0, file.ReadInt32());
+            Assert.Equal(6, file.Position);
+            Assert.True(VirtualFileManager.Instance.CloseFile(file.HandleInt32));
+        }
     }
 }
