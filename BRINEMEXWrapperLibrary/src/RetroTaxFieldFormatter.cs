@@ -42,10 +42,9 @@ namespace BRINEMEXWrapperLibrary
                             char[] chars = value.ToCharArray();
                             StringBuilder sin = new StringBuilder();
 
-                            // Only the first nine characters are examined, not the first nine
-                            // digits. So "123 456 789" yields "123-456-7", because the spaces use
-                            // up positions.
-                            for (int i = 0; i < chars.Length && i < 9; i++)
+                            // The first nine digits are kept, whatever separates them, so
+                            // "123 456 789" yields "123-456-789".
+                            for (int i = 0; i < chars.Length && pos < 9; i++)
                             {
                                 if (Char.IsDigit(chars[i]))
                                 {
