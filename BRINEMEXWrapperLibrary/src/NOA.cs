@@ -673,7 +673,7 @@ namespace BRINEMEXWrapperLibrary
 
                 // szPrintQLines has the form "KW value;KW value". An entry counts only if it
                 // splits on single spaces into exactly two parts with a non-empty value. A
-                // repeated KW throws on Add; it is caught below and leaves an empty result.
+                // repeated KW keeps its last value.
                 Dictionary<string, string> PrintqKW = new Dictionary<string, string>();
 
                 //Prepare the table by breaking the parameter
@@ -688,7 +688,7 @@ namespace BRINEMEXWrapperLibrary
                         string KW = splKW[0];
                         string LValue = splKW[1];
 
-                        PrintqKW.Add(KW, LValue);
+                        PrintqKW[KW] = LValue;
                     }
                 }
 

@@ -186,6 +186,9 @@ namespace Program.Tests.Wrapper
             ConfigValues.Instance.TempPath = temp;
             Assert.True(File.Exists(Path.Combine(_Data, "css", "noa.css")) && File.Exists(Path.Combine(_Data, "images", "blank.png")));
             Assert.Equal(new[] { (16293, "15000"), (16294, "52000.00") }, NOA.GetKeywords(t1, T1Notice, null).Select(r => (r.ID, r.Field1)));
+            // The print queue's amount for the line follows it, even when the queue lists the line twice.
+            Assert.Equal(new[] { (16293, "15000"), (16294, "52000.00"), (16295, "53000.00") },
+                NOA.MergeNOAKeywordsWithPrintQ(NOA.GetKeywords(t1, T1Notice, null), "15000 53000.00;15000 53000.00").Select(r => (r.ID, r.Field1)));
         }
 
         [Fact]
