@@ -159,9 +159,9 @@ namespace BRINEMEXWrapperLibrary.Healers {
 				dir = Path.Combine(context["data-path"] ?? throw new ArgumentNullException("data-path"), "afr-prd");
 
 			dir = Path.Combine(dir, filename);
-			// Collapses doubled backslashes that come from joining paths, which also collapses a
-			// leading UNC prefix.
-			dir = dir.Replace(@"\\", @"\");
+			// Collapses doubled backslashes that come from joining paths; a leading UNC prefix
+			// (\\server\share) is kept.
+			dir = (dir.StartsWith(@"\\") ? @"\" : String.Empty) + dir.Replace(@"\\", @"\");
 
 			return new FileInfo(dir);
 		}

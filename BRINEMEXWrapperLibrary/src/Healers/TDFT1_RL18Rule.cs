@@ -161,7 +161,9 @@ namespace BRINEMEXWrapperLibrary.Healers {
 				dir = Path.Combine(context["data-path"] ?? throw new ArgumentNullException("data-path"), "tdd-fenvalin");
 
 			dir = Path.Combine(dir, filename);
-			dir = dir.Replace(@"\\", @"\");
+			// Collapses doubled backslashes that come from joining paths; a leading UNC prefix
+			// (\\server\share) is kept.
+			dir = (dir.StartsWith(@"\\") ? @"\" : String.Empty) + dir.Replace(@"\\", @"\");
 
 			return new FileInfo(dir);
 		}

@@ -115,6 +115,17 @@ namespace Program.Tests.Wrapper
             Assert.Equal(Enumerable.Range(1, 501).Select(i => i.ToString()), File.ReadAllLines(file));
         }
 
+        /// <summary>
+        /// A data path on a network share keeps its leading double backslash in the CSV's path.
+        /// </summary>
+        [Fact]
+        public void SlipCsvOnANetworkShareKeepsItsShare()
+        {
+            var context = new BRINEMEX.IO.Healers.DataHealerContext { ["data-path"] = @"\\server\share", ["ClientId"] = "C1" };
+            foreach (var rule in new object[] { new BRINEMEXWrapperLibrary.Healers.TDFT1_RL18Rule(), new BRINEMEXWrapperLibrary.Healers.AFRT1_T5008Rule() })
+                Assert.StartsWith(@"\\server\share", Shared.Call(rule, "GenerateFilePath", context).ToString());
+        }
+
         /// <summary>A T3 return's print queue as the host's calc engine hands it over.</summary>
         private static byte[] Queue(decimal income)
         {
