@@ -498,9 +498,9 @@ namespace BRINEMEX.Infrastructure
             b.Append(root);
 
             int pcount = 0;
-            // Parts are sorted by key so that the keyword comes first; ParseKeyword always reads
-            // the first item as the keyword name.
-            foreach (IdentifierPart part in id.GetParts.OrderBy(q => q.Key))
+            // The keyword comes first and the other parts follow sorted by key; ParseKeyword
+            // always reads the first item as the keyword name.
+            foreach (IdentifierPart part in id.GetParts.OrderBy(q => q.Key != PartKey.Keyword).ThenBy(q => q.Key))
             {
                 // "++" separates parts; ParsePath uses its presence to send a segment to
                 // ParseKeyword instead of Parse.
@@ -815,6 +815,7 @@ namespace BRINEMEX.Infrastructure
             int? group = null;
             int? enumer = null;
             int? inst = null;
+            string ident = null;
 
             try {
                 // The leading character, written as '~' by PrintKeyword, is skipped without
@@ -825,7 +826,8 @@ namespace BRINEMEX.Infrastructure
                 {
                     string trimmed = item.Trim();
                     // Items shorter than two characters have no value after the key letter and are
-                    // ignored; F and H items are accepted and discarded.
+                    // ignored; F and H items are accepted and discarded. An item starting with "ID"
+                    // is the ID part, any other 'I' item the instance.
                     if (trimmed.Length < 2) continue;
                     switch (trimmed[0])
                     {
@@ -839,7 +841,8 @@ namespace BRINEMEX.Infrastructure
                             enumer = int.Parse(trimmed.Substring(1));
                             break;
                         case 'I' : case 'i':
-                            inst = int.Parse(trimmed.Substring(1));
+                            if (trimmed.StartsWith(_id)) ident = trimmed.Substring(_id.Length);
+                            else inst = int.Parse(trimmed.Substring(1));
                             break;
                         default:
                             break;
@@ -859,6 +862,8 @@ namespace BRINEMEX.Infrastructure
                 b.AddPart(PartKey.Group, group.Value);
             if (enumer != null)
                 b.AddPart(PartKey.Enum, enumer.Value);
+            if (ident != null)
+                b.AddPart(PartKey.ID, ident);
             if (inst != null)
                 b.AddInstance((short)inst);
             return b.Complete();
