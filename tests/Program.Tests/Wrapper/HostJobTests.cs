@@ -115,6 +115,17 @@ namespace Program.Tests.Wrapper
             Assert.Equal(Enumerable.Range(1, 501).Select(i => i.ToString()), File.ReadAllLines(file));
         }
 
+        /// <summary>
+        /// A data path on a network share keeps its leading double backslash in the CSV's path.
+        /// </summary>
+        [Fact]
+        public void SlipCsvOnANetworkShareKeepsItsShare()
+        {
+            var context = new BRINEMEX.IO.Healers.DataHealerContext { ["data-path"] = @"\\server\share", ["ClientId"] = "C1" };
+            foreach (var rule in new object[] { new BRINEMEXWrapperLibrary.Healers.TDFT1_RL18Rule(), new BRINEMEXWrapperLibrary.Healers.AFRT1_T5008Rule() })
+                Assert.StartsWith(@"\\server\share", Shared.Call(rule, "GenerateFilePath", context).ToString());
+        }
+
         /// <summary>A T3 return's print queue as the host's calc engine hands it over.</summary>
         private static byte[] Queue(decimal income)
         {
@@ -186,6 +197,9 @@ namespace Program.Tests.Wrapper
             ConfigValues.Instance.TempPath = temp;
             Assert.True(File.Exists(Path.Combine(_Data, "css", "noa.css")) && File.Exists(Path.Combine(_Data, "images", "blank.png")));
             Assert.Equal(new[] { (16293, "15000"), (16294, "52000.00") }, NOA.GetKeywords(t1, T1Notice, null).Select(r => (r.ID, r.Field1)));
+            // The print queue's amount for the line follows it, even when the queue lists the line twice.
+            Assert.Equal(new[] { (16293, "15000"), (16294, "52000.00"), (16295, "53000.00") },
+                NOA.MergeNOAKeywordsWithPrintQ(NOA.GetKeywords(t1, T1Notice, null), "15000 53000.00;15000 53000.00").Select(r => (r.ID, r.Field1)));
         }
 
         [Fact]
