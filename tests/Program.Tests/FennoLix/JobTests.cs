@@ -119,6 +119,12 @@ namespace Program.Tests.FennoLix
         {
             MainForm f = Ui.WithClient(Ui.DataFolder());
             f.menu_T04.PerformClick();
+            // Ctrl+D while no line is current removes nothing.
+            int lines = f.s04.data.Rows.Count;
+            f.s04.data.CurrentCell = null;
+            typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(f.s04, new object[] { Message.Create(f.s04.Handle, 0x100, (IntPtr)Keys.D, IntPtr.Zero), Keys.Control | Keys.D });
+            Assert.Equal(lines, f.s04.data.Rows.Count);
             f.s04.btnImportFamille.PerformClick();
             Assert.Equal(new[] { "Marie", "Jean", "Léa" }, f.s04.dependant);
             Ui.Type(f.s04.data, 0, "date", "10-01-2024", "fed_amount", "100");

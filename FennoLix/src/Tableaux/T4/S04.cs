@@ -623,7 +623,7 @@ namespace FennoLix.Tableaux.T4
             {
                 // CurrentRow is used for the removal, so a current cell is needed as well as a
                 // row.
-                if (this.data.Rows.Count > 0)
+                if (this.data.Rows.Count > 0 && this.data.CurrentRow != null)
                 {
                     this.data.Rows.RemoveAt(this.data.CurrentRow.Index);
                     change = true;
