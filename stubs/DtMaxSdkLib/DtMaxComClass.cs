@@ -88,8 +88,8 @@ namespace DtMaxSdkLib
         }
 
         /// <summary>
-        /// Reads the programs' request (read leniently, as they send it: the CLIENT element is
-        /// closed by CLIENTTEMPLATE) and adds its keywords to the client in the family file.
+        /// Reads the programs' request (read leniently, with regular expressions) and adds its
+        /// keywords to the client in the family file.
         /// Whatever cannot be taken is listed in the IMPORT_RESPONSE.
         /// </summary>
         public void DtSdk_XMLImportClientBuffer(string filename, string clientid, string request, ref string response)

@@ -39,7 +39,7 @@ namespace FennoLix.Tableaux
         public string Top(string clientid, string file, string type, string taxyear, string module)
         {
 	        string response = string.Empty;
-	        response += "<?xml version=\"1.0\" encoding=\"UTF - 8\"?>\n";
+	        response += "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n";
 	        response += "<DTMAX_IMPORT_REQUEST>\n";
 	        response += "<VERSION> 0.01 </VERSION>\n";
 	        response += "<AUTHENTICATION>FUTURE</AUTHENTICATION>\n";
@@ -55,7 +55,7 @@ namespace FennoLix.Tableaux
         {
 	        string response = string.Empty;
 	        response += "</KEYWORDS>\n";
-	        response += "</CLIENTTEMPLATE>\n";
+	        response += "</CLIENT>\n";
 	        response += "</DTMAX_IMPORT_REQUEST>";
 	        return response;
         }

@@ -40,16 +40,13 @@ namespace SynoTec.Request
         {
 
             var s = string.Empty;
-            // The header is written as shown, spaces included.
-            s += "<?xml version=\"1.0\" encoding=\"UTF - 8\"?>\n";
+            s += "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n";
             s += "<ELRINOR_IMPORT_REQUEST>\n";
             s += "<VERSION> 0.01 </VERSION>\n";
             s += "<AUTHENTICATION>FUTURE</AUTHENTICATION>\n";
 
             s += "<PRODUCT>ELRINOR" + module + "</PRODUCT>\n";
             s += "<YEAR>" + taxyear + "</YEAR>\n";
-            // The CLIENT element opened here is not closed by Bottom, which closes CLIENTTEMPLATE
-            // instead.
             s += "<CLIENT id=\"" + clientid + "\" file = \"" + file + "\" type=\"" + type + "\">\n";
             s += "<KEYWORDS type=\"kwattrib\">\n";
 
@@ -70,7 +67,7 @@ namespace SynoTec.Request
         {
             var s = string.Empty;
             s += "</KEYWORDS>\n";
-            s += "</CLIENTTEMPLATE>\n";
+            s += "</CLIENT>\n";
             s += "</ELRINOR_IMPORT_REQUEST>"; 
             return s;
         }

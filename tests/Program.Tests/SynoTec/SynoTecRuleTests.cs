@@ -7,6 +7,7 @@ namespace Program.Tests.SynoTec
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using System.Xml.Linq;
     using Xunit;
 
     /// <summary>
@@ -90,12 +91,13 @@ namespace Program.Tests.SynoTec
 
             string r = new Request_T4().Request(c, "1001", "f.xml", "HH", "2025", "1");
 
-            Assert.StartsWith("<?xml version=\"1.0\" encoding=\"UTF - 8\"?>\n<ELRINOR_IMPORT_REQUEST>\n<VERSION> 0.01 </VERSION>\n<AUTHENTICATION>FUTURE</AUTHENTICATION>\n"
+            Assert.StartsWith("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<ELRINOR_IMPORT_REQUEST>\n<VERSION> 0.01 </VERSION>\n<AUTHENTICATION>FUTURE</AUTHENTICATION>\n"
                 + "<PRODUCT>ELRINOR1</PRODUCT>\n<YEAR>2025</YEAR>\n<CLIENT id=\"1001\" file = \"f.xml\" type=\"HH\">\n<KEYWORDS type=\"kwattrib\">\n"
                 + "<KW id=\"15079\" insert=\"true\">100.00 ACME</KW>\n<KW id=\"12469\">QC</KW>\n<KW id=\"14317\" insert=\"true\">2</KW>\n", r);
             Assert.Contains("<KW id=\"13913\">10.00</KW>\n<KW id=\"12512..E113\">5</KW>\n<KW id=\"12512..E113..J1\">6</KW>\n", r);
             Assert.DoesNotContain("\"102\"", r);
-            Assert.EndsWith("</KEYWORDS>\n</CLIENTTEMPLATE>\n</ELRINOR_IMPORT_REQUEST>", r);
+            Assert.EndsWith("</KEYWORDS>\n</CLIENT>\n</ELRINOR_IMPORT_REQUEST>", r);
+            XDocument.Parse(r);
         }
 
         [Fact]
