@@ -876,11 +876,11 @@ namespace BRINEMEX.Factory
                 {
                     //Check for possible AltJ type
                     var jurisdiction = default(TaxJurisdiction);
-                    // Only value IDs that map to a jurisdiction receive these extra values. Every
-                    // such value gets one copy per record.
+                    // Only value IDs that map to a jurisdiction receive these extra values, each
+                    // from the records of its own jurisdiction.
                     if (!DataUtility.TryAltIntToEnum(value.ID, out jurisdiction)) { continue; }
 
-                    foreach (var data in allData)
+                    foreach (var data in allData.Where(x => x.Jurisdiction == jurisdiction))
                     {
                         yield return CopyValueData(value, data.Value);
                     }

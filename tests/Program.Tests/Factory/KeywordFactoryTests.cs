@@ -1,6 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using BRINEMEX.Factory;
+using BRINEMEX.Infrastructure;
+using BRINEMEX.Infrastructure.Enums;
+using BRINEMEX.Infrastructure.Interfaces;
+using BRINEMEX.Infrastructure.Keywords;
+using BRINEMEX.Keywords;
+using BRINEMEX.Portable.Data;
 using Xunit;
 
 namespace Program.Tests.Factory
@@ -27,6 +36,25 @@ namespace Program.Tests.Factory
         public void PlanDataWithANonNumericKeywordIsRefused()
         {
             Assert.Throws<FormatException>(() => KeywordFactory.ReadDataXml(XElement.Parse("<Data><S k=\"x\" /></Data>")));
+        }
+
+        [Fact]
+        public void EachJurisdictionValueTakesTheRecordOfItsJurisdiction()
+        {
+            var values = new IValueItem[]
+            {
+                StructureFactory.AnyValueParam(ValType.String, (byte)TaxJurisdiction.ON, InputType.Text, true, true, null, null),
+                StructureFactory.AnyValueParam(ValType.String, (byte)TaxJurisdiction.QC, InputType.Text, true, true, null, null),
+            };
+            var records = new IAltJData[]
+            {
+                new TaxDataBuilder.J { Jurisdiction = TaxJurisdiction.QC, Value = "QC1" },
+                new TaxDataBuilder.J { Jurisdiction = TaxJurisdiction.ON, Value = "ON1" },
+            };
+
+            var copied = (IEnumerable<xVal>)typeof(KeywordFactory).GetMethod("CopyAltJData", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { values, records });
+
+            Assert.Equal(new[] { ((byte)TaxJurisdiction.ON, "ON1"), ((byte)TaxJurisdiction.QC, "QC1") }, copied.Select(v => (v.ID, v.Value)));
         }
     }
 }
