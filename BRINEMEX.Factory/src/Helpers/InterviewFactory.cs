@@ -325,10 +325,12 @@ namespace BRINEMEX.Factory.Helpers
                         if (pos1 > 0)
                         {
                             int pos2 = definition.Help.Summary.IndexOf(']', pos1);
-                            // If no closing bracket follows, pos2 is -1 and the negative length
-                            // makes Substring throw.
-                            var fed = definition.Help.Summary.Substring(pos1 + 4, (pos2 - pos1) - 4);
-                            builder.AddBox(fed, "BoxFED");
+                            // A marker with no closing bracket after it adds no box.
+                            if (pos2 > 0)
+                            {
+                                var fed = definition.Help.Summary.Substring(pos1 + 4, (pos2 - pos1) - 4);
+                                builder.AddBox(fed, "BoxFED");
+                            }
                         }
 
                         pos1 = definition.Help.Summary.IndexOf("<Q");
@@ -337,8 +339,11 @@ namespace BRINEMEX.Factory.Helpers
                             int pos2 = definition.Help.Summary.IndexOf('>', pos1);
                             // Same rule as the bracket marker: for "Tax <Q12>", pos1 is 4 and the
                             // box text is "12".
-                            var qc = definition.Help.Summary.Substring(pos1 + 2, (pos2 - pos1) - 2);
-                            builder.AddBox(qc, "BoxQC");
+                            if (pos2 > 0)
+                            {
+                                var qc = definition.Help.Summary.Substring(pos1 + 2, (pos2 - pos1) - 2);
+                                builder.AddBox(qc, "BoxQC");
+                            }
                         }
                     }
                 }

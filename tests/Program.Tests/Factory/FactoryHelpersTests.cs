@@ -1,12 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using BRINEMEX.Factory;
 using BRINEMEX.Factory.Helpers;
 using BRINEMEX.Factory.Source;
 using BRINEMEX.Factory.Source.Nxgl;
+using BRINEMEX.Infrastructure;
 using BRINEMEX.Infrastructure.Enums;
+using BRINEMEX.Infrastructure.Interfaces;
+using BRINEMEX.Keywords.Dictionary;
+using BRINEMEX.Keywords.KLinq;
 using BRINEMEX.Portable.Domain;
 using BRINEMEX.Portable.Online;
+using Program.Tests.Keywords;
 using Xunit;
 
 namespace Program.Tests.Factory
@@ -48,6 +55,31 @@ namespace Program.Tests.Factory
         public void ArticleBlocksKeepTheirClosingMarkup()
         {
             Assert.Equal("{head}Title{/head}{para}One{/para}", ArticleFactory.FormatForXigl("<header>Title</header><p>One</p>"));
+        }
+
+        /// <summary>A factory context whose keyword dictionary holds keyword 100 with the given help summary.</summary>
+        private static FactoryContext Interview(string summary)
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "kw-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            DictionaryFile.Write(dir, "dt1w1_23.dtE", new DictionaryFile.Keyword { Id = 100, Name = "WAGES", Type1 = 4 });
+            var dict = KDictionary.Load(TaxTypeEnum.T1, 2023, LanguageEnum.English, dir);
+            typeof(KKeyword).GetProperty("Summary").SetValue(dict.GetKeyword(100), summary);
+            Directory.Delete(dir, true);
+            return new FactoryContext(new GlobalKeywordDictionary(new[] { dict }, dict), null);
+        }
+
+        private static IStructureItem Keyword100 => StructureFactory.CreateRaw(IDT.FromSingle(IdentifierType.Structure, PartType.Integer, PartKey.Z, 100));
+
+        [Theory]
+        [InlineData("Wages [FED12")]
+        [InlineData("Tax <Q7")]
+        public void AHelpMarkerWithoutItsClosingBracketAddsNoBox(string summary)
+        {
+            var page = InterviewFactory.BuildPage(Keyword100, Interview(summary));
+
+            var fieldset = page.Layouts.OfType<ILayoutFieldset>().Single();
+            Assert.Equal(InputType.Label, fieldset.Inputs.Single().Type);
         }
     }
 }
