@@ -225,12 +225,26 @@ namespace BRINEMEX.Factory.Helpers
             foreach (var item in source)
             {
                 // A failing item is reported and left out, so the rest of the page still builds.
+                var section = formBuilder.Pointer;
+                var group = context.Current;
                 try
                 {
                     AppendLayout(formBuilder, item, context);
                 }
                 catch (Exception)
                 {
+                    // The sections and groups the item left open are closed, so later items are
+                    // laid out and checked where they belong.
+                    while (formBuilder.Pointer != section)
+                    {
+                        formBuilder.CloseSection();
+                    }
+
+                    while (context.Current != group)
+                    {
+                        context.CloseGroup(context.Current);
+                    }
+
                     ExceptionReporter.ReportException(2, new XiglBindingException("Item " + IDT.Print(item.ID) + " could not be create on page:" + context.PageName), true);
                 }
             }

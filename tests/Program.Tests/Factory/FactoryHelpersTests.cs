@@ -81,5 +81,19 @@ namespace Program.Tests.Factory
             var fieldset = page.Layouts.OfType<ILayoutFieldset>().Single();
             Assert.Equal(InputType.Label, fieldset.Inputs.Single().Type);
         }
+
+        [Fact]
+        public void AnItemThatFailsOnTheIdentPageLeavesNoGroupOrSectionOpen()
+        {
+            var context = new FactoryContext(null, null); // no keyword dictionary: keyword items fail
+            var group = StructureFactory.CreateRaw(IDT.FromSingle(IdentifierType.Structure, PartType.Integer, PartKey.Structure, 10), children: new[] { Keyword100 });
+            var after = StructureFactory.CreateRaw(IDT.FromSingle(IdentifierType.Structure, PartType.Integer, PartKey.Field, 200));
+
+            var page = InterviewFactory.BuildPage("Ident", new[] { group, after }, context);
+
+            var items = ((ILayoutSection)page.Layouts.Single()).Layouts.OfType<ILayoutSection>().Single().Layouts;
+            Assert.Equal(new[] { group.ID, after.ID }, items.Select(l => l.ID));
+            Assert.Null(context.Current);
+        }
     }
 }
