@@ -193,12 +193,13 @@ namespace BRINEMEX.Factory.Builders
 
         /// <summary>
         /// Selects the value with the item's ID, adding it first if absent; adding rebuilds the
-        /// current node in its parent, since values are fixed when the node is constructed.
+        /// current node in its parent, since values are fixed when the node is constructed. The
+        /// root has no parent, so it takes no new value and none is selected.
         /// </summary>
         public void AddValue(IValueLive item)
         {
             var value = this.Pointer.Values.FirstOrDefault(q => q.ID == item.ID) as IValueLive;
-            if (value == null)
+            if (value == null && !this.IsRoot)
             {
                 value = item;
                 var parent = this.Pointer;
@@ -222,7 +223,7 @@ namespace BRINEMEX.Factory.Builders
         public void AddValue(BuildInput input)
         {
             var value = this.Pointer.Values.FirstOrDefault(q => q.ID == input.ID) as IValueLive;
-            if (value == null)
+            if (value == null && !this.IsRoot)
             {
                 // The input ID is cast to byte, so IDs above 255 wrap around.
                 value = StructureFactory.AnyValueParam(input.ValueType, (byte)input.ID, input.Type, input.IsEnabled, input.IsVisible, input.Value, input.Validation);
@@ -244,7 +245,7 @@ namespace BRINEMEX.Factory.Builders
         public void AddValue(ValType valtype, byte id, InputType type, bool enabled, bool visible, object value, IEnumerable<IValidationProperty> validation)
         {
             var val = this.Pointer.Values.FirstOrDefault(q => q.ID == id) as IValueLive;
-            if (val == null)
+            if (val == null && !this.IsRoot)
             {
                 val = StructureFactory.AnyValueParam(valtype, id, type, enabled, visible, value, validation);
                 var parent = this.Pointer;

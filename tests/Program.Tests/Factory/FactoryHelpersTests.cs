@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BRINEMEX.Factory;
+using BRINEMEX.Factory.Builders;
 using BRINEMEX.Factory.Helpers;
 using BRINEMEX.Factory.Source;
 using BRINEMEX.Factory.Source.Nxgl;
@@ -94,6 +95,20 @@ namespace Program.Tests.Factory
             var items = ((ILayoutSection)page.Layouts.Single()).Layouts.OfType<ILayoutSection>().Single().Layouts;
             Assert.Equal(new[] { group.ID, after.ID }, items.Select(l => l.ID));
             Assert.Null(context.Current);
+        }
+
+        [Fact]
+        public void AValueAddedAtTheRootLeavesTheBuilderOnTheRoot()
+        {
+            var root = StructureFactory.CreateRaw("page");
+            var builder = new StructureBuilder(ref root);
+            var input = new BuildInput { ID = 2 };
+            input.SetInputType(InputType.Text);
+
+            builder.AddValue(StructureFactory.AnyValueParam(ValType.String, 1, InputType.Text, true, true, null, null));
+            builder.AddValue(input);
+
+            Assert.Same(root, builder.Pointer);
         }
     }
 }
