@@ -225,12 +225,26 @@ namespace BRINEMEX.Factory.Helpers
             foreach (var item in source)
             {
                 // A failing item is reported and left out, so the rest of the page still builds.
+                var section = formBuilder.Pointer;
+                var group = context.Current;
                 try
                 {
                     AppendLayout(formBuilder, item, context);
                 }
                 catch (Exception)
                 {
+                    // The sections and groups the item left open are closed, so later items are
+                    // laid out and checked where they belong.
+                    while (formBuilder.Pointer != section)
+                    {
+                        formBuilder.CloseSection();
+                    }
+
+                    while (context.Current != group)
+                    {
+                        context.CloseGroup(context.Current);
+                    }
+
                     ExceptionReporter.ReportException(2, new XiglBindingException("Item " + IDT.Print(item.ID) + " could not be create on page:" + context.PageName), true);
                 }
             }
@@ -325,10 +339,12 @@ namespace BRINEMEX.Factory.Helpers
                         if (pos1 > 0)
                         {
                             int pos2 = definition.Help.Summary.IndexOf(']', pos1);
-                            // If no closing bracket follows, pos2 is -1 and the negative length
-                            // makes Substring throw.
-                            var fed = definition.Help.Summary.Substring(pos1 + 4, (pos2 - pos1) - 4);
-                            builder.AddBox(fed, "BoxFED");
+                            // A marker with no closing bracket after it adds no box.
+                            if (pos2 > 0)
+                            {
+                                var fed = definition.Help.Summary.Substring(pos1 + 4, (pos2 - pos1) - 4);
+                                builder.AddBox(fed, "BoxFED");
+                            }
                         }
 
                         pos1 = definition.Help.Summary.IndexOf("<Q");
@@ -337,8 +353,11 @@ namespace BRINEMEX.Factory.Helpers
                             int pos2 = definition.Help.Summary.IndexOf('>', pos1);
                             // Same rule as the bracket marker: for "Tax <Q12>", pos1 is 4 and the
                             // box text is "12".
-                            var qc = definition.Help.Summary.Substring(pos1 + 2, (pos2 - pos1) - 2);
-                            builder.AddBox(qc, "BoxQC");
+                            if (pos2 > 0)
+                            {
+                                var qc = definition.Help.Summary.Substring(pos1 + 2, (pos2 - pos1) - 2);
+                                builder.AddBox(qc, "BoxQC");
+                            }
                         }
                     }
                 }
