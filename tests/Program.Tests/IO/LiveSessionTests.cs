@@ -42,10 +42,16 @@ namespace Program.Tests.IO
             Assert.Single(live.GetToc(LanguageEnum.en));
         }
 
-        /// <summary>A host's events that veto every filing opened.</summary>
+        /// <summary>A host's events that veto every filing and plan opened.</summary>
         class Veto : EventManager, IEventManager
         {
             public new bool? OnOpenFiling(IDataRequest request, ISessionManager session, IFiling filing, out string message)
+            {
+                message = "closed";
+                return false;
+            }
+
+            public new bool? OnOpenPlan(IDataRequest request, ISessionManager session, IPlan plan, out string message)
             {
                 message = "closed";
                 return false;
@@ -61,21 +67,11 @@ namespace Program.Tests.IO
             Assert.Equal("closed", e.Message);
         }
 
-        /// <summary>A host's events that veto every plan opened.</summary>
-        class PlanVeto : EventManager, IEventManager
-        {
-            public new bool? OnOpenPlan(IDataRequest request, ISessionManager session, IPlan plan, out string message)
-            {
-                message = "closed";
-                return false;
-            }
-        }
-
         [Fact]
         public void VetoedPlanStaysClosedWhenAskedAgain()
         {
             var sessions = new SessionProvider();
-            var manager = new SessionManager(sessions, new DataProvider.DataProvider(), new SecurityProvider(), null, new PlanVeto(), null, null);
+            var manager = new SessionManager(sessions, new DataProvider.DataProvider(), new SecurityProvider(), null, new Veto(), null, null);
             var request = new DataRequest(System.Guid.Empty, System.Guid.NewGuid()) { ApplicantID = 1, PlanID = 1 };
             var filing = new Filing(request.FilingID, TaxTypeEnum.T1, 2024);
             var plan = new Plan(1, 1);

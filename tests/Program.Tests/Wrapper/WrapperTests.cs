@@ -103,20 +103,13 @@ namespace Program.Tests.Wrapper
         }
 
         [Fact]
-        public void PostalCodeIsSpacedOnceWhateverItsSpacing()
+        public void PostalCodeAndSinKeepTheirCharactersWhateverTheirSpacing()
         {
             var formatter = (ITaxDataFieldFormatter)Activator.CreateInstance(typeof(NOA).Assembly.GetType("BRINEMEXWrapperLibrary.RetroTaxFieldFormatter"), true);
 
             Assert.Equal("K1A 0B1", formatter.Format("K1A0B1", KeywordDataType.Postal));
             Assert.Equal("K1A 0B1", formatter.Format("K1A 0B1", KeywordDataType.Postal));
             Assert.Equal("K1A", formatter.Format("K1A", KeywordDataType.Postal));
-        }
-
-        [Fact]
-        public void SinKeepsAllNineDigitsWhateverItsSeparators()
-        {
-            var formatter = (ITaxDataFieldFormatter)Activator.CreateInstance(typeof(NOA).Assembly.GetType("BRINEMEXWrapperLibrary.RetroTaxFieldFormatter"), true);
-
             Assert.Equal("123-456-789", formatter.Format("123456789", KeywordDataType.SIN));
             Assert.Equal("123-456-789", formatter.Format("123 456 789", KeywordDataType.SIN));
             Assert.Equal("123-456-789", formatter.Format("123-456-789", KeywordDataType.SIN));
